@@ -1,0 +1,18 @@
+using Minoza.BusinessCore.Setup;
+using Minoza.BusinessCore.Setup.File;
+using Minoza.Foundation.Facilities.Container;
+using Minoza.Model.Setup;
+using Minoza.Xml.Toolbox.Tools;
+using Minoza.BusinessCore.Setup.CScan;
+using Minoza.Model.Setup.CScan;
+using Minoza.BusinessCore.Setup.Enums;
+using Minoza.Model.Setup.Enums;
+using Minoza.BusinessCore.Setup.DataArea;
+using Minoza.Model;
+
+namespace LegacyFileAdapter
+{
+    public class DigitalInputsConverter
+    {
+    }
+}

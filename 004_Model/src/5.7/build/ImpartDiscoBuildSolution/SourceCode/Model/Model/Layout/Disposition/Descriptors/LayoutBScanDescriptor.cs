@@ -1,0 +1,17 @@
+using Minoza.Model.Display.Palette;
+using Minoza.Model.Layout.Disposition.Configuration;
+
+namespace Minoza.Model.Layout.Disposition.Descriptors
+{
+    internal class LayoutBScanDescriptor : LayoutScanDescriptorWithSource
+    {
+        public bool ShowPalette { get; set; }
+        public LayoutScanGraphicConfiguration GraphicConfiguration { get; } = new LayoutScanGraphicConfiguration();
+        public PaletteType PaletteType { get; set; }
+
+        public LayoutBScanDescriptor()
+        {
+            Type = ScanType.LFMBScan;
+        }
+    }
+}

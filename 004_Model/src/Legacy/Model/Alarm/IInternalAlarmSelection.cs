@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+using Minoza.Model.Setup;
+
+namespace Minoza.Model.Alarm
+{
+	public interface IInternalAlarmSelection
+	{
+		void ApplySetup(IReadOnlyList<AlarmSetup> alarmSetups);
+		List<AlarmSetup> ExtractSetup();
+	}
+}

@@ -1,0 +1,7 @@
+namespace Minoza.Model.Data
+{
+	internal interface IClearableData
+	{
+		void ClearData();
+	}
+}

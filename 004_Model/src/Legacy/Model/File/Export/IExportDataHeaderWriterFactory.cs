@@ -1,0 +1,8 @@
+namespace Minoza.Model.File.Export
+{
+	internal interface IExportDataHeaderWriterFactory
+	{
+		IExportCScanHeaderWriter CreateExportCScanHeaderWriter();
+		IExportBScanHeaderWriter CreateExportBScanHeaderWriter();
+	}
+}

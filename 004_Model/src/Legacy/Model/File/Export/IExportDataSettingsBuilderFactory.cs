@@ -1,0 +1,8 @@
+namespace Minoza.Model.File.Export
+{
+	internal interface IExportDataSettingsBuilderFactory
+	{
+		IExportCScanDataSettingsBuilder CreateExportCScanDataSettingsBuilder();
+		IExportBScanDataSettingsBuilder CreateExportBScanDataSettingsBuilder();
+	}
+}

@@ -1,0 +1,9 @@
+using Minoza.Model.UltrasoundTechnology;
+
+namespace Minoza.Model.File.Export
+{
+	internal interface IIndexAxisBuilder
+	{
+		AxisSettings BuildIndexAxis(IGroup group);
+	}
+}

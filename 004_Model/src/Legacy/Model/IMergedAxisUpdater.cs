@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Minoza.Model
+{
+    internal interface IMergedAxisUpdater
+    {
+        void SetGroupIds(IEnumerable<uint> ids, bool includeCurrentGroup);
+    }
+}

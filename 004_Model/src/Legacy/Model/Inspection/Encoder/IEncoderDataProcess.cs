@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Minoza.Model.Inspection.Encoder
+{
+    public interface IEncoderDataProcess
+    {
+        void Process(IReadOnlyDictionary<Minoza.BusinessCore.Mechanical.EncoderIdentifier, EncoderData> encoderDataCollection);
+    }
+}

@@ -1,0 +1,9 @@
+using Minoza.Model.Layout.Disposition;
+
+namespace Minoza.Model.Layout.Builders
+{
+    public interface ILayoutBuilder
+    {
+        IInternalLayout Build(LayoutRoot layoutRoot);
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Minoza.Model.Layout
+{
+    public interface IInternalLayout : ILayout, IDisposable
+    {
+        void ChangeCurrentGroup();
+    }
+}

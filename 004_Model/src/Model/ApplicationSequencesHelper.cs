@@ -1,0 +1,7 @@
+namespace Minoza.Model
+{
+    public class ApplicationSequencesHelper
+    {
+        public bool FileWasLoadedButNotPlayedBackYet { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Minoza.Model.Layout.Data
+{
+    public interface IEmptyCyclePublisher
+    {
+        void PublishEmptyCycle();
+    }
+}

@@ -1,0 +1,9 @@
+namespace Minoza.Model.Position.Boundary
+{
+    internal interface IAxisBoundaryAndResolutionFactory
+    {
+        IAxisBoundaryAndResolution CreateForScanAxis();
+
+        IAxisBoundaryAndResolution CreateForVolumetricIndexAxis();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Minoza.Model.Reading.Accessor
+{
+    internal interface IReadingAccessorFactory
+    {
+        ReadingAccessor CreateReadingAccessor(ReadingType readingType);
+    }
+}

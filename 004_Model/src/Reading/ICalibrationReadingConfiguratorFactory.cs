@@ -1,0 +1,9 @@
+using Minoza.Model.UltrasoundTechnology;
+
+namespace Minoza.Model.Reading
+{
+    internal interface ICalibrationReadingConfiguratorFactory
+    {
+        ICalibrationReadingConfigurator CreateCalibrationReadingConfigurator(IInternalGroup group);
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Minoza.Model.Reading
+{
+    internal interface ICalibrationReadingsSetter
+    {
+        void SetCurrentReadings(IReadOnlyList<ReadingType> readings);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Minoza.Model.Reading
+{
+    internal interface IReadingDescriptorFactory
+    {
+        ReadingDescriptor Create(ReadingType readingType);
+    }
+}

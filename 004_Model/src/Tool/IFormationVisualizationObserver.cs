@@ -1,0 +1,7 @@
+namespace Minoza.Model.Tool
+{
+    public interface IFormationVisualizationObserver
+    {
+        void Update();
+    }
+}

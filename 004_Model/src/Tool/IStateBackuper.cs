@@ -1,0 +1,7 @@
+namespace Minoza.Model.Tool
+{
+    internal interface IStateBackuper
+    {
+        IStateRestorer Backup();
+    }
+}

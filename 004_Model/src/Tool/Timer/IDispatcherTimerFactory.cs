@@ -1,0 +1,9 @@
+using System;
+
+namespace Minoza.Model.Tool.Timer
+{
+    public interface IDispatcherTimerFactory
+    {
+        IDispatcherTimer CreateNew(TimeSpan interval);
+    }
+}

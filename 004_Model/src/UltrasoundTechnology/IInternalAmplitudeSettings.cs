@@ -1,0 +1,7 @@
+namespace Minoza.Model.UltrasoundTechnology
+{
+    internal interface IInternalAmplitudeSettings : IAmplitudeSettings
+    {
+        void SetIsReferenceGainActivated(bool value);
+    }
+}

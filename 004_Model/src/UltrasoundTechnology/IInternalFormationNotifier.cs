@@ -1,0 +1,7 @@
+namespace Minoza.Model.UltrasoundTechnology
+{
+    internal interface IInternalFormationNotifier : ICurrentFormationNotifier
+    {
+        IInternalFormationSettings InternalCurrentFormation { get; }
+    }
+}

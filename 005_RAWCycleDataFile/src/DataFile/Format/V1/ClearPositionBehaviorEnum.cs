@@ -1,0 +1,7 @@
+namespace Minoza.DataAbstraction.RAWCycleDataFile.Format.V1;
+
+internal enum ClearPositionBehaviorEnum
+{
+    MoveAfterCustomHeader,
+    StayAtPositionZero
+}
