@@ -1,0 +1,150 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Minoza.DataComponent;
+using Minoza.DataComponent.RawData;
+using Minoza.DataLayerToolbox.Data;
+using Minoza.DataLayerToolbox.GpuBufferAllocator;
+using Minoza.DataLayerToolbox.HsgUtils;
+using Minoza.DataLayerToolbox.RAWCycleData.File;
+using Minoza.DataLayerToolbox.RawCycleData;
+
+namespace Minoza.Example
+{
+    /// <summary>
+    /// The start: does the host's part and runs one job per command.
+    /// </summary>
+    public static class Program
+    {
+        private const string Usage =
+            "usage: <command> <args>\n" +
+            "  layout: one group per argument, 'ascans,points,cscansPerAscan,tfmColumns,tfmPointsPerColumn'\n" +
+            "  T1 <layout>                      build a raw cycle and clone its descriptor\n" +
+            "  T2 <buffers> <cycles> <layout>   acquire, recycle and release GPU display buffers\n" +
+            "  T3 <sampleMin> <sampleMax> <valueMin> <valueMax> <samples...>   convert samples to amplitudes\n" +
+            "  T4 <dump file>                   dump the HAL state";
+
+        public static int Main(string[] args)
+        {
+            if (args.Length == 0)
+            {
+                Console.WriteLine(Usage);
+                return 1;
+            }
+            var rest = args.Skip(1).ToArray();
+            switch (args[0].ToUpperInvariant())
+            {
+                case "T1": return BuildRawCycle(ParseLayout(rest));
+                case "T2": return UseGpuBuffers(int.Parse(rest[0]), int.Parse(rest[1]), ParseLayout(rest.Skip(2)));
+                case "T3": return ConvertSamples(rest.Select(float.Parse).ToArray());
+                case "T4": return DumpHal(rest[0]);
+                default:
+                    Console.WriteLine(Usage);
+                    return 1;
+            }
+        }
+
+        /// <summary>Reads a layout: one group per argument, 'ascans,points,cscansPerAscan,tfmColumns,tfmPoints'.</summary>
+        public static List<Group> ParseLayout(IEnumerable<string> groups)
+        {
+            return groups.Select(text => text.Split(',').Select(int.Parse).ToArray())
+                         .Select(n => new Group
+                         {
+                             AscanCount = n[0],
+                             AscanPointCount = n[1],
+                             CscanCountPerAscan = n[2],
+                             TfmColumnCount = n.Length > 3 ? n[3] : 0,
+                             TfmPointCountPerColumn = n.Length > 4 ? n[4] : 0
+                         }).ToList();
+        }
+
+        private static int BuildRawCycle(List<Group> groups)
+        {
+            var builder = new RawCycleDataBuilder(groups);
+            var cycle = builder.CreateRawCycle(42);
+            var descriptor = cycle.Descriptor;
+            var counts = RawCycleDataBuilder.CountEverything(groups);
+            Console.WriteLine($"cycle {cycle.Information.CycleId}: encoders {descriptor.EncodersDescriptor.TotalCount}, " +
+                              $"a-scans {descriptor.AscanDescriptors.TotalCount}, c-scans {descriptor.CscanDescriptors.TotalCount}, " +
+                              $"tfm columns {descriptor.TfmColumnDescriptor.TotalCount}");
+            Console.WriteLine($"samples {cycle.AscanAmplitude16.TotalCount} (expected {counts.AscanTotalPointsCount}), " +
+                              $"tfm points {cycle.TfmAmplitudeNormalized.TotalCount} (expected {counts.TfmTotalPointsCount})");
+            for (int i = 0; i < descriptor.AscanDescriptors.DiscreteMemoryZones.Count; i++)
+            {
+                var a = descriptor.AscanDescriptors.DiscreteMemoryZones[i][0];
+                Console.WriteLine($"  a-scan {i}: context {a.ContextId}, samples {a.SampleQuantity}/{a.SampleCapacity}, " +
+                                  $"first sample {cycle.AscanAmplitude16.DiscreteMemoryZones[i][0]}");
+            }
+            var clone = RawCycleDescriptorImpl.Factory.CloneFrom(descriptor);
+            var same = clone.AscanDescriptors.TotalCount == descriptor.AscanDescriptors.TotalCount
+                       && clone.CscanDescriptors.TotalCount == descriptor.CscanDescriptors.TotalCount
+                       && clone.TfmColumnDescriptor.TotalCount == descriptor.TfmColumnDescriptor.TotalCount;
+            Console.WriteLine($"clone: a-scans {clone.AscanDescriptors.TotalCount}, c-scans {clone.CscanDescriptors.TotalCount}, " +
+                              $"tfm columns {clone.TfmColumnDescriptor.TotalCount}, same layout {same}");
+            return 0;
+        }
+
+        private static int UseGpuBuffers(int bufferCount, int cycleCountInBunch, List<Group> groups)
+        {
+            var allocator = new GpuBufferAllocator(groups, bufferCount, cycleCountInBunch);
+            Print(allocator, "created");
+            var taken = new List<IGpuBufferData>();
+            for (int i = 0; i < bufferCount; i++)
+            {
+                taken.Add(allocator.Acquire("view" + i));
+            }
+            Print(allocator, "all acquired");
+            Console.WriteLine($"one more: {(allocator.Acquire("late") == null ? "none left" : "got one")}");
+            var first = taken[0];
+            Console.WriteLine($"buffer 0 sizes: c-scan {first.CscanBuffer.Sum(b => b.Amplitudes.Length)}, " +
+                              $"b-scan {first.BscanBuffer.Sum(b => b.Amplitudes.Length)}, tfm end {first.TfmEndBuffer.Sum(b => b.Amplitudes.Length)}");
+            Console.WriteLine($"buffer 0 handed on by {first.Acquire("exporter")}");
+            first.Recycle();
+            Print(allocator, "buffer 0 recycled");
+            allocator.Release(taken[1]);
+            Print(allocator, "buffer 1 released");
+            try
+            {
+                allocator.Release(taken[1]);
+            }
+            catch (InvalidOperationException e)
+            {
+                Console.WriteLine($"release again: {e.Message}");
+            }
+            return 0;
+        }
+
+        private static void Print(GpuBufferAllocator allocator, string step)
+        {
+            Console.WriteLine($"{step}: max {allocator.MaxCount}, available {allocator.AvailableCount}, used {allocator.UsedCount}, " +
+                              $"owners [{string.Join(", ", allocator.CurrentBuffersOwners())}]");
+        }
+
+        private static int ConvertSamples(float[] numbers)
+        {
+            var samples = new IntInterval((int)numbers[0], (int)numbers[1]);
+            var values = new FloatInterval(numbers[2], numbers[3]);
+            var converter = SampleConverter.CreateNewFromIntervals(samples, values);
+            var input = numbers.Skip(4).Select(n => (short)n).ToArray();
+            var output = converter.ToFloat(input);
+            for (int i = 0; i < input.Length; i++)
+            {
+                Console.WriteLine($"{input[i]} -> {output[i]}");
+            }
+            Console.WriteLine($"samples {samples.Begin}..{samples.End} (length {samples.Length}), values {values.Begin}..{values.End} (length {values.Length})");
+            var zone = new ZoneRect(0, input.Length, 0, 10);
+            var view = new ZoneRect(input.Length / 2, input.Length * 2, 5, 20);
+            Console.WriteLine($"zone {zone} and view {view}: intersect {zone.IntersectsWith(view)}, intersection {zone.Intersection(view)}");
+            return 0;
+        }
+
+        private static int DumpHal(string path)
+        {
+            var dumper = new HALDumper();
+            dumper.Dump(Path.GetFullPath(path));
+            Console.Write(File.ReadAllText(path));
+            return 0;
+        }
+    }
+}
