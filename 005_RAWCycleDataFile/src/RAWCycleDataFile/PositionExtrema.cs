@@ -17,7 +17,7 @@ namespace Minoza.DataAbstraction.RAWCycleDataFile {
     private List<uint> _axisSizeCache;
     
 
-    public PositionExtrema(PositionUnitType unitType) {
+    public PositionExtrema(PositionUnitType unitType = default) {
       _unitType = unitType;
       Clear();
     }

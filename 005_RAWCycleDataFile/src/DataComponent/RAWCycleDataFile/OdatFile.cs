@@ -10,6 +10,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Version = Minoza.Foundation.ExtensibleFile.Version;
+using RawCycleStream = Minoza.DataComponent.RawCycleStream;
 
 namespace Minoza.DataAbstraction.RawCycleFile
 {
@@ -121,11 +122,11 @@ namespace Minoza.DataAbstraction.RawCycleFile
 
             if (mode == RawCycleStreamMode.ReadOnly)
             {
-                _file.Open(fullFilePathName, fileMode, -1, allowWrite: true, deleteFileOnClose, fileShare);
+                _file.Open(fullFilePathName, fileMode, -1, allowWrite: false, deleteFileOnClose, fileShare);
             }
             else if (mode == RawCycleStreamMode.WriteOnly)
             {
-                _file.Open(fullFilePathName, fileMode, -1, allowWrite: false, deleteFileOnClose, fileShare);
+                _file.Open(fullFilePathName, fileMode, -1, allowWrite: true, deleteFileOnClose, fileShare);
             }
             else
             {

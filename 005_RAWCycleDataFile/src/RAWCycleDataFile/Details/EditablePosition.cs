@@ -25,7 +25,7 @@ namespace Minoza.DataAbstraction.RAWCycleDataFile
         {
         }
 
-        public EditablePosition(IReadOnlyCollection<long> indexes, PositionUnitType unit) : base(indexes, unit)
+        public EditablePosition(IReadOnlyCollection<long> indexes, PositionUnitType unit = default) : base(indexes, unit)
         {
         }
 

@@ -4,11 +4,11 @@ namespace Minoza.DataAbstraction.RAWCycleDataFile
 {
     internal static class DiagnosticSingleton
     {
-        public static Diagnostic Instance { get; }
+        public static DiagnosticFoundation.Diagnostic Instance { get; }
 
         static DiagnosticSingleton()
         {
-            Instance = new Diagnostic();
+            Instance = new DiagnosticFoundation.Diagnostic();
         }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using Minoza.DataComponent;
-using Minoza.DataComponent.Exceptions;
 using Minoza.Foundation.ExtensibleFile;
 using IReader = Minoza.Foundation.ExtensibleFile.ISectionReader;
 using IWriter = Minoza.Foundation.ExtensibleFile.ISectionWriter;
