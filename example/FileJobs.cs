@@ -224,6 +224,133 @@ namespace Minoza.Example
             Console.WriteLine($"{name}: {string.Join(" ", received.Select(r => $"{r.Item1}#{r.Item2}"))}");
         }
 
+        /// <summary>
+        /// F4: writes an OVD (HDF5) file with a cycle at each position of the patch, then opens it, gives it its patch
+        /// (an OVD file does not keep it) and reads the cycles back. Returns the cycles written by position.
+        /// </summary>
+        public static Dictionary<Position, RawCycleDataImpl> WriteOvd(string path, long[] patch, List<Group> groups)
+        {
+            var builder = new RawCycleDataBuilder(groups);
+            var written = new Dictionary<Position, RawCycleDataImpl>();
+            var file = new OvdFile();
+            file.Create(path, FileMode.Create, RawCycleDataPlacementType.Continuous);
+            file.SetPatchSize(OvdSize(patch));
+            file.Initialize(CreateCycle(builder, 0));
+            ulong id = 0;
+            foreach (var position in file.GetAllPositions())
+            {
+                var cycle = CreateCycle(builder, id++);
+                foreach (var zone in cycle.CscanData.DiscreteMemoryZones)
+                {
+                    zone[0] = new RawCScan { Peak = (int)id, AbsolutePositionPeak = id * 1e-6f };
+                }
+                file.WriteAt(position, cycle);
+                written[position] = cycle;
+            }
+            file.SaveAndClose();
+            return written;
+        }
+
+        /// <summary>Opens an OVD file for reading with its patch.</summary>
+        public static OvdFile OpenOvd(string path, long[] patch)
+        {
+            var file = new OvdFile();
+            file.Open(path, RawCycleStreamMode.ReadOnly, FileMode.Open, false);
+            file.SetPatchSize(OvdSize(patch));
+            return file;
+        }
+
+        /// <summary>True when the A-scans, their metadata and the C-scans of two cycles are equal: what an OVD file keeps.</summary>
+        public static bool AreEqualInOvd(IRawCycleData a, IRawCycleData b)
+        {
+            return Same(a.AscanAmplitude16, b.AscanAmplitude16) && Same(a.AscanData, b.AscanData) && Same(a.CscanData, b.CscanData)
+                   && Same(a.Descriptor.AscanDescriptors, b.Descriptor.AscanDescriptors) && Same(a.Descriptor.CscanDescriptors, b.Descriptor.CscanDescriptors);
+        }
+
+        private static Size OvdSize(long[] patch)
+        {
+            return patch.Length == 1 ? new Size(patch[0]) : new Size(patch[0], patch[1]);
+        }
+
+        /// <summary>F4 from the start.</summary>
+        public static int WriteAndReadOvd(string path, string patchText, List<Group> groups)
+        {
+            var patch = patchText.Split('x').Select(long.Parse).ToArray();
+            var written = WriteOvd(path, patch, groups);
+            Console.WriteLine($"wrote {path}: patch {patchText}, {written.Count} cycles of {Describe(groups)}, {new FileInfo(path).Length} bytes");
+            using (var file = OpenOvd(path, patch))
+            {
+                var positions = file.GetAllPositions();
+                var equal = positions.Count(p => file.ReadAt(p, out var cycle) == PositionStatus.Existing && AreEqualInOvd(cycle, written[p]));
+                var descriptor = file.GetDescriptors().Single();
+                Console.WriteLine($"read: {positions.Count} positions from {file.GetPositionMin()} to {file.GetPositionMax()}, " +
+                                  $"{equal} cycles equal to those written; descriptors: a-scans {descriptor.AscanDescriptors.TotalCount}, " +
+                                  $"c-scans {descriptor.CscanDescriptors.TotalCount}");
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// F7: turns the developer validations and the playback statistics on or off with their files beside the
+        /// assembly (Minoza.developpersettings, App.ini), before anything reads them; then writes a cycle that
+        /// disagrees with its descriptor, and plays a file back.
+        /// </summary>
+        public static int DeveloperSwitches(bool on, string path, List<Group> groups)
+        {
+            var folder = Path.GetDirectoryName(typeof(DeveloperSettings).Assembly.Location);
+            var settingsPath = Path.Combine(folder, "Minoza.developpersettings");
+            var iniPath = Path.Combine(folder, Minoza.DataLayerToolbox.Tools.AppIni.FileName);
+            File.Delete(settingsPath);
+            File.Delete(iniPath);
+            if (on)
+            {
+                var settings = new DeveloperSettings();
+                settings.ActivateAllValidations();
+                using (var writer = new StreamWriter(settingsPath))
+                {
+                    new System.Xml.Serialization.XmlSerializer(typeof(DeveloperSettings)).Serialize(writer, settings);
+                }
+                File.WriteAllText(iniPath, "[LiveTimings]\nEnabled=true\nShowFilePlayer=true\nSlidingWindow=5\n");
+            }
+
+            var builder = new RawCycleDataBuilder(groups);
+            var cycle = builder.CreateRawCycle(1);
+            cycle.Descriptor = new RawCycleDataBuilder(groups.Select(g => new Group { AscanCount = g.AscanCount, AscanPointCount = g.AscanPointCount + 1, CscanCountPerAscan = g.CscanCountPerAscan }).ToList()).GetDescriptor();
+            var file = new OdatFile();
+            file.Create(path, FileMode.Create, RawCycleDataPlacementType.Historical);
+            file.SetPatchSize(new Size(2));
+            try
+            {
+                file.WriteNext(cycle);
+                Console.WriteLine("cycle disagreeing with its descriptor: written");
+            }
+            catch (InvalidDataException e)
+            {
+                Console.WriteLine($"cycle disagreeing with its descriptor: refused ({e.Message})");
+            }
+            file.DiscardAndClose();
+
+            Console.WriteLine($"playback statistics: {(Minoza.DataAbstraction.RAWCycleDataFile.Diagnostic.Statistics.IsEnabled ? "on" : "off")}");
+            Write(path, true, new long[] { 3, 2 }, 0, groups);
+            using (var read = OpenForReading(path))
+            using (var source = new RawCycleFileDataSource(read))
+            {
+                read.GetPatchSize();
+                Play(source, source.CreateBoxPositionCollection(new Position(0, 0), new Position(2, 1)));
+            }
+            var statistics = Minoza.DataAbstraction.RAWCycleDataFile.Diagnostic.Statistics.Instance;
+            if (statistics != null)
+            {
+                var value = statistics.Get();
+                var titles = Minoza.DataAbstraction.RAWCycleDataFile.Diagnostic.Statistics.Titles();
+                Console.WriteLine($"{titles[0]}: {value.BunchSize.Mean} over {value.BunchSize.Count} bunch(es)");
+                Console.WriteLine($"{titles[1]}: {value.TotalTime.Mean:F3}");
+                Console.WriteLine($"{titles[2]}: {value.ReadTime.Mean:F3}");
+                Console.WriteLine($"{titles[3]}: {value.PushTime.Mean:F3}");
+            }
+            return 0;
+        }
+
         /// <summary>F6: the validator accepts a built cycle and rejects one whose zones disagree with its descriptor.</summary>
         public static int Validate(List<Group> groups)
         {

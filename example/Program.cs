@@ -25,8 +25,10 @@ namespace Minoza.Example
             "  T3 <sampleMin> <sampleMax> <valueMin> <valueMax> <samples...>   convert samples to amplitudes\n" +
             "  T4 <dump file>                   dump the HAL state\n" +
             "  F1 <file> historical|encoder <patch> <cycles> <layout>   write an .odat file and read it back (F1, F2)\n" +
+            "  F4 <file> <patch> <layout>       write an OVD (HDF5) file at each position of the patch and read it back\n" +
             "  F3 <file> <patch> <layout>       data section size and disk space for a patch\n" +
             "  F5 <file> <patch> <layout>       write an encoder file, play it over a box, a sparse set, the box reversed\n" +
+            "  F7 on|off <file> <layout>        developer validations and playback statistics switched by their files\n" +
             "  F6 <layout>                      check cycles against their descriptor";
 
         public static int Main(string[] args)
@@ -44,8 +46,10 @@ namespace Minoza.Example
                 case "T3": return ConvertSamples(rest.Select(float.Parse).ToArray());
                 case "T4": return DumpHal(rest[0]);
                 case "F1": return FileJobs.WriteAndRead(rest[0], rest[1], rest[2], int.Parse(rest[3]), ParseLayout(rest.Skip(4)));
+                case "F4": return FileJobs.WriteAndReadOvd(rest[0], rest[1], ParseLayout(rest.Skip(2)));
                 case "F3": return FileJobs.PlanSize(rest[0], rest[1], ParseLayout(rest.Skip(2)));
                 case "F5": return FileJobs.PlayBack(rest[0], rest[1], ParseLayout(rest.Skip(2)));
+                case "F7": return FileJobs.DeveloperSwitches(rest[0] == "on", rest[1], ParseLayout(rest.Skip(2)));
                 case "F6": return FileJobs.Validate(ParseLayout(rest));
                 default:
                     Console.WriteLine(Usage);

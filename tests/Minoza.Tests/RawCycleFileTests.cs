@@ -136,6 +136,44 @@ namespace Minoza.Tests
         }
 
         [Fact]
+        public void F4_OvdFileReadsBackTheCyclesWrittenAtEachPosition()
+        {
+            var path = NewPath().Replace(".odat", ".ovd");
+            var written = FileJobs.WriteOvd(path, new long[] { 3, 2 }, Layout);
+
+            using (var file = FileJobs.OpenOvd(path, new long[] { 3, 2 }))
+            {
+                Assert.Equal(written.Keys, file.GetAllPositions());
+                foreach (var position in written.Keys)
+                {
+                    Assert.Equal(PositionStatus.Success, file.ReadAt(position, out var cycle));
+                    Assert.True(FileJobs.AreEqualInOvd(written[position], cycle));
+                }
+                var descriptor = file.GetDescriptors().Single();
+                Assert.Equal(written.Values.First().Descriptor.CscanDescriptors.TotalCount, descriptor.CscanDescriptors.TotalCount);
+                Assert.Equal(new Position(2, 1), file.GetPositionMax());
+            }
+        }
+
+        [Fact]
+        public void F4_AnOvdCellNeverWrittenIsEmpty()
+        {
+            var path = NewPath().Replace(".odat", ".ovd");
+            var builder = new RawCycleDataBuilder(Layout);
+            var file = new OvdFile();
+            file.Create(path, FileMode.Create, RawCycleDataPlacementType.Continuous);
+            file.SetPatchSize(new Size(4));
+            file.WriteAt(new Position(1), FileJobs.CreateCycle(builder, 1));
+            file.SaveAndClose();
+
+            using (var read = FileJobs.OpenOvd(path, new long[] { 4 }))
+            {
+                Assert.Equal(PositionStatus.Success, read.ReadAt(new Position(1), out _));
+                Assert.Equal(PositionStatus.EmptyCell, read.ReadAt(new Position(2), out _));
+            }
+        }
+
+        [Fact]
         public void F5_PlaysABoxASparseSetAndTheBoxInReverse()
         {
             var path = NewPath();

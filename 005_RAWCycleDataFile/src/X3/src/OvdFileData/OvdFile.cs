@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using BaseUtil.Net.Exceptions;
 using BaseUtil.Net.MemoryZone;
 using Minoza.DataAbstraction.RAWCycleDataFile.Format.V1;
 using Minoza.DataAbstraction.RawCycleFile.Hdf5;
@@ -11,6 +10,8 @@ using Minoza.DataComponent.RawCycleStream;
 using Minoza.DataComponent.RawData;
 using Minoza.DataLayerToolbox.RAWCycleData.File;
 using Minoza.Foundation.ExtensibleFile;
+using RawCycleStream = Minoza.DataComponent.RawCycleStream;
+using Version = Minoza.Foundation.ExtensibleFile.Version;
 
 namespace Minoza.DataAbstraction.RawCycleFile
 {
