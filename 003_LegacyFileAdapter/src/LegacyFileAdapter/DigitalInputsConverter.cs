@@ -1,8 +1,6 @@
 using Minoza.BusinessCore.Setup;
 using Minoza.BusinessCore.Setup.File;
-using Minoza.Foundation.Facilities.Container;
 using Minoza.Model.Setup;
-using Minoza.Xml.Toolbox.Tools;
 using Minoza.BusinessCore.Setup.CScan;
 using Minoza.Model.Setup.CScan;
 using Minoza.BusinessCore.Setup.Enums;

@@ -2,7 +2,6 @@ using Minoza.BusinessCore.Setup.File;
 using Minoza.BusinessCore.Setup.Validation;
 using Minoza.FileAccess;
 using Minoza.FileAccess.LegacyFile;
-using Minoza.Foundation.Facilities.Container;
 using Minoza.Model.File;
 using Minoza.Model.Setup;
 using Minoza.Model.Validation.SetupValidation;

@@ -1,5 +1,4 @@
 using Minoza.FileAccess.LegacyFile;
-using Minoza.Foundation.Services;
 using Minoza.Model.File;
 using Minoza.Model.File.ChunkFile;
 

@@ -42,7 +42,7 @@ namespace BaseUtil.Net.MemoryZone
 
         public void CopyFrom(IReadOnlyMemoryZone<T> source)
         {
-            var length = Math.Min(Capacity, source.Capacity);
+            var length = System.Math.Min(Capacity, source.Capacity);
             if (source is MemoryZone<T> zone)
             {
                 System.Array.Copy(zone.Array, zone.Offset, Array, Offset, length);

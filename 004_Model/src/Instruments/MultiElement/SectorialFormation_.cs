@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
 using BaseUtil.Net;
-using BaseUtil.Net.ExceptionHandling;
 using BaseUtil.Net.Unit;
 using BaseUtil.Net.Utilities;
 using BaseUtil.Net.Value;
 using BaseUtil.Net.Value.Presentation;
-using BaseUtil.Net.Value.References;
 using Minoza.BusinessCore;
 using Minoza.BusinessCore.FocalLaws;
 using Minoza.BusinessCore.UltrasoundTechnology;

@@ -1,4 +1,3 @@
-using BaseUtil.Net.Execution;
 using BaseUtil.Net.Value.Presentation;
 using Minoza.Model.Layout.Configuration;
 using BaseUtil.Net.Collections;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BaseUtil.Net.Enumeration;
 using BaseUtil.Net.Extensions;
 using BaseUtil.Net.Unit;
 using BaseUtil.Net.Utilities;

@@ -6,8 +6,6 @@ using BaseUtil.Net.Collections;
 using BaseUtil.Net.Extensions;
 using BaseUtil.Net.Lock;
 using BaseUtil.Net.Math;
-using BaseUtil.Net.Resource;
-using BaseUtil.Net.Resources;
 using BaseUtil.Net.Unit;
 using BaseUtil.Net.Utilities;
 using BaseUtil.Net.Value;

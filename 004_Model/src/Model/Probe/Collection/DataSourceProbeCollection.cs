@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
 using BaseUtil.Net.Value;
-using BaseUtil.Net.Value.Event;
 using BaseUtil.Net.Value.Presentation;
 using Minoza.BusinessCore.Conventional;
 using Minoza.BusinessCore.PhasedArray;

@@ -1,6 +1,4 @@
-using BaseUtil.Net.Converters;
 using BaseUtil.Net.Lock;
-using BaseUtil.Net.Serializers;
 using BaseUtil.Net.Unit;
 using BaseUtil.Net.Utilities;
 using BaseUtil.Net.Value;

@@ -43,7 +43,6 @@ using Minoza.Model.Layout.Builders;
 using Minoza.Model.Default;
 using Minoza.Model.Setup.Generic;
 using Prism.Mvvm;
-using Prism.Regions;
 using Minoza.Model.Setup;
 using Minoza.Model.Setup.Layout.Content;
 using Minoza.Model.Setup.Layout.Content.Scan;

@@ -1,4 +1,3 @@
-using BaseUtil.Managed.Diagnostics.Logging;
 using BaseUtil.Net.Collections;
 using BaseUtil.Net.Utilities;
 using BaseUtil.Net.Value;

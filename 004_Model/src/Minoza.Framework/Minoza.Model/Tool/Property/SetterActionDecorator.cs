@@ -1,6 +1,5 @@
 using System;
 using BaseUtil.Net.Value;
-using BaseUtil.Net.Logging;
 using BaseUtil.Net.Value.Presentation;
 
 namespace Minoza.Model.Tool.Property

@@ -1,7 +1,6 @@
 namespace Minoza.Model.Reading.Accessor
 {
     using global::BaseUtil.Net.Disposable;
-    using global::BaseUtil.Net.Exception;
     using global::BaseUtil.Net.Unit;
     using global::BaseUtil.Net.Utilities;
     using global::BaseUtil.Net.Value;

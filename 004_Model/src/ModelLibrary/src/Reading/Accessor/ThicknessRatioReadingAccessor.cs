@@ -1,4 +1,3 @@
-using BaseUtil.Net.Exception;
 using BaseUtil.Net.Value.Presentation;
 using Minoza.Model.Specimen;
 

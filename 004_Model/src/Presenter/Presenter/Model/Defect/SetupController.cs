@@ -4,8 +4,6 @@ using System.IO;
 using System.Linq;
 using BaseUtil.Net.Extensions;
 using BaseUtil.Net.Utilities;
-using Brilarex.Minoza.Legacy.File;
-using Brilarex.Minoza.Legacy.File.XmlFormat;
 using Minoza.BusinessCore.Setup;
 using Minoza.BusinessSetup.Setup.SetupParameters;
 using Minoza.Foundation.Storage;

@@ -8,7 +8,6 @@ using BaseUtil.Net.Lock;
 using BaseUtil.Net.Value.Builder;
 using BaseUtil.Net.Value.Presentation;
 using BaseUtil.Net.Value.Presentation.Builder;
-using BaseUtil.Net.Value.Presentation.Extensions;
 using Minoza.Model.Data;
 using Minoza.Model.Display;
 using Minoza.Model.Layout.Builders;

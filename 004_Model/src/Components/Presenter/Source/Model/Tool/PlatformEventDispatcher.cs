@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using BaseUtil.Net.Logging;
 using Minoza.PlatformAccess;
 
 namespace Minoza.Model

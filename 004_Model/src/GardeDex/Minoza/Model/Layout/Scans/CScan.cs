@@ -32,7 +32,6 @@ using Minoza.Model.UltrasoundTechnology.Zoom;
 using BaseUtil.Net.Data;
 using BaseUtil.Net.Disposable;
 using BaseUtil.Net.Math;
-using BaseUtil.Net.Text;
 using BaseUtil.Net.Unit;
 using BaseUtil.Net.Utilities;
 using BaseUtil.Net.Value;

@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using BaseUtil.Net;
-using BaseUtil.Net.Api;
 using BaseUtil.Net.Collections;
 using BaseUtil.Net.Disposable;
 using BaseUtil.Net.Extensions;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.ComponentModel;
-using BaseUtil.Net.Boolean;
 using BaseUtil.Net.Data;
 using BaseUtil.Net.Disposable;
 using BaseUtil.Net.Lock;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using BaseUtil.Net.Collections;
-using BaseUtil.Net.Exceptions;
 using BaseUtil.Net.Extensions;
 using BaseUtil.Net.Utilities;
 using BaseUtil.Net.Value;

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Linq;
 using BaseUtil.Net.Disposable;
 using BaseUtil.Net.Extensions;
-using BaseUtil.Net.Logging;
 
 namespace Minoza.Model.Tool.Property
 {

@@ -1,6 +1,5 @@
 namespace Minoza.Model.Layout.Data
 {
-    using BaseUtil.Net.Unit.Context;
     using BaseUtil.Net.Value;
     using BaseUtil.Net.Value.Builder;
     using BaseUtil.Net.Value.Presentation;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using BaseUtil.Net.Value.Base;
 using BaseUtil.Net.Value.Presentation;
 using BaseUtil.Net.Collections;
 using BaseUtil.Net.Lock;

@@ -1,6 +1,5 @@
 using System;
 using Minoza.BusinessCore.PhasedArray;
-using BaseUtil.Net.Assert;
 using Minoza.Model.Tool.Converter;
 
 namespace Minoza.Model.Probe.PhasedArray.Wedge

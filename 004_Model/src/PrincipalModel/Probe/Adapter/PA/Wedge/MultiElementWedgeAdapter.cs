@@ -1,5 +1,4 @@
 using System;
-using BaseUtil.Net.Assert;
 using Minoza.BusinessCore.PhasedArray;
 using Minoza.Model.Tool.Converter;
 

@@ -1,6 +1,5 @@
 using System;
 using BaseUtil.Net.Disposable;
-using BaseUtil.Net.Exception;
 using BaseUtil.Net.Extensions;
 using BaseUtil.Net.Unit;
 using BaseUtil.Net.Utilities;

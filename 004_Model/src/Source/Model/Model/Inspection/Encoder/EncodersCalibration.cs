@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows.Threading;
 using BaseUtil.Net.Collections;
 using BaseUtil.Net.Disposable;
-using BaseUtil.Net.Exception;
 using BaseUtil.Net.Extensions;
 using BaseUtil.Net.Unit;
 using BaseUtil.Net.Utilities;

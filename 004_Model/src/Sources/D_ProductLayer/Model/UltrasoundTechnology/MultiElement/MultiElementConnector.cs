@@ -15,7 +15,6 @@ namespace Minoza.Model.UltrasoundTechnology.MultiElement
     using Playback;
     using Specimen;
     using BusinessCore.Mechanical;
-    using BaseUtil.Net.Value.Exceptions;
     using BusinessCore.PhasedArray.Events;
 
     internal class MultiElementConnector : ConnectorBase<IPhasedArrayConnector, IPhasedArrayProbe>, IInternalMultiElementConnector

@@ -1,6 +1,5 @@
 using System;
 using BaseUtil.Net.Data;
-using BaseUtil.Net.Logging;
 using BaseUtil.Net.Math;
 using Minoza.Model.Data;
 using Minoza.Model.UltrasoundTechnology.Zoom;

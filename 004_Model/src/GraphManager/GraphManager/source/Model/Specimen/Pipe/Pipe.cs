@@ -4,7 +4,6 @@ using BaseUtil.Net.Lock;
 using BaseUtil.Net.Unit;
 using BaseUtil.Net.Utilities;
 using BaseUtil.Net.Value;
-using BaseUtil.Net.Value.Factory;
 using BaseUtil.Net.Value.Presentation;
 using Minoza.BusinessCore.Specimen;
 using Minoza.Model.Diagnostic;

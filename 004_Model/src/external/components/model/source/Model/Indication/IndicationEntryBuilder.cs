@@ -3,7 +3,6 @@ namespace Minoza.Model.Indication
     using System;
     using System.Collections.Generic;
 
-    using BaseUtil.Net.IO;
     using BaseUtil.Net.Unit;
     using BaseUtil.Net.Utilities;
     using BaseUtil.Net.Value;

@@ -3,7 +3,6 @@ using BaseUtil.Net;
 using BaseUtil.Net.Unit;
 using BaseUtil.Net.Utilities;
 using BaseUtil.Net.Value;
-using BaseUtil.Net.Value.Conversion;
 using BaseUtil.Net.Value.Presentation;
 using Minoza.BusinessCore;
 using Minoza.BusinessCore.Interface;

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using BaseUtil.Net.Collections;
-using BaseUtil.Net.Diagnostics;
-using BaseUtil.Net.Exceptions;
 using BaseUtil.Net.Extensions;
 using BaseUtil.Net.Lock;
 using BaseUtil.Net.Unit;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using BaseUtil.Net.Data;
 using BaseUtil.Net.Extensions;
-using BaseUtil.Net.Interfaces;
 using BaseUtil.Net.Unit;
 using BaseUtil.Net.Value.Presentation;
 using Minoza.BusinessCore;

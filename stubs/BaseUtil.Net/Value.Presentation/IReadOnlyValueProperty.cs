@@ -1,0 +1,14 @@
+// Stand-in for BaseUtil.Net, the maker's utility toolkit, which can't be had: a small working replacement.
+namespace BaseUtil.Net.Value.Presentation
+{
+    /// <summary>
+    /// A presented value that can be read.
+    /// </summary>
+    public interface IReadOnlyValueProperty<T> : IReadOnlyPresenterProperty
+    {
+        /// <summary>
+        /// The value.
+        /// </summary>
+        T Value { get; }
+    }
+}
