@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using BaseUtil.Net.Extensions;
 using Minoza.BusinessCore.Mechanical;
 using BaseUtil.Net.Value;
-using Minoza.Model.Inspection.DataExport;
-using Minoza.Model.Inspection.InspectionObject;
 
 namespace Minoza.Model.Inspection.Encoder
 {

@@ -6,7 +6,6 @@ using BaseUtil.Net.Collections;
 using BaseUtil.Net.Disposable;
 using BaseUtil.Net.Utilities;
 using BaseUtil.Net.Value.Presentation;
-using Minoza.Model.UltrasoundTechnology.Usual;
 using Minoza.Model.Layout.Axes;
 using Minoza.Model.Tool;
 using IContext = Minoza.Model.UltrasoundTechnology.IContext;

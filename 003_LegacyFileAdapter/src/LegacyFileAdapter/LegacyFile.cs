@@ -1,5 +1,3 @@
-using Minoza.BusinessCore.Setup.File;
-using Minoza.BusinessCore.Setup.Validation;
 using Minoza.FileAccess;
 using Minoza.FileAccess.LegacyFile;
 using Minoza.Model.File;

@@ -35,8 +35,8 @@ namespace Minoza.Model.Specimen
         private ObservableValue<TransformationMatrix> _transformationMatrix;
         private DistanceTransformationMatrixConverter _distanceTransformationMatrixConverter;
 
-        private readonly IObservableValue<ISpecimen> _specimen;
-        private IPlate _currentPlate;
+        private readonly IObservableValue<BusinessCore.Specimen.ISpecimen> _specimen;
+        private BusinessCore.Specimen.IPlate _currentPlate;
         private readonly LocalObservableList<ISegment> _segments;
 
         private BoundedValue<double> _widthValue;
@@ -125,7 +125,7 @@ namespace Minoza.Model.Specimen
         /// <summary>
         /// Initializes a new instance of the <see cref="SynchronizedCustomWeldOverlaySolid"/> class.
         /// </summary>
-        public SynchronizedCustomWeldOverlaySolid(IObservableValue<ISpecimen> specimen)
+        public SynchronizedCustomWeldOverlaySolid(IObservableValue<BusinessCore.Specimen.ISpecimen> specimen)
         {
             _specimen = specimen;
             _segments = new LocalObservableList<ISegment>(null);
@@ -383,7 +383,7 @@ namespace Minoza.Model.Specimen
 
             _specimen.Value.PartType.ValueChanged += PartType_ValueChanged;
 
-            if (_specimen.Value.PartType.Value != PartType.Plate)
+            if (_specimen.Value.PartType.Value != BusinessCore.Specimen.PartType.Plate)
             {
                 return;
             }
@@ -425,7 +425,7 @@ namespace Minoza.Model.Specimen
 
         private void UpdateCustomOverlayFromPart()
         {
-            if (_specimen.Value.PartType.Value == PartType.Plate && !_specimen.Value.Plate.HasWeld.Value)
+            if (_specimen.Value.PartType.Value == BusinessCore.Specimen.PartType.Plate && !_specimen.Value.Plate.HasWeld.Value)
             {
                 return;
             }

@@ -9,6 +9,7 @@ using Minoza.Model.Setup;
 using Minoza.Model.UltrasoundTechnology.Gate;
 using Minoza.Model.UltrasoundTechnology.Sizing;
 using Minoza.Model.UltrasoundTechnology.Zoom;
+using IGate = Minoza.Model.UltrasoundTechnology.Gate.IGate;
 
 namespace Minoza.Model.UltrasoundTechnology
 {

@@ -29,10 +29,13 @@ using Minoza.Model.Tool;
 using Minoza.Model.Tool.Property;
 using Minoza.Model.UltrasoundTechnology;
 using Minoza.Model.UltrasoundTechnology.Gate;
+using IGate = Minoza.Model.UltrasoundTechnology.Gate.IGate;
 using Minoza.Model.UltrasoundTechnology.Zoom;
 using UltrasoundFoundation;
 using UltrasoundFoundation.Unit;
 using ToolUnits = Minoza.Model.Tool.Units;
+using GateEventType = Minoza.Model.UltrasoundTechnology.Gate.GateEventType;
+using GateConfigurationType = Minoza.Model.UltrasoundTechnology.Gate.GateConfigurationType;
 namespace Minoza.Model.UltrasoundTechnology.Calibration
 {
     internal class WedgeDelayCalibration : IWedgeDelayCalibration, ILeavable
@@ -471,7 +474,7 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
             EnsureInitialized();
             
             _calibrationService.CreateResetCalibrationResult(_targetGroup.BusinessPhasedArrayConventionalGroup,
-                                                             CalibrationType.TransducerDelay).Apply(null, false);
+                                                             Minoza.BusinessCore.Calibration.CalibrationType.TransducerDelay).Apply(null, false);
             ClearSections();
         }
 

@@ -9,7 +9,6 @@ using BaseUtil.Net.Value.Builder;
 using BaseUtil.Net.Value.Presentation;
 using BaseUtil.Net.Value.Presentation.Builder;
 using Minoza.Model.Diagnostic;
-using Minoza.Model.DomainException;
 using Minoza.Model.Extensions;
 using Minoza.Model.Tool;
 using Minoza.Model.UltrasoundTechnology.Gate;

@@ -7,7 +7,6 @@ using BaseUtil.Net.Value;
 using BaseUtil.Net.Value.Presentation;
 using Minoza.BusinessCore;
 using Minoza.BusinessCore.FocalLaws;
-using Minoza.BusinessCore.UltrasoundTechnology;
 using Minoza.Model.Display.RayTracing;
 using Minoza.Model.Probe;
 using Minoza.Model.Tool;

@@ -34,7 +34,7 @@ namespace Minoza.Model.Specimen
     /// <summary>
     /// The business specimen.
     /// </summary>
-    private ISpecimen _businessSpecimen;
+    private BusinessCore.Specimen.ISpecimen _businessSpecimen;
 
     /// <summary>
     /// The scanOrientation of the inspection bar.
@@ -84,7 +84,7 @@ namespace Minoza.Model.Specimen
     /// <summary>
     /// Gets the business specimen.
     /// </summary>
-    internal ISpecimen BusinessSpecimen
+    internal BusinessCore.Specimen.ISpecimen BusinessSpecimen
     {
       get { return _businessSpecimen; }
     }
@@ -102,7 +102,7 @@ namespace Minoza.Model.Specimen
     /// <exception cref="System.ArgumentNullException">Throws if the business specimen or the notification lock is null.</exception>
     /// <exception cref="System.ArgumentException">Throws if the part type in the business specimen is other than Bar.
     ///   Or if the business bar is null.</exception>
-    public Bar(ISpecimen businessSpecimen, INotificationLock notificationLock)
+    public Bar(BusinessCore.Specimen.ISpecimen businessSpecimen, INotificationLock notificationLock)
     {
       if (businessSpecimen == null)
       {
@@ -114,7 +114,7 @@ namespace Minoza.Model.Specimen
         throw new ArgumentNullException("notificationLock");
       }
 
-      if (businessSpecimen.PartType.Value != PartType.Bar)
+      if (businessSpecimen.PartType.Value != BusinessCore.Specimen.PartType.Bar)
       {
         throw new ArgumentException("Invalid specimen type.");
       }
@@ -254,7 +254,7 @@ namespace Minoza.Model.Specimen
     /// Updates the business reference for this processing unit.
     /// </summary>
     /// <param name="businessSpecimen">The new business specimen to update.</param>
-    internal void UpdateBusinessReference(ISpecimen businessSpecimen)
+    internal void UpdateBusinessReference(BusinessCore.Specimen.ISpecimen businessSpecimen)
     {
       UnregisterFromEvents();
 

@@ -74,7 +74,7 @@ namespace Minoza.Model.Specimen
         /// Constructor.
         /// </summary>
         /// <param name="specimen">The owning specimen. Must not be null.</param>
-        public SynchronizedSpecimenWeldSolid(BaseUtil.Net.Value.IObservableValue<ISpecimen> specimen)
+        public SynchronizedSpecimenWeldSolid(BaseUtil.Net.Value.IObservableValue<BusinessCore.Specimen.ISpecimen> specimen)
             : base(specimen)
         {
             using (var builder = BuilderUtils.CreateObservableValueBuilder<ISolid>(out var solidValueBuilder, NotificationLock))
@@ -124,7 +124,7 @@ namespace Minoza.Model.Specimen
         /// Synchronizes all plate part representations.
         /// </summary>
         /// <param name="plate">Business representation to be synchronized. Must not be null.</param>
-        protected override void Update(IPlate plate)
+        protected override void Update(BusinessCore.Specimen.IPlate plate)
         {
             UpdateWeld(plate.HasWeld, plate.Weld, GetBusinessTo0TranslationMatrix(plate));
             UpdateMatrix(GetWorldTranslationMatrix(plate));
@@ -134,7 +134,7 @@ namespace Minoza.Model.Specimen
         /// Registers observers on all plate part representations.
         /// </summary>
         /// <param name="plate">Business representation to be observed. Must not be null.</param>
-        protected override void Register(IPlate plate)
+        protected override void Register(BusinessCore.Specimen.IPlate plate)
         {
             if (plate.HasWeld.Value)
             {
@@ -148,7 +148,7 @@ namespace Minoza.Model.Specimen
         /// Synchronizes all pipe part representations.
         /// </summary>
         /// <param name="pipe">Business representation to be synchronized. Must not be null.</param>
-        protected override void Update(IPipe pipe)
+        protected override void Update(BusinessCore.Specimen.IPipe pipe)
         {
             UpdateWeld(pipe.HasWeld, pipe.Weld, GetBusinessTo0TranslationMatrix(pipe));
             UpdateMatrix(GetWorldTranslationMatrix(pipe));
@@ -158,7 +158,7 @@ namespace Minoza.Model.Specimen
         /// Registers observers on all pipe part representations.
         /// </summary>
         /// <param name="pipe">Business representation to be observed. Must not be null.</param>
-        protected override void Register(IPipe pipe)
+        protected override void Register(BusinessCore.Specimen.IPipe pipe)
         {
             if (pipe.HasWeld.Value)
             {
@@ -172,7 +172,7 @@ namespace Minoza.Model.Specimen
         /// Synchronizes all bar part representations.
         /// </summary>
         /// <param name="bar">Business representation to be synchronized. Must not be null.</param>
-        protected override void Update(IBar bar)
+        protected override void Update(BusinessCore.Specimen.IBar bar)
         {
             SetNullWeld();
         }
@@ -181,7 +181,7 @@ namespace Minoza.Model.Specimen
         /// Registers observers on all bar part representations.
         /// </summary>
         /// <param name="bar">Business representation to be observed. Must not be null.</param>
-        protected override void Register(IBar bar)
+        protected override void Register(BusinessCore.Specimen.IBar bar)
         {
         }
 
@@ -200,7 +200,7 @@ namespace Minoza.Model.Specimen
             _upperCapSideSegments.Clear();
         }
 
-        private void UpdateWeld(BaseUtil.Net.Value.IObservableValue<bool> hasWeld, IWeld weld, TransformationMatrix businessTo0TranslationMatrix)
+        private void UpdateWeld(BaseUtil.Net.Value.IObservableValue<bool> hasWeld, BusinessCore.Specimen.IWeld weld, TransformationMatrix businessTo0TranslationMatrix)
         {
             if (!hasWeld.Value)
             {
@@ -219,7 +219,7 @@ namespace Minoza.Model.Specimen
             UpdateRegisteredContour(businessTo0TranslationMatrix);
         }
 
-        private void UpdateSegments(IWeld weld, TransformationMatrix businessTo0TranslationMatrix)
+        private void UpdateSegments(BusinessCore.Specimen.IWeld weld, TransformationMatrix businessTo0TranslationMatrix)
         {
             IReadOnlyList<ISegment> hazLeft = weld.GetLeftSideHazSegments();
             _leftSideHazSegments.Swap(TranslateSegments(hazLeft, businessTo0TranslationMatrix).ToList());

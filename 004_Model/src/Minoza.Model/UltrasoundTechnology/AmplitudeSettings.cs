@@ -19,6 +19,7 @@ namespace Minoza.Model.UltrasoundTechnology
     using Minoza.Model.UltrasoundTechnology.Calibration.DGS;
     using Minoza.Model.UltrasoundTechnology.Sizing;
     using Minoza.Model.UltrasoundTechnology.SingleElement;
+    using InspectionTechnique = Minoza.BusinessCore.InspectionTechnique;
 
     internal sealed class AmplitudeSettings : IInternalAmplitudeSettings
     {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using BaseUtil.Net.Extensions;
 using Minoza.Model.Data;
+using Minoza.Model.Display;
 using Minoza.Model.UltrasoundTechnology;
 using Minoza.Model.Setup;
 

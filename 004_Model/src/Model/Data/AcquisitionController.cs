@@ -29,10 +29,10 @@ using Minoza.Model.Layout.Data;
 using Minoza.Model.Tool;
 using Minoza.Model.Tool.Converter;
 using Minoza.Model.UltrasoundTechnology;
-using Minoza.Model.UltrasoundTechnology.Data;
 
 using EncoderAxis = Minoza.Model.Inspection.EncoderAxis;
 using DataStorageType = Minoza.Model.Data.DataStorageType;
+using CScanData = Minoza.Model.UltrasoundTechnology.CScanData;
 
 #endregion Imports
 

@@ -6,7 +6,6 @@ using System.Linq;
 using Minoza.BusinessCore;
 using Minoza.BusinessCore.DefectManagement;
 using Minoza.Model.Data;
-using Minoza.Model.Data.Factory;
 using Minoza.Model.Display.Colors;
 using Minoza.Model.File;
 using Minoza.Model.Layout;
@@ -24,8 +23,9 @@ using BaseUtil.Net.Value.Builder;
 using BaseUtil.Net.Value.Presentation;
 using BaseUtil.Net.Value.Presentation.Builder;
 using Minoza.Model.Diagnostic;
-using Minoza.Model.Setup.Ascan.Grid;
 using Color = BaseUtil.Net.Value.Presentation.Color;
+using Technology = Minoza.BusinessCore.Technology;
+using DataType = Minoza.Model.Data.DataType;
 
 namespace Minoza.Model.Display
 {

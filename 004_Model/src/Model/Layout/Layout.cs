@@ -13,7 +13,6 @@ using Minoza.Model.Layout.Scans;
 using Minoza.Model.Playback;
 using Minoza.Model.Tool;
 using Minoza.Model.UltrasoundTechnology;
-using Minoza.Model.UltrasoundTechnology.Data;
 using Minoza.Model.UltrasoundTechnology.Zoom;
 
 

@@ -13,7 +13,6 @@ using Minoza.Model.Playback;
 using Minoza.Model.Tool;
 using Minoza.Model.Tool.Converter;
 using Minoza.Model.Tool.Property;
-using Minoza.Model.UltrasoundTechnology.Wedge;
 using UltrasoundFoundation;
 using UltrasoundFoundation.Unit;
 using RectificationType = Minoza.BusinessCore.RectificationType;

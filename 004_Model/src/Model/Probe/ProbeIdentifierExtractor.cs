@@ -25,15 +25,15 @@ namespace Minoza.Model.Probe
         {
             if (!probeData.IsIntegratedWedge)
             {
-                return new ProbeIdentifier(new ProbePartIdentifier(probeData.Pulser.Serie, probeData.Pulser.Model, false), new ProbePartIdentifier(string.Empty, string.Empty, false), BusinessCore.Conventional.ProbeConfigurationType.MonoCrystal, probeData.Pulser.UserDefinedIdentifier);
+                return new ProbeIdentifier(new ProbePartIdentifier(probeData.Pulser.Serie, probeData.Pulser.Model, false), new ProbePartIdentifier(string.Empty, string.Empty, false), ProbeConfigurationType.MonoCrystal, probeData.Pulser.UserDefinedIdentifier);
             }
 
-            return new ProbeIdentifier(new ProbePartIdentifier(probeData.Pulser.Serie, probeData.Pulser.Model, false), new ProbePartIdentifier(probeData.Wedge.Serie, probeData.Wedge.Model, false), BusinessCore.Conventional.ProbeConfigurationType.MonoCrystal, probeData.Pulser.UserDefinedIdentifier);
+            return new ProbeIdentifier(new ProbePartIdentifier(probeData.Pulser.Serie, probeData.Pulser.Model, false), new ProbePartIdentifier(probeData.Wedge.Serie, probeData.Wedge.Model, false), ProbeConfigurationType.MonoCrystal, probeData.Pulser.UserDefinedIdentifier);
         }
 
         public static ProbeIdentifier GetWedgeIdentifier(IConventionalProbe probeData)
         {
-            return new ProbeIdentifier(new ProbePartIdentifier(string.Empty, string.Empty, false), new ProbePartIdentifier(probeData.Wedge.Serie, probeData.Wedge.Model, false), BusinessCore.Conventional.ProbeConfigurationType.MonoCrystal, probeData.Wedge.UserDefinedIdentifier);
+            return new ProbeIdentifier(new ProbePartIdentifier(string.Empty, string.Empty, false), new ProbePartIdentifier(probeData.Wedge.Serie, probeData.Wedge.Model, false), ProbeConfigurationType.MonoCrystal, probeData.Wedge.UserDefinedIdentifier);
         }
 
         public static ProbeIdentifier GetTransducerIdentifier(IPhasedArrayProbe probeData)

@@ -12,8 +12,6 @@ namespace Minoza.Model.Reading
     using Minoza.Model.Reading.Accessor;
     using Minoza.Model.Specimen;
     using Minoza.Model.UltrasoundTechnology;
-    using Minoza.Model.UltrasoundTechnology.Communication;
-    using Minoza.Model.UltrasoundTechnology.Utils;
 
     internal class ReadingConfiguratorFactory : ICalibrationReadingConfiguratorFactory
     {

@@ -62,7 +62,7 @@ namespace Minoza.Model.UltrasoundTechnology
 		/// <param name="businessContext">The business context.</param>
 		/// <param name="aScanWindow">The model window (for color and ultrasound correction type).</param>
 		/// <param name="totalVelocity">The total velocity.</param>
-		public ContextAscanWindowReader(IContext businessContext, IInternalAScanWindow aScanWindow, IBoundedValue<double> totalVelocity)
+		public ContextAscanWindowReader(Minoza.BusinessCore.IContext businessContext, IInternalAScanWindow aScanWindow, IBoundedValue<double> totalVelocity)
 		{
 			_notificationLock = new NotificationLock(NotificationLockProvider.Instance.PropertyChangedLock);
 			_businessContext = businessContext;
@@ -218,7 +218,7 @@ namespace Minoza.Model.UltrasoundTechnology
 		/// <summary>
 		/// Business context reference.
 		/// </summary>
-		private readonly IContext _businessContext;
+		private readonly Minoza.BusinessCore.IContext _businessContext;
 
 		/// <summary>
 		/// The notification lock.

@@ -20,6 +20,7 @@ using BaseUtil.Net.Value.Presentation.Builder;
 
 using CorrectionType = Minoza.Model.UltrasoundTechnology.UltrasoundCorrectionType;
 using UltrasoundUnitKind = Minoza.Model.UltrasoundTechnology.UltrasoundUnitType;
+using InspectionTechnique = Minoza.BusinessCore.InspectionTechnique;
 
 namespace Minoza.Model.UltrasoundTechnology
 {
@@ -166,7 +167,7 @@ namespace Minoza.Model.UltrasoundTechnology
 
         private void InitializeUnitConverters(out ModelUltrasoundUnitConverter ascanWindowUnitConverter, out ModelUltrasoundUnitConverter readingUnitConverter, out ModelUltrasoundUnitConverter depthCursorUnitConverter, out ModelUltrasoundUnitConverter sizingUnitConverter)
         {
-            IContext reference = _businessContextGroup.Contexts[0];
+            Minoza.BusinessCore.IContext reference = _businessContextGroup.Contexts[0];
 
             IBoundedValue<double> velocity = _businessContextGroup.Velocity.TotalVelocity;
             IBoundedValue<double> angle    = _businessContextGroup.Contexts[0].BeamPositioning.RefractedAngle;

@@ -83,7 +83,7 @@ namespace Minoza.Model.Layout.Configuration.Configurators
         public CScanDataIdentifier RegisterPositionGate(
             UltrasoundTechnology.Gate.GateID gateId, UltrasoundTechnology.Gate.GateEventType eventType,
             UltrasoundTechnology.UltrasoundCorrectionType ultrasoundCorrection,
-            UltrasoundTechnology.AngleCorrectionType angleCorrection)
+            UltrasoundFoundation.AngleCorrectionType angleCorrection)
         {
             if (IsConfigurationApplied)
             {
@@ -235,16 +235,16 @@ namespace Minoza.Model.Layout.Configuration.Configurators
 
         private static UltrasoundPositionCorrectionType ModelToBusiness(
             UltrasoundTechnology.UltrasoundCorrectionType ultrasoundCorrectionType,
-            UltrasoundTechnology.AngleCorrectionType angleCorrectionType)
+            UltrasoundFoundation.AngleCorrectionType angleCorrectionType)
         {
             switch (ultrasoundCorrectionType)
             {
                 case UltrasoundTechnology.UltrasoundCorrectionType.None:
-                    return angleCorrectionType != UltrasoundTechnology.AngleCorrectionType.None
+                    return angleCorrectionType != UltrasoundFoundation.AngleCorrectionType.None
                         ? UltrasoundPositionCorrectionType.Incidence
                         : UltrasoundPositionCorrectionType.Time;
                 case UltrasoundTechnology.UltrasoundCorrectionType.Velocity:
-                    return angleCorrectionType != UltrasoundTechnology.AngleCorrectionType.None
+                    return angleCorrectionType != UltrasoundFoundation.AngleCorrectionType.None
                         ? UltrasoundPositionCorrectionType.Incidence
                         : UltrasoundPositionCorrectionType.Velocity;
                 case UltrasoundTechnology.UltrasoundCorrectionType.VelocityPlusRefraction:

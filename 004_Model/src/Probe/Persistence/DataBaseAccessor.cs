@@ -309,7 +309,7 @@ namespace Minoza.Model.Probe.Persistence
             var filePath = GetFilePath(identifier);
             if (filePath != null)
             {
-                File.Delete(filePath);
+                System.IO.File.Delete(filePath);
             }
         }
 

@@ -7,17 +7,15 @@ using BaseUtil.Net.Value.Presentation;
 using FoundationCLI.Geometry3D;
 using Minoza.BusinessCore;
 using Minoza.BusinessCore.Pipeline.DataConfiguration;
-using Minoza.Model.Configuration;
 using Minoza.Model.Data;
 using Minoza.Model.Display;
 using Minoza.Model.Display.Colors;
 using Minoza.Model.Display.Palette;
-using Minoza.Model.IO.CFF.Communication;
-using Minoza.Model.IO.CFF.Utils;
 using Minoza.Model.Layout.Axes;
 using Minoza.Model.Layout.Configuration;
 using Minoza.Model.Layout.Cursors;
 using Minoza.Model.Layout.Data;
+using IAxis = Minoza.Model.Layout.Axes.IAxis;
 using Minoza.Model.Layout.Factories;
 using Minoza.Model.Layout.Weld;
 using Minoza.Model.Position;
@@ -26,6 +24,8 @@ using Minoza.Model.Tool;
 using Minoza.Model.UltrasoundTechnology;
 using Minoza.Model.UltrasoundTechnology.Gate;
 using Minoza.Model.UltrasoundTechnology.Zoom;
+using RectificationType = Minoza.Model.UltrasoundTechnology.RectificationType;
+using IContext = Minoza.Model.UltrasoundTechnology.IContext;
 
 namespace Minoza.Model.Layout.Scans
 {

@@ -52,17 +52,17 @@ namespace Minoza.Model.UltrasoundTechnology.Gate
         {
             if (gateSynchronizationType == GateSynchronizationType.EndOfGateB)
             {
-                return SynchronizationSource.CreateGate(1, GateEventType.Positive);
+                return SynchronizationSource.CreateGate(1, Minoza.BusinessCore.GateEventType.Positive);
             }
 
             if (gateSynchronizationType == GateSynchronizationType.HeightOfGateB)
             {
-                return SynchronizationSource.CreateGate(1, GateEventType.Bidirectional);
+                return SynchronizationSource.CreateGate(1, Minoza.BusinessCore.GateEventType.Bidirectional);
             }
 
             if (gateSynchronizationType == GateSynchronizationType.EndOfGateA)
             {
-                return SynchronizationSource.CreateGate(0, GateEventType.Positive);
+                return SynchronizationSource.CreateGate(0, Minoza.BusinessCore.GateEventType.Positive);
             }
 
             return SynchronizationSource.CreateMainBang();
@@ -79,9 +79,9 @@ namespace Minoza.Model.UltrasoundTechnology.Gate
                 switch (synchronizationSource.GateId.Value)
                 {
                     case 0:
-                        return gateEvent == GateEventType.Bidirectional ? GateSynchronizationType.HeightOfGateA : GateSynchronizationType.EndOfGateA;
+                        return gateEvent == Minoza.BusinessCore.GateEventType.Bidirectional ? GateSynchronizationType.HeightOfGateA : GateSynchronizationType.EndOfGateA;
                     case 1:
-                        return gateEvent == GateEventType.Bidirectional ? GateSynchronizationType.HeightOfGateB : GateSynchronizationType.EndOfGateB;
+                        return gateEvent == Minoza.BusinessCore.GateEventType.Bidirectional ? GateSynchronizationType.HeightOfGateB : GateSynchronizationType.EndOfGateB;
                 }
             }
 

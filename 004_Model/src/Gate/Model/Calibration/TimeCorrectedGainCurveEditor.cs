@@ -17,7 +17,6 @@ using Minoza.BusinessCore.Calibration;
 using Minoza.BusinessCore.Data;
 using Minoza.BusinessCore.Pipeline;
 using Minoza.BusinessCore.Pipeline.DataConfiguration;
-using Minoza.Model.Attributes.Context;
 using Minoza.Model.Data;
 using Minoza.Model.Diagnostic;
 using Minoza.Model.Display;
@@ -35,6 +34,7 @@ using Minoza.Model.Tool;
 using Minoza.Model.Tool.Property;
 using Minoza.Model.UltrasoundTechnology;
 using Minoza.Model.UltrasoundTechnology.Gate;
+using IGate = Minoza.Model.UltrasoundTechnology.Gate.IGate;
 using Minoza.Model.UltrasoundTechnology.Sizing;
 using Minoza.Model.UltrasoundTechnology.Zoom;
 using UltrasoundFoundation;
@@ -43,6 +43,8 @@ using ICScanDataAccessor = Minoza.Model.UltrasoundTechnology.ICScanDataAccessor;
 
 namespace Minoza.Model.UltrasoundTechnology.Calibration
 {
+    using IContext = Minoza.BusinessCore.IContext;
+    using GateConfigurationType = Minoza.Model.UltrasoundTechnology.Gate.GateConfigurationType;
     /// <summary>
     /// Model of time-corrected-gain-calibration.
     /// </summary>
@@ -1024,7 +1026,7 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
                 layoutDispositionConverter.Convert(LayoutDispositionDatabase.CreateDacTcgCalibrationUt(true)) :
                 roots;
             
-            ILayoutConfigurationProvider configurationProvider = _isManual || isUltrasound
+            IScanConfigurationFactory configurationProvider = _isManual || isUltrasound
                 ? new CalibrationScanConfigurationFactory(_contextSelector, _groupSelector, _displaySesttings, _palettes, _emptyCyclePublisher, FirstContext.CurrentContextAngle, LastContext.CurrentContextAngle, true, _isPositionGateSynchroOnGateI)
                 : new CalibrationScanConfigurationFactory(_partialContextSelector, _groupSelector, new List<INumericProperty<double>>(), null, AmplitudeTolerance, _displaySesttings, _businessPipelineConfigurator, GateID.GateI, _palettes, _emptyCyclePublisher, 0, FirstContext.CurrentContextAngle, LastContext.CurrentContextAngle, true, _isPositionGateSynchroOnGateI);
             LayoutBuilder builder = new LayoutBuilder(configurationProvider, _mergedAxisUpdater, _businessPipelineConfigurator, null, null, new NullZoomCommand{ThrowOnSet = true}, () => false);
@@ -1442,7 +1444,7 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
 
         private void ResetBusinessTimeCorrectedGain()
         {
-            _businessCalibration.CreateResetCalibrationResult(_targetGroup.BusinessPhasedArrayConventionalGroup, CalibrationType.TimeCorrectedGain).Apply(null, true);
+            _businessCalibration.CreateResetCalibrationResult(_targetGroup.BusinessPhasedArrayConventionalGroup, Minoza.BusinessCore.Calibration.CalibrationType.TimeCorrectedGain).Apply(null, true);
         }
 
         private void RestartCalibrationSubprocess()

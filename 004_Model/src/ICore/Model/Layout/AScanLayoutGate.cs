@@ -8,6 +8,7 @@ using UltrasoundFoundation.Unit;
 using System;
 using Minoza.Model.Layout.Axes;
 using Minoza.Model.Layout.Data;
+using IAxis = Minoza.Model.Layout.Axes.IAxis;
 using Minoza.Model.Tool;
 
 namespace Minoza.Model.Layout

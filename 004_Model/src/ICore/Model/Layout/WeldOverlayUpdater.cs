@@ -9,7 +9,6 @@ using BaseUtil.Net.Utilities;
 using BaseUtil.Net.Value;
 using BaseUtil.Net.Value.Presentation;
 using FoundationCLI.Geometry3D;
-using Minoza.Model.Facets;
 using Minoza.Model.Specimen;
 using Minoza.Model.Tool;
 

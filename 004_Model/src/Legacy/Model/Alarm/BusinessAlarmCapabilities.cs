@@ -30,7 +30,7 @@ namespace Minoza.Model.Alarm
 
 			foreach (IInternalGroup group in groups.Where(g => g.GroupTechnology.Value != Technology.Utik384))
 			{
-				IAlarm alarm = group.BusinessPhasedArrayConventionalGroup.Alarms.First(a => (a.ID == alarmID.ToUint()));
+				BusinessCore.Alarm.IAlarm alarm = group.BusinessPhasedArrayConventionalGroup.Alarms.First(a => (a.ID == alarmID.ToUint()));
 				UpdateCapability(alarm.CountToRaise, ref countToRaise);
 				UpdateCapability(alarm.Delay, ref delay);
 				UpdateCapability(alarm.HoldTime, ref holdTime);

@@ -12,6 +12,8 @@ namespace Minoza.Model.Layout.Scans
     using Minoza.Model.Layout.Axes;
     using Minoza.Model.Layout.Cursors;
     using Minoza.Model.Layout.Data;
+    using IAxis = Minoza.Model.Layout.Axes.IAxis;
+    using ICursor = Minoza.Model.Layout.ICursor;
     using Minoza.Model.Layout.Factories;
     using Minoza.Model.Playback;
     using Minoza.Model.UltrasoundTechnology;
@@ -28,13 +30,8 @@ namespace Minoza.Model.Layout.Scans
     using System.Runtime.CompilerServices;
     using Minoza.Model.Display.Colors;
     using Minoza.Model.Display;
-    using Minoza.Model.Display.Configuration;
-    using Minoza.Model.Display.Warning;
-    using Minoza.Model.Scanning;
     using Minoza.Model.Tool;
-    using Minoza.Model.Tool.Memento;
-    using Minoza.Model.UltrasoundTechnology.Beamset;
-    using Minoza.Model.UltrasoundTechnology.PowerMode;
+    using RectificationType = Minoza.Model.UltrasoundTechnology.RectificationType;
     /// <summary>
     /// Base for a scan with zooming, cursors and dynamic axes.
     /// </summary>

@@ -4,7 +4,6 @@ using System.Linq;
 using Minoza.BusinessCore.Utils;
 using Minoza.Model.UltrasoundTechnology;
 using Minoza.Model.UltrasoundTechnology.Gate;
-using Minoza.Model.UltrasoundTechnology.Internal;
 using Minoza.Model.Tool;
 using Minoza.Model.Data;
 using UltrasoundFoundation.Unit;

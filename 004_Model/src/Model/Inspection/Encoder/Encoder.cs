@@ -1,6 +1,5 @@
 using System;
 using Minoza.BusinessCore.Mechanical;
-using Minoza.Model.Inspection.InspectionObject;
 using BaseUtil.Net.Unit;
 using BaseUtil.Net.Value;
 using BaseUtil.Net.Value.Presentation;

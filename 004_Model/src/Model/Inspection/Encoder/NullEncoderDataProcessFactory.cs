@@ -1,8 +1,6 @@
 using BaseUtil.Net.Value;
 using BaseUtil.Net.Value.Presentation;
 using Minoza.BusinessCore.Mechanical;
-using Minoza.Model.Inspection.DataExport;
-using Minoza.Model.Inspection.InspectionObject;
 using System.Collections.Generic;
 
 namespace Minoza.Model.Inspection.Encoder

@@ -372,7 +372,7 @@ namespace Minoza.Model.Layout.Data
             return targetedSize;
         }
 
-        private void CreateBuffer(IReadOnlyDiscreteAxis xAxis, IReadOnlyDiscreteAxis yAxis, int sizeX, int sizeY, DataType dataType)
+        private void CreateBuffer(IReadOnlyDiscreteAxis xAxis, IReadOnlyDiscreteAxis yAxis, int sizeX, int sizeY, BusinessCore.DataType dataType)
         {
             DisposeCScanBufferWriter();
 

@@ -4,6 +4,7 @@ using System.Linq;
 using BaseUtil.Net.Collections;
 using BaseUtil.Net.Data;
 using BaseUtil.Net.Disposable;
+using BaseUtil.Net.Unit;
 using BaseUtil.Net.Value;
 using BaseUtil.Net.Value.Presentation;
 using Minoza.BusinessCore.Data.Buffer;
@@ -25,6 +26,7 @@ using Minoza.Model.Tool;
 using Minoza.Model.UltrasoundTechnology;
 using Minoza.Model.UltrasoundTechnology.SingleElement;
 using Minoza.Model.UltrasoundTechnology.Zoom;
+using InspectionTechnique = Minoza.Model.UltrasoundTechnology.SingleElement.InspectionTechnique;
 
 namespace Minoza.Model.Layout.Scans
 {

@@ -14,6 +14,10 @@ using Minoza.BusinessCore;
 using PartType = Minoza.Model.Specimen.PartType;
 using Minoza.DataComponent;
 using Minoza.Model.Layout.Data;
+using Group = Minoza.Model.UltrasoundTechnology.Group;
+using IContext = Minoza.Model.UltrasoundTechnology.IContext;
+using UltrasoundCorrectionType = Minoza.Model.UltrasoundTechnology.UltrasoundCorrectionType;
+using TotalFocusingMethod = Minoza.Model.UltrasoundTechnology.TotalFocusingMethod;
 
 namespace Minoza.Model.Layout.Scans
 {

@@ -26,6 +26,7 @@ using Minoza.Model.UltrasoundTechnology.Gate;
 using Minoza.Model.UltrasoundTechnology.MultiElement;
 using Minoza.Model.UltrasoundTechnology.SingleElement;
 using Minoza.Model.UltrasoundTechnology.TotalFocusingMethod;
+using IPhasedArrayTechnology = Minoza.BusinessCore.PhasedArray.IPhasedArrayTechnology;
 
 namespace Minoza.Model.UltrasoundTechnology
 {
@@ -474,7 +475,7 @@ namespace Minoza.Model.UltrasoundTechnology
 
         public bool IsFormationTofd()
         {
-            return Type.Value == FormationType.Conventional && Conventional.Value?.InspectionTechnique.Value == InspectionTechnique.Tofd;
+            return Type.Value == FormationType.Conventional && Conventional.Value?.InspectionTechnique.Value == BusinessCore.InspectionTechnique.Tofd;
         }
 
         public void UpdateAvailableFormationTypes()

@@ -3,6 +3,7 @@ using BaseUtil.Net.Unit;
 using BaseUtil.Net.Value;
 using Minoza.Model.Generic;
 using Minoza.Model.Data;
+using Minoza.Model.Tool;
 using Minoza.Model.UltrasoundTechnology;
 using Minoza.Model.UltrasoundTechnology.Zoom;
 using System;

@@ -10,6 +10,7 @@ using Minoza.Model.Probe;
 using Minoza.Model.UltrasoundTechnology.Gate;
 using Minoza.BusinessCore;
 using Minoza.Model.Display.RayTracing;
+using IGateCollection = Minoza.Model.UltrasoundTechnology.Gate.IGateCollection;
 
 
 namespace Minoza.Model.UltrasoundTechnology.MultiElement

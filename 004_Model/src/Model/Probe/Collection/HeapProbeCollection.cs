@@ -3,10 +3,6 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using Minoza.Foundation;
 using Minoza.Model.Diagnostic;
-using Minoza.Model.Probe.Collection.Interfaces;
-using Minoza.Model.Probe.Collection.Probe;
-using Minoza.Model.Probe.Data.Interfaces;
-using Minoza.Model.Probe.JunkyKey.Interfaces;
 
 namespace Minoza.Model.Probe.Collection
 {

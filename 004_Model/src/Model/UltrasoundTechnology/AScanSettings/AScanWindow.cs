@@ -13,7 +13,6 @@ using Minoza.Model.Display.Colors;
 using Minoza.Model.Probe;
 using Minoza.Model.Setup;
 using Minoza.Model.Tool;
-using Minoza.Model.Tool.Builder;
 using Minoza.Model.Tool.Converter;
 using Minoza.Model.UltrasoundTechnology.Calibration.DGS;
 using Minoza.Model.UltrasoundTechnology.SingleElement;
@@ -24,6 +23,7 @@ using System.Reflection;
 using System.Xml.Serialization;
 using UltrasoundFoundation;
 using UnitType = BaseUtil.Net.Unit.UnitType;
+using InspectionTechnique = Minoza.BusinessCore.InspectionTechnique;
 
 namespace Minoza.Model.UltrasoundTechnology
 {
@@ -113,7 +113,7 @@ namespace Minoza.Model.UltrasoundTechnology
 
             using (BuilderUtils.CreateNumericPropertyBuilder(out NumericPropertyBuilder<double> builder, _notificationLock))
             {
-                IContext currentContext = _businessContextGroup.Contexts[_currentContextId];
+                Minoza.BusinessCore.IContext currentContext = _businessContextGroup.Contexts[_currentContextId];
 
                 InitializeAutomaticPointQuantity(out _automaticPointQuantity,out _automaticPointQuantityValue);
                 InitializeDelay(out _delay, builder);
@@ -375,7 +375,7 @@ namespace Minoza.Model.UltrasoundTechnology
 
         public void UpdateCurrentContext(int currentContextId)
         {
-            IContext currentContext = _businessContextGroup.Contexts[currentContextId];
+            Minoza.BusinessCore.IContext currentContext = _businessContextGroup.Contexts[currentContextId];
             _currentContextId = currentContextId;
             _ascanSynchronization?.UpdateCurrentContext(currentContextId);
 
@@ -633,7 +633,7 @@ namespace Minoza.Model.UltrasoundTechnology
 
         private void OnTotalVelocityValueChanged(object sender, EventArgs e)
         {
-            IContext currentContext = _businessContextGroup.Contexts[_currentContextId];
+            Minoza.BusinessCore.IContext currentContext = _businessContextGroup.Contexts[_currentContextId];
 
             _start.BoundedValue = currentContext.AscanWindow.StartInDepth;
             _programmedStart.BoundedValue = currentContext.AscanWindow.ProgrammedStartInDepth;

@@ -4,13 +4,13 @@ using System;
 using BaseUtil.Net;
 using Minoza.BusinessCore;
 using Minoza.BusinessCore.FocalLaws;
-using Minoza.BusinessCore.UltrasoundSetting;
 using Minoza.Model.Display.RayTracing;
 using Minoza.Model.Layout.Configuration;
 using Minoza.Model.Playback;
 using Minoza.Model.Probe;
 using Minoza.Model.Tool;
 using Minoza.Model.UltrasoundTechnology.Gate;
+using IGateCollection = Minoza.Model.UltrasoundTechnology.Gate.IGateCollection;
 
 #endregion
 

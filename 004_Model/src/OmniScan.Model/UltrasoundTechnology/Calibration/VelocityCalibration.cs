@@ -14,8 +14,6 @@ using BaseUtil.Net.Value.Presentation;
 using BaseUtil.Net.Value.Presentation.Builder;
 using Minoza.BusinessCore;
 using Minoza.BusinessCore.Calibration;
-using Minoza.BusinessCore.Formation;
-using Minoza.BusinessCore.Pipeline.AcquisitionData;
 using Minoza.BusinessCore.Pipeline.DataConfiguration;
 using Minoza.BusinessCore.ProbeWedge;
 using Minoza.BusinessCore.Specimen;
@@ -40,12 +38,9 @@ using UltrasoundFoundation;
 using UltrasoundFoundation.Unit;
 using IGate = Minoza.Model.UltrasoundTechnology.Gate.IGate;
 using Minoza.Model.Layout.Builders;
-using Minoza.Model.Default;
-using Minoza.Model.Setup.Generic;
 using Prism.Mvvm;
 using Minoza.Model.Setup;
-using Minoza.Model.Setup.Layout.Content;
-using Minoza.Model.Setup.Layout.Content.Scan;
+using GateEventType = Minoza.Model.UltrasoundTechnology.Gate.GateEventType;
 
 namespace Minoza.Model.UltrasoundTechnology.Calibration
 {
@@ -716,7 +711,7 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
             using (_businessPipelineConfigurator.GetPipelineConfigurationScope())
             {
                 EnsureInitialized();
-                var result = _businessCalibration.CreateResetCalibrationResult(_targetGroup.BusinessPhasedArrayConventionalGroup, CalibrationType.VelocityCalibration);
+                var result = _businessCalibration.CreateResetCalibrationResult(_targetGroup.BusinessPhasedArrayConventionalGroup, Minoza.BusinessCore.Calibration.CalibrationType.VelocityCalibration);
                 result.Apply(null, false);
                 EnsureInitialized();
                 // Recompute the value now that we don't use the dynamic formula of Group, 

@@ -10,6 +10,8 @@ using Minoza.Model.UltrasoundTechnology.Gate;
 using System;
 using System.ComponentModel;
 using System.Linq;
+using GateEventType = Minoza.BusinessCore.GateEventType;
+using IGateCollection = Minoza.Model.UltrasoundTechnology.Gate.IGateCollection;
 
 namespace Minoza.Model.UltrasoundTechnology
 {

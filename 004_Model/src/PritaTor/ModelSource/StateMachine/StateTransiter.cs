@@ -20,6 +20,8 @@ using Minoza.Model.UltrasoundTechnology.Calibration;
 using Minoza.Model.UltrasoundTechnology.Calibration.DGS;
 using Minoza.Model.UltrasoundTechnology.Calibration.StateRestorer;
 using Minoza.Model.UltrasoundTechnology.Zoom;
+using Technology = Minoza.Model.UltrasoundTechnology.Technology;
+using EncoderIdentifier = Minoza.BusinessCore.Mechanical.EncoderIdentifier;
 
 namespace Minoza.Model.StateMachine
 {

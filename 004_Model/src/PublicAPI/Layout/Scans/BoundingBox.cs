@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using FoundationCLI.Geometry3D;
-using Minoza.BusinessSetup.Utils;
 
 namespace Minoza.Model.Layout.Scans
 {

@@ -1,8 +1,6 @@
 using BaseUtil.Net.Collections;
 using BaseUtil.Net.Value;
 using BaseUtil.Net.Value.Presentation;
-using Minoza.BusinessSetup.Layout.Data.Facet.Contour;
-using Minoza.BusinessSetup.Utils;
 using Minoza.Model.Data;
 using Minoza.Model.Display;
 using Minoza.Model.Display.Colors;

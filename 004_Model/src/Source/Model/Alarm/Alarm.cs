@@ -10,7 +10,6 @@ using Minoza.BusinessCore;
 using Minoza.BusinessCore.Alarm;
 using Minoza.Model.File;
 using Minoza.Model.Setup;
-using Minoza.Model.Setup.Enums;
 using Minoza.Model.Tool;
 using Minoza.Model.Tool.Converter;
 using Minoza.Model.Tool.Property;
@@ -24,6 +23,8 @@ using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using IBusinessAlarm = Minoza.BusinessCore.Alarm.IAlarm;
+using IGate = Minoza.Model.UltrasoundTechnology.Gate.IGate;
+using Technology = Minoza.Model.UltrasoundTechnology.Technology;
 
 namespace Minoza.Model.Alarm
 {

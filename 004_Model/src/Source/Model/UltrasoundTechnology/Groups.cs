@@ -22,7 +22,6 @@ using Minoza.Model.Playback;
 using Minoza.Model.Probe;
 using Minoza.Model.Reading;
 using Minoza.Model.Setup;
-using Minoza.Model.Setup.Enums;
 using Minoza.Model.Tool.Converter;
 using Minoza.Model.UltrasoundTechnology.Gate;
 using Minoza.Model.UltrasoundTechnology.MultiElement;
@@ -30,11 +29,12 @@ using Minoza.Model.UltrasoundTechnology.SingleElement;
 using Minoza.Model.UltrasoundTechnology.Zoom;
 using Minoza.Model.Validation;
 using ICalibrationService = Minoza.BusinessCore.Calibration.ICalibrationService;
-using TransceiverMode = Minoza.Model.UltrasoundTechnology.SingleElement.TransceiverMode;
+using TransceiverMode = Minoza.Model.UltrasoundTechnology.TransceiverMode;
+using IPhasedArrayTechnology = Minoza.BusinessCore.PhasedArray.IPhasedArrayTechnology;
 
 namespace Minoza.Model.UltrasoundTechnology
 {
-    internal sealed class Groups : IInternalGroups
+    internal sealed class Groups : IInternalGroups, IObservableReadOnlyList<IInternalGroup>
     {
         internal const string PhasedArrayGroupAutoName = "GR-{0}";
         internal const string TotalFocusingMethodGroupAutoName = "GR-{0}";
@@ -871,7 +871,7 @@ namespace Minoza.Model.UltrasoundTechnology
         private GroupSetup GetDefaultTofdGroupSetup(uint groupId, Technology groupTechnology, Technology connectorTechnology)
         {
             GroupSetup groupSetup = GetDefaultGroupSetup(groupId, Technology.Conventional , connectorTechnology);
-            groupSetup.UltrasoundCorrectionType = UltrasoundCorrectionType.Depth;
+            groupSetup.UltrasoundCorrectionType = Minoza.Model.Setup.Enums.UltrasoundCorrectionType.Depth;
             return groupSetup;
         }
 

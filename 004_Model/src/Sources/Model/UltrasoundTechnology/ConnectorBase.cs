@@ -5,7 +5,6 @@ using BaseUtil.Net.Unit;
 using BaseUtil.Net.Utilities;
 using BaseUtil.Net.Value;
 using BaseUtil.Net.Value.Presentation;
-using Minoza.BusinessCore.Components;
 using Minoza.BusinessCore.Conventional;
 using Minoza.BusinessCore.Mechanical;
 using Minoza.BusinessCore.PhasedArray;

@@ -37,9 +37,9 @@ using Minoza.Model.UltrasoundTechnology.MultiElement;
 using Minoza.Model.UltrasoundTechnology.SingleElement;
 using Minoza.Model.UltrasoundTechnology.Sizing;
 using Minoza.Model.UltrasoundTechnology.Sizing.Converters;
-using Minoza.Model.UltrasoundTechnology.Sizing.Dac;
-using Minoza.Model.UltrasoundTechnology.Sizing.Dgs;
 using Minoza.Model.UltrasoundTechnology.Zoom;
+using ICalibrationState = Minoza.Model.UltrasoundTechnology.Calibration.ICalibrationState;
+using InspectionTechnique = Minoza.Model.UltrasoundTechnology.SingleElement.InspectionTechnique;
 
 namespace Minoza.Model.UltrasoundTechnology
 {

@@ -11,8 +11,6 @@ using Minoza.Model.File;
 using Minoza.Model.Setup;
 using Minoza.Model.Tool;
 using Minoza.Model.Tool.Converter;
-using Minoza.Model.Tool.Extension;
-using Minoza.Model.Tool.UtcExtension;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -393,7 +391,7 @@ namespace Minoza.Model.Specimen
 		/// </summary>
 		private void UpdateWeldTemplates()
 		{
-			if (!_businessWeld.PipeScanOriention.HasValue || _businessWeld.PipeScanOriention != ScanOrientation.INTERNAL)
+			if (!_businessWeld.PipeScanOriention.HasValue || _businessWeld.PipeScanOriention != BusinessCore.Specimen.ScanOrientation.INTERNAL)
 			{
 				if (_templates.Contains(WeldTemplateType.PIPE_WELD_WITH_ROOT_INTERNAL_SCAN))
 				{

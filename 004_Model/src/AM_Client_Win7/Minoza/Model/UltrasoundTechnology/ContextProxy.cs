@@ -15,6 +15,7 @@ using Minoza.Model.UltrasoundTechnology.Gate;
 using Minoza.Model.UltrasoundTechnology.Sizing;
 using SumGainMode = Minoza.BusinessCore.SumGainMode;
 using IBusinessContext = Minoza.BusinessCore.IContext;
+using IGate = Minoza.Model.UltrasoundTechnology.Gate.IGate;
 
 namespace Minoza.Model.UltrasoundTechnology
 {

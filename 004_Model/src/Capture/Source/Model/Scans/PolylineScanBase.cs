@@ -3,8 +3,6 @@ using BaseUtil.Net.Extensions;
 using BaseUtil.Net.Utilities;
 using BaseUtil.Net.Value;
 using BaseUtil.Net.Value.Presentation;
-using Minoza.Model.Configuration.Head.Layout;
-using Minoza.Model.Configuration.Head.ScanConfigurations;
 using Minoza.Model.Data;
 using Minoza.Model.Display;
 using Minoza.Model.Display.Palette;

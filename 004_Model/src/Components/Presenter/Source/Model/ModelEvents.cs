@@ -1,17 +1,7 @@
 using System.Collections.Generic;
 using Minoza.BusinessCore;
-using Minoza.Model.BackupAndRestore;
-using Minoza.Model.Coding.Job;
-using Minoza.Model.Configuration;
 using Minoza.Model.Data;
-using Minoza.Model.Detection;
-using Minoza.Model.Logging;
-using Minoza.Model.Measurements;
 using Minoza.Model.Playback;
-using Minoza.Model.Playback.States;
-using Minoza.Model.Session;
-using Minoza.Model.SystemSetup;
-using Minoza.Model.Technician;
 using Minoza.Model.Tool;
 using Minoza.Model.UltrasoundTechnology;
 using Minoza.Model.UltrasoundTechnology.Zoom;

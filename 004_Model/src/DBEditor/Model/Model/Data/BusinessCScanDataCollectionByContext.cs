@@ -162,7 +162,7 @@ namespace Minoza.Model.Data
                 get { return CScanData.Value; }
             }
 
-            public DataType Type { get; }
+            public BusinessCore.DataType Type { get; }
 
             public CScanData CScanData { get; }
 

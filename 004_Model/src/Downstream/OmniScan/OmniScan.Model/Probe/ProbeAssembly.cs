@@ -12,6 +12,7 @@ using BaseUtil.Net.Utilities;
 using BaseUtil.Net.Value;
 using BaseUtil.Net.Value.Builder;
 using BaseUtil.Net.Value.Presentation;
+using ConnectorType = Minoza.Model.UltrasoundTechnology.ConnectorType;
 
 namespace Minoza.Model.Probe
 {

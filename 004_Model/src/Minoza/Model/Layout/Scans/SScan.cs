@@ -17,6 +17,7 @@ using Minoza.Model.Layout.Configuration;
 using Minoza.Model.Layout.Configuration.Configurators;
 using Minoza.Model.Layout.Cursors;
 using Minoza.Model.Layout.Data;
+using IAxis = Minoza.Model.Layout.Axes.IAxis;
 using Minoza.Model.Layout.Factories;
 using Minoza.Model.Layout.Utils;
 using Minoza.Model.Layout.Weld;

@@ -21,7 +21,7 @@ namespace Minoza.Model.Probe.Persistence
         /// </summary>
         private static readonly string[] PhasedArrayWedgeFileExtensions =
         {
-            PhasedArrayWedge.Extension, PhasedArrayDualWedge.Extension
+            ProbeWedge.IO.PhasedArrayWedge.Extension, ProbeWedge.IO.PhasedArrayDualWedge.Extension
         };
 
         /// <summary>
@@ -37,7 +37,7 @@ namespace Minoza.Model.Probe.Persistence
         /// </summary>
         private static readonly string[] ConventionalWedgeFileExtensions =
         {
-            ConventionalWedge.Extension
+            ProbeWedge.IO.ConventionalWedge.Extension
         };
 
         public static IProbeSource<Minoza.BusinessCore.PhasedArray.PhasedArrayProbe> CreatePhasedArrayTransducerSource(string path, bool isReadOnly)

@@ -81,12 +81,12 @@ namespace Minoza.Model.Tool.Converter
         public static IConverter<UltrasoundTechnology.TransceiverMode, BusinessCore.TransceiverMode> TransceiverModeConverter { get; } =
             new BidirectionalEnumDictionaryBuilder<UltrasoundTechnology.TransceiverMode, BusinessCore.TransceiverMode>().AutomaticFill().BuildBidirectionalDictionary();
 
-        public static BidirectionalDictionary<UltrasoundFoundation.PathCorrectionType, UltrasoundTechnology.PathCorrectionType> PathCorrectionTypeConverter { get; } =
-            new BidirectionalEnumDictionaryBuilder<UltrasoundFoundation.PathCorrectionType, UltrasoundTechnology.PathCorrectionType>().AutomaticFill()
+        public static BidirectionalDictionary<UltrasoundFoundation.PathCorrectionType, UltrasoundFoundation.PathCorrectionType> PathCorrectionTypeConverter { get; } =
+            new BidirectionalEnumDictionaryBuilder<UltrasoundFoundation.PathCorrectionType, UltrasoundFoundation.PathCorrectionType>().AutomaticFill()
                 .BuildBidirectionalDictionary();
 
-        public static BidirectionalDictionary<UltrasoundFoundation.AngleCorrectionType, UltrasoundTechnology.AngleCorrectionType> AngleCorrectionTypeConverter { get; } =
-            new BidirectionalEnumDictionaryBuilder<UltrasoundFoundation.AngleCorrectionType, UltrasoundTechnology.AngleCorrectionType>().AutomaticFill()
+        public static BidirectionalDictionary<UltrasoundFoundation.AngleCorrectionType, UltrasoundFoundation.AngleCorrectionType> AngleCorrectionTypeConverter { get; } =
+            new BidirectionalEnumDictionaryBuilder<UltrasoundFoundation.AngleCorrectionType, UltrasoundFoundation.AngleCorrectionType>().AutomaticFill()
                 .BuildBidirectionalDictionary();
 
         public static BidirectionalDictionary<GateEventType, BusinessCore.GateEventType> GateEventTypeConverter { get; } =

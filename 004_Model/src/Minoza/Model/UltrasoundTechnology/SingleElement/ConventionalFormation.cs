@@ -5,7 +5,6 @@ using BaseUtil.Net.Value;
 using BaseUtil.Net.Value.Presentation;
 using BaseUtil.Net.Value.Presentation.Builder;
 using Minoza.BusinessCore;
-using Minoza.BusinessCore.BeamSimulation;
 using Minoza.BusinessCore.FocalLaws;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -2,7 +2,6 @@ using System;
 using Minoza.BusinessCore.Utils;
 using Minoza.Model.UltrasoundTechnology;
 using Minoza.Model.UltrasoundTechnology.Gate;
-using Minoza.Model.UltrasoundTechnology.Internal;
 using Minoza.Model.Tool;
 using Minoza.Model.Inspection;
 

@@ -10,6 +10,7 @@ using Minoza.Model.Setup;
 using Minoza.Model.Specimen;
 using Minoza.Model.UltrasoundTechnology;
 using PartType = Minoza.Model.Specimen.PartType;
+using ScopeWrapper = BaseUtil.Net.ScopeWrapper;
 
 namespace Minoza.Model.Display
 {

@@ -2,9 +2,6 @@ using BaseUtil.Net.Value;
 using BaseUtil.Net.Value.Presentation;
 using BaseUtil.Net.Value.Presentation.Builder;
 using Minoza.BusinessCore.PhasedArray;
-using Minoza.Model.Interface.Display;
-using Minoza.Model.Interface.Setup;
-using Minoza.Model.Probe.Conventional.HighFrequencyBody;
 
 namespace Minoza.Model.Probe.PhasedArray.Transducer
 {

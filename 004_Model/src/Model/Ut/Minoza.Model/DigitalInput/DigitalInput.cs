@@ -42,7 +42,7 @@ namespace Minoza.Model.DigitalInput
             _availableInputCommands = new LocalObservableList<DigitalInputCommand>();
             foreach (var availableCommand in inputCommands)
             {
-                _availableInputCommands.Add(SetupEnumsConverter.Convert(availableCommand));
+                _availableInputCommands.Add(availableCommand);
             }
 
             InitializeIsEnable(digitalInputSetup.IsEnabled, out _isEnabledProperty, out _isEnabledValue);

@@ -19,13 +19,14 @@ using Minoza.Model.Layout.Factories;
 using Minoza.Model.Probe;
 using Minoza.Model.Specimen;
 using Minoza.Model.Tool;
-using Minoza.Model.Tool.Transformations;
 using Minoza.Model.UltrasoundTechnology;
 using Minoza.Model.UltrasoundTechnology.Zoom;
 using Minoza.Model.UltrasoundTechnology.SingleElement;
 
 namespace Minoza.Model.Layout.Scans
 {
+    using Layout = Minoza.Model.Layout;
+
     internal sealed class ScanPlan : IScanPlan, IConfigurableScan
     {
         #region Fields

@@ -17,9 +17,9 @@ namespace Minoza.Model.Specimen
     internal abstract class SynchronizedSpecimenBase : IDisposable
     {
         #region Fields
-        private ISpecimen _registeredSpecimen;
+        private BusinessCore.Specimen.ISpecimen _registeredSpecimen;
         protected readonly ObservableValue<TransformationMatrix> _transformationMatrix;
-        protected readonly IObservableValue<ISpecimen> Specimen;
+        protected readonly IObservableValue<BusinessCore.Specimen.ISpecimen> Specimen;
         private readonly List<Action> _partsObserverUnsubscriptions;
         private readonly DistanceTransformationMatrixConverter _distanceTransformationMatrixConverter;
         #endregion
@@ -38,7 +38,7 @@ namespace Minoza.Model.Specimen
 
         #region C'tors
 
-        protected SynchronizedSpecimenBase(IObservableValue<ISpecimen> specimen)
+        protected SynchronizedSpecimenBase(IObservableValue<BusinessCore.Specimen.ISpecimen> specimen)
         {
             Specimen = specimen;
             _partsObserverUnsubscriptions = new List<Action>();
@@ -64,12 +64,12 @@ namespace Minoza.Model.Specimen
 
         #endregion
 
-        protected abstract void Update(IPlate plate);
-        protected abstract void Register(IPlate plate);
-        protected abstract void Update(IPipe pipe);
-        protected abstract void Register(IPipe pipe);
-        protected abstract void Update(IBar bar);
-        protected abstract void Register(IBar bar);
+        protected abstract void Update(BusinessCore.Specimen.IPlate plate);
+        protected abstract void Register(BusinessCore.Specimen.IPlate plate);
+        protected abstract void Update(BusinessCore.Specimen.IPipe pipe);
+        protected abstract void Register(BusinessCore.Specimen.IPipe pipe);
+        protected abstract void Update(BusinessCore.Specimen.IBar bar);
+        protected abstract void Register(BusinessCore.Specimen.IBar bar);
 
         #region Methods
         internal virtual void AttachToBusiness()
@@ -107,23 +107,23 @@ namespace Minoza.Model.Specimen
             UpdatePartRegistration(_registeredSpecimen.PartType.Value);
         }
 
-        protected void UpdatePartRegistration(PartType partType)
+        protected void UpdatePartRegistration(BusinessCore.Specimen.PartType partType)
         {
             UnregisterPart();
             IsPipeAxial = false;
 
             switch (partType)
             {
-                case PartType.Plate:
+                case BusinessCore.Specimen.PartType.Plate:
                     Register(_registeredSpecimen.Plate);
                     Thickness = _registeredSpecimen.Plate.Thickness;
                     break;
-                case PartType.Pipe:
+                case BusinessCore.Specimen.PartType.Pipe:
                     Register(_registeredSpecimen.Pipe);
                     Thickness = _registeredSpecimen.Pipe.Thickness;
-                    IsPipeAxial = _registeredSpecimen.Pipe.ScanOrientation.Value == ScanOrientation.Axial;
+                    IsPipeAxial = _registeredSpecimen.Pipe.ScanOrientation.Value == BusinessCore.Specimen.ScanOrientation.Axial;
                     break;
-                case PartType.Bar:
+                case BusinessCore.Specimen.PartType.Bar:
                     Register(_registeredSpecimen.Bar);
                     Thickness = null;
                     break;
@@ -132,19 +132,19 @@ namespace Minoza.Model.Specimen
             }
         }
 
-        protected void Update(PartType partType)
+        protected void Update(BusinessCore.Specimen.PartType partType)
         {
             using (NotificationLock.GetLockedScope())
             {
                 switch (partType)
                 {
-                    case PartType.Plate:
+                    case BusinessCore.Specimen.PartType.Plate:
                         Update(_registeredSpecimen.Plate);
                         break;
-                    case PartType.Pipe:
+                    case BusinessCore.Specimen.PartType.Pipe:
                         Update(_registeredSpecimen.Pipe);
                         break;
-                    case PartType.Bar:
+                    case BusinessCore.Specimen.PartType.Bar:
                         Update(_registeredSpecimen.Bar);
                         break;
                     default:
@@ -168,47 +168,47 @@ namespace Minoza.Model.Specimen
             return GetBusinessTo0TranslationMatrix(_registeredSpecimen.PartType.Value);
         }
 
-        protected TransformationMatrix GetBusinessTo0TranslationMatrix(PartType partType)
+        protected TransformationMatrix GetBusinessTo0TranslationMatrix(BusinessCore.Specimen.PartType partType)
         {
             switch (partType)
             {
-                case PartType.Plate:
+                case BusinessCore.Specimen.PartType.Plate:
                     return GetBusinessTo0TranslationMatrix(_registeredSpecimen.Plate);
-                case PartType.Pipe:
+                case BusinessCore.Specimen.PartType.Pipe:
                     return GetBusinessTo0TranslationMatrix(_registeredSpecimen.Pipe);
-                case PartType.Bar:
+                case BusinessCore.Specimen.PartType.Bar:
                     return GetBusinessTo0TranslationMatrix(_registeredSpecimen.Bar);
                 default:
                     throw new NotSupportedException();
             }
         }
 
-        protected static TransformationMatrix GetBusinessTo0TranslationMatrix(IPlate plate)
+        protected static TransformationMatrix GetBusinessTo0TranslationMatrix(BusinessCore.Specimen.IPlate plate)
         {
             return GetTranslationMatrix(0, 0, plate.Thickness.Value / 2);
         }
 
-        protected static TransformationMatrix GetBusinessTo0TranslationMatrix(IPipe pipe)
+        protected static TransformationMatrix GetBusinessTo0TranslationMatrix(BusinessCore.Specimen.IPipe pipe)
         {
             return GetTranslationMatrix(0, 0, pipe.OuterRadius.Value);
         }
 
-        protected static TransformationMatrix GetBusinessTo0TranslationMatrix(IBar bar)
+        protected static TransformationMatrix GetBusinessTo0TranslationMatrix(BusinessCore.Specimen.IBar bar)
         {
             return GetTranslationMatrix(0, 0, bar.Radius.Value);
         }
 
-        protected static TransformationMatrix GetWorldTranslationMatrix(IPlate plate)
+        protected static TransformationMatrix GetWorldTranslationMatrix(BusinessCore.Specimen.IPlate plate)
         {
             return GetTranslationMatrix(0, 0, -(plate.Thickness.Value / 2));
         }
 
-        protected static TransformationMatrix GetWorldTranslationMatrix(IPipe pipe)
+        protected static TransformationMatrix GetWorldTranslationMatrix(BusinessCore.Specimen.IPipe pipe)
         {
             return GetTranslationMatrix(0, 0, -pipe.OuterRadius.Value);
         }
 
-        protected static TransformationMatrix GetWorldTranslationMatrix(IBar bar)
+        protected static TransformationMatrix GetWorldTranslationMatrix(BusinessCore.Specimen.IBar bar)
         {
             return GetTranslationMatrix(0, 0, -bar.Radius.Value);
         }
@@ -242,7 +242,7 @@ namespace Minoza.Model.Specimen
 
         private void OnPartTypeChanged(object sender, EventArgs e)
         {
-            PartType partType = _registeredSpecimen.PartType.Value;
+            BusinessCore.Specimen.PartType partType = _registeredSpecimen.PartType.Value;
             UpdatePartRegistration(partType);
             Update(partType);
         }

@@ -33,7 +33,7 @@ namespace Minoza.Model.Specimen
 
         #region C'tors
 
-        public SynchronizedSpecimenSolid(IObservableValue<ISpecimen> specimen)
+        public SynchronizedSpecimenSolid(IObservableValue<BusinessCore.Specimen.ISpecimen> specimen)
             : base(specimen)
         {
             using (BuilderUtils.CreateObservableValueBuilder(out ObservableValueBuilder<ISolid> observableValueBuilder, NotificationLock))
@@ -61,8 +61,8 @@ namespace Minoza.Model.Specimen
             Specimen.Value.IsPlateForPipe = false;
 
             if (perspective == Perspective.Index && 
-                Specimen.Value.PartType.Value == PartType.Pipe &&
-                Specimen.Value.Pipe.ScanOrientation.Value == ScanOrientation.Radial)
+                Specimen.Value.PartType.Value == BusinessCore.Specimen.PartType.Pipe &&
+                Specimen.Value.Pipe.ScanOrientation.Value == BusinessCore.Specimen.ScanOrientation.Radial)
             {
                 Specimen.Value.IsPlateForPipe = true;
                 Update(Specimen.Value.Pipe.Plate);
@@ -78,13 +78,13 @@ namespace Minoza.Model.Specimen
 
         #region ImplementationHelpers
 
-        protected override void Update(IPlate plate)
+        protected override void Update(BusinessCore.Specimen.IPlate plate)
         {
             UpdateSolid(plate.Shape.Value, GetBusinessTo0TranslationMatrix(plate));
             UpdateMatrix(GetWorldTranslationMatrix(plate));
         }
 
-        protected override void Register(IPlate plate)
+        protected override void Register(BusinessCore.Specimen.IPlate plate)
         {
             AddPartObserver(plate.Shape, OnSpecimenShapeChanged);
             AddPartObserver(plate.Length, OnSpecimenDimenssionChanged);
@@ -92,7 +92,7 @@ namespace Minoza.Model.Specimen
             AddPartObserver(plate.Thickness, OnSpecimenDimenssionChanged);
         }
 
-        protected override void Update(IPipe pipe)
+        protected override void Update(BusinessCore.Specimen.IPipe pipe)
         {
             Specimen.Value.IsPlateForPipe = false;
 
@@ -100,7 +100,7 @@ namespace Minoza.Model.Specimen
                 return;
 
             if (_perspective == Perspective.Index &&
-                Specimen.Value.Pipe.ScanOrientation.Value == ScanOrientation.Radial)
+                Specimen.Value.Pipe.ScanOrientation.Value == BusinessCore.Specimen.ScanOrientation.Radial)
             {
                 Specimen.Value.IsPlateForPipe = true;
                 UpdateSolid(pipe.Plate.Shape.Value, GetBusinessTo0TranslationMatrix(pipe.Plate));
@@ -111,7 +111,7 @@ namespace Minoza.Model.Specimen
             UpdateMatrix(GetWorldTranslationMatrix(pipe));
         }
 
-        protected override void Register(IPipe pipe)
+        protected override void Register(BusinessCore.Specimen.IPipe pipe)
         {
             AddPartObserver(pipe.Shape, OnSpecimenShapeChanged);
             AddPartObserver(pipe.Length, OnSpecimenDimenssionChanged);
@@ -119,13 +119,13 @@ namespace Minoza.Model.Specimen
             AddPartObserver(pipe.Thickness, OnSpecimenDimenssionChanged);
         }
 
-        protected override void Update(IBar bar)
+        protected override void Update(BusinessCore.Specimen.IBar bar)
         {
             UpdateSolid(bar.Shape.Value, GetBusinessTo0TranslationMatrix(bar));
             UpdateMatrix(GetWorldTranslationMatrix(bar));
         }
 
-        protected override void Register(IBar bar)
+        protected override void Register(BusinessCore.Specimen.IBar bar)
         {
             AddPartObserver(bar.Shape, OnSpecimenShapeChanged);
             AddPartObserver(bar.Length, OnSpecimenDimenssionChanged);

@@ -5,20 +5,15 @@ using System.Linq;
 using BaseUtil.Net.Extensions;
 using BaseUtil.Net.Utilities;
 using Minoza.BusinessCore.Setup;
-using Minoza.BusinessSetup.Setup.SetupParameters;
 using Minoza.Foundation.Storage;
 using Minoza.Model.Setup;
 using Minoza.Model.Setup.Synchronization;
-using Minoza.Model.UltrasoundTechnology.PhasedArray;
 using Minoza.Model.Validation;
 using Minoza.Model.Version;
 using BaseUtil.Net.Value.Presentation;
 using Minoza.Model.Diagnostic;
 using Minoza.Model.Tool;
-using Minoza.Model.Configuration;
-using Minoza.Model.Configuration.ProbeWedge;
 
-using Sampling = Minoza.Model.UltrasoundTechnology.Setup.Sampling;
 using Minoza.Model.UltrasoundTechnology;
 
 

@@ -8,7 +8,6 @@ namespace Minoza.Model.UltrasoundTechnology.TotalFocusingMethod
     using Minoza.BusinessCore.FullMatrixCapture;
     using Minoza.Model.Inspection;
     using Minoza.Model.Probe;
-    using Minoza.Model.UltrasoundTechnology.PropertyBuilder;
     using Minoza.Model.Tool.Converter;
     using Minoza.Model.Diagnostic;
     using BaseUtil.Net.Collections;

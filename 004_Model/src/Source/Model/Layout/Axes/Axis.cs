@@ -1,3 +1,14 @@
+using System;
+using BaseUtil.Net.Math;
+using BaseUtil.Net.Unit;
+using BaseUtil.Net.Utilities;
+using BaseUtil.Net.Value;
+using BaseUtil.Net.Value.Presentation;
+using BaseUtil.Net.Value.Presentation.Builder;
+using Minoza.Model.Data;
+using Minoza.Model.Diagnostic;
+using Minoza.Model.Tool.Property;
+
 namespace Minoza.Model.Layout.Axes;
 
 /// <summary>

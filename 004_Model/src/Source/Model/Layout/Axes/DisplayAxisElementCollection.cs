@@ -1,3 +1,9 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using BaseUtil.Net.Collections;
+using BaseUtil.Net.Value.Presentation;
+
 namespace Minoza.Model.Layout.Axes;
 
 /// <summary>

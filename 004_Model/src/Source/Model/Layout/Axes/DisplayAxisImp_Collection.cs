@@ -1,3 +1,10 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using BaseUtil.Net.Collections;
+using Minoza.Model.Data;
+using Minoza.Model.Display.Palette;
+
 namespace Minoza.Model.Layout.Axes;
 
 /// <summary>

@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+
 namespace Minoza.Model.Layout.Axes;
 
 /// <summary>

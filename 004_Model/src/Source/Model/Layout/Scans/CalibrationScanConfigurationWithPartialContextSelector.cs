@@ -19,6 +19,9 @@ using Minoza.Model.Tool;
 using Minoza.Model.UltrasoundTechnology;
 using Minoza.Model.UltrasoundTechnology.Calibration;
 using Minoza.Model.UltrasoundTechnology.Gate;
+using Group = Minoza.Model.UltrasoundTechnology.Group;
+using IContext = Minoza.Model.UltrasoundTechnology.IContext;
+using UltrasoundCorrectionType = Minoza.Model.UltrasoundTechnology.UltrasoundCorrectionType;
 
 namespace Minoza.Model.Layout.Scans
 {

@@ -1,4 +1,3 @@
-using BusinessCoreInterface.Pipeline;
 using Minoza.BusinessCore.Pipeline;
 using Minoza.Model.UltrasoundTechnology;
 

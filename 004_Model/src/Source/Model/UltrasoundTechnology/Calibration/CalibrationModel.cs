@@ -14,8 +14,8 @@ using Minoza.Model.UltrasoundTechnology.Calibration.DGS;
 using Minoza.Model.UltrasoundTechnology.Calibration.StateRestorer;
 using Minoza.Model.UltrasoundTechnology.Calibration.Tofd;
 using Minoza.Model.UltrasoundTechnology.Gate;
+using IGate = Minoza.Model.UltrasoundTechnology.Gate.IGate;
 using Minoza.Model.UltrasoundTechnology.Sizing;
-using Minoza.Model.UltrasoundTechnology.Sizing.Dgs;
 using BaseUtil.Net.Collections;
 using Minoza.BusinessCore.Mechanical;
 using Minoza.Model.Inspection;
@@ -40,6 +40,8 @@ using Minoza.Model.Layout.Scans;
 using Minoza.Model.Playback;
 using Minoza.Model.Position;
 using Minoza.Model.UltrasoundTechnology.Zoom;
+using GateEventType = Minoza.Model.UltrasoundTechnology.Gate.GateEventType;
+using GatePeakType = Minoza.Model.UltrasoundTechnology.Gate.GatePeakType;
 
 namespace Minoza.Model.UltrasoundTechnology.Calibration
 {

@@ -63,8 +63,8 @@ namespace Minoza.Model.UltrasoundTechnology
         {
             return new GroupSetup
             {
-                UltrasoundCorrectionType = UltrasoundCorrectionType.Amplitude,
-                UltrasoundUnitType = UltrasoundUnitType.Decibel,
+                UltrasoundCorrectionType = Minoza.Model.Setup.Enums.UltrasoundCorrectionType.Amplitude,
+                UltrasoundUnitType = Minoza.Model.Setup.Enums.UltrasoundUnitType.Decibel,
                 CurrentGateID = 1,
 
                 ReadingSetup = GetReadingSetup(groupTechnology, InspectionTechnique.Pulseecho),

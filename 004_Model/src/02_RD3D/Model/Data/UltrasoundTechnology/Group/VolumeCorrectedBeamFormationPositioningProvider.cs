@@ -7,8 +7,6 @@ using Minoza.BusinessCore.Data;
 using Minoza.Model.Layout;
 using Minoza.Model.Layout.Axes;
 using Minoza.Model.Tool;
-using Minoza.Model.Interface.UltrasoundTechnology;
-using Minoza.Model.UltrasoundTechnology.Description;
 
 namespace Minoza.Model.UltrasoundTechnology
 {

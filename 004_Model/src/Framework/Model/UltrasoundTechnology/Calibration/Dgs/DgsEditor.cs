@@ -14,7 +14,6 @@ using Minoza.Model.Probe;
 using Minoza.Model.Tool;
 using Minoza.Model.UltrasoundTechnology;
 using Minoza.Model.UltrasoundTechnology.Sizing;
-using Minoza.Model.UltrasoundTechnology.Sizing.Dgs;
 
 namespace Minoza.Model.UltrasoundTechnology.Calibration.DGS
 {

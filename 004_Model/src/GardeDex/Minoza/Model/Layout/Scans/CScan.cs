@@ -11,22 +11,22 @@ using Minoza.Model.Inspection;
 using Minoza.Model.Inspection.Encoder;
 using Minoza.Model.Layout;
 using Minoza.Model.Layout.Axes;
+using Minoza.Model.Layout.Axes.Binding;
 using Minoza.Model.Layout.Configuration;
 using Minoza.Model.Layout.Configuration.Configurators;
 using Minoza.Model.Layout.Cursors;
 using Minoza.Model.Layout.Data;
+using IAxis = Minoza.Model.Layout.Axes.IAxis;
 using Minoza.Model.Layout.Extensions;
 using Minoza.Model.Layout.Factories;
 using Minoza.Model.Layout.Utils;
 using Minoza.Model.Generic;
 using Minoza.Model.Playback;
 using Minoza.Model.Position;
-using Minoza.Model.Properties;
 using Minoza.Model.Tool;
 using Minoza.Model.Validation;
 using Minoza.Model.UltrasoundTechnology;
 using Minoza.Model.UltrasoundTechnology.Gate;
-using Minoza.Model.UltrasoundTechnology.Scan.Gpu;
 using Minoza.Model.UltrasoundTechnology.Zoom;
 
 using BaseUtil.Net.Data;
@@ -42,6 +42,11 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
+using GateEventType = Minoza.Model.UltrasoundTechnology.Gate.GateEventType;
+using UltrasoundCorrectionType = Minoza.Model.UltrasoundTechnology.UltrasoundCorrectionType;
+using RectificationType = Minoza.Model.UltrasoundTechnology.RectificationType;
+using IContext = Minoza.Model.UltrasoundTechnology.IContext;
+using DataCursor = Minoza.Model.Layout.Cursors.DataCursor;
 
 #endregion Using Directives
 

@@ -11,8 +11,6 @@ using BaseUtil.Net.Value.Presentation;
 using Minoza.BusinessCore.Data.Buffer;
 using Minoza.Model;
 using Minoza.Model.Data;
-using Minoza.Model.Display.Extensions;
-using Minoza.Model.Display.Palette.Base;
 using Minoza.Model.Generic;
 using Minoza.Model.Inspection;
 using Minoza.Model.Inspection.Encoder;

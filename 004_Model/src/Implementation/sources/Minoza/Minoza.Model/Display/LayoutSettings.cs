@@ -20,7 +20,9 @@ using Minoza.Model.UltrasoundTechnology;
 using Minoza.Model.UltrasoundTechnology.Gate;
 using Minoza.Model.UltrasoundTechnology.SingleElement;
 using ScopeWrapper = BaseUtil.Net.ScopeWrapper;
-using ThicknessSourceType = Minoza.Model.UltrasoundTechnology.Gate.ThicknessSourceType;
+using ThicknessSourceType = Minoza.Model.UltrasoundTechnology.Gate.IThicknessSource;
+using InspectionTechnique = Minoza.Model.UltrasoundTechnology.SingleElement.InspectionTechnique;
+using Technology = Minoza.Model.UltrasoundTechnology.Technology;
 
 namespace Minoza.Model.Display
 {
@@ -126,7 +128,7 @@ namespace Minoza.Model.Display
                                          .BuildResult();
             _layoutScreenMode = propertyBuilderPool.GetChoicePropertyBuilderInstance<LayoutScreenMode>(DiagnosticSingleton.HandlePropertyLogging)
                                                     .SetSourceValue(currentScreenModeValue)
-                                                    .BuildResult(nameof(Display.Layout.LayoutScreenMode_Property));
+                                                    .BuildResult(nameof(LayoutScreenMode) + "_Property");
             _updateLayoutByTechnology = true;
             _layoutSelectionByTechnology = new LayoutByTechnology();
 
@@ -268,7 +270,7 @@ namespace Minoza.Model.Display
                                                           .GetChoicePropertyBuilderInstance<LayoutGroupMode>(DiagnosticSingleton.HandlePropertyLogging)
                                                           .SetSourceValue(layoutGroupModeValue)
                                                           .SetExternalReadOnly(StateMachineAccessor.Instance.NotInAnalysisNorAcquisition)
-                                                          .BuildResult(nameof(Display.Layout.LayoutGroupMode_Property));
+                                                          .BuildResult(nameof(LayoutGroupMode) + "_Property");
 
             layoutScreenModeProperty.UpdateDebugInformation(GetType().FullName, nameof(InitializeLayoutGroupMode));
         }

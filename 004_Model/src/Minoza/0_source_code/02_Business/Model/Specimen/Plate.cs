@@ -22,7 +22,7 @@ namespace Minoza.Model.Specimen
         private readonly ValueProperty<IWeld> _weldProperty;
         private Weld _weld;
         private readonly ValueProperty<bool> _hasWeld;
-        private ISpecimen _businessSpecimen;
+        private BusinessCore.Specimen.ISpecimen _businessSpecimen;
         private readonly INotificationLock _notificationLock;
         private WeldSetup _weldSetup;
 
@@ -44,11 +44,11 @@ namespace Minoza.Model.Specimen
 
         public IReadOnlyDictionary<CounterboreType, ICounterbore> Counterbores => throw new NotSupportedException();
 
-        internal ISpecimen BusinessSpecimen => _businessSpecimen;
+        internal BusinessCore.Specimen.ISpecimen BusinessSpecimen => _businessSpecimen;
 
         internal const WeldTemplateType DefaultWeldTemplateType = WeldTemplateType.Groove;
 
-        public Plate(ISpecimen businessSpecimen, WeldedPartSetup setup, INotificationLock notificationLock)
+        public Plate(BusinessCore.Specimen.ISpecimen businessSpecimen, WeldedPartSetup setup, INotificationLock notificationLock)
         {
             if (businessSpecimen == null)
             {
@@ -62,7 +62,7 @@ namespace Minoza.Model.Specimen
 
             Contract.EndContractBlock();
 
-            if (businessSpecimen.PartType.Value != PartType.Plate)
+            if (businessSpecimen.PartType.Value != BusinessCore.Specimen.PartType.Plate)
             {
                 throw new ArgumentException("Invalid specimen type.");
             }
@@ -212,7 +212,7 @@ namespace Minoza.Model.Specimen
             }
         }
 
-        internal void UpdateBusinessReference(ISpecimen businessSpecimen)
+        internal void UpdateBusinessReference(BusinessCore.Specimen.ISpecimen businessSpecimen)
         {
             UnregisterFromEvents();
 
@@ -226,7 +226,7 @@ namespace Minoza.Model.Specimen
             RegisterToEvents();
         }
 
-        private void UpdateWeld(ISpecimen businessSpecimen)
+        private void UpdateWeld(BusinessCore.Specimen.ISpecimen businessSpecimen)
         {
             if (_weld != null && businessSpecimen.Plate.Weld != null)
             {

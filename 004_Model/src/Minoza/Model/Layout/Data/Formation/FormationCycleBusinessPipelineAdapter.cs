@@ -24,11 +24,11 @@ internal class FormationCycleBusinessPipelineAdapter : IEmptyCyclePublisher
     private float _percentageMode;
     private float _amplitudePaletteStart;
     private float _amplitudePaletteEnd;
-    private IAxis _horizontalAxis;
+    private Axes.IAxis _horizontalAxis;
 
     public bool UseLegs { get; set; }
 
-    public void SetHorizontalAxis(IAxis horizontalAxis)
+    public void SetHorizontalAxis(Axes.IAxis horizontalAxis)
     {
         horizontalAxis.ThrowIfNull(nameof(horizontalAxis));
 

@@ -14,6 +14,7 @@ using Minoza.Model.File;
 using Minoza.Model.Position;
 using Minoza.Model.Position.Boundary;
 using Minoza.Model.UltrasoundTechnology;
+using UltrasoundCorrectionType = Minoza.Model.UltrasoundTechnology.UltrasoundCorrectionType;
 
 namespace Minoza.Model.Data
 {

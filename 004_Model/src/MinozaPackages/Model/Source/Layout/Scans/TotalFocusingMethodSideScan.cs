@@ -5,7 +5,6 @@ using BaseUtil.Net.Value;
 using BaseUtil.Net.Value.Presentation;
 using Minoza.Model.Diagnostic;
 using Minoza.Model.Data;
-using Minoza.Model.DataScanContext;
 using Minoza.Model.Layout.Axes;
 using Minoza.Model.Layout.Factories;
 using Minoza.Model.Position;

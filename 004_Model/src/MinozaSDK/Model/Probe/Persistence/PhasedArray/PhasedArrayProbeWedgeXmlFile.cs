@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Minoza.BusinessCore.PhasedArray;
-using Minoza.ModelSetup.PhasedArray;
-using Minoza.BusinessSetup.PhasedArray;
 using BaseUtil.Net.Math;
 using BaseUtil.Net.Unit;
 using System.IO;

@@ -13,10 +13,8 @@ using Minoza.Model.Layout.Cursors;
 using Minoza.Model.Layout.Scans;
 using Minoza.Model.Probe;
 using Minoza.Model.Specimen;
-using Minoza.Model.Specimen.DataSource;
 using Minoza.Model.Tool;
 using Minoza.Model.UltrasoundTechnology;
-using Minoza.Model.UltrasoundTechnology.Inspection;
 
 namespace Minoza.Model.Layout
 {

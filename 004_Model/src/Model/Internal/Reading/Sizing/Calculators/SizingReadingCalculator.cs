@@ -11,6 +11,7 @@ using Minoza.Model.UltrasoundTechnology;
 using Minoza.Model.UltrasoundTechnology.Sizing;
 using UltrasoundFoundation;
 using ConversionUtils = UltrasoundFoundation.ConversionUtils;
+using IContext = Minoza.BusinessCore.IContext;
 
 namespace Minoza.Model.Reading.SizingCalculators
 {

@@ -3,6 +3,7 @@ using Minoza.BusinessCore;
 using Minoza.BusinessCore.Pipeline.DataConfiguration;
 using Minoza.Model.UltrasoundTechnology.Gate;
 using Pipeline = Minoza.BusinessCore.Pipeline;
+using GateEventType = Minoza.Model.UltrasoundTechnology.Gate.GateEventType;
 
 namespace Minoza.Model.Layout.Configuration.Configurators
 {
@@ -128,7 +129,7 @@ namespace Minoza.Model.Layout.Configuration.Configurators
 
         Pipeline.CScanDataIdentifier RegisterAmplitudeGate(GateID gateId, GateSignalPolarity gateSignalPolarity);
 
-        Pipeline.CScanDataIdentifier RegisterPositionGate(GateID gateId, GateEventType eventType, Model.UltrasoundTechnology.UltrasoundCorrectionType ultrasoundCorrection, Model.UltrasoundTechnology.AngleCorrectionType angleCorrection);
+        Pipeline.CScanDataIdentifier RegisterPositionGate(GateID gateId, GateEventType eventType, Model.UltrasoundTechnology.UltrasoundCorrectionType ultrasoundCorrection, UltrasoundFoundation.AngleCorrectionType angleCorrection);
 
         void SetReadingDescriptors(IEnumerable<Reading.ReadingDescriptor> readingDescriptors, bool clearConfigurations);
 

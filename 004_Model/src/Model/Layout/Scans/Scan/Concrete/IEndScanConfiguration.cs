@@ -3,7 +3,6 @@ using Minoza.Model.Data;
 using Minoza.Model.Display.Colors;
 using Minoza.Model.Layout.Cursors;
 using Minoza.Model.Layout.Data;
-using Minoza.Model.Layout.Specimen;
 using BtColor = BaseUtil.Net.Value.Presentation.Color;
 using BtPresentation = BaseUtil.Net.Value.Presentation;
 using Minoza.Model.Position;

@@ -1,7 +1,5 @@
 using System;
 using Minoza.Model.Display;
-using Minoza.Model.Layout.Probe;
-using Minoza.Model.Layout.Specimen;
 using BtCollections = BaseUtil.Net.Collections;
 using BtPresentation = BaseUtil.Net.Value.Presentation;
 using Minoza.Model.Display.Palette;

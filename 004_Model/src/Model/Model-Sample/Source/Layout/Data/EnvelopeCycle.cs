@@ -26,12 +26,12 @@ namespace Minoza.Model.Layout.Data
         private readonly CScanDataList _uncorrectedCScanValues;
         private readonly CScanDataList _sourceCScanValues;
 
-        private readonly IAxis _depthAxis;
+        private readonly Axes.IAxis _depthAxis;
         private readonly bool _usePositionsForYAxis;
 
         public IReadOnlyDictionary<int, ITwoDimensionalDataSet> DataSets => _dataSets;
 
-        public EnvelopeCycle(IMultiContextCScanEnvelopeData multiContextCScanDataEnvelope, float percentageMode, IAxis depthAxis)
+        public EnvelopeCycle(IMultiContextCScanEnvelopeData multiContextCScanDataEnvelope, float percentageMode, Axes.IAxis depthAxis)
         {
             _dataSets = new Dictionary<int, ITwoDimensionalDataSet>();
             _depthAxis = depthAxis;

@@ -17,7 +17,7 @@ namespace Minoza.Model.Layout.Data
         private IGroupDataAccessor _envelopeScanGroupDataAccessor;
 
         private float _percentageMode;
-        private IAxis _depthAxis;
+        private Axes.IAxis _depthAxis;
 
         private int TotalClientCount => _twoDimensionalCycleHandlers.Count;
 
@@ -38,7 +38,7 @@ namespace Minoza.Model.Layout.Data
             _envelopeScanGroupDataAccessor = groupDataAccessor;
         }
 
-        public void SetDepthAxis(IAxis depthAxis)
+        public void SetDepthAxis(Axes.IAxis depthAxis)
         {
             _depthAxis = depthAxis;
         }

@@ -7,7 +7,6 @@ using BaseUtil.Net.Disposable;
 using BaseUtil.Net.Unit;
 using Minoza.BusinessCore;
 using Minoza.BusinessCore.Data;
-using Minoza.BusinessCore.Extensions;
 using Minoza.Model.Layout.Axes;
 
 namespace Minoza.Model.Layout.Data

@@ -3,6 +3,7 @@ using BaseUtil.Net.Unit;
 using BaseUtil.Net.Value;
 using BaseUtil.Net.Value.Builder;
 using Minoza.Model.Extensions;
+using Minoza.Model.Layout.Scans;
 using Minoza.Model.UltrasoundTechnology;
 
 namespace Minoza.Model.Layout.Axes.Binding

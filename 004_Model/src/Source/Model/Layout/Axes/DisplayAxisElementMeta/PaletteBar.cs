@@ -1,3 +1,6 @@
+using BaseUtil.Net.Value.Presentation;
+using Minoza.Model.Tool.Property;
+
 namespace Minoza.Model.Layout.Axes;
 
 /// <summary>

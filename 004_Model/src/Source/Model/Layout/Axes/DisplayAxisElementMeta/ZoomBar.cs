@@ -1,3 +1,7 @@
+using System;
+using BaseUtil.Net.Value.Presentation;
+using Minoza.Model.Tool.Property;
+
 namespace Minoza.Model.Layout.Axes;
 
 /// <summary>

@@ -121,7 +121,7 @@ namespace Minoza.Model.Inspection.Encoder
             double newResolution = result.Resolution;
             _businessEncoder.Resolution.Value = newResolution;
 
-            Polarity newPolarity = result.Polarity;
+            BusinessCore.Mechanical.Polarity newPolarity = result.Polarity;
             _businessEncoder.Polarity.Value = newPolarity;
         }
 
@@ -229,10 +229,10 @@ namespace Minoza.Model.Inspection.Encoder
         private static Tool.IStateRestorer GetOriginalSettingsRestorer(BusinessCore.Mechanical.IEncoder businessEncoder)
         {
             var restorer = new Tool.StateRestorerComposite();
-            restorer.Add(new Tool.ObservableValueRestorer<EncoderType>(businessEncoder.EncoderType));
+            restorer.Add(new Tool.ObservableValueRestorer<BusinessCore.Mechanical.EncoderType>(businessEncoder.EncoderType));
             restorer.Add(new Tool.ObservableValueRestorer<double>(businessEncoder.Resolution));
-            restorer.Add(new Tool.ObservableValueRestorer<DirectionMode>(businessEncoder.DirectionMode));
-            restorer.Add(new Tool.ObservableValueRestorer<Polarity>(businessEncoder.Polarity));
+            restorer.Add(new Tool.ObservableValueRestorer<BusinessCore.Mechanical.DirectionMode>(businessEncoder.DirectionMode));
+            restorer.Add(new Tool.ObservableValueRestorer<BusinessCore.Mechanical.Polarity>(businessEncoder.Polarity));
             restorer.Add(new Tool.ObservableValueRestorer<bool>(businessEncoder.ResetOtherEncoderOnCount));
             return restorer;
         }

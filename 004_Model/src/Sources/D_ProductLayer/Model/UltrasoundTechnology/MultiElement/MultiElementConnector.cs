@@ -108,7 +108,7 @@ namespace Minoza.Model.UltrasoundTechnology.MultiElement
         public bool TryGetConnectedEquipment(out IProbeData probeData, out IPhasedArrayAdapterInformation adapter, out bool isUnknownEquipmentConnected)
         {
             IPhasedArrayProbe businessProbe;
-            IPhasedArrayAdapterInformation businessAdapter;
+            Minoza.BusinessCore.PhasedArray.IPhasedArrayAdapterInformation businessAdapter;
 
             bool isEquipementConnected = _phasedArrayMainConnector.TryGetConnectedEquipment(out businessProbe, out businessAdapter, out isUnknownEquipmentConnected);
 
@@ -121,7 +121,7 @@ namespace Minoza.Model.UltrasoundTechnology.MultiElement
         private bool IsUnknownEquipmentConnectedInBusiness()
         {
             IPhasedArrayProbe businessProbe;
-            IPhasedArrayAdapterInformation businessAdapter;
+            Minoza.BusinessCore.PhasedArray.IPhasedArrayAdapterInformation businessAdapter;
             bool isUnknownEquipmentConnected;
 
             _phasedArrayMainConnector.TryGetConnectedEquipment(out businessProbe, out businessAdapter, out isUnknownEquipmentConnected);

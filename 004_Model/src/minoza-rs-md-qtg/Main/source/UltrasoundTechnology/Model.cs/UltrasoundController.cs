@@ -52,6 +52,9 @@ using Minoza.Model.UltrasoundTechnology.Sizing;
 using Minoza.Model.UltrasoundTechnology.Zoom;
 using Minoza.Model.Validation;
 using Minoza.Model.Version;
+using GroupInformation = Minoza.BusinessCore.GroupInformation;
+using Group = Minoza.Model.UltrasoundTechnology.Group;
+using InspectionTechnique = Minoza.Model.UltrasoundTechnology.SingleElement.InspectionTechnique;
 
 namespace Minoza.Model
 {

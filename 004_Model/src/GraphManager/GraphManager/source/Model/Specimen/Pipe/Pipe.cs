@@ -7,7 +7,6 @@ using BaseUtil.Net.Value;
 using BaseUtil.Net.Value.Presentation;
 using Minoza.BusinessCore.Specimen;
 using Minoza.Model.Diagnostic;
-using Minoza.Model.Interface.Specimen.Part;
 using Minoza.Model.Setup;
 using Minoza.Model.Tool;
 using Minoza.Model.Tool.Converter;
@@ -36,7 +35,7 @@ namespace Minoza.Model.Specimen
         private Weld _weld;
         private readonly ValueProperty<bool> _hasWeld;
 
-        private ISpecimen _businessSpecimen;
+        private BusinessCore.Specimen.ISpecimen _businessSpecimen;
         private WeldSetup _weldSetup;
 
         private readonly DisposableComposite _disposables = new DisposableComposite();
@@ -61,13 +60,13 @@ namespace Minoza.Model.Specimen
         public System.Collections.Generic.IReadOnlyDictionary<CounterboreType, ICounterbore> Counterbores => throw new NotSupportedException();
         public INumericProperty<double> OuterDiameter => _outerDiameter;
 
-        internal ISpecimen BusinessSpecimen => _businessSpecimen;
+        internal BusinessCore.Specimen.ISpecimen BusinessSpecimen => _businessSpecimen;
 
         #endregion Properties
 
         #region Constructors and destructor
 
-        public Pipe(ISpecimen businessSpecimen, WeldedPartSetup setup, INotificationLock notificationLock)
+        public Pipe(BusinessCore.Specimen.ISpecimen businessSpecimen, WeldedPartSetup setup, INotificationLock notificationLock)
         {
             if (businessSpecimen == null) throw new ArgumentNullException(nameof(businessSpecimen));
             if (notificationLock == null) throw new ArgumentNullException(nameof(notificationLock));
@@ -284,7 +283,7 @@ namespace Minoza.Model.Specimen
             }
         }
 
-        internal void UpdateBusinessReference(ISpecimen businessSpecimen)
+        internal void UpdateBusinessReference(BusinessCore.Specimen.ISpecimen businessSpecimen)
         {
             UnregisterFromEvents();
 
@@ -309,7 +308,7 @@ namespace Minoza.Model.Specimen
             _weldValue.NotifyValuePropertyChanged();
         }
 
-        private void UpdateWeld(ISpecimen businessSpecimen)
+        private void UpdateWeld(BusinessCore.Specimen.ISpecimen businessSpecimen)
         {
             if (_weld != null && businessSpecimen.Pipe.Weld != null)
             {

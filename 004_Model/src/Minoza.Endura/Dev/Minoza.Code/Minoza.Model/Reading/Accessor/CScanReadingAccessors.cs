@@ -8,7 +8,6 @@ using Minoza.Model.Display.Colors;
 using Minoza.Model.Position;
 using Minoza.Model.Specimen;
 using Minoza.Model.UltrasoundTechnology;
-using Minoza.Model.UltrasoundTechnology.Velocity;
 using UltrasoundFoundation;
 
 namespace Minoza.Model.Reading.Accessor

@@ -4,7 +4,6 @@ using Minoza.BusinessCore;
 using Minoza.Model.Display.Colors;
 using Minoza.Model.Reading.SizingCalculators;
 using Minoza.Model.UltrasoundTechnology;
-using Minoza.Model.UltrasoundTechnology.Geometry;
 using Minoza.Model.UltrasoundTechnology.Sizing;
 
 namespace Minoza.Model.Reading.Accessor

@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 using BaseUtil.Net.Value.Presentation;
-using BusinessCoreInterface.Pipeline;
 using Minoza.BusinessCore.Pipeline;
 using Minoza.Model.Display.Colors;
 using Minoza.Model.UltrasoundTechnology;

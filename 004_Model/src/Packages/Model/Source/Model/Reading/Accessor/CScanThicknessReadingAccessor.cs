@@ -1,6 +1,5 @@
 using System;
 using BaseUtil.Net.Value.Presentation;
-using BusinessCoreInterface.Pipeline;
 using Minoza.BusinessCore.Pipeline;
 using Minoza.Model.UltrasoundTechnology;
 

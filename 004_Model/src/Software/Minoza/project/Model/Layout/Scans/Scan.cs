@@ -3,7 +3,6 @@ using Minoza.Model.Layout.Axes;
 using Minoza.Model.Layout.Cursors;
 using Minoza.Model.UltrasoundTechnology;
 using Minoza.Model.Display.Palette;
-using Minoza.Model.Tool.Collections;
 using Minoza.Model.Diagnostic;
 using BaseUtil.Net.Value.Presentation;
 using BaseUtil.Net.Value;

@@ -11,6 +11,7 @@ using Minoza.Model.Layout.Configuration.Configurators;
 using Minoza.Model.Layout.Data;
 using Minoza.Model.Reading;
 using Minoza.Model.UltrasoundTechnology.Gate;
+using IGate = Minoza.Model.UltrasoundTechnology.Gate.IGate;
 using BaseUtil.Net.Collections;
 using BaseUtil.Net.Extensions;
 using BaseUtil.Net.Utilities;
@@ -130,7 +131,7 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
             var performWedgeDelay = ValueBuilderPool.Instance.GetObservableValueBuilderInstance<bool>().Reset().SetValue(true).BuildResult();
             PerformWedgeDelay = PropertyBuilderPool.Instance.GetValuePropertyBuilderInstance<bool>().Reset().SetSourceValue(performWedgeDelay).BuildResult("PerformWedgeDelay_Property");
 
-            var geometryType = this.EchoType.Value == Model.UltrasoundTechnology.EchoType.First ? GeometryType.TRL : GeometryType.IRL;
+            var geometryType = this.EchoType.Value == Model.UltrasoundTechnology.Calibration.EchoType.First ? GeometryType.TRL : GeometryType.IRL;
 
             var mainAcquisitionDataConfigurator = businessPipelineConfigurator.SingleContextCScanData[5, _targetGroup.ID];
             _combinableCalibationGateA = new CalibrationGate(gateA, false, mainAcquisitionDataConfigurator, calibrationAcquisitionController, CalibrateVelocity, CalibrateWedgeDelay, geometryType, PerformVelocity, PerformWedgeDelay, _targetGroup.AScanSynchronization.Value);
@@ -197,7 +198,7 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
 
             if (this.PerformVelocity.Value && this.HaveZeroDegreeAngle.Value == false)
             {
-                this.EchoType.Value = Model.UltrasoundTechnology.EchoType.First;
+                this.EchoType.Value = Model.UltrasoundTechnology.Calibration.EchoType.First;
             }
 
             UpdateGates();

@@ -20,6 +20,7 @@ using Minoza.Model.Layout.Configuration;
 using Minoza.Model.Layout.Configuration.Configurators;
 using Minoza.Model.Layout.Cursors;
 using Minoza.Model.Layout.Data;
+using IAxis = Minoza.Model.Layout.Axes.IAxis;
 using Minoza.Model.Layout.Factories;
 using Minoza.Model.Layout.Utils;
 using Minoza.Model.Position;
@@ -33,7 +34,11 @@ using Minoza.Model.UltrasoundTechnology.Sizing;
 using Minoza.Model.UltrasoundTechnology.Sizing.Converters;
 using Minoza.Model.UltrasoundTechnology.SingleElement;
 using Minoza.Model.UltrasoundTechnology.Zoom;
-using Specimen = Minoza.Model.UltrasoundTechnology.Specimens.Specimen;
+using RectificationType = Minoza.Model.UltrasoundTechnology.RectificationType;
+using InspectionTechnique = Minoza.Model.UltrasoundTechnology.SingleElement.InspectionTechnique;
+using UltrasoundCorrectionType = Minoza.Model.UltrasoundTechnology.UltrasoundCorrectionType;
+using IContext = Minoza.Model.UltrasoundTechnology.IContext;
+using UltrasoundPositionCorrectionType = Minoza.Model.UltrasoundTechnology.UltrasoundPositionCorrectionType;
 
 namespace Minoza.Model.Layout.Scans
 {

@@ -1,6 +1,5 @@
 namespace Minoza.Model.Extensions
 {
-    using Minoza.Model.Data.Extensions;
     using Minoza.Model.Layout;
     using Minoza.Model.Layout.Axes;
 

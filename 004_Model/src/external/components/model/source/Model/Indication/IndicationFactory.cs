@@ -10,10 +10,8 @@ namespace Minoza.Model.Indication
     using DefectTypeDataSource;
 
     using Minoza.Model.Data;
-    using Minoza.Model.Data.Extensions;
     using Minoza.Model.Reading;
     using Minoza.Model.Position;
-    using Minoza.Model.Scan;
     using Minoza.Model.UltrasoundTechnology;
     using Minoza.Model.Extensions;
 

@@ -9,6 +9,7 @@ using Minoza.Model.Probe;
 using Minoza.Model.UltrasoundTechnology;
 using Minoza.Model.UltrasoundTechnology.Sizing;
 using UltrasoundFoundation;
+using IContext = Minoza.BusinessCore.IContext;
 
 namespace Minoza.Model.Reading.Accessor
 {

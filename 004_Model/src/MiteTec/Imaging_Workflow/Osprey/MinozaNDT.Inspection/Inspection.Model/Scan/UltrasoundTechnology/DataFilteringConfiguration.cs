@@ -5,8 +5,6 @@ using BaseUtil.Net.Utilities;
 using BaseUtil.Net.Value;
 using BaseUtil.Net.Value.Presentation;
 using Minoza.BusinessCore;
-using Minoza.BusinessCore.Interface;
-using Minoza.BusinessCore.UltrasoundEngineAdapter;
 using Minoza.Model.Diagnostic;
 using Minoza.Model.Probe;
 using Minoza.Model.Tool.Converter;

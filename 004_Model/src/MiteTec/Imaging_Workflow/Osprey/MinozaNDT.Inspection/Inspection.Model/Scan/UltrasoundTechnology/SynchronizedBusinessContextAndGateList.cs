@@ -11,6 +11,7 @@ using Minoza.Model.Layout.Configuration;
 using Minoza.Model.Playback;
 using Minoza.Model.Tool.Converter;
 using Minoza.Model.UltrasoundTechnology.Gate;
+using IGateCollection = Minoza.Model.UltrasoundTechnology.Gate.IGateCollection;
 
 
 namespace Minoza.Model.UltrasoundTechnology
@@ -31,7 +32,7 @@ namespace Minoza.Model.UltrasoundTechnology
         private readonly IModelGateFactory _contextGateFactory;
 
         private IPhasedArrayConventionalContextGroup _businessContextGroup;
-        private IGateCollection _businessGatesCollection;
+        private Minoza.BusinessCore.IGateCollection _businessGatesCollection;
         private GateCollection _modelGatesCollection;
         private ContextCollection _contextsCollection;
         private bool _areGateByContext;

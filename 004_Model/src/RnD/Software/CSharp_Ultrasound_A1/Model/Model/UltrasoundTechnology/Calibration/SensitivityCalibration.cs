@@ -15,7 +15,7 @@ using Minoza.BusinessCore;
 using Minoza.BusinessCore.Calibration;
 using Minoza.BusinessCore.Pipeline;
 using Minoza.BusinessCore.Pipeline.DataConfiguration;
-using Minoza.BusinessCore.Pipeline.SourceContextConfiguration;
+using static Minoza.BusinessCore.Pipeline.SourceContextConfiguration;
 using Minoza.Model.Data;
 using Minoza.Model.Diagnostic;
 using Minoza.Model.Display;
@@ -31,8 +31,10 @@ using Minoza.Model.Layout.Scans;
 using Minoza.Model.Reading;
 using Minoza.Model.Tool.Property;
 using Minoza.Model.UltrasoundTechnology.Gate;
+using IGate = Minoza.Model.UltrasoundTechnology.Gate.IGate;
 using Minoza.Model.UltrasoundTechnology.Zoom;
 using Minoza.Model.UltrasoundTechnology.Calibration;
+using GateConfigurationType = Minoza.Model.UltrasoundTechnology.Gate.GateConfigurationType;
 
 namespace Minoza.Model.UltrasoundTechnology.Calibration
 {

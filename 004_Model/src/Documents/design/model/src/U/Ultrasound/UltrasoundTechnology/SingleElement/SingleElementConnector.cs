@@ -10,7 +10,6 @@ using Minoza.Model.Probe;
 using Minoza.Model.Setup;
 using Minoza.BusinessCore;
 using Minoza.BusinessCore.Mechanical;
-using Minoza.Model.Helpers;
 using Minoza.Model.Playback;
 using Minoza.Model.Specimen;
 using Minoza.Model.UltrasoundTechnology;
@@ -355,7 +354,7 @@ namespace Minoza.Model.UltrasoundTechnology.SingleElement
                     Angle = 70.0,
                     Velocity = 2330.0,
                     Delay = 2.4592e-06,
-                    WaveType = WaveType.Longitudinal,
+                    WaveType = Minoza.BusinessCore.WaveType.Longitudinal,
                     Inset = 0.00381,
                     Offset = new ConventionalWedgeOffset
                     {

@@ -10,7 +10,7 @@ using BaseUtil.Net.Value.Presentation;
 using BaseUtil.Net.Value.Presentation.Builder;
 using Minoza.BusinessCore.Calibration;
 using Minoza.BusinessCore.Pipeline;
-using Minoza.BusinessCore.Pipeline.SourceContextConfiguration;
+using static Minoza.BusinessCore.Pipeline.SourceContextConfiguration;
 using Minoza.Model.Data;
 using Minoza.Model.Diagnostic;
 using Minoza.Model.Display;
@@ -28,7 +28,7 @@ using Minoza.Model.Tool.Property;
 using Minoza.Model.UltrasoundTechnology;
 using Minoza.Model.UltrasoundTechnology.Calibration;
 using Minoza.Model.UltrasoundTechnology.Gate;
-using Minoza.Model.UltrasoundTechnology.Sizing.Dgs;
+using IGate = Minoza.Model.UltrasoundTechnology.Gate.IGate;
 using Minoza.Model.UltrasoundTechnology.Zoom;
 
 namespace Minoza.Model.UltrasoundTechnology.Calibration.DGS

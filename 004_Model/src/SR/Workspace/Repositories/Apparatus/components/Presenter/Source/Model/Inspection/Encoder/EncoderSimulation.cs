@@ -17,8 +17,8 @@ namespace Minoza.Model.Inspection.Encoder
         private readonly Minoza.BusinessCore.IDataArea _dataArea;
         private readonly BoundedValue<double> _firstEncoderPositionValue;
         private readonly BoundedValue<double> _secondEncoderPositionValue;
-        private readonly EncoderIdentifier _firstEncoderIdentifier = EncoderIdentifier.Create(0);
-        private readonly EncoderIdentifier _secondEncoderIdentifier = EncoderIdentifier.Create(1);
+        private readonly BusinessCore.Mechanical.EncoderIdentifier _firstEncoderIdentifier = BusinessCore.Mechanical.EncoderIdentifier.Create(0);
+        private readonly BusinessCore.Mechanical.EncoderIdentifier _secondEncoderIdentifier = BusinessCore.Mechanical.EncoderIdentifier.Create(1);
         private Model.Inspection.Encoder.EncoderSimulationType _encoderSimulationTypeValue;
         private double _firstEncoderPosition;
         private double _secondEncoderPosition;
@@ -104,18 +104,18 @@ namespace Minoza.Model.Inspection.Encoder
             return GetEncoderResolution(_firstEncoderIdentifier);
         }
 
-        private double GetEncoderResolution(EncoderIdentifier encoderIdentifier)
+        private double GetEncoderResolution(BusinessCore.Mechanical.EncoderIdentifier encoderIdentifier)
         {
             if (!_businessEncoding.IsEncoderInCurrentInspection(encoderIdentifier))
             {
                 return 1.0;
             }
-            EncoderAxis encoderAxis = _businessEncoding.GetAxisFromEncoderIdentifier(encoderIdentifier);
+            BusinessCore.Mechanical.EncoderAxis encoderAxis = _businessEncoding.GetAxisFromEncoderIdentifier(encoderIdentifier);
             switch (encoderAxis)
             {
-                case EncoderAxis.Scan:
+                case BusinessCore.Mechanical.EncoderAxis.Scan:
                     return _dataArea.ScanResolution.Value;
-                case EncoderAxis.Index:
+                case BusinessCore.Mechanical.EncoderAxis.Index:
                     return _dataArea.IndexCellResolution.Value;
                 default:
                     throw new NotSupportedException($"Encoders on {encoderAxis} axis are not supported yet");

@@ -1,0 +1,103 @@
+namespace Minoza.Model.Display.Palette
+{
+    /// <summary>
+    /// The palettes and palette axes of the views; every value has its own zoom, so no two names share a value.
+    /// </summary>
+    public enum PaletteType
+    {
+        /// <summary>
+        /// No palette.
+        /// </summary>
+        None,
+
+        /// <summary>
+        /// The amplitude palette.
+        /// </summary>
+        Amplitude,
+
+        /// <summary>
+        /// The position (depth, thickness) palette.
+        /// </summary>
+        Position,
+
+        /// <summary>
+        /// The time of flight diffraction palette.
+        /// </summary>
+        TOFD,
+
+        /// <summary>
+        /// The total focusing method amplitude palette.
+        /// </summary>
+        TFMAmplitude,
+
+        /// <summary>
+        /// The total focusing method zone of influence palette.
+        /// </summary>
+        TFMZoneOfInfluence,
+
+        /// <summary>
+        /// The coupling check palette.
+        /// </summary>
+        CouplingCheck,
+
+        /// <summary>
+        /// The amplitude axis of the A-scan.
+        /// </summary>
+        A_SCAN,
+
+        /// <summary>
+        /// The palette of the B-scan.
+        /// </summary>
+        Classic,
+
+        /// <summary>
+        /// The amplitude palette of the topography views.
+        /// </summary>
+        TopographyAmplitude,
+
+        /// <summary>
+        /// The position palette of the topography views.
+        /// </summary>
+        TopographyPosition,
+
+        /// <summary>
+        /// The first palette of a C-scan.
+        /// </summary>
+        Positive,
+
+        /// <summary>
+        /// The second palette of a C-scan.
+        /// </summary>
+        Negative,
+
+        /// <summary>
+        /// The palette of the scan plan.
+        /// </summary>
+        Visualization,
+
+        /// <summary>
+        /// An amplitude palette axis (percent).
+        /// </summary>
+        PaletteAmplitude,
+
+        /// <summary>
+        /// A distance palette axis.
+        /// </summary>
+        PaletteDistance,
+
+        /// <summary>
+        /// An uncertainty palette axis (percent).
+        /// </summary>
+        PaletteUncertainty,
+
+        /// <summary>
+        /// A specific palette axis (decibel).
+        /// </summary>
+        PaletteSpecific,
+
+        /// <summary>
+        /// A custom palette axis (percent).
+        /// </summary>
+        PaletteCustom
+    }
+}

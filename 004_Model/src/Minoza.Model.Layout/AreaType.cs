@@ -1,0 +1,13 @@
+namespace Minoza.Model.Layout
+{
+    /// <summary>
+    /// The kind of an area node of a layout tree.
+    /// </summary>
+    public enum AreaType
+    {
+        /// <summary>
+        /// An area that shows a scan.
+        /// </summary>
+        Scan
+    }
+}

@@ -1,0 +1,7 @@
+namespace Minoza.Model.Playback
+{
+    /// <summary>
+    /// Handles the notice of a playback done.
+    /// </summary>
+    public delegate void PlaybackTrackerEventHandler(PlaybackTrackerEventArgs e);
+}

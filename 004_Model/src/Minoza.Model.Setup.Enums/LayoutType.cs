@@ -1,0 +1,104 @@
+namespace Minoza.Model.Setup.Enums
+{
+    /// <summary>
+    /// The layouts (saved form of the model's Display.LayoutType).
+    /// </summary>
+    public enum LayoutType
+    {
+        /// <summary>Empty.</summary>
+        Empty,
+
+        /// <summary>A.</summary>
+        A,
+
+        /// <summary>B.</summary>
+        B,
+
+        /// <summary>C.</summary>
+        C,
+
+        /// <summary>R.</summary>
+        R,
+
+        /// <summary>S.</summary>
+        S,
+
+        /// <summary>AB.</summary>
+        AB,
+
+        /// <summary>AC.</summary>
+        AC,
+
+        /// <summary>AEnd.</summary>
+        AEnd,
+
+        /// <summary>AS.</summary>
+        AS,
+
+        /// <summary>ABS.</summary>
+        ABS,
+
+        /// <summary>ACC.</summary>
+        ACC,
+
+        /// <summary>ACS.</summary>
+        ACS,
+
+        /// <summary>ABC.</summary>
+        ABC,
+
+        /// <summary>ABCS.</summary>
+        ABCS,
+
+        /// <summary>ACRS.</summary>
+        ACRS,
+
+        /// <summary>Sensitivity Calibration.</summary>
+        SensitivityCalibration,
+
+        /// <summary>TFMEnd.</summary>
+        TFMEnd,
+
+        /// <summary>TFMTop.</summary>
+        TFMTop,
+
+        /// <summary>TFMSide.</summary>
+        TFMSide,
+
+        /// <summary>TFMAEnd.</summary>
+        TFMAEnd,
+
+        /// <summary>TFMSide End.</summary>
+        TFMSideEnd,
+
+        /// <summary>TFMTop End.</summary>
+        TFMTopEnd,
+
+        /// <summary>TFMTop Side End.</summary>
+        TFMTopSideEnd,
+
+        /// <summary>Multi AS.</summary>
+        MultiAS,
+
+        /// <summary>Multi ABS.</summary>
+        MultiABS,
+
+        /// <summary>Multi AB.</summary>
+        MultiAB,
+
+        /// <summary>Multi ABC.</summary>
+        MultiABC,
+
+        /// <summary>Multi ACS.</summary>
+        MultiACS,
+
+        /// <summary>Multi TFMEnd.</summary>
+        MultiTFMEnd,
+
+        /// <summary>Multi TFMSide End.</summary>
+        MultiTFMSideEnd,
+
+        /// <summary>Multi TFMTop End.</summary>
+        MultiTFMTopEnd
+    }
+}

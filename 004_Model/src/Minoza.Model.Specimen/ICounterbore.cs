@@ -1,0 +1,9 @@
+namespace Minoza.Model.Specimen
+{
+    /// <summary>
+    /// A counterbore of a welded part; the parts of this model have none yet.
+    /// </summary>
+    public interface ICounterbore
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Minoza.Model.UltrasoundTechnology.Calibration.DGS
+{
+    /// <summary>
+    /// A DGS (distance gain size) calibration.
+    /// </summary>
+    public interface IDgsCalibration
+    {
+    }
+}

@@ -1,0 +1,42 @@
+using BaseUtil.Net.Value.Presentation;
+using Minoza.Model.Display.RayTracing;
+using Minoza.Model.UltrasoundTechnology.Gate;
+
+namespace Minoza.Model.UltrasoundTechnology.MultiElement
+{
+    /// <summary>
+    /// A linear phased array formation.
+    /// </summary>
+    public interface ILinearFormation
+    {
+        /// <summary>
+        /// Gets the contexts.
+        /// </summary>
+        IContextCollection Contexts { get; }
+
+        /// <summary>
+        /// Gets the total laws aperture.
+        /// </summary>
+        INumericProperty<double> TotalLawsAperture { get; }
+
+        /// <summary>
+        /// Gets the a scan window.
+        /// </summary>
+        IAScanWindow AScanWindow { get; }
+
+        /// <summary>
+        /// Gets the beam refracted angle.
+        /// </summary>
+        INumericProperty<double> BeamRefractedAngle { get; }
+
+        /// <summary>
+        /// Gets the c scan gate accessor.
+        /// </summary>
+        ICScanGateAccessor CScanGateAccessor { get; }
+
+        /// <summary>
+        /// Gets the ray tracing.
+        /// </summary>
+        IRayTracingAccessor RayTracing { get; }
+    }
+}

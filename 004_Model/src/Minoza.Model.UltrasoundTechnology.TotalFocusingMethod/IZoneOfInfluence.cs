@@ -1,0 +1,9 @@
+namespace Minoza.Model.UltrasoundTechnology.TotalFocusingMethod
+{
+    /// <summary>
+    /// The zone of influence of a TFM computation zone.
+    /// </summary>
+    public interface IZoneOfInfluence
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Minoza.Model
+{
+    /// <summary>
+    /// Handles the change of the model's state (read the new state from the state machine).
+    /// </summary>
+    public delegate void StateChangeHandler();
+}

@@ -1,0 +1,344 @@
+// Stand-in for Minoza.BusinessCore, the business and acquisition engine under the model, which can't be had.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using BaseUtil.Net.Unit;
+using BaseUtil.Net.Value;
+using Minoza.BusinessCore.Calibration.Dgs;
+using Minoza.BusinessCore.Data;
+
+namespace Minoza.BusinessCore.Calibration
+{
+    /// <summary>
+    /// Computes the calibrations from the inputs it is given and keeps those inputs: gains from the amplitudes
+    /// measured against the reference amplitude, delays and velocities from the echo times against the known sound
+    /// paths. Applying a result sets the group values and calibration states; cancelling it brings them back.
+    /// </summary>
+    public sealed class CalibrationService : ICalibrationService
+    {
+        private const double MillimetersPerMeter = 1000.0;
+
+        private readonly Func<IEnumerable<IContextGroup>> _groups;
+        private readonly List<object> _recordedInputs = new List<object>();
+
+        /// <summary>
+        /// Creates the service calibrating the groups <paramref name="groups"/> gives.
+        /// </summary>
+        public CalibrationService(Func<IEnumerable<IContextGroup>> groups)
+        {
+            _groups = groups ?? throw new ArgumentNullException(nameof(groups));
+        }
+
+        /// <inheritdoc/>
+        public IReadOnlyList<IContextGroup> CalibratableGroups =>
+            (_groups() ?? Enumerable.Empty<IContextGroup>()).Where(group => group is IPhasedArrayConventionalContextGroup).ToList();
+
+        /// <summary>
+        /// The inputs given to the service, oldest first.
+        /// </summary>
+        public IReadOnlyList<object> RecordedInputs => _recordedInputs;
+
+        /// <inheritdoc/>
+        public ICompensationGainInputs CreateCompensationGainInputs(IPhasedArrayConventionalContextGroup group)
+        {
+            return new CompensationGainInputs(group);
+        }
+
+        /// <inheritdoc/>
+        public ISensitivityCalibrationInputs CreateSensitivityCalibrationInputs(IPhasedArrayConventionalContextGroup group)
+        {
+            return new SensitivityCalibrationInputs(group);
+        }
+
+        /// <inheritdoc/>
+        public ICalibrationResult CreateResetCalibrationResult(IPhasedArrayConventionalContextGroup group, CalibrationType calibrationType)
+        {
+            _recordedInputs.Add(calibrationType);
+            var resetsGains = calibrationType == CalibrationType.SENSITIVITY_CALIBRATION || calibrationType == CalibrationType.SensitivityVelocity;
+            var originalGains = new Dictionary<IContext, double>();
+            return new ComputedCalibrationResult(calibrationType, group != null,
+                (contextIds, applyToEverything) =>
+                {
+                    if (resetsGains)
+                    {
+                        foreach (var context in group.Contexts)
+                        {
+                            if (!originalGains.ContainsKey(context))
+                            {
+                                originalGains.Add(context, context.GainOffset.Value);
+                            }
+
+                            SetValue(context.GainOffset, 0.0);
+                        }
+                    }
+
+                    GetState(group)?.SetCalibrated(calibrationType, false);
+                },
+                () =>
+                {
+                    foreach (var contextAndGain in originalGains)
+                    {
+                        SetValue(contextAndGain.Key.GainOffset, contextAndGain.Value);
+                    }
+
+                    originalGains.Clear();
+                });
+        }
+
+        /// <inheritdoc/>
+        public ICalibrationResult ComputeCalibration(ICompensationGainInputs inputs)
+        {
+            _recordedInputs.Add(inputs);
+            var group = (inputs as CompensationGainInputs)?.TargetGroup;
+            var gain = inputs?.CompensationGain.Value ?? 0.0;
+            double? originalGain = null;
+            return new ComputedCalibrationResult(inputs, group != null,
+                (contextIds, applyToEverything) =>
+                {
+                    var adjustmentGain = group.GroupGain.AdjustmentGain;
+                    originalGain = originalGain ?? adjustmentGain.Value;
+                    SetValue(adjustmentGain, gain);
+                },
+                () =>
+                {
+                    SetValue(group.GroupGain.AdjustmentGain, originalGain ?? 0.0);
+                    originalGain = null;
+                });
+        }
+
+        /// <inheritdoc/>
+        public IWedgeDelayCalibrationResult ComputeCalibration(WedgeDelayCalibrationInputs inputs)
+        {
+            _recordedInputs.Add(inputs);
+            var group = inputs?.TargetContextGroup;
+            var velocity = group == null ? 0.0 : InMetersPerSecond(group.Velocity.TotalVelocity);
+            var measuredTime = inputs?.MeasuredEchoTime ?? AverageDetected(inputs?.PositionEnvelope);
+            var isValid = group != null && measuredTime.HasValue && velocity > 0.0 && inputs.TargetHalfPathInMillimeters > 0.0;
+            var expectedTime = isValid ? 2.0 * inputs.TargetHalfPathInMillimeters / MillimetersPerMeter / velocity : 0.0;
+            var correction = isValid ? measuredTime.Value - expectedTime : 0.0;
+            double? originalDelay = null;
+            return new ComputedWedgeDelayResult(inputs, isValid, correction,
+                (contextIds, applyToEverything) =>
+                {
+                    var wedgeDelay = group.WedgeDelay;
+                    originalDelay = originalDelay ?? wedgeDelay.Value;
+                    SetValue(wedgeDelay, originalDelay.Value + UnitUtils.Convert(correction, UnitType.Second, wedgeDelay.Unit));
+                    GetState(group)?.SetCalibrated(CalibrationType.Wedge, true);
+                },
+                () =>
+                {
+                    SetValue(group.WedgeDelay, originalDelay ?? group.WedgeDelay.Value);
+                    originalDelay = null;
+                    GetState(group)?.SetCalibrated(CalibrationType.Wedge, false);
+                });
+        }
+
+        /// <inheritdoc/>
+        public IVelocityCalibrationResult ComputeCalibration(VelocityCalibrationInputs inputs)
+        {
+            _recordedInputs.Add(inputs);
+            var group = inputs?.TargetContextGroup;
+            var velocity = inputs == null
+                ? double.NaN
+                : (inputs.SecondTargetEchoFullpathDistance - inputs.FirstTargetEchoFullpathDistance) / (inputs.SecondMeasuredEchoTime - inputs.FirstMeasuredEchoTime);
+            var isValid = group != null && !double.IsNaN(velocity) && !double.IsInfinity(velocity) && velocity > 0.0;
+            double? originalVelocity = null;
+            return new ComputedVelocityResult(inputs, isValid, isValid ? velocity : 0.0,
+                (contextIds, applyToEverything) =>
+                {
+                    var totalVelocity = group.Velocity.TotalVelocity;
+                    originalVelocity = originalVelocity ?? totalVelocity.Value;
+                    SetValue(totalVelocity, UnitUtils.Convert(velocity, UnitType.MeterPerSecond, totalVelocity.Unit));
+                    GetState(group)?.SetCalibrated(CalibrationType.VelocityCalibration, true);
+                },
+                () =>
+                {
+                    SetValue(group.Velocity.TotalVelocity, originalVelocity ?? group.Velocity.TotalVelocity.Value);
+                    originalVelocity = null;
+                    GetState(group)?.SetCalibrated(CalibrationType.VelocityCalibration, false);
+                });
+        }
+
+        /// <inheritdoc/>
+        public ISensitivityCalibrationResult ComputeCalibration(ISensitivityCalibrationInputs inputs)
+        {
+            _recordedInputs.Add(inputs);
+            var group = (inputs as SensitivityCalibrationInputs)?.TargetGroup;
+            var contextIds = (inputs?.ContextIds ?? group?.Contexts.Select(context => context.ID) ?? Enumerable.Empty<uint>()).ToList();
+            var referenceAmplitude = inputs?.ReferenceAmplitude.Value ?? 0.0;
+            var amplitudes = GetAmplitudes(inputs, contextIds.Count);
+            var corrections = new Dictionary<uint, double>();
+            for (var index = 0; index < contextIds.Count; index++)
+            {
+                if (amplitudes[index] > 0.0 && referenceAmplitude > 0.0)
+                {
+                    corrections[contextIds[index]] = 20.0 * Math.Log10(referenceAmplitude / amplitudes[index]);
+                }
+            }
+
+            var isValid = group != null && contextIds.Count > 0 && corrections.Count == contextIds.Count;
+            return CreateSensitivityResult(inputs, group, corrections, isValid);
+        }
+
+        /// <inheritdoc/>
+        public ISensitivityCalibrationResult Interpolate(IReadOnlyList<ISensitivityCalibrationResult> results, IReadOnlyList<uint> contextIds)
+        {
+            _recordedInputs.Add(contextIds);
+            var computed = (results ?? new ISensitivityCalibrationResult[0]).OfType<ComputedSensitivityResult>().ToList();
+            var known = new Dictionary<uint, double>();
+            foreach (var result in computed)
+            {
+                foreach (var contextAndCorrection in result.GainCorrections)
+                {
+                    known[contextAndCorrection.Key] = contextAndCorrection.Value;
+                }
+            }
+
+            var group = computed.Select(result => (result.Inputs as SensitivityCalibrationInputs)?.TargetGroup).FirstOrDefault(target => target != null);
+            var corrections = (contextIds ?? new uint[0]).Distinct().ToDictionary(id => id, id => GetCorrection(known, id));
+            var isValid = group != null && known.Count > 0 && computed.All(result => result.IsValid);
+            return CreateSensitivityResult(results, group, corrections, isValid);
+        }
+
+        /// <inheritdoc/>
+        public IDistanceGainSizingOutput CalculateDistanceGainSizingCurve(DistanceGainSizingInput input)
+        {
+            return CreateDistanceGainSizingOutput(input, false);
+        }
+
+        /// <inheritdoc/>
+        public IDistanceGainSizingOutput ModifyDistanceGainSizing(DistanceGainSizingInput input, bool gainUpdate)
+        {
+            return CreateDistanceGainSizingOutput(input, gainUpdate);
+        }
+
+        private IDistanceGainSizingOutput CreateDistanceGainSizingOutput(DistanceGainSizingInput input, bool gainUpdate)
+        {
+            _recordedInputs.Add(input);
+            var group = input?.TargetGroup;
+            if (group == null || input.EchoAmplitudeInPercent <= 0.0 || group.ReferenceAmplitude.Value <= 0.0)
+            {
+                return new DistanceGainSizingOutput(input, DistanceGainSizingStatus.InvalidInput, 0.0, gainUpdate, null);
+            }
+
+            var referenceGain = (20.0 * Math.Log10(group.ReferenceAmplitude.Value / input.EchoAmplitudeInPercent)) + input.DeltaVIndB;
+            var totalGain = group.GroupGain.TotalGain;
+            var status = totalGain.Value + referenceGain > totalGain.Maximum
+                ? DistanceGainSizingStatus.GainMaximumExceeded
+                : DistanceGainSizingStatus.Success;
+            return new DistanceGainSizingOutput(input, status, referenceGain, gainUpdate, () =>
+            {
+                SetValue(group.GroupGain.ReferenceGain, referenceGain);
+                foreach (var context in group.Contexts)
+                {
+                    (context.DgsInfo as DgsContextInfo)?.Record(input);
+                }
+
+                GetState(group)?.SetDistanceGainSizingCalibrated(true);
+            });
+        }
+
+        private static ComputedSensitivityResult CreateSensitivityResult(object inputs, IPhasedArrayConventionalContextGroup group,
+            IReadOnlyDictionary<uint, double> corrections, bool isValid)
+        {
+            var originalGains = new Dictionary<IContext, double>();
+            return new ComputedSensitivityResult(inputs, isValid, corrections,
+                (contextIds, applyToEverything) =>
+                {
+                    var targets = applyToEverything ? group.Contexts.Select(context => context.ID) : contextIds ?? corrections.Keys;
+                    foreach (var id in targets.ToList())
+                    {
+                        var context = group.Contexts.FirstOrDefault(candidate => candidate.ID == id);
+                        if (context == null)
+                        {
+                            continue;
+                        }
+
+                        if (!originalGains.ContainsKey(context))
+                        {
+                            originalGains.Add(context, context.GainOffset.Value);
+                        }
+
+                        SetValue(context.GainOffset, originalGains[context] + GetCorrection(corrections, id));
+                    }
+
+                    GetState(group)?.SetCalibrated(CalibrationType.SENSITIVITY_CALIBRATION, true);
+                },
+                () =>
+                {
+                    foreach (var contextAndGain in originalGains)
+                    {
+                        SetValue(contextAndGain.Key.GainOffset, contextAndGain.Value);
+                    }
+
+                    originalGains.Clear();
+                    GetState(group)?.SetCalibrated(CalibrationType.SENSITIVITY_CALIBRATION, false);
+                });
+        }
+
+        /// <summary>
+        /// The correction of <paramref name="contextId"/>: the known one, else interpolated between the nearest known
+        /// contexts, else the nearest one.
+        /// </summary>
+        private static double GetCorrection(IReadOnlyDictionary<uint, double> known, uint contextId)
+        {
+            if (known.Count == 0)
+            {
+                return 0.0;
+            }
+
+            if (known.TryGetValue(contextId, out var correction))
+            {
+                return correction;
+            }
+
+            var below = known.Keys.Where(id => id < contextId).DefaultIfEmpty(uint.MaxValue).Max();
+            var above = known.Keys.Where(id => id > contextId).DefaultIfEmpty(uint.MaxValue).Min();
+            if (below == uint.MaxValue)
+            {
+                return known[above];
+            }
+
+            if (above == uint.MaxValue)
+            {
+                return known[below];
+            }
+
+            var ratio = (double)(contextId - below) / (above - below);
+            return known[below] + (ratio * (known[above] - known[below]));
+        }
+
+        private static IReadOnlyList<double> GetAmplitudes(ISensitivityCalibrationInputs inputs, int count)
+        {
+            var fallback = inputs?.CScanAmplitudeValue.Value ?? 0.0;
+            var envelope = inputs?.AmplitudeEnvelope?.Values.ToList();
+            return Enumerable.Range(0, count)
+                .Select(index => envelope != null && index < envelope.Count ? (envelope[index].IsDetected ? envelope[index].Value : 0.0) : fallback)
+                .ToList();
+        }
+
+        private static double? AverageDetected(ICScanDataCollectionByContext envelope)
+        {
+            var detected = envelope?.Values.Where(datum => datum.IsDetected).Select(datum => (double)datum.Value).ToList();
+            return detected == null || detected.Count == 0 ? (double?)null : detected.Average();
+        }
+
+        private static double InMetersPerSecond(IObservableValue<double> velocity)
+        {
+            return UnitUtils.Convert(velocity.Value, velocity.Unit, UnitType.MeterPerSecond);
+        }
+
+        private static CalibrationState GetState(IPhasedArrayConventionalContextGroup group)
+        {
+            return group?.CalibrationState as CalibrationState;
+        }
+
+        private static void SetValue(IObservableValue<double> value, double newValue)
+        {
+            if (value != null && !value.IsReadOnly)
+            {
+                value.Value = newValue;
+            }
+        }
+    }
+}

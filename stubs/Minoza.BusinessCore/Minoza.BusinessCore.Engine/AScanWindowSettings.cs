@@ -1,0 +1,139 @@
+// Stand-in for Minoza.BusinessCore, the business and acquisition engine under the model, which can't be had.
+using System;
+using BaseUtil.Net.Unit;
+using BaseUtil.Net.Value;
+
+namespace Minoza.BusinessCore.Engine
+{
+    /// <summary>
+    /// An A-scan window kept in time (tenths of nanoseconds) and shown in depth (metres, half path at the velocity of
+    /// the group).
+    /// </summary>
+    internal sealed class AScanWindowSettings : IAScanWindowSettings
+    {
+        private const double TenthOfNanosecond = 1e-10;
+        private const long MaximumTime = 2000000;
+        private readonly Func<double> _velocityGetter;
+        private readonly BoundedValue<double> _startInDepth;
+        private readonly BoundedValue<double> _rangeInDepth;
+        private readonly BoundedValue<double> _programmedStartInDepth;
+        private readonly BoundedValue<double> _programmedRangeInDepth;
+        private readonly BoundedValue<long> _startInTime;
+        private readonly BoundedValue<long> _rangeInTime;
+        private readonly BoundedValue<int> _pointsQuantity;
+        private bool _updating;
+
+        /// <summary>
+        /// Creates the window, <paramref name="velocityGetter"/> giving the velocity in metres per second.
+        /// </summary>
+        internal AScanWindowSettings(Func<double> velocityGetter, long start, long range, int pointQuantity)
+        {
+            _velocityGetter = velocityGetter;
+            _startInTime = ValueFactory.Bounded(start, 0L, MaximumTime, 1L);
+            _rangeInTime = ValueFactory.Bounded(range, 1L, MaximumTime, 1L);
+            _pointsQuantity = ValueFactory.Bounded(pointQuantity, 16, 16384, 1);
+            _startInDepth = ValueFactory.Bounded(0.0, 0.0, 10.0, 1e-6, UnitType.Meter);
+            _rangeInDepth = ValueFactory.Bounded(0.0, 1e-6, 10.0, 1e-6, UnitType.Meter);
+            _programmedStartInDepth = ValueFactory.Bounded(0.0, 0.0, 10.0, 1e-6, UnitType.Meter);
+            _programmedRangeInDepth = ValueFactory.Bounded(0.0, 1e-6, 10.0, 1e-6, UnitType.Meter);
+            ScaleFactor = new IntegerValue(1, 1, 1000);
+            CanBeSet = ValueFactory.Observable(true);
+            AscanWindowProgrammingStrategy = ValueFactory.Observable(BusinessCore.AscanWindowProgrammingStrategy.FixedPointQuantity);
+            UpdateDepth();
+            _startInDepth.ValueChanged += OnDepthChanged;
+            _rangeInDepth.ValueChanged += OnDepthChanged;
+        }
+
+        /// <inheritdoc />
+        public IBoundedValue<double> StartInDepth => _startInDepth;
+
+        /// <inheritdoc />
+        public IBoundedValue<double> RangeInDepth => _rangeInDepth;
+
+        /// <inheritdoc />
+        public IBoundedValue<double> ProgrammedStartInDepth => _programmedStartInDepth;
+
+        /// <inheritdoc />
+        public IBoundedValue<double> ProgrammedRangeInDepth => _programmedRangeInDepth;
+
+        /// <inheritdoc />
+        public IBoundedValue<long> StartInTime => _startInTime;
+
+        /// <inheritdoc />
+        public IBoundedValue<long> RangeInTime => _rangeInTime;
+
+        /// <inheritdoc />
+        public IBoundedValue<int> PointsQuantity => _pointsQuantity;
+
+        /// <inheritdoc />
+        public IValue<int> ScaleFactor { get; }
+
+        /// <inheritdoc />
+        public IObservableValue<bool> CanBeSet { get; }
+
+        /// <inheritdoc />
+        public IObservableValue<AscanWindowProgrammingStrategy> AscanWindowProgrammingStrategy { get; }
+
+        /// <summary>Gets the time between two points, in seconds.</summary>
+        internal double TimeResolution => _rangeInTime.Value * TenthOfNanosecond / Math.Max(1, _pointsQuantity.Value);
+
+        /// <inheritdoc />
+        public void SetInTime(long start, long range, int pointQuantity)
+        {
+            _startInTime.Value = start;
+            _rangeInTime.Value = range;
+            _pointsQuantity.Value = pointQuantity;
+            UpdateDepth();
+        }
+
+        /// <inheritdoc />
+        public void SetInTime(double start, double range, double referenceAngle, int pointQuantity)
+        {
+            double cosine = PathFactor(referenceAngle);
+            SetInTime((long)Math.Round(start / cosine), (long)Math.Round(range / cosine), pointQuantity);
+        }
+
+        /// <inheritdoc />
+        public void SetInTimeWithAutoPointQuantity(long start, long range)
+        {
+            // One point every 10 ns (a 100 MHz digitizer).
+            SetInTime(start, range, (int)Math.Max(_pointsQuantity.Minimum, Math.Min(_pointsQuantity.Maximum, range / 100)));
+        }
+
+        /// <inheritdoc />
+        public void SetInTimeWithAutoPointQuantity(double start, double range, double referenceAngle)
+        {
+            double cosine = PathFactor(referenceAngle);
+            SetInTimeWithAutoPointQuantity((long)Math.Round(start / cosine), (long)Math.Round(range / cosine));
+        }
+
+        /// <summary>Updates the depths after the velocity changed.</summary>
+        internal void UpdateDepth()
+        {
+            _updating = true;
+            double metresPerTime = _velocityGetter() * TenthOfNanosecond / 2;
+            _startInDepth.Value = _startInTime.Value * metresPerTime;
+            _rangeInDepth.Value = _rangeInTime.Value * metresPerTime;
+            _programmedStartInDepth.Value = _startInDepth.Value;
+            _programmedRangeInDepth.Value = _rangeInDepth.Value;
+            _updating = false;
+        }
+
+        /// <summary>The ratio of true depth to sound path at a refracted angle (degrees).</summary>
+        private static double PathFactor(double referenceAngle)
+        {
+            return Math.Max(0.05, Math.Cos(referenceAngle * Math.PI / 180.0));
+        }
+
+        private void OnDepthChanged(object sender, EventArgs e)
+        {
+            if (_updating)
+            {
+                return;
+            }
+
+            double metresPerTime = _velocityGetter() * TenthOfNanosecond / 2;
+            SetInTime((long)Math.Round(_startInDepth.Value / metresPerTime), (long)Math.Round(_rangeInDepth.Value / metresPerTime), _pointsQuantity.Value);
+        }
+    }
+}

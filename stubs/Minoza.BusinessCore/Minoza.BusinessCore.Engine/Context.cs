@@ -1,0 +1,65 @@
+// Stand-in for Minoza.BusinessCore, the business and acquisition engine under the model, which can't be had.
+using System;
+using BaseUtil.Net.Unit;
+using BaseUtil.Net.Value;
+using Minoza.BusinessCore.Calibration.Dgs;
+using IReadOnlySizingCurve = Minoza.Model.UltrasoundTechnology.Sizing.IReadOnlySizingCurve;
+
+namespace Minoza.BusinessCore.Engine
+{
+    /// <summary>
+    /// A context of a phased array or conventional group: one beam, sharing the A-scan window of its group. It has no
+    /// sizing curve until a calibration gives it one.
+    /// </summary>
+    internal sealed class Context : IContext
+    {
+        /// <summary>
+        /// Creates the context of a beam of a refracted angle (degrees) at an index offset (metres).
+        /// </summary>
+        internal Context(uint id, double refractedAngle, double indexOffset, IAScanWindowSettings ascanWindow)
+        {
+            ID = id;
+            AscanWindow = ascanWindow;
+            BeamPositioning = new BeamPositioning(refractedAngle, 90.0, 0.0, indexOffset);
+            BeamDelay = ValueFactory.Bounded(0.0, 0.0, 1e-4, 1e-9, UnitType.Second);
+            GainOffset = ValueFactory.Bounded(0.0, -40.0, 40.0, 0.1, UnitType.Decibel);
+            SumGain = ValueFactory.Bounded(0.0, -40.0, 40.0, 0.1, UnitType.Decibel);
+            SumGainMode = ValueFactory.Choice(BusinessCore.SumGainMode.Automatic, (SumGainMode[])Enum.GetValues(typeof(SumGainMode)));
+            DgsInfo = new DgsContextInfo();
+            TimeCorrectedGainCurve = ValueFactory.Observable<IReadOnlySizingCurve>(null);
+        }
+
+        /// <inheritdoc />
+        public uint ID { get; }
+
+        /// <inheritdoc />
+        public IAScanWindowSettings AscanWindow { get; }
+
+        /// <inheritdoc />
+        public IBeamPositioning BeamPositioning { get; }
+
+        /// <inheritdoc />
+        public IBoundedValue<double> BeamDelay { get; }
+
+        /// <inheritdoc />
+        public IBoundedValue<double> GainOffset { get; }
+
+        /// <inheritdoc />
+        public IBoundedValue<double> SumGain { get; }
+
+        /// <inheritdoc />
+        public IChoiceValue<SumGainMode> SumGainMode { get; }
+
+        /// <inheritdoc />
+        public IDGSContextInfo DgsInfo { get; }
+
+        /// <inheritdoc />
+        public IReadOnlySizingCurve DistanceAmplitudeCorrection => null;
+
+        /// <inheritdoc />
+        public IReadOnlySizingCurve DistanceGainSizing => null;
+
+        /// <inheritdoc />
+        public IObservableValue<IReadOnlySizingCurve> TimeCorrectedGainCurve { get; }
+    }
+}

@@ -1,0 +1,145 @@
+// Stand-in for Minoza.BusinessCore, the business and acquisition engine under the model, which can't be had.
+using Minoza.BusinessCore.ProbeWedge;
+using ProbeConfigurationType = Minoza.Model.Probe.ProbeConfigurationType;
+
+namespace Minoza.BusinessCore.PhasedArray
+{
+    /// <summary>
+    /// A phased array dual wedge (distances in metres, angles in degrees, velocity in metres per second).
+    /// </summary>
+    public class PhasedArrayDualWedge : IPhasedArrayDualWedge
+    {
+        /// <summary>
+        /// Creates an empty dual wedge.
+        /// </summary>
+        public PhasedArrayDualWedge()
+        {
+            Offset = new PhasedArrayWedgeOffset();
+        }
+
+        /// <summary>
+        /// Creates a copy of a dual wedge.
+        /// </summary>
+        public PhasedArrayDualWedge(IPhasedArrayDualWedge other)
+        {
+            Serie = other.Serie;
+            Model = other.Model;
+            UserDefinedIdentifier = other.UserDefinedIdentifier;
+            ConfigurationType = other.ConfigurationType;
+            Angle = other.Angle;
+            RoofAngle = other.RoofAngle;
+            SquintAngle = other.SquintAngle;
+            Velocity = other.Velocity;
+            Height = other.Height;
+            Length = other.Length;
+            Width = other.Width;
+            TransducerSeparation = other.TransducerSeparation;
+            Damping = other.Damping;
+            Offset = new PhasedArrayWedgeOffset(other.Offset ?? new PhasedArrayWedgeOffset());
+        }
+
+        /// <summary>
+        /// Serie of the wedge.
+        /// </summary>
+        public string Serie { get; set; }
+
+        /// <summary>
+        /// Model of the wedge.
+        /// </summary>
+        public string Model { get; set; }
+
+        /// <summary>
+        /// Identifier the user gives to the wedge (its serial number).
+        /// </summary>
+        public string UserDefinedIdentifier { get; set; }
+
+        /// <summary>
+        /// Configuration of the pulser and receiver paths.
+        /// </summary>
+        public ProbeConfigurationType ConfigurationType { get; set; }
+
+        /// <summary>
+        /// Angle of the wedge.
+        /// </summary>
+        public double Angle { get; set; }
+
+        /// <summary>
+        /// Roof angle.
+        /// </summary>
+        public double RoofAngle { get; set; }
+
+        /// <summary>
+        /// Squint angle.
+        /// </summary>
+        public double SquintAngle { get; set; }
+
+        /// <summary>
+        /// Sound velocity in the wedge.
+        /// </summary>
+        public double Velocity { get; set; }
+
+        /// <summary>
+        /// Height of the wedge.
+        /// </summary>
+        public double Height { get; set; }
+
+        /// <summary>
+        /// Length of the wedge.
+        /// </summary>
+        public double Length { get; set; }
+
+        /// <summary>
+        /// Width of the wedge.
+        /// </summary>
+        public double Width { get; set; }
+
+        /// <summary>
+        /// Distance between the pulser and the receiver.
+        /// </summary>
+        public double TransducerSeparation { get; set; }
+
+        /// <summary>
+        /// Whether the wedge is damped.
+        /// </summary>
+        public bool Damping { get; set; }
+
+        /// <summary>
+        /// Offset of the first element.
+        /// </summary>
+        public PhasedArrayWedgeOffset Offset { get; set; }
+
+        /// <summary>
+        /// The solid of the wedge.
+        /// </summary>
+        public EquipmentShape Shape => EquipmentShape.CreateBox(0, 0, 0, Length, Width, Height);
+
+        /// <summary>
+        /// The wedge seen from the top.
+        /// </summary>
+        public EquipmentContour TopContour => EquipmentContour.CreateRectangle(Length, Width);
+
+        /// <summary>
+        /// The wedge seen from the side.
+        /// </summary>
+        public EquipmentContour SideContour => EquipmentContour.CreateRectangle(Length, Height);
+
+        /// <summary>
+        /// Two dual wedges are equal when all their values are.
+        /// </summary>
+        public override bool Equals(object obj)
+        {
+            return obj is PhasedArrayDualWedge other && Serie == other.Serie && Model == other.Model && UserDefinedIdentifier == other.UserDefinedIdentifier
+                && ConfigurationType == other.ConfigurationType && Angle == other.Angle && RoofAngle == other.RoofAngle && SquintAngle == other.SquintAngle
+                && Velocity == other.Velocity && Height == other.Height && Length == other.Length && Width == other.Width
+                && TransducerSeparation == other.TransducerSeparation && Damping == other.Damping && Equals(Offset, other.Offset);
+        }
+
+        /// <summary>
+        /// Hash of the wedge identity.
+        /// </summary>
+        public override int GetHashCode()
+        {
+            return (Model ?? string.Empty).GetHashCode() ^ ((Serie ?? string.Empty).GetHashCode() * 397);
+        }
+    }
+}

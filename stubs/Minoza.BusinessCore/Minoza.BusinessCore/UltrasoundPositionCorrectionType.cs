@@ -1,0 +1,27 @@
+// Stand-in for Minoza.BusinessCore, the business and acquisition engine under the model, which can't be had.
+namespace Minoza.BusinessCore
+{
+    /// <summary>
+    /// How positions along the ultrasound axis are corrected in C-scan data.
+    /// </summary>
+    public enum UltrasoundPositionCorrectionType
+    {
+        /// <summary>No correction: time of flight.</summary>
+        Time,
+
+        /// <summary>Converted to distance with the velocity.</summary>
+        Velocity,
+
+        /// <summary>Converted to distance with the velocity and the refracted angle.</summary>
+        Incidence,
+
+        /// <summary>Corrected by beam, mixed in the group.</summary>
+        Mixed,
+
+        /// <summary>Projected on the surface.</summary>
+        Surface,
+
+        /// <summary>Where the beam insonifies the specimen.</summary>
+        Isonified
+    }
+}
