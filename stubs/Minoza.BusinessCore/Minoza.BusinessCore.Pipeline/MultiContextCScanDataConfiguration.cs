@@ -26,7 +26,7 @@ namespace Minoza.BusinessCore.Pipeline
         /// Gets or sets the GPU destination of the data, if any (an IGpuDestination of the display); the stand-in has no GPU and
         /// only keeps it.
         /// </summary>
-        public object Gpu { get; set; }
+        public Minoza.DataComponent.IGpuDestination Gpu { get; set; }
 
         /// <summary>Gets the data sources, by index.</summary>
         public IReadOnlyDictionary<int, CScanDataConfiguration> DataSources => _dataSources;

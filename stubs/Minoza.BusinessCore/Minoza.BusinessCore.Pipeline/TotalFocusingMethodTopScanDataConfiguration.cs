@@ -21,6 +21,6 @@ namespace Minoza.BusinessCore.Pipeline
         /// Gets or sets the GPU destination of the data, if any (an IGpuDestination of the display); the stand-in has no GPU and
         /// only keeps it.
         /// </summary>
-        public object Gpu { get; set; }
+        public Minoza.DataComponent.IGpuDestination Gpu { get; set; }
     }
 }

@@ -8,70 +8,70 @@ namespace Minoza.Model.File
 {
     internal static class SetupEnumsConverter
     {
-        internal static Version. ApplicationType      Convert(Enums.            ApplicationType value) { return ApplicationTypeConverter      .Convert(value);     }
-        internal static Enums.   ApplicationType      Convert(Version.          ApplicationType value) { return ApplicationTypeConverter      .ConvertBack(value); }
-        internal static Display. SignalAppearanceType Convert(Enums.      AscanAppearanceType value) { return AscanAppearanceTypeConverter.Convert(value);     }
-        internal static Enums.      AscanAppearanceType  Convert(Display.SignalAppearanceType value) { return AscanAppearanceTypeConverter.ConvertBack(value); }
-        internal static Display.Colors.  AscanGridColorType Convert(Enums.        AscanGridColorType value) { return AscanGridColorTypeConverter.Convert(value);     }
-        internal static Enums.        AscanGridColorType  Convert(Display.Colors.AscanGridColorType value) { return AscanGridColorTypeConverter.ConvertBack(value); }
-        internal static Data.          CursorMovingMode Convert(Enums.      CursorMovingMode value) { return CursorMovingModeConverter       . Convert(value); }
-        internal static Enums.CursorMovingMode Convert(Data.                CursorMovingMode value) { return CursorMovingModeConverter       . ConvertBack(value); }
-        internal static Data.           DataSourceType Convert(Enums.   DataSourceType value) { return DataSourceTypeConverter        . Convert(value); }
-        internal static Enums.DataSourceType Convert(Data.                 DataSourceType value) { return DataSourceTypeConverter        . ConvertBack(value); }
-        internal static Minoza. Model.UltrasoundTechnology. Gate.GateID Convert(Enums.             GateID value) { return GateIdConverter        .Convert(value);     }
-        internal static Enums.         GateID  Convert(Minoza.Model.UltrasoundTechnology. Gate.GateID value) { return GateIdConverter        .ConvertBack(value); }
-        internal static Minoza. Model.UltrasoundTechnology. Gate.GateEventType Convert(Enums.                GateEventType value) { return GateEventTypeConverter      .Convert(value);     }
-        internal static Enums.        GateEventType  Convert(Minoza.Model.UltrasoundTechnology. Gate.GateEventType value) { return GateEventTypeConverter      .ConvertBack(value); }
-        internal static Minoza. Model.UltrasoundTechnology. Gate.GatePeakType Convert(Enums.                 GatePeakType value) { return GatePeakTypeConverter       .Convert(value);     }
-        internal static Enums.         GatePeakType  Convert(Minoza.Model.UltrasoundTechnology. Gate.GatePeakType value) { return GatePeakTypeConverter       .ConvertBack(value); }
-        internal static Display. LayoutGroupMode Convert(Enums.           LayoutGroupMode value) { return LayoutGroupModeConverter.Convert(value);     }
-        internal static Enums.LayoutGroupMode Convert(Display.        LayoutGroupMode value) { return LayoutGroupModeConverter.ConvertBack(value); }
-        internal static Display. LayoutScreenMode Convert(Enums.          LayoutScreenMode value) { return LayoutScreenModeConverter.Convert(value);     }
-        internal static Enums.LayoutScreenMode Convert(Display.        LayoutScreenMode value) { return LayoutScreenModeConverter.ConvertBack(value); }
-        internal static Display.          LayoutType Convert(Enums.              LayoutType value) { return LayoutTypeConverter.             Convert(value);     }
-        internal static Enums.         LayoutType Convert(Display.           LayoutType value) { return LayoutTypeConverter.             ConvertBack(value); }
-        internal static Version.           ModuleType Convert(Enums.                  ModuleType value) { return ModuleTypeConverter.              Convert(value);     }
-        internal static Enums.            ModuleType Convert(Version.           ModuleType value) { return ModuleTypeConverter.              ConvertBack(value); }
-        internal static Version.PlatformType Convert(Enums.               PlatformType value) { return PlatformTypeConverter            . Convert(value); }
-        internal static Enums.         PlatformType  Convert(Version.         PlatformType value) { return PlatformTypeConverter            . ConvertBack(value); }
-        internal static Reading.ReadingType Convert(Enums.                ReadingType value) { return ReadingTypeConverter        . Convert(value); }
-        internal static Enums.ReadingType Convert(Reading.                ReadingType value) { return ReadingTypeConverter        . ConvertBack(value); }
-        internal static Display.          ThemeType Convert(Enums.              ThemeType value) { return ThemeTypeConverter.            Convert(value);     }
-        internal static Enums.         ThemeType Convert(Display.           ThemeType value) { return ThemeTypeConverter.            ConvertBack(value); }
-        internal static Display. UnitSystem Convert(Enums. UnitSystem  value) { return UnitSystemConverter .Convert(value);     }
-        internal static Enums.  UnitSystem  Convert(Display.UnitSystem  value) { return UnitSystemConverter .ConvertBack(value); }
-        internal static Minoza. Model.UltrasoundTechnology. UltrasoundCorrectionType Convert(Enums.   UltrasoundCorrectionType value) { return UltrasoundCorrectionTypeConverter.Convert(value);     }
-        internal static Enums.        UltrasoundCorrectionType  Convert(Minoza.Model.UltrasoundTechnology. UltrasoundCorrectionType value) { return UltrasoundCorrectionTypeConverter.ConvertBack(value); }
-        internal static Minoza. Model.UltrasoundTechnology. UltrasoundUnitType Convert(Enums.        UltrasoundUnitType value) { return UltrasoundUnitTypeConverter.Convert(value);     }
-        internal static Enums.         UltrasoundUnitType  Convert(Minoza.Model.UltrasoundTechnology. UltrasoundUnitType value) { return UltrasoundUnitTypeConverter.ConvertBack(value); }
-        internal static Layout.     NodeType Convert(Enums.      LayoutItemType value) { return LayoutNodeTypeConverter.Convert(value);     }
-        internal static Enums.LayoutItemType Convert(Layout.       NodeType value) { return LayoutNodeTypeConverter.ConvertBack(value); }
-        internal static Layout.   ScanType Convert(Enums.                ScanType value) { return ScanTypeConverter.            Convert(value);     }
-        internal static Enums.        ScanType Convert(Layout.  ScanType value) { return ScanTypeConverter.            ConvertBack(value); }
-        internal static Layout.  Orientation Convert(Enums.      OrientationType value) { return OrientationConverter.      Convert(value);     }
-        internal static Enums.OrientationType Convert(Layout.   Orientation value) { return OrientationConverter.      ConvertBack(value); }
-        internal static Data.     AxisType Convert(Enums.      AxisType value) { return AxisTypeConverter      .Convert(value); }
-        internal static Enums.AxisType Convert(Data.      AxisType value) { return AxisTypeConverter      .ConvertBack(value); }
-        internal static Data.   CursorUsage Convert(Enums.CursorType  value) { return CursorUsageConverter.Convert(value); }
-        internal static Enums.CursorType  Convert(Data.CursorUsage value) { return CursorUsageConverter.ConvertBack(value); }
-        internal static Tool.     BooleanOperator Convert(Enums.      BooleanOperator value) { return BooleanOperatorConverter.Convert(value);     }
-        internal static Enums.BooleanOperator Convert(Tool.      BooleanOperator value) { return BooleanOperatorConverter.ConvertBack(value); }
-        internal static Alarm.   ThicknessLimitType Convert(Enums.   ThicknessLimitType value) { return ThicknessLimitTypeConverter.Convert(value);     }
-        internal static Enums.   ThicknessLimitType Convert(Alarm.   ThicknessLimitType value) { return ThicknessLimitTypeConverter.ConvertBack(value); }
-        internal static DigitalInput.DigitalInputCommand Convert(Enums.DigitalInputCommand value) { return DigitalInputCommandConverter.Convert(value); }
-        internal static Enums.DigitalInputCommand Convert(DigitalInput.DigitalInputCommand value) { return DigitalInputCommandConverter.ConvertBack(value); }
-        internal static Display.Palette.     PaletteType Convert(Descriptors.PaletteType value) { return PaletteTypeConverter.Convert(value);     }
-        internal static Descriptors.  PaletteType Convert(Display.Palette.    PaletteType value) { return PaletteTypeConverter.ConvertBack(value); }
-        internal static Data.      DataType Convert(Descriptors.      DataType value) { return DataTypeConverter    .Convert(value);     }
-        internal static Descriptors.DataType Convert(Data.             DataType value) { return DataTypeConverter    .ConvertBack(value); }
-        internal static Layout.Scans.TotalFocusingMethodProjectionType Convert(Descriptors.TotalFocusingMethodProjectionType value) { return TotalFocusingMethodProjectionTypeConverter.Convert(value); }
-        internal static Descriptors.TotalFocusingMethodProjectionType Convert(Layout.Scans.TotalFocusingMethodProjectionType value) { return TotalFocusingMethodProjectionTypeConverter.ConvertBack(value); }
-        internal static Position.PositionType Convert(Enums.      PositionType value) { return PositionTypeConverter           .Convert(value);     }
-        internal static Enums.PositionType Convert(Position.     PositionType value) { return PositionTypeConverter           .ConvertBack(value); }
-        internal static Inspection.Encoder.Preset.EncoderPresetId     Convert(Enums.   EncoderPresetId value) { return EncoderPresetIdConverter      .Convert(value);     }
-        internal static Enums.   EncoderPresetId      Convert(Inspection.Encoder.Preset.EncoderPresetId value) { return EncoderPresetIdConverter      .ConvertBack(value); }
-        internal static Specimen.WeldTemplateType     Convert(Enums.WeldTemplateType value) { return  WeldTemplateTypeConverter     .Convert(value); }
-        internal static Enums.WeldTemplateType Convert(Specimen.WeldTemplateType     value) { return  WeldTemplateTypeConverter     .ConvertBack(value); }
+        internal static Version. ApplicationType      Convert(this Enums.            ApplicationType value) { return ApplicationTypeConverter      .Convert(value);     }
+        internal static Enums.   ApplicationType      Convert(this Version.          ApplicationType value) { return ApplicationTypeConverter      .ConvertBack(value); }
+        internal static Display. SignalAppearanceType Convert(this Enums.      AscanAppearanceType value) { return AscanAppearanceTypeConverter.Convert(value);     }
+        internal static Enums.      AscanAppearanceType  Convert(this Display.SignalAppearanceType value) { return AscanAppearanceTypeConverter.ConvertBack(value); }
+        internal static Display.Colors.  AscanGridColorType Convert(this Enums.        AscanGridColorType value) { return AscanGridColorTypeConverter.Convert(value);     }
+        internal static Enums.        AscanGridColorType  Convert(this Display.Colors.AscanGridColorType value) { return AscanGridColorTypeConverter.ConvertBack(value); }
+        internal static Data.          CursorMovingMode Convert(this Enums.      CursorMovingMode value) { return CursorMovingModeConverter       . Convert(value); }
+        internal static Enums.CursorMovingMode Convert(this Data.                CursorMovingMode value) { return CursorMovingModeConverter       . ConvertBack(value); }
+        internal static Data.           DataSourceType Convert(this Enums.   DataSourceType value) { return DataSourceTypeConverter        . Convert(value); }
+        internal static Enums.DataSourceType Convert(this Data.                 DataSourceType value) { return DataSourceTypeConverter        . ConvertBack(value); }
+        internal static Minoza. Model.UltrasoundTechnology. Gate.GateID Convert(this Enums.             GateID value) { return GateIdConverter        .Convert(value);     }
+        internal static Enums.         GateID  Convert(this Minoza.Model.UltrasoundTechnology. Gate.GateID value) { return GateIdConverter        .ConvertBack(value); }
+        internal static Minoza. Model.UltrasoundTechnology. Gate.GateEventType Convert(this Enums.                GateEventType value) { return GateEventTypeConverter      .Convert(value);     }
+        internal static Enums.        GateEventType  Convert(this Minoza.Model.UltrasoundTechnology. Gate.GateEventType value) { return GateEventTypeConverter      .ConvertBack(value); }
+        internal static Minoza. Model.UltrasoundTechnology. Gate.GatePeakType Convert(this Enums.                 GatePeakType value) { return GatePeakTypeConverter       .Convert(value);     }
+        internal static Enums.         GatePeakType  Convert(this Minoza.Model.UltrasoundTechnology. Gate.GatePeakType value) { return GatePeakTypeConverter       .ConvertBack(value); }
+        internal static Display. LayoutGroupMode Convert(this Enums.           LayoutGroupMode value) { return LayoutGroupModeConverter.Convert(value);     }
+        internal static Enums.LayoutGroupMode Convert(this Display.        LayoutGroupMode value) { return LayoutGroupModeConverter.ConvertBack(value); }
+        internal static Display. LayoutScreenMode Convert(this Enums.          LayoutScreenMode value) { return LayoutScreenModeConverter.Convert(value);     }
+        internal static Enums.LayoutScreenMode Convert(this Display.        LayoutScreenMode value) { return LayoutScreenModeConverter.ConvertBack(value); }
+        internal static Display.          LayoutType Convert(this Enums.              LayoutType value) { return LayoutTypeConverter.             Convert(value);     }
+        internal static Enums.         LayoutType Convert(this Display.           LayoutType value) { return LayoutTypeConverter.             ConvertBack(value); }
+        internal static Version.           ModuleType Convert(this Enums.                  ModuleType value) { return ModuleTypeConverter.              Convert(value);     }
+        internal static Enums.            ModuleType Convert(this Version.           ModuleType value) { return ModuleTypeConverter.              ConvertBack(value); }
+        internal static Version.PlatformType Convert(this Enums.               PlatformType value) { return PlatformTypeConverter            . Convert(value); }
+        internal static Enums.         PlatformType  Convert(this Version.         PlatformType value) { return PlatformTypeConverter            . ConvertBack(value); }
+        internal static Reading.ReadingType Convert(this Enums.                ReadingType value) { return ReadingTypeConverter        . Convert(value); }
+        internal static Enums.ReadingType Convert(this Reading.                ReadingType value) { return ReadingTypeConverter        . ConvertBack(value); }
+        internal static Display.          ThemeType Convert(this Enums.              ThemeType value) { return ThemeTypeConverter.            Convert(value);     }
+        internal static Enums.         ThemeType Convert(this Display.           ThemeType value) { return ThemeTypeConverter.            ConvertBack(value); }
+        internal static Display. UnitSystem Convert(this Enums. UnitSystem  value) { return UnitSystemConverter .Convert(value);     }
+        internal static Enums.  UnitSystem  Convert(this Display.UnitSystem  value) { return UnitSystemConverter .ConvertBack(value); }
+        internal static Minoza. Model.UltrasoundTechnology. UltrasoundCorrectionType Convert(this Enums.   UltrasoundCorrectionType value) { return UltrasoundCorrectionTypeConverter.Convert(value);     }
+        internal static Enums.        UltrasoundCorrectionType  Convert(this Minoza.Model.UltrasoundTechnology. UltrasoundCorrectionType value) { return UltrasoundCorrectionTypeConverter.ConvertBack(value); }
+        internal static Minoza. Model.UltrasoundTechnology. UltrasoundUnitType Convert(this Enums.        UltrasoundUnitType value) { return UltrasoundUnitTypeConverter.Convert(value);     }
+        internal static Enums.         UltrasoundUnitType  Convert(this Minoza.Model.UltrasoundTechnology. UltrasoundUnitType value) { return UltrasoundUnitTypeConverter.ConvertBack(value); }
+        internal static Layout.     NodeType Convert(this Enums.      LayoutItemType value) { return LayoutNodeTypeConverter.Convert(value);     }
+        internal static Enums.LayoutItemType Convert(this Layout.       NodeType value) { return LayoutNodeTypeConverter.ConvertBack(value); }
+        internal static Layout.   ScanType Convert(this Enums.                ScanType value) { return ScanTypeConverter.            Convert(value);     }
+        internal static Enums.        ScanType Convert(this Layout.  ScanType value) { return ScanTypeConverter.            ConvertBack(value); }
+        internal static Layout.  Orientation Convert(this Enums.      OrientationType value) { return OrientationConverter.      Convert(value);     }
+        internal static Enums.OrientationType Convert(this Layout.   Orientation value) { return OrientationConverter.      ConvertBack(value); }
+        internal static Data.     AxisType Convert(this Enums.      AxisType value) { return AxisTypeConverter      .Convert(value); }
+        internal static Enums.AxisType Convert(this Data.      AxisType value) { return AxisTypeConverter      .ConvertBack(value); }
+        internal static Data.   CursorUsage Convert(this Enums.CursorType  value) { return CursorUsageConverter.Convert(value); }
+        internal static Enums.CursorType  Convert(this Data.CursorUsage value) { return CursorUsageConverter.ConvertBack(value); }
+        internal static Tool.     BooleanOperator Convert(this Enums.      BooleanOperator value) { return BooleanOperatorConverter.Convert(value);     }
+        internal static Enums.BooleanOperator Convert(this Tool.      BooleanOperator value) { return BooleanOperatorConverter.ConvertBack(value); }
+        internal static Alarm.   ThicknessLimitType Convert(this Enums.   ThicknessLimitType value) { return ThicknessLimitTypeConverter.Convert(value);     }
+        internal static Enums.   ThicknessLimitType Convert(this Alarm.   ThicknessLimitType value) { return ThicknessLimitTypeConverter.ConvertBack(value); }
+        internal static DigitalInput.DigitalInputCommand Convert(this Enums.DigitalInputCommand value) { return DigitalInputCommandConverter.Convert(value); }
+        internal static Enums.DigitalInputCommand Convert(this DigitalInput.DigitalInputCommand value) { return DigitalInputCommandConverter.ConvertBack(value); }
+        internal static Display.Palette.     PaletteType Convert(this Descriptors.PaletteType value) { return PaletteTypeConverter.Convert(value);     }
+        internal static Descriptors.  PaletteType Convert(this Display.Palette.    PaletteType value) { return PaletteTypeConverter.ConvertBack(value); }
+        internal static Data.      DataType Convert(this Descriptors.      DataType value) { return DataTypeConverter    .Convert(value);     }
+        internal static Descriptors.DataType Convert(this Data.             DataType value) { return DataTypeConverter    .ConvertBack(value); }
+        internal static Layout.Scans.TotalFocusingMethodProjectionType Convert(this Descriptors.TotalFocusingMethodProjectionType value) { return TotalFocusingMethodProjectionTypeConverter.Convert(value); }
+        internal static Descriptors.TotalFocusingMethodProjectionType Convert(this Layout.Scans.TotalFocusingMethodProjectionType value) { return TotalFocusingMethodProjectionTypeConverter.ConvertBack(value); }
+        internal static Position.PositionType Convert(this Enums.      PositionType value) { return PositionTypeConverter           .Convert(value);     }
+        internal static Enums.PositionType Convert(this Position.     PositionType value) { return PositionTypeConverter           .ConvertBack(value); }
+        internal static Inspection.Encoder.Preset.EncoderPresetId     Convert(this Enums.   EncoderPresetId value) { return EncoderPresetIdConverter      .Convert(value);     }
+        internal static Enums.   EncoderPresetId      Convert(this Inspection.Encoder.Preset.EncoderPresetId value) { return EncoderPresetIdConverter      .ConvertBack(value); }
+        internal static Specimen.WeldTemplateType     Convert(this Enums.WeldTemplateType value) { return  WeldTemplateTypeConverter     .Convert(value); }
+        internal static Enums.WeldTemplateType Convert(this Specimen.WeldTemplateType     value) { return  WeldTemplateTypeConverter     .ConvertBack(value); }
         private static readonly BidirectionalDictionary<Enums.   ApplicationType, Version. ApplicationType> ApplicationTypeConverter =
                          new BidirectionalEnumDictionaryBuilder<Enums.   ApplicationType, Version. ApplicationType>().AutomaticFill().BuildBidirectionalDictionary(false);
         private static readonly BidirectionalDictionary<Enums.         AscanAppearanceType, Display. SignalAppearanceType> AscanAppearanceTypeConverter =

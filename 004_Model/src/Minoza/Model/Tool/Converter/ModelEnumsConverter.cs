@@ -160,112 +160,112 @@ namespace Minoza.Model.Tool.Converter
 
         #region Conversions
 
-        internal static Inspection.RestartMode Convert(BusinessCore.Pipeline.RestartMode value)
+        internal static Inspection.RestartMode Convert(this BusinessCore.Pipeline.RestartMode value)
         {
             return RestartModeConverter.Convert(value);
         }
 
-        internal static BusinessCore.Pipeline.RestartMode Convert(Inspection.RestartMode value)
+        internal static BusinessCore.Pipeline.RestartMode Convert(this Inspection.RestartMode value)
         {
             return RestartModeConverter.ConvertBack(value);
         }
 
-        internal static UltrasoundTechnology.Technology Convert(Technology value)
+        internal static UltrasoundTechnology.Technology Convert(this Technology value)
         {
             return TechnologyTypeConverter.Convert(value);
         }
 
-        internal static Technology Convert(UltrasoundTechnology.Technology value)
+        internal static Technology Convert(this UltrasoundTechnology.Technology value)
         {
             return TechnologyTypeConverter.ConvertBack(value);
         }
 
-        internal static UltrasoundTechnology.WaveType Convert(WaveType value)
+        internal static UltrasoundTechnology.WaveType Convert(this WaveType value)
         {
             return WaveTypeConverter.Convert(value);
         }
 
-        internal static WaveType Convert(UltrasoundTechnology.WaveType value)
+        internal static WaveType Convert(this UltrasoundTechnology.WaveType value)
         {
             return WaveTypeConverter.ConvertBack(value);
         }
 
-        internal static Inspection.InspectionTechnique Convert(Minoza.BusinessCore.FullMatrixCapture.InspectionTechnique value)
+        internal static Inspection.InspectionTechnique Convert(this Minoza.BusinessCore.FullMatrixCapture.InspectionTechnique value)
         {
             return TfmInspectionTechniqueConverter.ConvertBack(value);
         }
 
-        internal static Minoza.BusinessCore.FullMatrixCapture.InspectionTechnique Convert(Inspection.InspectionTechnique value)
+        internal static Minoza.BusinessCore.FullMatrixCapture.InspectionTechnique Convert(this Inspection.InspectionTechnique value)
         {
             return TfmInspectionTechniqueConverter.Convert(value);
         }
 
-        internal static UltrasoundPositionCorrectionType Convert(UltrasoundTechnology.UltrasoundPositionCorrectionType value)
+        internal static UltrasoundPositionCorrectionType Convert(this UltrasoundTechnology.UltrasoundPositionCorrectionType value)
         {
             return UltrasoundPositionCorrectionTypeTypeConverter.ConvertBack(value);
         }
 
-        internal static GeometryType Convert(Shape value)
+        internal static GeometryType Convert(this Shape value)
         {
             return GeometryTypeConverter.Convert(value);
         }
 
-        internal static Shape Convert(GeometryType value)
+        internal static Shape Convert(this GeometryType value)
         {
             return GeometryTypeConverter.ConvertBack(value);
         }
 
-        internal static TransducerOrientation Convert(BusinessCore.PhasedArray.ProbeOrientation value)
+        internal static TransducerOrientation Convert(this BusinessCore.PhasedArray.ProbeOrientation value)
         {
             return ProbeOrientationConverter.Convert(value);
         }
 
-        internal static BusinessCore.PhasedArray.ProbeOrientation Convert(TransducerOrientation value)
+        internal static BusinessCore.PhasedArray.ProbeOrientation Convert(this TransducerOrientation value)
         {
             return ProbeOrientationConverter.ConvertBack(value);
         }
 
-        internal static BooleanOperator Convert(BusinessCore.Alarm.AlarmOperator value)
+        internal static BooleanOperator Convert(this BusinessCore.Alarm.AlarmOperator value)
         {
             return BooleanOperatorConverter.ConvertBack(value);
         }
 
-        internal static BusinessCore.Alarm.AlarmOperator Convert(BooleanOperator value)
+        internal static BusinessCore.Alarm.AlarmOperator Convert(this BooleanOperator value)
         {
             return BooleanOperatorConverter.Convert(value);
         }
 
-        internal static ThicknessLimitType Convert(LimitType value)
+        internal static ThicknessLimitType Convert(this LimitType value)
         {
             return ThicknessLimitTypeConverter.ConvertBack(value);
         }
 
-        internal static LimitType Convert(ThicknessLimitType value)
+        internal static LimitType Convert(this ThicknessLimitType value)
         {
             return ThicknessLimitTypeConverter.Convert(value);
         }
 
-        internal static BusinessCore.GateEventType Convert(GateEventType value)
+        internal static BusinessCore.GateEventType Convert(this GateEventType value)
         {
             return GateEventTypeConverter.Convert(value);
         }
 
-        internal static  GateEventType Convert(BusinessCore.GateEventType value)
+        internal static  GateEventType Convert(this BusinessCore.GateEventType value)
         {
             return GateEventTypeConverter.ConvertBack(value);
         }
 
-        internal static BusinessCore.GatePeakType Convert(GatePeakType value)
+        internal static BusinessCore.GatePeakType Convert(this GatePeakType value)
         {
             return GatePeakTypeConverter.Convert(value);
         }
 
-        internal static GatePeakType Convert(BusinessCore.GatePeakType value)
+        internal static GatePeakType Convert(this BusinessCore.GatePeakType value)
         {
             return GatePeakTypeConverter.ConvertBack(value);
         }
 
-        internal static ZoneStatusType Convert(BusinessCore.FullMatrixCapture.ZoneStatusType value)
+        internal static ZoneStatusType Convert(this BusinessCore.FullMatrixCapture.ZoneStatusType value)
         {
             return ComputationZoneStatusConverter.ConvertBack(value);
         }

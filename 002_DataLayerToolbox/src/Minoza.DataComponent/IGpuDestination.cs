@@ -1,0 +1,11 @@
+namespace Minoza.DataComponent
+{
+    /// <summary>
+    /// The display's GPU buffers that the data pipeline fills, by group and kind of data.
+    /// </summary>
+    public interface IGpuDestination
+    {
+        /// <summary>Empties the buffers of <paramref name="type"/> of the given groups.</summary>
+        void Clear(uint[] groupIds, GpuDataType type);
+    }
+}
