@@ -1,6 +1,8 @@
 // Stand-in for Minoza.DiagnosticFoundation, the maker's diagnostic library, which can't be had: a small working
 // replacement that writes its log through System.Diagnostics.Trace.
+using System;
 using System.Diagnostics;
+using System.Runtime.CompilerServices;
 
 namespace Minoza.DiagnosticFoundation
 {
@@ -11,6 +13,44 @@ namespace Minoza.DiagnosticFoundation
     {
         /// <summary>The component's logger.</summary>
         public ILogger Logger { get; } = new TraceLogger();
+
+        /// <summary>
+        /// Opens a logged scope: its start and its end are written as information entries.
+        /// </summary>
+        /// <param name="message">What the scope does.</param>
+        /// <param name="caller">The calling member.</param>
+        /// <returns>The scope; disposing it writes its end.</returns>
+        public IDisposable Scope(string message, [CallerMemberName] string caller = "")
+        {
+            Logger.LogInformation("Begin: " + message, caller);
+            return new LogScope(Logger, message, caller);
+        }
+
+        private sealed class LogScope : IDisposable
+        {
+            private readonly ILogger _logger;
+            private readonly string _message;
+            private readonly string _caller;
+            private bool _disposed;
+
+            public LogScope(ILogger logger, string message, string caller)
+            {
+                _logger = logger;
+                _message = message;
+                _caller = caller;
+            }
+
+            public void Dispose()
+            {
+                if (_disposed)
+                {
+                    return;
+                }
+
+                _disposed = true;
+                _logger.LogInformation("End: " + _message, _caller);
+            }
+        }
 
         private sealed class TraceLogger : ILogger
         {
@@ -29,6 +69,11 @@ namespace Minoza.DiagnosticFoundation
             public void LogWarning(string message, string caller = "")
             {
                 Trace.TraceWarning("{0}: {1}", caller, message);
+            }
+
+            public void LogError(string message, string caller = "")
+            {
+                Trace.TraceError("{0}: {1}", caller, message);
             }
         }
     }

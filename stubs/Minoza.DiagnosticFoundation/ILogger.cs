@@ -20,5 +20,8 @@ namespace Minoza.DiagnosticFoundation
 
         /// <summary>Writes a warning.</summary>
         void LogWarning(string message, [CallerMemberName] string caller = "");
+
+        /// <summary>Writes an error.</summary>
+        void LogError(string message, [CallerMemberName] string caller = "");
     }
 }

@@ -35,6 +35,9 @@ namespace UltrasoundFoundation
         /// <summary>Along the beam.</summary>
         Geometric = None,
 
+        /// <summary>Along the beam (the sound path distance).</summary>
+        Distance = None,
+
         /// <summary>Projected on the depth axis through the refracted angle.</summary>
         RefractedAngle = 1,
 

@@ -61,6 +61,11 @@ namespace Minoza.Model.Data
         INDEX = Index,
 
         /// <summary>
+        /// Same as <see cref="Index"/>: the index axis as the views orient it.
+        /// </summary>
+        OrientedIndex = Index,
+
+        /// <summary>
         /// The refracted angle of the beams.
         /// </summary>
         Angle,
@@ -299,11 +304,6 @@ namespace Minoza.Model.Data
         /// MECHANICAL CODER.
         /// </summary>
         MECHANICAL_CODER,
-
-        /// <summary>
-        /// Oriented Index.
-        /// </summary>
-        OrientedIndex,
 
         /// <summary>
         /// Other Pipe1.

@@ -1,9 +1,9 @@
 namespace Minoza.Model.UltrasoundTechnology.Calibration.DGS
 {
     /// <summary>
-    /// A DGS (distance gain size) calibration.
+    /// A DGS (distance gain size) calibration, which can be left before it ends.
     /// </summary>
-    public interface IDgsCalibration
+    public interface IDgsCalibration : ILeavable
     {
     }
 }

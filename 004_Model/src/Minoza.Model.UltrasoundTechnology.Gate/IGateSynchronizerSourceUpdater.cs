@@ -3,7 +3,7 @@ namespace Minoza.Model.UltrasoundTechnology.Gate
     /// <summary>
     /// Updates the synchronization sources available to the gates of a group.
     /// </summary>
-    internal interface IGateSynchronizerSourceUpdater
+    public interface IGateSynchronizerSourceUpdater
     {
         /// <summary>
         /// Gets whether a scan synchronization enabled.

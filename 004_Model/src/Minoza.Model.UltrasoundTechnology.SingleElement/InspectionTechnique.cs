@@ -63,6 +63,21 @@ namespace Minoza.Model.UltrasoundTechnology.SingleElement
         /// <summary>
         /// Same as <see cref="Tofd"/>.
         /// </summary>
-        TOFD = Tofd
+        TOFD = Tofd,
+
+        /// <summary>
+        /// Through transmission: the part between the probes shadows the signal.
+        /// </summary>
+        Shadow,
+
+        /// <summary>
+        /// Shear wave (angle beam) inspection.
+        /// </summary>
+        Shear,
+
+        /// <summary>
+        /// Thickness measurement.
+        /// </summary>
+        Thickness
     }
 }

@@ -1,4 +1,5 @@
 using Minoza.Model.Data;
+using Minoza.Model.Display.Palette;
 
 namespace Minoza.Model.UltrasoundTechnology.Zoom
 {
@@ -11,5 +12,10 @@ namespace Minoza.Model.UltrasoundTechnology.Zoom
         /// Tells whether available.
         /// </summary>
         bool IsAvailable(AxisType axisType);
+
+        /// <summary>
+        /// Tells whether zooming a palette is available.
+        /// </summary>
+        bool IsAvailable(PaletteType paletteType);
     }
 }

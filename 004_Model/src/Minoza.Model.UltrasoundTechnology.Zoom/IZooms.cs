@@ -1,4 +1,5 @@
 using Minoza.Model.Data;
+using Minoza.Model.Display.Palette;
 
 namespace Minoza.Model.UltrasoundTechnology.Zoom
 {
@@ -11,5 +12,10 @@ namespace Minoza.Model.UltrasoundTechnology.Zoom
         /// Gets zoom pan.
         /// </summary>
         IZoomPan GetZoomPan(AxisType axisType);
+
+        /// <summary>
+        /// Gets the zoom and pan of a palette.
+        /// </summary>
+        IZoomPan GetZoomPan(PaletteType paletteType);
     }
 }

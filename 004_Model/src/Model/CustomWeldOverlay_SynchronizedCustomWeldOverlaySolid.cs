@@ -538,9 +538,9 @@ namespace Minoza.Model.Specimen
 
         private TransformationMatrix GetTransform()
         {
-            var translation = TransformationMatrix.CreateTranslation(new Vector(0, _translateX.Value, _translateY.Value) + _localTranslation);
-            var rotation = TransformationMatrix.CreateRotationAroundArbitraryAxis(Angle.FromDegrees(_rotationAngle.Value), new Vector(1, 0, 0));
-            var scale = TransformationMatrix.CreateScale(new Vector((_scale.Value / 100) * _localScale.X, (_scale.Value / 100) * _localScale.Y, (_scale.Value / 100) * _localScale.Z));
+            var translation = FoundationCLI.Geometry3D.TransformationMatrix.CreateTranslation(new Vector(0, _translateX.Value, _translateY.Value) + _localTranslation);
+            var rotation = FoundationCLI.Geometry3D.TransformationMatrix.CreateRotationAroundArbitraryAxis(Angle.FromDegrees(_rotationAngle.Value), new Vector(1, 0, 0));
+            var scale = FoundationCLI.Geometry3D.TransformationMatrix.CreateScale(new Vector((_scale.Value / 100) * _localScale.X, (_scale.Value / 100) * _localScale.Y, (_scale.Value / 100) * _localScale.Z));
 
             return translation * rotation * scale;
         }

@@ -3,6 +3,7 @@ namespace Minoza.Model.Reading
     using System;
     using System.Windows.Threading;
 
+    using BaseUtil.Net.Extensions;
     using BaseUtil.Net.Lock;
     using BaseUtil.Net.Unit;
     using BaseUtil.Net.Value;
@@ -100,12 +101,12 @@ namespace Minoza.Model.Reading
             IsReadingAvailable = isReadingAvailable;
             PlaybackType = playbacktype;
 
-            using (BuilderUtils.CreateLocalValuePropertyBuilder(out var valuePropertyBuilderBackgroundColor, readingLock))
+            using (BuilderUtils.CreateLocalValuePropertyBuilder<Color>(out var valuePropertyBuilderBackgroundColor, readingLock))
             {
                 _backgroundColor = valuePropertyBuilderBackgroundColor.SetValue(UltrasoundColors.Transparent).SetReadOnly(true).BuildResult();
             }
 
-            using (BuilderUtils.CreateLocalValuePropertyBuilder(out var valuePropertyBuilderStatus, readingLock))
+            using (BuilderUtils.CreateLocalValuePropertyBuilder<ReadingStatus>(out var valuePropertyBuilderStatus, readingLock))
             {
                 var value = accessor.GetReadingValue().Status;
                 _status = valuePropertyBuilderStatus.SetValue(value).SetReadOnly(true).BuildResult();

@@ -9,7 +9,7 @@ namespace BaseUtil.Net.Disposable
     /// Holds disposables and disposes them together. It stays usable after <see cref="Dispose"/>: disposing or
     /// clearing it disposes what it holds and empties it.
     /// </summary>
-    public class DisposableComposite : IDisposable, IEnumerable<IDisposable>
+    public class DisposableComposite : IDisposable, ICollection<IDisposable>
     {
         private readonly List<IDisposable> _items = new List<IDisposable>();
 
@@ -17,6 +17,11 @@ namespace BaseUtil.Net.Disposable
         /// The number of disposables held.
         /// </summary>
         public int Count => _items.Count;
+
+        /// <summary>
+        /// Always false: disposables can be added and removed.
+        /// </summary>
+        public bool IsReadOnly => false;
 
         /// <summary>
         /// Holds <paramref name="item"/> (null is ignored).
@@ -42,6 +47,16 @@ namespace BaseUtil.Net.Disposable
             item.Dispose();
             return true;
         }
+
+        /// <summary>
+        /// Whether <paramref name="item"/> is held.
+        /// </summary>
+        public bool Contains(IDisposable item) => _items.Contains(item);
+
+        /// <summary>
+        /// Copies the disposables held into <paramref name="array"/> from <paramref name="arrayIndex"/>.
+        /// </summary>
+        public void CopyTo(IDisposable[] array, int arrayIndex) => _items.CopyTo(array, arrayIndex);
 
         /// <summary>
         /// Disposes what is held, in the order it was added, and empties the composite.

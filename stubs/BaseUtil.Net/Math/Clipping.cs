@@ -9,7 +9,20 @@ namespace BaseUtil.Net.Math
         /// <summary>
         /// <paramref name="value"/> brought within [<paramref name="minimum"/>, <paramref name="maximum"/>].
         /// </summary>
-        public static double Clip(double value, double minimum, double maximum)
+        public static double Clip(this double value, double minimum, double maximum)
+        {
+            if (value < minimum)
+            {
+                return minimum;
+            }
+
+            return value > maximum ? maximum : value;
+        }
+
+        /// <summary>
+        /// <paramref name="value"/> brought within [<paramref name="minimum"/>, <paramref name="maximum"/>].
+        /// </summary>
+        public static float Clip(float value, float minimum, float maximum)
         {
             if (value < minimum)
             {

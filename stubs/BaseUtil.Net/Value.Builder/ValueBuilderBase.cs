@@ -18,6 +18,7 @@ namespace BaseUtil.Net.Value.Builder
         private bool _releaseValueAccessor = true;
         private T _value;
         private bool _isReadOnly;
+        private Func<bool> _isReadOnlyGetter;
 
         /// <summary>
         /// Creates the builder; <paramref name="logger"/> gets the sets done through the values built.
@@ -52,6 +53,7 @@ namespace BaseUtil.Net.Value.Builder
             _releaseValueAccessor = true;
             _value = default(T);
             _isReadOnly = false;
+            _isReadOnlyGetter = null;
             Unit = UnitType.None;
             ForceNotifyChanges = false;
             ResetSettings();
@@ -110,6 +112,17 @@ namespace BaseUtil.Net.Value.Builder
         public TBuilder SetReadOnly(bool isReadOnly = true)
         {
             _isReadOnly = isReadOnly;
+            _isReadOnlyGetter = null;
+            return (TBuilder)this;
+        }
+
+        /// <summary>
+        /// The value built is read-only whenever <paramref name="isReadOnlyGetter"/> says so; its read-only state is
+        /// then read, not set.
+        /// </summary>
+        public TBuilder SetReadOnly(Func<bool> isReadOnlyGetter)
+        {
+            _isReadOnlyGetter = isReadOnlyGetter ?? throw new ArgumentNullException(nameof(isReadOnlyGetter));
             return (TBuilder)this;
         }
 
@@ -142,7 +155,9 @@ namespace BaseUtil.Net.Value.Builder
         /// </summary>
         protected IValueAccessor<bool> CreateReadOnlyAccessor()
         {
-            return new LocalValueAccessor<bool>(_isReadOnly);
+            return _isReadOnlyGetter != null
+                ? (IValueAccessor<bool>)new DelegatedValueAccessor<bool>(_isReadOnlyGetter)
+                : new LocalValueAccessor<bool>(_isReadOnly);
         }
 
         /// <summary>

@@ -49,6 +49,16 @@ namespace BaseUtil.Net.Value.Presentation.Builder
         }
 
         /// <summary>
+        /// Keeps the value within the bounds <paramref name="minimumGetter"/> and <paramref name="maximumGetter"/> give
+        /// when asked.
+        /// </summary>
+        public LocalNumericPropertyBuilder<T> SetBoundary(Func<T> minimumGetter, Func<T> maximumGetter)
+        {
+            _boundary = new FullBoundaryDelegated<T>(minimumGetter, maximumGetter);
+            return this;
+        }
+
+        /// <summary>
         /// Keeps the value on multiples of <paramref name="resolution"/>.
         /// </summary>
         public LocalNumericPropertyBuilder<T> SetResolution(T resolution)

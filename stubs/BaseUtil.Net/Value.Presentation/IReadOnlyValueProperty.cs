@@ -4,7 +4,7 @@ namespace BaseUtil.Net.Value.Presentation
     /// <summary>
     /// A presented value that can be read.
     /// </summary>
-    public interface IReadOnlyValueProperty<T> : IReadOnlyPresenterProperty
+    public interface IReadOnlyValueProperty<out T> : IReadOnlyPresenterProperty
     {
         /// <summary>
         /// The value.

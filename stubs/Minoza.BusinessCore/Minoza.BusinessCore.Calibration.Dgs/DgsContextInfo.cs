@@ -21,6 +21,14 @@ namespace Minoza.BusinessCore.Calibration.Dgs
         /// <inheritdoc/>
         public double DeltaVk { get; private set; }
 
+        /// <inheritdoc/>
+        /// <remarks>The engine works it out from the probe and wedge; the stand-in knows neither and keeps 0.</remarks>
+        public double SpecimenWedgeEquivalentHalfPathInMeter { get; }
+
+        /// <inheritdoc/>
+        /// <remarks>The engine works it out from the probe and wedge; the stand-in knows neither and keeps 0.</remarks>
+        public double SpecimenNearFieldInMeter { get; }
+
         /// <summary>
         /// Keeps the reference echo and attenuations of <paramref name="input"/>.
         /// </summary>

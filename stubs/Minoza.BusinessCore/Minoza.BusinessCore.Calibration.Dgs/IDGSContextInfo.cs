@@ -30,5 +30,15 @@ namespace Minoza.BusinessCore.Calibration.Dgs
         /// The notch correction, in decibels.
         /// </summary>
         double DeltaVk { get; }
+
+        /// <summary>
+        /// The half path in the part equivalent to the wedge, in metres.
+        /// </summary>
+        double SpecimenWedgeEquivalentHalfPathInMeter { get; }
+
+        /// <summary>
+        /// The near field length of the probe in the part, in metres.
+        /// </summary>
+        double SpecimenNearFieldInMeter { get; }
     }
 }

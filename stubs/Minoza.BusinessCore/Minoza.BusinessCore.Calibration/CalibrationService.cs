@@ -6,6 +6,7 @@ using BaseUtil.Net.Unit;
 using BaseUtil.Net.Value;
 using Minoza.BusinessCore.Calibration.Dgs;
 using Minoza.BusinessCore.Data;
+using IReadOnlySizingCurve = Minoza.Model.UltrasoundTechnology.Sizing.IReadOnlySizingCurve;
 
 namespace Minoza.BusinessCore.Calibration
 {
@@ -204,6 +205,14 @@ namespace Minoza.BusinessCore.Calibration
         public IDistanceGainSizingOutput CalculateDistanceGainSizingCurve(DistanceGainSizingInput input)
         {
             return CreateDistanceGainSizingOutput(input, false);
+        }
+
+        /// <inheritdoc/>
+        public ITimeCorrectedGainCalibrationSubprocess BeginTimeCorrectedGainCalibration(ITimeCorrectedGainCapabilities capabilities, IPhasedArrayConventionalContextGroup group,
+            IEnumerable<uint> contextIds, bool isPositionGateSynchroOnGateI, Dictionary<uint, IReadOnlySizingCurve> curves, double specimenAttenuationFactor)
+        {
+            _recordedInputs.Add(curves);
+            return new TcgCalibrationSubprocess(capabilities, group, contextIds, isPositionGateSynchroOnGateI, curves, specimenAttenuationFactor);
         }
 
         /// <inheritdoc/>

@@ -1,5 +1,6 @@
 // Stand-in for Minoza.BusinessCore, the business and acquisition engine under the model, which can't be had.
 using System.Collections.Generic;
+using IReadOnlySizingCurve = Minoza.Model.UltrasoundTechnology.Sizing.IReadOnlySizingCurve;
 
 namespace Minoza.BusinessCore.Calibration
 {
@@ -63,5 +64,12 @@ namespace Minoza.BusinessCore.Calibration
         /// <paramref name="gainUpdate"/> tells that the change is a gain change.
         /// </summary>
         IDistanceGainSizingOutput ModifyDistanceGainSizing(DistanceGainSizingInput input, bool gainUpdate);
+
+        /// <summary>
+        /// Starts a time corrected gain calibration of the contexts <paramref name="contextIds"/> of <paramref name="group"/>
+        /// from <paramref name="curves"/> (by context identifier; a context without one starts from a flat curve).
+        /// </summary>
+        ITimeCorrectedGainCalibrationSubprocess BeginTimeCorrectedGainCalibration(ITimeCorrectedGainCapabilities capabilities, IPhasedArrayConventionalContextGroup group,
+            IEnumerable<uint> contextIds, bool isPositionGateSynchroOnGateI, Dictionary<uint, IReadOnlySizingCurve> curves, double specimenAttenuationFactor);
     }
 }

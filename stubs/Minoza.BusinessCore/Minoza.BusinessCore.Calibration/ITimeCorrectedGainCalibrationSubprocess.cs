@@ -2,6 +2,7 @@
 using System.Collections.Generic;
 using BaseUtil.Net.Value;
 using Minoza.BusinessCore.Data;
+using IReadOnlySizingCurve = Minoza.Model.UltrasoundTechnology.Sizing.IReadOnlySizingCurve;
 
 namespace Minoza.BusinessCore.Calibration
 {
@@ -31,5 +32,10 @@ namespace Minoza.BusinessCore.Calibration
         /// </summary>
         TimeCorrectedGainAddPointStatus AddPoint(ICScanDataCollectionByContext firstEnvelope, ICScanDataCollectionByContext secondEnvelope,
             out int closestPointIndex, IReadOnlyList<uint> contextIds, double synchronizedPositionOffset);
+
+        /// <summary>
+        /// Replaces the curves of the contexts of <paramref name="curves"/> (by context identifier) with copies of them.
+        /// </summary>
+        void SetCurves(Dictionary<uint, IReadOnlySizingCurve> curves);
     }
 }

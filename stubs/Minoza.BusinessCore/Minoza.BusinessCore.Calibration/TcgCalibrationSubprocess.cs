@@ -6,6 +6,7 @@ using BaseUtil.Net.Unit;
 using BaseUtil.Net.Value;
 using BaseUtil.Net.Value.Builder;
 using Minoza.BusinessCore.Data;
+using IReadOnlySizingCurve = Minoza.Model.UltrasoundTechnology.Sizing.IReadOnlySizingCurve;
 
 namespace Minoza.BusinessCore.Calibration
 {
@@ -25,7 +26,7 @@ namespace Minoza.BusinessCore.Calibration
         /// Starts the calibration of <paramref name="group"/> from <paramref name="curves"/>.
         /// </summary>
         public TcgCalibrationSubprocess(ITimeCorrectedGainCapabilities capabilities, IPhasedArrayConventionalContextGroup group, IEnumerable<uint> contextIds,
-            bool isPositionGateSynchroOnGateI, IReadOnlyDictionary<uint, ITimeCorrectedGainCurve> curves, double specimenAttenuationFactor)
+            bool isPositionGateSynchroOnGateI, IReadOnlyDictionary<uint, IReadOnlySizingCurve> curves, double specimenAttenuationFactor)
         {
             Capabilities = capabilities;
             _group = group;
@@ -36,7 +37,7 @@ namespace Minoza.BusinessCore.Calibration
                 id => id,
                 id => curves != null && curves.TryGetValue(id, out var curve)
                     ? new TcgPointCurve(curve.Points)
-                    : new TcgPointCurve(new[] { new KeyValuePair<double, double>(0.0, 0.0) }));
+                    : new TcgPointCurve(new[] { new TcgPoint(0.0, 0.0) }));
             _tcgGain = CreateGain(0.0, nameof(TCGGain));
             _baseGain = CreateGain(group?.GroupGain.TotalGain.Value ?? 0.0, nameof(BaseGain));
             _currentResult = new ObservableValueBuilder<ITimeCorrectedGainCalibrationResult>(nameof(TcgCalibrationSubprocess))
@@ -109,6 +110,17 @@ namespace Minoza.BusinessCore.Calibration
 
             _currentResult.SetValue(CreateResult());
             return TimeCorrectedGainAddPointStatus.Success;
+        }
+
+        /// <inheritdoc/>
+        public void SetCurves(Dictionary<uint, IReadOnlySizingCurve> curves)
+        {
+            foreach (var contextAndCurve in curves ?? new Dictionary<uint, IReadOnlySizingCurve>())
+            {
+                _curves[contextAndCurve.Key] = new TcgPointCurve(contextAndCurve.Value.Points);
+            }
+
+            _currentResult.SetValue(CreateResult());
         }
 
         /// <summary>

@@ -1,4 +1,6 @@
 // Stand-in for Minoza.BusinessCore, the business and acquisition engine under the model, which can't be had.
+using IReadOnlySizingCurve = Minoza.Model.UltrasoundTechnology.Sizing.IReadOnlySizingCurve;
+
 namespace Minoza.BusinessCore.Calibration
 {
     /// <summary>
@@ -22,10 +24,8 @@ namespace Minoza.BusinessCore.Calibration
             SpecimenAttenuationFactor = specimenAttenuationFactor;
         }
 
-        /// <summary>
-        /// The curve edited.
-        /// </summary>
-        public ITimeCorrectedGainCurve Curve { get; }
+        /// <inheritdoc/>
+        public IReadOnlySizingCurve Curve { get; }
 
         /// <summary>
         /// The group of the context edited.

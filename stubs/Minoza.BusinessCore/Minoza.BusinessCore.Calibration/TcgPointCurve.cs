@@ -1,6 +1,9 @@
 // Stand-in for Minoza.BusinessCore, the business and acquisition engine under the model, which can't be had.
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using UltrasoundFoundation;
+using IReadOnlySizingPoint = Minoza.Model.UltrasoundTechnology.Sizing.IReadOnlySizingPoint;
 
 namespace Minoza.BusinessCore.Calibration
 {
@@ -9,28 +12,53 @@ namespace Minoza.BusinessCore.Calibration
     /// </summary>
     public sealed class TcgPointCurve : ITimeCorrectedGainCurve
     {
-        private readonly List<KeyValuePair<double, double>> _points;
+        private readonly List<IReadOnlySizingPoint> _points;
 
         /// <summary>
         /// Creates a curve of <paramref name="points"/> (time in seconds, gain in decibels).
         /// </summary>
-        public TcgPointCurve(IEnumerable<KeyValuePair<double, double>> points)
+        public TcgPointCurve(IEnumerable<IReadOnlySizingPoint> points)
         {
-            _points = points.OrderBy(point => point.Key).ToList();
+            _points = points.Select(point => (IReadOnlySizingPoint)new TcgPoint(point.Position, point.Value)).OrderBy(point => point.Position).ToList();
         }
 
         /// <inheritdoc/>
-        public IReadOnlyList<KeyValuePair<double, double>> Points => _points;
+        public event Action Changed;
+
+        /// <inheritdoc/>
+        public IReadOnlyList<IReadOnlySizingPoint> Points => _points;
 
         /// <summary>
         /// Adds a point and returns its index.
         /// </summary>
         public int AddPoint(double time, double gain)
         {
-            var index = _points.FindIndex(point => point.Key > time);
+            var index = _points.FindIndex(point => point.Position > time);
             index = index < 0 ? _points.Count : index;
-            _points.Insert(index, new KeyValuePair<double, double>(time, gain));
+            _points.Insert(index, new TcgPoint(time, gain));
+            Changed?.Invoke();
             return index;
+        }
+
+        /// <summary>
+        /// Gives the gain at <paramref name="position"/> (a time in seconds), linear between the points; out of range
+        /// before the first point and after the last one.
+        /// </summary>
+        public SizingCurveInterpolationResult Interpolate(double position, CurveType curveType, out double amplitude)
+        {
+            amplitude = 0.0;
+            if (_points.Count == 0 || position < _points[0].Position || position > _points[_points.Count - 1].Position)
+            {
+                return SizingCurveInterpolationResult.OutOfRange;
+            }
+
+            var above = _points.FindIndex(point => point.Position >= position);
+            var upper = _points[above];
+            var lower = _points[Math.Max(above - 1, 0)];
+            amplitude = upper.Position == lower.Position
+                ? upper.Value
+                : lower.Value + ((position - lower.Position) / (upper.Position - lower.Position) * (upper.Value - lower.Value));
+            return SizingCurveInterpolationResult.Success;
         }
 
         /// <summary>

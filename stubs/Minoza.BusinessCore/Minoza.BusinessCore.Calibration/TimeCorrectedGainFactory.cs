@@ -27,7 +27,7 @@ namespace Minoza.BusinessCore.Calibration
         /// <inheritdoc/>
         public ITimeCorrectedGainCurve CreateDefaultCurve(bool isPositionGateSynchroOnGateI)
         {
-            return new TcgPointCurve(new[] { new KeyValuePair<double, double>(0.0, 0.0) });
+            return new TcgPointCurve(new[] { new TcgPoint(0.0, 0.0) });
         }
 
         /// <inheritdoc/>

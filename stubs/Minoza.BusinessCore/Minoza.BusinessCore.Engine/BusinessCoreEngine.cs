@@ -49,9 +49,9 @@ namespace Minoza.BusinessCore.Engine
             _dataPipeline.Encoding = Encoding;
             Mechanical = new MechanicalSystem();
             SpecimenFactory = new SpecimenFactory();
-            Specimen = SpecimenFactory.CreateDefaultPlate();
-            ConventionalTechnology = new ConventionalTechnology(new TimeCorrectedGain(), Specimen);
-            PhasedArrayTechnology = new PhasedArrayTechnology(new TimeCorrectedGain(), Specimen);
+            Specimen = ValueFactory.Observable(SpecimenFactory.CreateDefaultPlate());
+            ConventionalTechnology = new ConventionalTechnology(new TimeCorrectedGain(), Specimen.Value);
+            PhasedArrayTechnology = new PhasedArrayTechnology(new TimeCorrectedGain(), Specimen.Value);
             FullMatrixCaptureTechnology = new FullMatrixCaptureTechnology();
             CalibrationService = new CalibrationService(() => _contextGroups);
             LateralWave = new LateralWave();
@@ -92,7 +92,7 @@ namespace Minoza.BusinessCore.Engine
         public IContextGroupList ContextGroups => _contextGroups;
 
         /// <inheritdoc />
-        public ISpecimen Specimen { get; }
+        public IObservableValue<ISpecimen> Specimen { get; }
 
         /// <inheritdoc />
         public ISpecimenFactory SpecimenFactory { get; }

@@ -1,5 +1,6 @@
 // Stand-in for Minoza.BusinessCore, the business and acquisition engine under the model, which can't be had.
 using System;
+using System.Collections.Generic;
 using BaseUtil.Net.Unit;
 using BaseUtil.Net.Value;
 using Minoza.BusinessCore.Calibration.Dgs;
@@ -13,13 +14,17 @@ namespace Minoza.BusinessCore.Engine
     /// </summary>
     internal sealed class Context : IContext
     {
+        private readonly IGateCollection _groupGates;
+
         /// <summary>
-        /// Creates the context of a beam of a refracted angle (degrees) at an index offset (metres).
+        /// Creates the context of a beam of a refracted angle (degrees) at an index offset (metres), with the gates of
+        /// its group.
         /// </summary>
-        internal Context(uint id, double refractedAngle, double indexOffset, IAScanWindowSettings ascanWindow)
+        internal Context(uint id, double refractedAngle, double indexOffset, IAScanWindowSettings ascanWindow, IGateCollection groupGates)
         {
             ID = id;
             AscanWindow = ascanWindow;
+            _groupGates = groupGates;
             BeamPositioning = new BeamPositioning(refractedAngle, 90.0, 0.0, indexOffset);
             BeamDelay = ValueFactory.Bounded(0.0, 0.0, 1e-4, 1e-9, UnitType.Second);
             GainOffset = ValueFactory.Bounded(0.0, -40.0, 40.0, 0.1, UnitType.Decibel);
@@ -37,6 +42,10 @@ namespace Minoza.BusinessCore.Engine
 
         /// <inheritdoc />
         public IBeamPositioning BeamPositioning { get; }
+
+        /// <inheritdoc />
+        /// <remarks>The stand-in sets the gates group by group: every beam has the gates of its group.</remarks>
+        public IEnumerable<IGate> Gates => _groupGates.Values;
 
         /// <inheritdoc />
         public IBoundedValue<double> BeamDelay { get; }

@@ -23,7 +23,7 @@ namespace Minoza.BusinessCore.Engine
             Width = ValueFactory.Bounded(width, 1e-6, 10.0, 1e-6, UnitType.Meter);
             Threshold = ValueFactory.Bounded(threshold, 0.0, 100.0, 1.0, UnitType.Percent);
             ConfigurationType = ValueFactory.Choice(GateConfigurationType.SoundPath, (GateConfigurationType[])Enum.GetValues(typeof(GateConfigurationType)));
-            EventType = ValueFactory.Choice(GateEventType.Peak, (GateEventType[])Enum.GetValues(typeof(GateEventType)));
+            EventType = ValueFactory.Choice(GateEventType.Peak, new[] { GateEventType.Crossing, GateEventType.Peak });
             PeakType = ValueFactory.Choice(GatePeakType.StrongestPeak, (GatePeakType[])Enum.GetValues(typeof(GatePeakType)));
             SignalPolarity = ValueFactory.Choice(GateSignalPolarity.PositiveEdge, (GateSignalPolarity[])Enum.GetValues(typeof(GateSignalPolarity)));
             var sources = new List<SynchronizationSource> { BusinessCore.SynchronizationSource.CreateMainBang() };

@@ -32,7 +32,7 @@ namespace Minoza.BusinessCore.Engine
         private readonly Dictionary<WaveType, IVelocity> _velocities;
         private readonly CalibrationState _calibrationState;
         private readonly DGSGroupInfo _dgsInfo;
-        private readonly ChoiceValue<InspectionTechnique> _inspectionTechnique;
+        private readonly ChoiceValue<ModelInspectionTechnique> _inspectionTechnique;
         private readonly ChoiceValue<FormationType> _beamFormationType;
         private readonly AngleCorrectedBeamFormationPositioningProvider _angleCorrectedProvider;
         private readonly VolumeCorrectedBeamFormationPositioningProvider _volumeCorrectedProvider;
@@ -75,7 +75,7 @@ namespace Minoza.BusinessCore.Engine
             IsGeneratorAvailable = ValueFactory.Observable(!isConventional);
             IsLawGenerationSupported = ValueFactory.Observable(!isConventional);
             Filter = ValueFactory.Choice(Filters.None, Filters.All);
-            _inspectionTechnique = ValueFactory.Choice(BusinessCore.InspectionTechnique.PulseEcho, (InspectionTechnique[])Enum.GetValues(typeof(InspectionTechnique)));
+            _inspectionTechnique = ValueFactory.Choice(ModelInspectionTechnique.PulseEcho, new[] { ModelInspectionTechnique.PulseEcho, ModelInspectionTechnique.Tofd });
             _inspectionTechnique.ValueChanged += OnInspectionTechniqueChanged;
             PulseWidth = ValueFactory.Bounded(100.0, 25.0, 500.0, 2.5, UnitType.Nanosecond);
             PulseWidthType = ValueFactory.Choice(BusinessCore.PulseWidthType.Automatic, (PulseWidthType[])Enum.GetValues(typeof(PulseWidthType)));
@@ -86,7 +86,7 @@ namespace Minoza.BusinessCore.Engine
             WedgeDelay = ValueFactory.Bounded(0.0, 0.0, 1e-4, 1e-9, UnitType.Second);
             TransceiverMode = ValueFactory.Choice(BusinessCore.TransceiverMode.PulseEcho, (TransceiverMode[])Enum.GetValues(typeof(TransceiverMode)));
             RayTracing = new GroupRayTracing();
-            _contexts.Add(new Context(0, isConventional ? 0.0 : 45.0, 0.0, _ascanWindow));
+            _contexts.Add(new Context(0, isConventional ? 0.0 : 45.0, 0.0, _ascanWindow, Gates));
             var geometry = new BeamGeometry(() => _contexts, gateId => Gates[gateId]);
             _angleCorrectedProvider = new AngleCorrectedBeamFormationPositioningProvider(geometry);
             _volumeCorrectedProvider = new VolumeCorrectedBeamFormationPositioningProvider(geometry);
@@ -159,7 +159,7 @@ namespace Minoza.BusinessCore.Engine
         public IChoiceValue<Filter.FilterInfo> Filter { get; }
 
         /// <inheritdoc />
-        public IChoiceValue<InspectionTechnique> InspectionTechnique => _inspectionTechnique;
+        public IChoiceValue<ModelInspectionTechnique> InspectionTechnique => _inspectionTechnique;
 
         /// <inheritdoc />
         public IBoundedValue<double> PulseWidth { get; }
@@ -249,7 +249,7 @@ namespace Minoza.BusinessCore.Engine
             for (int i = 0; i < laws.Count; i++)
             {
                 double indexOffset = (laws[i].FirstElement - 1 + (laws[i].ElementAperture - 1) / 2.0) * ElementPitch;
-                _contexts.Add(new Context((uint)i, laws[i].RefractedAngle, indexOffset, _ascanWindow));
+                _contexts.Add(new Context((uint)i, laws[i].RefractedAngle, indexOffset, _ascanWindow, Gates));
             }
 
             TotalLawsAperture.Value = (laws.Max(law => law.FirstElement + law.ElementAperture) - laws.Min(law => law.FirstElement)) * ElementPitch;
@@ -364,7 +364,7 @@ namespace Minoza.BusinessCore.Engine
 
         private void OnInspectionTechniqueChanged(object sender, EventArgs e)
         {
-            InspectionTechniqueChanged?.Invoke(_inspectionTechnique.Value == BusinessCore.InspectionTechnique.TOFD ? ModelInspectionTechnique.Tofd : ModelInspectionTechnique.PulseEcho);
+            InspectionTechniqueChanged?.Invoke(_inspectionTechnique.Value);
         }
     }
 }

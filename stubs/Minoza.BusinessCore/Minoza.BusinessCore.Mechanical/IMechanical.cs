@@ -1,6 +1,8 @@
 // Stand-in for Minoza.BusinessCore, the business and acquisition engine under the model, which can't be had.
 using System.Collections.Generic;
+using Minoza.BusinessCore.Conventional;
 using Minoza.BusinessCore.DigitalInput;
+using ConnectorIdentifier = Minoza.Model.UltrasoundTechnology.ConnectorIdentifier;
 
 namespace Minoza.BusinessCore.Mechanical
 {
@@ -34,5 +36,26 @@ namespace Minoza.BusinessCore.Mechanical
         /// Brings the pitch-catch assembly on connector <paramref name="connectorIdentifier"/> back to a standard inspection.
         /// </summary>
         void RestorePitchCatchAssembly(uint connectorIdentifier);
+
+        /// <summary>
+        /// Gets the positioning of the pulser (or, with <paramref name="isReceiver"/>, the receiver) probe on connector
+        /// <paramref name="connectorIdentifier"/>.
+        /// </summary>
+        bool TryGetProbePositioning(ConnectorIdentifier connectorIdentifier, bool isReceiver, out IProbePositioning probePositioning);
+
+        /// <summary>
+        /// Brings the positionings of the probes on connector <paramref name="connectorIdentifier"/> back to the part origin.
+        /// </summary>
+        void ResetProbePositioning(ConnectorIdentifier connectorIdentifier);
+
+        /// <summary>
+        /// Gives the probes on connector <paramref name="destination"/> the positionings of those on <paramref name="source"/>.
+        /// </summary>
+        void CloneProbePositioning(ConnectorIdentifier source, ConnectorIdentifier destination);
+
+        /// <summary>
+        /// Creates the pitch-catch assembly of <paramref name="pulser"/> and <paramref name="receiver"/>.
+        /// </summary>
+        IPitchCatchProbeAssembly CreatePitchCatchProbeAssembly(IConventionalProbe pulser, IConventionalProbe receiver);
     }
 }

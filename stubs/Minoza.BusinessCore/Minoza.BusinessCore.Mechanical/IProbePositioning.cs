@@ -22,5 +22,10 @@ namespace Minoza.BusinessCore.Mechanical
         /// The offset along the index axis, in millimetres.
         /// </summary>
         IBoundedValue<double> IndexOffset { get; }
+
+        /// <summary>
+        /// Notifies the offsets and skew again, so that what shows the probe position reads it anew.
+        /// </summary>
+        void Update();
     }
 }

@@ -2,7 +2,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Minoza.BusinessCore.Conventional;
 using Minoza.BusinessCore.DigitalInput;
+using ConnectorIdentifier = Minoza.Model.UltrasoundTechnology.ConnectorIdentifier;
 
 namespace Minoza.BusinessCore.Mechanical
 {
@@ -16,6 +18,8 @@ namespace Minoza.BusinessCore.Mechanical
         private readonly ProbePositioning _defaultPositioning = new ProbePositioning();
         private readonly Dictionary<uint, ProbePositioning> _groupPositionings = new Dictionary<uint, ProbePositioning>();
         private readonly Dictionary<uint, bool> _tofdConnectors = new Dictionary<uint, bool>();
+        private readonly Dictionary<Tuple<uint, bool>, ProbePositioning> _connectorPositionings = new Dictionary<Tuple<uint, bool>, ProbePositioning>();
+        private readonly List<PitchCatchProbeAssembly> _pitchCatchAssemblies = new List<PitchCatchProbeAssembly>();
         private readonly List<DigitalInputConfig> _digitalInputs;
         private readonly DigitalInputCommandFactory _digitalInputFactory = new DigitalInputCommandFactory();
 
@@ -69,6 +73,41 @@ namespace Minoza.BusinessCore.Mechanical
             _tofdConnectors.Remove(connectorIdentifier);
         }
 
+        /// <inheritdoc/>
+        public bool TryGetProbePositioning(ConnectorIdentifier connectorIdentifier, bool isReceiver, out IProbePositioning probePositioning)
+        {
+            if (connectorIdentifier == null)
+            {
+                probePositioning = null;
+                return false;
+            }
+
+            probePositioning = GetConnectorPositioning(connectorIdentifier.Identifier, isReceiver);
+            return true;
+        }
+
+        /// <inheritdoc/>
+        public void ResetProbePositioning(ConnectorIdentifier connectorIdentifier)
+        {
+            GetConnectorPositioning(connectorIdentifier.Identifier, false).Reset();
+            GetConnectorPositioning(connectorIdentifier.Identifier, true).Reset();
+        }
+
+        /// <inheritdoc/>
+        public void CloneProbePositioning(ConnectorIdentifier source, ConnectorIdentifier destination)
+        {
+            GetConnectorPositioning(destination.Identifier, false).CopyFrom(GetConnectorPositioning(source.Identifier, false));
+            GetConnectorPositioning(destination.Identifier, true).CopyFrom(GetConnectorPositioning(source.Identifier, true));
+        }
+
+        /// <inheritdoc/>
+        public IPitchCatchProbeAssembly CreatePitchCatchProbeAssembly(IConventionalProbe pulser, IConventionalProbe receiver)
+        {
+            var assembly = new PitchCatchProbeAssembly(pulser, receiver);
+            _pitchCatchAssemblies.Add(assembly);
+            return assembly;
+        }
+
         /// <summary>
         /// Releases the positionings and digital inputs.
         /// </summary>
@@ -80,10 +119,32 @@ namespace Minoza.BusinessCore.Mechanical
                 positioning.Dispose();
             }
 
+            foreach (var positioning in _connectorPositionings.Values)
+            {
+                positioning.Dispose();
+            }
+
+            foreach (var assembly in _pitchCatchAssemblies)
+            {
+                assembly.Dispose();
+            }
+
             foreach (var digitalInput in _digitalInputs)
             {
                 digitalInput.Dispose();
             }
+        }
+
+        private ProbePositioning GetConnectorPositioning(uint connectorIdentifier, bool isReceiver)
+        {
+            var key = Tuple.Create(connectorIdentifier, isReceiver);
+            if (!_connectorPositionings.TryGetValue(key, out var positioning))
+            {
+                positioning = new ProbePositioning();
+                _connectorPositionings.Add(key, positioning);
+            }
+
+            return positioning;
         }
     }
 }

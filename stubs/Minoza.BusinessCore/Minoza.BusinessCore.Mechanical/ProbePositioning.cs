@@ -43,6 +43,14 @@ namespace Minoza.BusinessCore.Mechanical
         /// <inheritdoc/>
         public IBoundedValue<double> IndexOffset => _indexOffset;
 
+        /// <inheritdoc/>
+        public void Update()
+        {
+            _skew.NotifyValuePropertyChanged();
+            _scanOffset.NotifyValuePropertyChanged();
+            _indexOffset.NotifyValuePropertyChanged();
+        }
+
         /// <summary>
         /// Brings the positioning back to the part origin and the default skew.
         /// </summary>

@@ -48,7 +48,7 @@ namespace Minoza.BusinessCore.Specimen
         /// </summary>
         public static Material DefaultMaterial => new Material
         {
-            Key = "Steel, mild",
+            Key = "Steel_Mild",
             LongitudinalWaveVelocity = 5890.0,
             HasShearVelocity = true,
             ShearWaveVelocity = 3240.0,

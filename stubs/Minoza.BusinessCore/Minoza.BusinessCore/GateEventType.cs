@@ -10,6 +10,18 @@ namespace Minoza.BusinessCore
         Crossing,
 
         /// <summary>The peak of the signal.</summary>
-        Peak
+        Peak,
+
+        /// <summary>The same as <see cref="Crossing"/> (a gate synchronization on the end of a gate).</summary>
+        Positive = Crossing,
+
+        /// <summary>The same as <see cref="Peak"/> (a gate synchronization on the height of a gate).</summary>
+        Bidirectional = Peak,
+
+        /// <summary>The same as <see cref="Crossing"/>: the event the A-scan synchronizes on when it follows gate I.</summary>
+        Eip = Crossing,
+
+        /// <summary>The gate measures a thickness (between two echoes).</summary>
+        Thickness
     }
 }

@@ -56,8 +56,8 @@ namespace Minoza.BusinessCore
         /// <summary>Gets the groups.</summary>
         IContextGroupList ContextGroups { get; }
 
-        /// <summary>Gets the specimen.</summary>
-        ISpecimen Specimen { get; }
+        /// <summary>Gets the specimen; the model puts another one in it when the part changes kind.</summary>
+        IObservableValue<ISpecimen> Specimen { get; }
 
         /// <summary>Gets the specimen factory.</summary>
         ISpecimenFactory SpecimenFactory { get; }

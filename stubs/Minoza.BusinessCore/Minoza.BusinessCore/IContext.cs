@@ -1,4 +1,5 @@
 // Stand-in for Minoza.BusinessCore, the business and acquisition engine under the model, which can't be had.
+using System.Collections.Generic;
 using BaseUtil.Net.Value;
 using Minoza.BusinessCore.Calibration.Dgs;
 using IReadOnlySizingCurve = Minoza.Model.UltrasoundTechnology.Sizing.IReadOnlySizingCurve;
@@ -18,6 +19,9 @@ namespace Minoza.BusinessCore
 
         /// <summary>Gets the positioning of the beam.</summary>
         IBeamPositioning BeamPositioning { get; }
+
+        /// <summary>Gets the gates of the beam (when the gates are set beam by beam).</summary>
+        IEnumerable<IGate> Gates { get; }
 
         /// <summary>Gets the beam delay.</summary>
         IBoundedValue<double> BeamDelay { get; }

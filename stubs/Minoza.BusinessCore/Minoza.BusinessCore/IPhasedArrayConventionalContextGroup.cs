@@ -81,7 +81,7 @@ namespace Minoza.BusinessCore
         IChoiceValue<Filter.FilterInfo> Filter { get; }
 
         /// <summary>Gets the inspection technique.</summary>
-        IChoiceValue<InspectionTechnique> InspectionTechnique { get; }
+        IChoiceValue<ModelInspectionTechnique> InspectionTechnique { get; }
 
         /// <summary>Gets the pulse width.</summary>
         IBoundedValue<double> PulseWidth { get; }

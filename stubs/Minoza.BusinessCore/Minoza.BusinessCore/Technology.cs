@@ -16,6 +16,15 @@ namespace Minoza.BusinessCore
         FMCTFM,
 
         /// <summary>The total focusing method (the same as <see cref="FMCTFM"/>).</summary>
-        TFM = FMCTFM
+        TFM = FMCTFM,
+
+        /// <summary>The total focusing method (the same as <see cref="FMCTFM"/>).</summary>
+        Tfm = FMCTFM,
+
+        /// <summary>Conventional ultrasound (the same as <see cref="Conventional"/>).</summary>
+        UltrasoundConventional = Conventional,
+
+        /// <summary>Full matrix capture (the same as <see cref="FMCTFM"/>).</summary>
+        FullMatrixCapture = FMCTFM
     }
 }

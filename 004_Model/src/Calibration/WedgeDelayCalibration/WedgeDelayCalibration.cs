@@ -36,6 +36,7 @@ using UltrasoundFoundation.Unit;
 using ToolUnits = Minoza.Model.Tool.Units;
 using GateEventType = Minoza.Model.UltrasoundTechnology.Gate.GateEventType;
 using GateConfigurationType = Minoza.Model.UltrasoundTechnology.Gate.GateConfigurationType;
+using DataType = Minoza.Model.Data.DataType;
 namespace Minoza.Model.UltrasoundTechnology.Calibration
 {
     internal class WedgeDelayCalibration : IWedgeDelayCalibration, ILeavable
@@ -196,7 +197,7 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
                 _referenceAmplitudeGateSourceDataId = globalCscanPipelineConfigurator.RegisterAmplitudeGate(GateID.Gate1, referenceGate.SignalPolarity.Value);
 
                 var wallEchoPipelineConfigurator = _businessPipelineConfigurator.MultiContextEnvelopeCScanData[(uint) PipelineType.PerformanceCheck, _targetGroup.ID];
-                wallEchoPipelineConfigurator.SetDataType(DataType.Envelope, EchoType.Object);
+                wallEchoPipelineConfigurator.SetDataType(DataType.Envelope, Calibration.EchoType.Object);
                 wallEchoPipelineConfigurator.SetAScanSynchronization(_targetGroup.AScanSynchronization.Value);
                 var envelopeGroupAccessor = wallEchoPipelineConfigurator.RegisterCycleDataHandler(_calibrationAcquisitionController.WriteData);
                 _calibrationAcquisitionController.SetFirstEnvelopeGroupDataAccessor(envelopeGroupAccessor);
@@ -251,7 +252,7 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
                                                                                  _targetGroup.Velocity.TotalVelocity.Value, _targetGroup.Velocity.TotalVelocity.Unit,
                                                                                  activeContext.CurrentContextAngle.Value, activeContext.CurrentContextAngle.Unit);
 
-            _echoType = EchoType.Wall;
+            _echoType = Calibration.EchoType.Wall;
             var echoTypeValue = vbp.GetChoiceValueBuilderInstance<EchoType>(DiagnosticSingleton.HandlePropertyLogging)
                                    .SetAvailableItemsLocal(Enum.GetValues(typeof(EchoType)).Cast<EchoType>())
                                    .SetValue(() => _echoType, SetEchoType)
@@ -367,7 +368,7 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
             _depthEchoProperty.PropertyChanged += OnDepthPropertyOnPropertyChanged;
             _radiusEchoProperty.PropertyChanged += OnRadiusPropertyPropertyChanged;
 
-            UpdateGateDisplacement(referenceGate, _echoType == EchoType.Object ? _depthEchoProperty : _radiusEchoProperty);
+            UpdateGateDisplacement(referenceGate, _echoType == Calibration.EchoType.Object ? _depthEchoProperty : _radiusEchoProperty);
         }
 
         private void UpdateGateDisplacement(IGate gate, INumericProperty<double> echoValue)
@@ -526,7 +527,7 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
 
         private void SetGateToDefaultValues()
         {
-            var defaultTargetEcho = _echoTypeProperty.Value == EchoType.Object ? _depthEchoProperty.Value : _radiusEchoProperty.Value;
+            var defaultTargetEcho = _echoTypeProperty.Value == Calibration.EchoType.Object ? _depthEchoProperty.Value : _radiusEchoProperty.Value;
 
             var section = GetFirstSection();
             CalibrationUtils.SetGateToDefaultValues(section.GateAStart, section.GateAWidth, defaultTargetEcho);
@@ -664,7 +665,7 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
 
         private double CalculateEchoToleranceMaximum()
         {
-            if (_echoType == EchoType.Object)
+            if (_echoType == Calibration.EchoType.Object)
             {
                 var targetEchoMinimumDistance = _targetDepthEcho - _depthEchoValue.Minimum;
                 var targetEchoMaximumDistance = _depthEchoValue.Maximum - _targetDepthEcho;
@@ -680,7 +681,7 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
         
         public void SetEchoType(EchoType echoType)
         {
-            if (echoType == EchoType.Object)
+            if (echoType == Calibration.EchoType.Object)
             {
                 SetGateGeometryType(GeometryType.Flat);
                 _targetEchoProperty.Swap(_depthEchoValue, _modelDepthToBusinessTimeConverter);
@@ -725,7 +726,7 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
             var layoutBuilder = new LayoutBuilder(
                                                   new CalibrationScanConfigurationFactory(ContextSelection, _groupSelector, numericProperties,
                                                                                           EchoTolerance, AmplitudeTolerance, _displaySettings, _businessPipelineConfigurator,
-                                                                                          GateID.Gate1, _palettes, _emptyCyclePublisher, 0),
+                                                                                          GateID.Gate1, _palettes, _emptyCyclePublisher, 0, null, null),
                                                   _mergedAxisUpdater, _businessPipelineConfigurator, ConfigurePipeline, null, new NullZoomCommand { ThrowOnSet = true },
                                                   () => false);
 
@@ -762,7 +763,7 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
             
             _echoTypeProperty.IsReadOnly = isCalibratedValue;
 
-            if (_echoType == EchoType.Object)
+            if (_echoType == Calibration.EchoType.Object)
             {
                 _depthEchoProperty.IsReadOnly = isCalibratedValue;
                 _radiusEchoProperty.IsReadOnly = true;

@@ -24,7 +24,7 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
         public CalibrationContextSelector(IContextSelector sourceContextSelector, 
                                           IBusinessPipelineConfigurator calibrationPipelineConfigurator,
                                           uint targetGroupId,
-                                          bool isReadOnly)
+                                          bool isReadOnly = false)
             : base(sourceContextSelector.Contexts.AvailableValues,
                   isReadOnly,
                   calibrationPipelineConfigurator,

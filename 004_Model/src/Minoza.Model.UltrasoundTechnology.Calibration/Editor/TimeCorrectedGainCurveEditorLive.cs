@@ -31,10 +31,10 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
                 null, 
                 isTcgSynchro, 
                 isAScanSynchro,
-                isAmplitudeManual:false, 
-                useGateB: false, 
-                isCorrectionSynchro: true,
-                isDacSynchro: false)
+                isNeedLayout:false, 
+                isNeedUpdateGate: false, 
+                isAcquisitionPipelineConfigurator: true,
+                isEditableContextSelector: false)
         {
             ContextSelector.SelectedContextID.Value = InitialContextId;
         }

@@ -19,7 +19,7 @@ namespace Minoza.Model.UltrasoundTechnology
     using Minoza.Model.UltrasoundTechnology.Calibration.DGS;
     using Minoza.Model.UltrasoundTechnology.Sizing;
     using Minoza.Model.UltrasoundTechnology.SingleElement;
-    using InspectionTechnique = Minoza.BusinessCore.InspectionTechnique;
+    using InspectionTechnique = Minoza.Model.UltrasoundTechnology.SingleElement.InspectionTechnique;
 
     internal sealed class AmplitudeSettings : IInternalAmplitudeSettings
     {
@@ -217,7 +217,7 @@ namespace Minoza.Model.UltrasoundTechnology
 
         private bool SetToReferenceAmplitudeOneTime()
         {
-            var currentCScanData = CScanDataAccessor.GetCScanSample();
+            var currentCScanData = CScanDataAccessor.GetCScanSample(new BusinessCore.Pipeline.CScanDataIdentifier((uint)ReadingType.AmplitudePercent));
 
             if (currentCScanData.Status != ReadingStatus.Ok && currentCScanData.Status != ReadingStatus.Low && currentCScanData.Status != ReadingStatus.High)
             {
@@ -466,7 +466,7 @@ namespace Minoza.Model.UltrasoundTechnology
         {
             return _businessPaUtGroup == null
                    || (_businessPaUtGroup.RectificationType.IsReadOnly)
-                   || (_businessPaUtGroup.GroupTechnology == Technology.PhasedArray && _businessPaUtGroup.InspectionTechnique.Value != InspectionTechnique.Shear);
+                   || (_businessPaUtGroup.GroupTechnology == BusinessCore.Technology.PhasedArray && _businessPaUtGroup.InspectionTechnique.Value != InspectionTechnique.Shear);
         }
 
         public void SetIsReferenceGainActivated(bool value)

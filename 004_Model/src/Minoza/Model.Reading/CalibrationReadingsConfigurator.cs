@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using BaseUtil.Net.Extensions.Extensions;
+using static BaseUtil.Net.Extensions.Extensions;
 using Minoza.Model.Layout.Configuration;
 using Minoza.Model.Layout.Configuration.Configurators;
 using Minoza.Model.Reading.Accessor;

@@ -12,7 +12,7 @@ namespace Minoza.Model.Reading
             return Math.Min(baseAmplitude * percentMode / 100d, ReadingCalculationsUtils.PercentageModeMaxValue);
         }
 
-        internal static double ApplyGainCorrectionToCScanAmplitude(double cscanAmplitudeValue, double gainCorrection)
+        internal static double ApplyGainCorrectionToCScanAmplitude(this double cscanAmplitudeValue, double gainCorrection)
         {
             if (Comparison.AreNotEqual(gainCorrection, 0d))
             {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using BaseUtil.Net.Unit;
 using BaseUtil.Net.Value;
+using BaseUtil.Net.Value.Presentation;
 using BaseUtil.Net.Value.Presentation.Builder;
 using Minoza.Model.Tool;
 

@@ -9,7 +9,7 @@ using Minoza.Model.Diagnostic;
 
 namespace Minoza.Model.Generic
 {
-    internal sealed class NumericPropertyAxis : INumericPropertyAxis
+    internal sealed class NumericPropertyAxis : INumericPropertyAxis, IDisposable
     {
         #region fields
 

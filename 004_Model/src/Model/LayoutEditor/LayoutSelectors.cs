@@ -291,7 +291,7 @@ namespace Minoza.Model.Layout
                                                                     scanConfigurationFactory,
                                                                     _mergedAxisUpdater,
                                                                     businessPipelineConfigurator: null,
-                                                                    runAssemblyActionAfter: null,
+                                                                    configureGlobalPipelineThings: null,
                                                                     playbackCommands,
                                                                     zoomCommand,
                                                                     showCursors);

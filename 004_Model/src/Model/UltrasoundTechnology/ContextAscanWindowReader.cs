@@ -1,5 +1,6 @@
 using System;
 using BaseUtil.Net.Lock;
+using BaseUtil.Net.Unit;
 using BaseUtil.Net.Value;
 using BaseUtil.Net.Value.Presentation;
 using BaseUtil.Net.Value.Presentation.Builder;

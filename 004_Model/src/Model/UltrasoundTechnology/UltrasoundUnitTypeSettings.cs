@@ -20,7 +20,7 @@ using BaseUtil.Net.Value.Presentation.Builder;
 
 using CorrectionType = Minoza.Model.UltrasoundTechnology.UltrasoundCorrectionType;
 using UltrasoundUnitKind = Minoza.Model.UltrasoundTechnology.UltrasoundUnitType;
-using InspectionTechnique = Minoza.BusinessCore.InspectionTechnique;
+using InspectionTechnique = Minoza.Model.UltrasoundTechnology.SingleElement.InspectionTechnique;
 
 namespace Minoza.Model.UltrasoundTechnology
 {

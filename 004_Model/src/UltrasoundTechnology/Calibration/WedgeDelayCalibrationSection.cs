@@ -78,7 +78,7 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
             var isLastSectionValue = valueBuilderPool.GetObservableValueBuilderInstance<bool>(DiagnosticSingleton.HandlePropertyLogging).SetValue(true).SetReadOnly(true).BuildResult($"{IsLastSection}_Value");
             IsLastSection = propertyBuilderPool.GetValuePropertyBuilderInstance<bool>(DiagnosticSingleton.HandlePropertyLogging).SetSourceValue(isLastSectionValue).BuildResult("IsLastSection_Property");
 
-            UpdateAvailabilityAndReadOnly(refresh: false);
+            UpdateAvailabilityAndReadOnly(atLeastOneSectionCalibrated: false);
 
             CompensationGain.PropertyChanged += OnCompensationGainPropertyChanged;
             GeneralGain.PropertyChanged += OnGainPropertyChanged;

@@ -144,7 +144,7 @@ namespace Minoza.Model.Layout.Scans
 		/// <param name="displayAxisFactory">The factory used to create axes.</param>
 		/// <param name="cursorFactory">The factory used to create cursors.</param>
 		/// <param name="zoomCommand">The command used to handle the zoom operation.</param>
-		public EndScan(IDisplayAxisFactory displayAxisFactory, ICursorFactory cursorFactory, IZoomCommand zoomCommand) : base(displayAxisFactory, cursorFactory, zoomCommand)
+		public EndScan(IDisplayAxisFactory displayAxisFactory, ICursorFactory cursorFactory, IZoomCommand zoomCommand) : base(displayAxisFactory, cursorFactory, zoomCommand, null)
 		{
 
 		}

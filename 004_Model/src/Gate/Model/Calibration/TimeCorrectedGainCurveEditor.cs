@@ -40,6 +40,7 @@ using Minoza.Model.UltrasoundTechnology.Zoom;
 using UltrasoundFoundation;
 using AScanSynchronizationType = Minoza.Model.UltrasoundTechnology.AScanSynchronizationType;
 using ICScanDataAccessor = Minoza.Model.UltrasoundTechnology.ICScanDataAccessor;
+using DataType = Minoza.Model.Layout.Configuration.PipelineId;
 
 namespace Minoza.Model.UltrasoundTechnology.Calibration
 {

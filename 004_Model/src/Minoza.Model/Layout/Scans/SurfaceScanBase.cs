@@ -147,8 +147,8 @@ namespace Minoza.Model.Layout.Scans
             this.Zoom = new MultiAxisZoom(zoomCommand);
             this._cursors = new CursorCollection(playbackCommandManager);
             this._compression = new Compression();
-            this._isZoomingModeEnabled = false.CreateValueProperty();
-            this._palette = ((IPalette)null).CreateValueProperty();
+            this._isZoomingModeEnabled = PropertiesUtils.CreateValueProperty(false);
+            this._palette = PropertiesUtils.CreateValueProperty((IPalette)null);
         }
 
         public void SelectScan()
@@ -499,7 +499,7 @@ namespace Minoza.Model.Layout.Scans
 
         private void RemoveCursors(IInternalDisplayAxis axis)
         {
-            var cursorsToRemove = new List<IInternalCursor>(this._cursors.Where(c => c.ReferenceAxis == axis.InternalReferenceAxis));
+            var cursorsToRemove = new List<IInternalCursor>(this._cursors.Where<IInternalCursor>(c => c.ReferenceAxis == axis.InternalReferenceAxis));
             foreach (var cursor in cursorsToRemove)
             {
                 cursor.Dispose();

@@ -68,7 +68,7 @@ namespace Minoza.Model.UltrasoundTechnology
 			_resetPreviousValue = false;
 			_availableDataSources.Swap(availableDataSources);
 
-			if (_previousCscanDataSource != null && applyPreviousDataSource && (_availableDataSources.Contains(_previousCscanDataSource)))
+			if (_previousCscanDataSource != null && applyPreviousDataSource && (_availableDataSources.Contains(_previousCscanDataSource.Value)))
 			{
 				_choiceProperty.Value = _previousCscanDataSource.Value;
 			}

@@ -33,7 +33,7 @@ namespace Minoza.Model.Extensions
 
         public static SequenceInformations<uint> ExtractIdInformations(this IEnumerable<IContext> contexts)
         {
-            return ExtractInformations(contexts.ExtractIds(), 1, (first, second) => first - second, (first, second) => first == second);
+            return ExtractInformations<uint>(contexts.ExtractIds(), 1, (first, second) => first - second, (first, second) => first == second);
         }
 
         public static double ExtractRefractedAngleStep(this IReadOnlyList<IContext> contexts)

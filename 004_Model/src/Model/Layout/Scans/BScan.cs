@@ -397,7 +397,7 @@ namespace Minoza.Model.Layout.Scans
 
         private AxisType GetHorizontalAxisTypeForConfiguration()
         {
-            if (!_group.SourceProbeAssembly.Value.Pulser.MechanicalSettings.SkewAngle.Value.IsIndexAligned())
+            if (!SkewUtils.IsIndexAligned(_group.SourceProbeAssembly.Value.Pulser.MechanicalSettings.SkewAngle.Value))
             {
                 return AxisType.Index;
             }
@@ -434,7 +434,7 @@ namespace Minoza.Model.Layout.Scans
             {
                 if (element.Ruler != null)
                 {
-                    element.Ruler.Color.Value = correctionType.GetUltrasoundAxisColor().Color;
+                    element.Ruler.Color.Value = ColorUtils.GetUltrasoundAxisColor(correctionType).Color;
                 }
             }
         }

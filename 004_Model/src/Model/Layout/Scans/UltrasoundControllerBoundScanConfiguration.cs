@@ -56,7 +56,7 @@ namespace Minoza.Model.Layout.Scans
         public IAngleCorrectedBeamFormationPositioningProvider BusinessAngleCorrectedBeamFormationPositioningProvider => _targetGroup.BusinessPhasedArrayConventionalGroup?.AngleCorrectedBeamFormationPositioningProvider;
 
         public IPalettes Palettes { get; }
-        public Gate.GateID? TrackingGateId { get; }
+        public UltrasoundTechnology.Gate.GateID? TrackingGateId { get; }
         public ITransformableWeldSolid WeldSolid { get; }
         public ICustomWeldOverlay CustomWeldOverlay { get; }
 

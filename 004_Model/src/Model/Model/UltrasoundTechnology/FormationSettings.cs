@@ -475,7 +475,7 @@ namespace Minoza.Model.UltrasoundTechnology
 
         public bool IsFormationTofd()
         {
-            return Type.Value == FormationType.Conventional && Conventional.Value?.InspectionTechnique.Value == BusinessCore.InspectionTechnique.Tofd;
+            return Type.Value == FormationType.Conventional && Conventional.Value?.InspectionTechnique.Value == SingleElement.InspectionTechnique.Tofd;
         }
 
         public void UpdateAvailableFormationTypes()
@@ -674,7 +674,7 @@ namespace Minoza.Model.UltrasoundTechnology
         {
             List<FormationType> newChoices = new List<FormationType>();
 
-            if (_businessGroup.GroupTechnology == Technology.UltrasoundConventional)
+            if (_businessGroup.GroupTechnology == BusinessCore.Technology.UltrasoundConventional)
             {
                 newChoices.Add(FormationType.Conventional);
             }
@@ -745,7 +745,7 @@ namespace Minoza.Model.UltrasoundTechnology
                 return;
             }
 
-            if (_businessGroup.GroupTechnology == Technology.FullMatrixCapture)
+            if (_businessGroup.GroupTechnology == BusinessCore.Technology.FullMatrixCapture)
             {
                 if (_canChangeFormationTypeTo(FormationType.Scan, _probe, _businessGroup))
                 {
@@ -765,7 +765,7 @@ namespace Minoza.Model.UltrasoundTechnology
 
         private bool IsMultiGroupTfm()
         {
-            return _isMultigroup.Value && _businessGroup.GroupTechnology == Technology.FullMatrixCapture;
+            return _isMultigroup.Value && _businessGroup.GroupTechnology == BusinessCore.Technology.FullMatrixCapture;
         }
 
         public void SetBusinessGroup(IContextGroup newBusinessGroup)
@@ -954,11 +954,11 @@ namespace Minoza.Model.UltrasoundTechnology
         {
             switch (businessGroup.GroupTechnology)
             {
-                case Technology.PhasedArray:
+                case BusinessCore.Technology.PhasedArray:
                     return ((IPhasedArrayConventionalContextGroup)businessGroup).BeamFormationType.Value;
-                case Technology.UltrasoundConventional:
+                case BusinessCore.Technology.UltrasoundConventional:
                     return FormationType.Conventional;
-                case Technology.FullMatrixCapture:
+                case BusinessCore.Technology.FullMatrixCapture:
                     return FormationType.Scan;
                 default:
                     throw new NotSupportedException(businessGroup.GroupTechnology.ToString());

@@ -257,7 +257,7 @@ namespace Minoza.Model.Tool.Property
         }
         else
         {
-          _items.Remove(sourceItem);
+          _items.Remove(_itemsMap[sourceItem]);
         }
 
 
@@ -275,7 +275,7 @@ namespace Minoza.Model.Tool.Property
     {
       if (index < 0)
       {
-        index = _items.IndexOf(oldItems.First());
+        index = _items.IndexOf(_itemsMap[oldItems.First()]);
       }
 
       if (index < 0)

@@ -410,27 +410,27 @@ namespace Minoza.Model.Probe.Collection
 
         private IProbeData ConventionalProbeToProbeData(ProbeKey probeKey, Func<ConventionalProbe> probeGetter)
         {
-            return new SingleElementProbeAdapter(_conventionalEquipmentBuilderFactory, probeGetter, probeKey, true);
+            return new SingleElementProbeAdapter(_conventionalEquipmentBuilderFactory, probeGetter, probeKey, true, null);
         }
 
         private IProbeData ConventionalWedgeToProbeData(ProbeKey probeKey, Func<ConventionalProbe> probeGetter)
         {
-            return new SingleElementWedgeAdapter(_conventionalEquipmentBuilderFactory, () => probeGetter().Wedge, probeKey, true);
+            return new SingleElementWedgeAdapter(_conventionalEquipmentBuilderFactory, () => probeGetter().Wedge, probeKey, true, null);
         }
 
         private IProbeData PhasedArrayProbeToProbeData(ProbeKey probeKey, Func<PhasedArrayProbe> probeGetter)
         {
-            return new MultiElementProbeAdapter(_phasedArrayEquipmentBuilderFactory, probeGetter, probeKey, true);
+            return new MultiElementProbeAdapter(_phasedArrayEquipmentBuilderFactory, probeGetter, probeKey, true, null);
         }
 
         private IProbeData PhasedArrayWedgeToProbeData(ProbeKey probeKey, Func<PhasedArrayProbe> probeGetter)
         {
-            return new MultiElementWedgeAdapter(_phasedArrayEquipmentBuilderFactory, probeGetter, probeKey, true);
+            return new MultiElementWedgeAdapter(_phasedArrayEquipmentBuilderFactory, probeGetter, probeKey, true, null);
         }
 
         private IProbeData PhasedArrayDualWedgeToProbeData(ProbeKey probeKey, Func<PhasedArrayProbe> probeGetter)
         {
-            return new MultiElementDualWedgeAdapter(_phasedArrayEquipmentBuilderFactory, probeGetter, probeKey, true);
+            return new MultiElementDualWedgeAdapter(_phasedArrayEquipmentBuilderFactory, probeGetter, probeKey, true, null);
         }
 
         private static T GetProbeFromDataSource<T>(ProbeIdentifier probeId, IProbeSource<T> dataSource)

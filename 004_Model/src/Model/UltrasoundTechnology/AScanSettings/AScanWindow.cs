@@ -23,7 +23,7 @@ using System.Reflection;
 using System.Xml.Serialization;
 using UltrasoundFoundation;
 using UnitType = BaseUtil.Net.Unit.UnitType;
-using InspectionTechnique = Minoza.BusinessCore.InspectionTechnique;
+using InspectionTechnique = Minoza.Model.UltrasoundTechnology.SingleElement.InspectionTechnique;
 
 namespace Minoza.Model.UltrasoundTechnology
 {
@@ -437,7 +437,7 @@ namespace Minoza.Model.UltrasoundTechnology
 
         private bool IsChangingPointQuantitySupported()
         {
-            if (_businessContextGroup.GroupTechnology == Technology.SinglePhasedArray && _businessContextGroup.InspectionTechnique.Value ==
+            if (_businessContextGroup.GroupTechnology.Convert() == Technology.SinglePhasedArray && _businessContextGroup.InspectionTechnique.Value ==
                 InspectionTechnique.Tofd)
             {
                 return false;

@@ -15,7 +15,7 @@ namespace Minoza.Model.UltrasoundTechnology.Gate
 
       public IInternalGate GetGate(GateID gateId)
       {
-         return this.FirstOrDefault(g => g.ID == (uint)gateId);
+         return this.FirstOrDefault<Gate>(g => g.ID == (uint)gateId);
       }
 
       public GateCollection()

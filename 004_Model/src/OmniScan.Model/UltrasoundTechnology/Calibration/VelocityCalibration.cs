@@ -460,7 +460,7 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
                 var businessGateWindowConfigurator = _businessPipelineConfigurator.GateWindows[5u, _targetGroup.ID];
                 
                 businessGateWindowConfigurator.SetUltrasoundCorrectionType(UltrasoundPositionCorrectionType.FixedTrueDepth);
-                businessGateWindowConfigurator.SwapGateIds(1, 2); // Required for the current velocity calibration process
+                businessGateWindowConfigurator.SwapGateIds(new ushort[] { 1, 2 }); // Required for the current velocity calibration process
             }
 
             var unlockIfWidthLinked = _targetGroup.InternalFormationSettings.GetInternalUltrasoundFormation()?.InternalAScanWindow.Range;

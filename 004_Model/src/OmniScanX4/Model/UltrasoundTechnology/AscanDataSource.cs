@@ -120,7 +120,7 @@ namespace Minoza.Model.UltrasoundTechnology
 
         private void UpdateAvailableAscanDataSources()
         {
-            var availableDataSources = GetAvailableAscanDataSources(_businessGroup.GroupTechnology, _businessGroup.FormationType);
+            var availableDataSources = GetAvailableAscanDataSources(Tool.Converter.ModelEnumsConverter.Convert(_businessGroup.GroupTechnology), _businessGroup.FormationType);
             _dataSourceTypes.Swap(availableDataSources);
         }
 
@@ -175,15 +175,15 @@ namespace Minoza.Model.UltrasoundTechnology
 
                         if (_thicknessSourceProperty.Value.Measure2 != null)
                         {
-                            gblAscanConfigurator?.SetThicknessSource(_thicknessSourceProperty.Value.Measure1.Gate, _thicknessSourceProperty.Value.Measure1.Event, _thicknessSourceProperty.Value.Measure2.Gate, _thicknessSourceProperty.Value.Measure2.Event);
-                            ascanConfigurator?.SetThicknessSource(_thicknessSourceProperty.Value.Measure1.Gate, _thicknessSourceProperty.Value.Measure1.Event, _thicknessSourceProperty.Value.Measure2.Gate, _thicknessSourceProperty.Value.Measure2.Event);
-                            groupPipelineConfigurator.SetThicknessSource(_thicknessSourceProperty.Value.Measure1.Gate, _thicknessSourceProperty.Value.Measure1.Event, _thicknessSourceProperty.Value.Measure2.Gate, _thicknessSourceProperty.Value.Measure2.Event);
+                            gblAscanConfigurator?.SetThicknessSource(_thicknessSourceProperty.Value.Measure1.Gate, _thicknessSourceProperty.Value.Measure1.Event, _thicknessSourceProperty.Value.Measure2.Gate, _thicknessSourceProperty.Value.Measure2.Event, SourceCondition.Always);
+                            ascanConfigurator?.SetThicknessSource(_thicknessSourceProperty.Value.Measure1.Gate, _thicknessSourceProperty.Value.Measure1.Event, _thicknessSourceProperty.Value.Measure2.Gate, _thicknessSourceProperty.Value.Measure2.Event, SourceCondition.Always);
+                            groupPipelineConfigurator.SetThicknessSource(_thicknessSourceProperty.Value.Measure1.Gate, _thicknessSourceProperty.Value.Measure1.Event, _thicknessSourceProperty.Value.Measure2.Gate, _thicknessSourceProperty.Value.Measure2.Event, SourceCondition.Always);
                         }
                         else
                         {
-                            gblAscanConfigurator?.SetPositionSource(_thicknessSourceProperty.Value.Measure1.Gate, _thicknessSourceProperty.Value.Measure1.Event);
-                            ascanConfigurator?.SetPositionSource(_thicknessSourceProperty.Value.Measure1.Gate, _thicknessSourceProperty.Value.Measure1.Event);
-                            groupPipelineConfigurator.SetPositionSource(_thicknessSourceProperty.Value.Measure1.Gate, _thicknessSourceProperty.Value.Measure1.Event);
+                            gblAscanConfigurator?.SetPositionSource(_thicknessSourceProperty.Value.Measure1.Gate, _thicknessSourceProperty.Value.Measure1.Event, SourceCondition.Always);
+                            ascanConfigurator?.SetPositionSource(_thicknessSourceProperty.Value.Measure1.Gate, _thicknessSourceProperty.Value.Measure1.Event, SourceCondition.Always);
+                            groupPipelineConfigurator.SetPositionSource(_thicknessSourceProperty.Value.Measure1.Gate, _thicknessSourceProperty.Value.Measure1.Event, SourceCondition.Always);
                         }
                         break;
                     }

@@ -95,7 +95,7 @@ namespace Minoza.Model.UltrasoundTechnology
         {
             var gateEventType = _businessContextGroup.Gates[(uint)GateID.GateI].EventType.Value;
             return _isAscanWindowReadOnly.Value ||
-                   _businessContextGroup.GroupTechnology == Technology.Conventional ||
+                   _businessContextGroup.GroupTechnology == Minoza.BusinessCore.Technology.Conventional ||
                    IsWedgeAngleDifferentFromZero() ||
                    gateEventType == GateEventType.Thickness ||
                    _isSourceSynchronizationReadOnly;

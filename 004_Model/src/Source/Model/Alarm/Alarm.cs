@@ -138,7 +138,7 @@ namespace Minoza.Model.Alarm
                 IsBuzzerEnabled = _alarmOutputs.IsBuzzerEnabled.Value,
                 IsDigitalOutputEnabled = _alarmOutputs.IsDigitalOutputEnabled.Value,
                 IsEnabled = _isEnabled,
-                Operator = _operator.Convert(),
+                Operator = SetupEnumsConverter.Convert(_operator),
                 SelectedGroupIDs = new List<uint>(from x in Groups.SelectedValues where x.GroupTechnology.Value != Technology.PHASEDARRAY_RF select x.ID)
             };
         }
@@ -160,7 +160,7 @@ namespace Minoza.Model.Alarm
             {
                 GateID = condition.GateCondition?.GateId,
                 IsSignaled = condition.GateCondition?.IsSignaled,
-                ThicknessLimitType = condition.ThicknessCondition?.Convert()
+                ThicknessLimitType = condition.ThicknessCondition.HasValue ? SetupEnumsConverter.Convert(condition.ThicknessCondition.Value) : (Setup.Enums.ThicknessLimitType?)null
             };
         }
 
@@ -498,7 +498,7 @@ namespace Minoza.Model.Alarm
 
             if (HasSecondCondition.Value && !businessAlarm.SecondCondition.IsReadOnly)
             {
-                businessAlarm.SecondOperator.Value = _operator.Convert();
+                businessAlarm.SecondOperator.Value = ModelEnumsConverter.Convert(_operator);
                 businessAlarm.SecondCondition.Value = CreateBusinessCondition(SecondCondition.Value, thicknessSource);
             }
 
@@ -528,21 +528,21 @@ namespace Minoza.Model.Alarm
             }
 
             uint gate = (uint)thicknessSource.Measure1.Gate;
-            limitType = condition.ThicknessCondition.Value.Convert();
+            limitType = ModelEnumsConverter.Convert(condition.ThicknessCondition.Value);
             double limitValue = limitType == LimitType.Lower
                 ? _internalGroups[0].ThicknessSettings.ThicknessMinimum.Value
                     .Convert(_internalGroups[0].ThicknessSettings.ThicknessMinimum.Unit, UnitType.Dimensionless)
                 : _internalGroups[0].ThicknessSettings.ThicknessMaximum.Value
                     .Convert(_internalGroups[0].ThicknessSettings.ThicknessMaximum.Unit, UnitType.Dimensionless);
 
-            BusinessCore.GateEventType thicknessAtGateEvent = thicknessSource.Measure1.Event.Convert();
+            BusinessCore.GateEventType thicknessAtGateEvent = ModelEnumsConverter.Convert(thicknessSource.Measure1.Event);
             if (thicknessSource.Measure2 == null)
             {
                 return BusinessCore.Alarm.AlarmCondition.OfGatePosition(gate, limitValue, limitType, thicknessAtGateEvent);
             }
 
             uint gate2 = (uint)thicknessSource.Measure2.Gate;
-            BusinessCore.GateEventType thicknessSource2GateEvent = thicknessSource.Measure2.Event.Convert();
+            BusinessCore.GateEventType thicknessSource2GateEvent = ModelEnumsConverter.Convert(thicknessSource.Measure2.Event);
 
             return BusinessCore.Alarm.AlarmCondition.OfThickness(gate, thicknessAtGateEvent, gate2, thicknessSource2GateEvent, limitValue,
                 limitType);
@@ -633,7 +633,7 @@ namespace Minoza.Model.Alarm
             _operator = value;
             UpdateBusinessAlarmsProperty((bAlarm, group) =>
             {
-                bAlarm.SecondOperator.Value = _operator.Convert();
+                bAlarm.SecondOperator.Value = ModelEnumsConverter.Convert(_operator);
             });
             _notifyModelSetupChanged();
         }
@@ -714,7 +714,7 @@ namespace Minoza.Model.Alarm
         private void InitializeFirstConditionProperty(IAlarmCondition condition, out ChoiceProperty<IAlarmCondition> propertyFirstCondition, out ChoiceValue<IAlarmCondition> valueFirstCondition)
         {
             _firstCondition = condition;
-            valueFirstCondition = new LimitedChoiceValue<IAlarmCondition>(new DelegatedValueAccessor<IAlarmCondition>(() => _firstCondition, UpdateFirstCondition), _firstAvailableConditions, new LocalValueAccessor<bool>(), UnitType.None, new DebugInformation(0));
+            valueFirstCondition = new LimitedChoiceValue<IAlarmCondition>(new DelegatedValueAccessor<IAlarmCondition>(() => _firstCondition, UpdateFirstCondition), _firstAvailableConditions, new LocalValueAccessor<bool>(), UnitType.None, new DebugInformation(0), false);
             propertyFirstCondition = PropertyBuilderPool.Instance.GetChoicePropertyBuilderInstance<IAlarmCondition>()
                 .Reset()
                 .SetSourceValue(valueFirstCondition)
@@ -725,7 +725,7 @@ namespace Minoza.Model.Alarm
         private void InitializeSecondConditionProperty(IAlarmCondition condition, out ChoiceProperty<IAlarmCondition> propertySecondCondition, out ChoiceValue<IAlarmCondition> valueSecondCondition)
         {
             _secondCondition = condition;
-            valueSecondCondition = new LimitedChoiceValue<IAlarmCondition>(new DelegatedValueAccessor<IAlarmCondition>(() => _secondCondition, UpdateSecondCondition), _secondAvailableConditions, new LocalValueAccessor<bool>(), UnitType.None, new DebugInformation(1));
+            valueSecondCondition = new LimitedChoiceValue<IAlarmCondition>(new DelegatedValueAccessor<IAlarmCondition>(() => _secondCondition, UpdateSecondCondition), _secondAvailableConditions, new LocalValueAccessor<bool>(), UnitType.None, new DebugInformation(1), false);
             propertySecondCondition = PropertyBuilderPool.Instance.GetChoicePropertyBuilderInstance<IAlarmCondition>()
                 .Reset()
                 .SetReadOnly(!_hasSecondCondition || _isEnabled)

@@ -7,7 +7,7 @@ using BaseUtil.Net.Value.Presentation;
 using Minoza.Model.File;
 using Minoza.Model.Setup;
 using Minoza.Model.Setup.Enums;
-using ReadingType = Minoza.Resources.Minoza.Model.ReadingType;
+using ReadingType = Minoza.Model.Reading.ReadingType;
 
 namespace Minoza.Model.Reading
 {

@@ -824,7 +824,7 @@ namespace Minoza.Model.UltrasoundTechnology
                 technology.GroupBeamParametersFactory.SetContextGroup(group);
                 ICommonBeamGenerationParameters parameters = technology.GroupBeamParametersFactory.RecreateBeamGenerationParameters();
 
-                SectorialFormation.AdjustFormationIfDelaysAreInvalid(phasedArrayConventionalGroup, probeAssembly.Pulser, parameters as ISectorialBeamGenerationParameters);
+                SectorialFormation.AdjustFormationIfDelaysAreInvalid(phasedArrayConventionalGroup, probeAssembly.Pulser, parameters as ISectorialBeamGenerationParameters, null);
 
                 beamGenerator.Calculate(parameters, true);
                 beamGenerator.Configure(parameters, phasedArrayConventionalGroup);

@@ -307,7 +307,7 @@ namespace Minoza.Model.Layout.Scans
         private void RemoveCursors(IInternalDisplayAxis axis)
         {
             var referenceAxis = axis.InternalReferenceAxis;
-            foreach (var cursor in new List<IInternalCursor>(_cursors.Where(c => c.ReferenceAxis == referenceAxis)))
+            foreach (var cursor in new List<IInternalCursor>(_cursors.Where<IInternalCursor>(c => c.ReferenceAxis == referenceAxis)))
             {
                 cursor.Dispose();
                 _cursors.Remove(cursor);

@@ -63,28 +63,28 @@ namespace Minoza.Model.Probe
 
         private IProbeData ConventionalProbeToProbeData(ProbeKey probeKey, Func<ConventionalProbe> probeGetter)
         {
-            return new SingleElementProbeAdapter(_conventionalEquipmentBuilderFactory, probeGetter, probeKey, true);
+            return new SingleElementProbeAdapter(_conventionalEquipmentBuilderFactory, probeGetter, probeKey, true, null);
         }
 
         private IProbeData ConventionalWedgeToProbeData(ProbeKey probeKey, Func<ConventionalProbe> probeGetter)
         {
             Func<ConventionalWedge> innerProbeGetter = () => probeGetter().Wedge;
-            return new SingleElementWedgeAdapter(_conventionalEquipmentBuilderFactory, innerProbeGetter, probeKey, true);
+            return new SingleElementWedgeAdapter(_conventionalEquipmentBuilderFactory, innerProbeGetter, probeKey, true, null);
         }
         
         private IProbeData PhasedArrayProbeToProbeData(ProbeKey probeKey, Func<PhasedArrayProbe> probeGetter)
         {
-            return new MultiElementProbeAdapter(_phasedArrayEquipmentBuilderFactory, probeGetter, probeKey, true);
+            return new MultiElementProbeAdapter(_phasedArrayEquipmentBuilderFactory, probeGetter, probeKey, true, null);
         }
 
         private IProbeData PhasedArrayWedgeToProbeData(ProbeKey probeKey, Func<PhasedArrayProbe> probeGetter)
         {
-            return new MultiElementWedgeAdapter(_phasedArrayEquipmentBuilderFactory, probeGetter, probeKey, true);
+            return new MultiElementWedgeAdapter(_phasedArrayEquipmentBuilderFactory, probeGetter, probeKey, true, null);
         }
 
         private IProbeData PhasedArrayDualWedgeToProbeData(ProbeKey probeKey, Func<PhasedArrayProbe> probeGetter)
         {
-            return new MultiElementDualWedgeAdapter(_phasedArrayEquipmentBuilderFactory, probeGetter, probeKey, true);
+            return new MultiElementDualWedgeAdapter(_phasedArrayEquipmentBuilderFactory, probeGetter, probeKey, true, null);
         }
     }
 }

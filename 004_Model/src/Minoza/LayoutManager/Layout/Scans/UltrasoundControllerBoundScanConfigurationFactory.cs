@@ -1,5 +1,5 @@
 using System;
-using BaseUtil.Net.Extensions.Extensions;
+using static BaseUtil.Net.Extensions.Extensions;
 using Minoza.Model.Inspection;
 
 namespace Minoza.Model.Layout.Scans

@@ -93,7 +93,7 @@ namespace Minoza.Model.Layout.Scans
             .ScanAxis.Count;
 
         public SScan(IDisplayAxisFactory displayAxisFactory, ICursorFactory cursorFactory, IZoomCommand zoomCommand)
-            : base(displayAxisFactory, cursorFactory, zoomCommand)
+            : base(displayAxisFactory, cursorFactory, zoomCommand, null)
         {
             AreLegsVisible = PropertiesUtils.CreateDelegatedReadOnlyValueProperty(GetAreLegsVisible, out _areLegsVisible).AddTo(_disposables);
             AreEnabledGatesVisible = PropertiesUtils.CreateDelegatedReadOnlyValueProperty(GetAreEnabledGatesVisible, out _areEnabledGatesVisible).AddTo(_disposables);

@@ -177,7 +177,7 @@ namespace Minoza.Model.UltrasoundTechnology.SingleElement
             this._scanOffset.UpdateDebugInformation(GetType().FullName, ".ctor");
             
             this._inspectionTechnique =
-                PropertyBuilderPool.Instance.GetChoicePropertyBuilderInstance<Minoza.BusinessCore.InspectionTechnique>()
+                PropertyBuilderPool.Instance.GetChoicePropertyBuilderInstance<InspectionTechnique>()
                     .SetSourceValue(businessGroup.InspectionTechnique)
                     .SetValueChangedCallback(this.OnInspectionTechniqueChanged)
                     .BuildResult(string.Format("InspectionTechnique_Group{0}", businessGroup.ID));
@@ -225,7 +225,7 @@ namespace Minoza.Model.UltrasoundTechnology.SingleElement
 
         private void OnInspectionTechniqueChanged()
         {
-            this.ContextsAndGates.SetCurrentGateReadOnly(this.InspectionTechnique.Value == BusinessCore.InspectionTechnique.TOFD);
+            this.ContextsAndGates.SetCurrentGateReadOnly(this.InspectionTechnique.Value == SingleElement.InspectionTechnique.TOFD);
         }
 
         private void ChangeRefractedAngle(double newAngle)

@@ -330,13 +330,13 @@ namespace Minoza.Model.Reading.Accessor
             var positionAccessor1Tofd = new TofdCursorPositionAccessor(positionAccessor1, _group);
 
             return new Position.TofdDeltaCursorPositionPair(
-                target: positionAccessor0Tofd,
-                reference: positionAccessor1Tofd,
+                measureAccessor: positionAccessor0Tofd,
+                referenceAccessor: positionAccessor1Tofd,
                 movingMode: this._oldCursorPositions.MovingMode,
-                scalingFactors: new System.Collections.Generic.List<double> { 1 },
-                referenceStep: 1,
-                numberOfDecimal: 2,
-                label: $"{AxisType.Amplitude}DeltaForReading");
+                increments: new System.Collections.Generic.List<double> { 1 },
+                defaultIncrement: 1,
+                decimalDigits: 2,
+                debugName: $"{AxisType.Amplitude}DeltaForReading");
         }
 
         private Position.IPositionAccessor GetDistancePositionAccessor(AxisType axisType, Position.PositionType positionType)
@@ -356,13 +356,13 @@ namespace Minoza.Model.Reading.Accessor
             var positionAccessor1 = this.GetDistancePositionAccessor(axisType, Position.PositionType.Reference);
 
             return new Position.SimpleDeltaCursorPositionPair(
-                target: positionAccessor0,
-                reference: positionAccessor1,
+                measureAccessor: positionAccessor0,
+                referenceAccessor: positionAccessor1,
                 movingMode: this._oldCursorPositions.MovingMode,
-                scalingFactors: new System.Collections.Generic.List<double> { 1 },
-                referenceStep: 1,
-                numberOfDecimal: 2,
-                label: $"{axisType}DeltaForReading");
+                increments: new System.Collections.Generic.List<double> { 1 },
+                defaultIncrement: 1,
+                decimalDigits: 2,
+                debugName: $"{axisType}DeltaForReading");
         }
 
         private Position.IPositionAccessor GetUltrasoundPositionAccessor(Position.PositionType positionType, UltrasoundCorrectionType correctionType)
@@ -392,13 +392,13 @@ namespace Minoza.Model.Reading.Accessor
             var positionAccessor1 = this.GetPositionAccessor(axisType, Position.PositionType.Reference);
 
             return new Position.SimpleDeltaCursorPositionPair(
-                target: positionAccessor0,
-                reference: positionAccessor1,
+                measureAccessor: positionAccessor0,
+                referenceAccessor: positionAccessor1,
                 movingMode: this._oldCursorPositions.MovingMode,
-                scalingFactors: new System.Collections.Generic.List<double> { 1 },
-                referenceStep: 1,
-                numberOfDecimal: 2,
-                label: $"{axisType}DeltaForReading");
+                increments: new System.Collections.Generic.List<double> { 1 },
+                defaultIncrement: 1,
+                decimalDigits: 2,
+                debugName: $"{axisType}DeltaForReading");
         }
 
         private Position.IPositionAccessor GetAmplitudeMeasure()
@@ -432,13 +432,13 @@ namespace Minoza.Model.Reading.Accessor
             var positionAccessor1 = this.GetUltrasoundPositionAccessor(Position.PositionType.Reference, UltrasoundCorrectionType.Ultrasound);
 
             return new Position.SimpleDeltaCursorPositionPair(
-                target: positionAccessor0,
-                reference: positionAccessor1,
+                measureAccessor: positionAccessor0,
+                referenceAccessor: positionAccessor1,
                 movingMode: this._oldCursorPositions.MovingMode,
-                scalingFactors: new System.Collections.Generic.List<double> { 1 },
-                referenceStep: 1,
-                numberOfDecimal: 2,
-                label: "UltrasoundDeltaForReading");
+                increments: new System.Collections.Generic.List<double> { 1 },
+                defaultIncrement: 1,
+                decimalDigits: 2,
+                debugName: "UltrasoundDeltaForReading");
         }
 
         private Position.IPositionAccessor GetScanMeasure()

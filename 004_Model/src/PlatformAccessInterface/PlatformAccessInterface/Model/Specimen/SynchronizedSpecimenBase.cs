@@ -259,7 +259,7 @@ namespace Minoza.Model.Specimen
         private static TransformationMatrix GetTranslationMatrix(double scanOffset, double indexOffset,
                                                                     double depthOffset)
         {
-            return TransformationMatrix.CreateTranslation(new Vector(scanOffset, indexOffset, depthOffset));
+            return FoundationCLI.Geometry3D.TransformationMatrix.CreateTranslation(new Vector(scanOffset, indexOffset, depthOffset));
         }
 
 

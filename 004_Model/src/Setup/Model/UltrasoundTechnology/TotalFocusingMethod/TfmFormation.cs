@@ -146,7 +146,7 @@ namespace Minoza.Model.UltrasoundTechnology.TotalFocusingMethod
             ScattererAngle = CreateScattererAngle();
             InspectionTechnique = CreateInspectionTechnique();
             _pulserFrequencyAvailability = new UltrasoundTechnology.PulserFrequencyAvailability(
-                _businessGroup.GroupTechnology, probe);
+                _businessGroup.GroupTechnology.Convert(), probe);
             _pulserFrequency =
                 PropertyBuilderPool.Instance.GetNumericPropertyBuilderInstance<double>(DiagnosticSingleton.HandlePropertyLogging)
                     .SetReadonly(true)

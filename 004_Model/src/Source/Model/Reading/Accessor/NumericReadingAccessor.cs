@@ -21,6 +21,17 @@ namespace Minoza.Model.Reading.Accessor
         public INumericProperty<double> SourceProperty { get; }
 
         /// <summary>
+        /// Initializes a new instance of the <see cref="NumericReadingAccessor"/> class.
+        /// </summary>
+        /// <param name="sourceProperty">The property whose value is the reading value.</param>
+        internal NumericReadingAccessor(INumericProperty<double> sourceProperty)
+            : base(() => sourceProperty.Value)
+        {
+            SourceProperty = sourceProperty;
+            SourceProperty.PropertyChanged += OnPropertySourceChanged;
+        }
+
+        /// <summary>
         /// Releases unmanaged and - optionally - managed resources.
         /// </summary>
         /// <param name="disposing">True to release both managed and unmanaged resources; false to release only unmanaged resources.</param>

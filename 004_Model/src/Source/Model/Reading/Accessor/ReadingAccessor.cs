@@ -7,7 +7,7 @@ namespace Minoza.Model.Reading.Accessor
     /// <summary>
     /// Base reading accessor for numeric figures. 
     /// </summary>
-    internal abstract class ReadingAccessor : IReadingAccessor
+    internal abstract class ReadingAccessor : IReadingAccessor, IDisposable
     {
         /// <summary>
         /// Gets the reading value descriptor containing all data needed for displaying

@@ -42,6 +42,7 @@ using Minoza.Model.Position;
 using Minoza.Model.UltrasoundTechnology.Zoom;
 using GateEventType = Minoza.Model.UltrasoundTechnology.Gate.GateEventType;
 using GatePeakType = Minoza.Model.UltrasoundTechnology.Gate.GatePeakType;
+using DataType = Minoza.Model.Data.DataType;
 
 namespace Minoza.Model.UltrasoundTechnology.Calibration
 {
@@ -466,12 +467,12 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
 					palettes: _palettes,
 					emptyCyclePublisher: _emptyCyclePublisher,
 					mergedAxisUpdater: _mergedAxisUpdater,
-					isPositionGateSynchroOnGateI: _isPositionGateSynchroOnGateI,
-					isAScanSynchroOnGateI: _isAScanSynchroOnGateI,
-					hideCurveFrontends: true,
-					swapIndexToDistanceRestorable: true,
-					requiresYZero: false,
-					hideGateNotifications: true);
+					isPositionGateSynchro: _isPositionGateSynchroOnGateI,
+					isAScanSynchro: _isAScanSynchroOnGateI,
+					isNeedLayout: true,
+					isNeedUpdateGate: true,
+					isAcquisitionPipelineConfigurator: false,
+					isEditableContextSelector: true);
 
 				temp.LayoutDisplayed.Activate(false, true, true);
 
@@ -511,34 +512,34 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
 				var group = (Group)_groupSelection.Value;
 
 				var readingConfiguratorFactory = new ReadingConfiguratorFactory(
-					acquisitionController: _calibrationAcquisitionController,
-					activeChannelSelector: null,
+					cScanDataAccessor: _calibrationAcquisitionController,
+					aScanDataAccessor: null,
 					readingSource: _readingSource,
 					readingDescriptorFactory: _readingDescriptorFactory,
 					businessPipelineConfigurator: _calibrationBusinessPipelineConfigurator,
 					group: group,
 					percentageMode: _displaySettings.PercentageMode,
-					totalVelocity: group.Velocity.TotalVelocity,
+					velocity: group.Velocity.TotalVelocity,
 					ultrasoundUnitType: group.UltrasoundUnitType)
 				{
 					IsExecutingTests = this.IsExecutingTests
 				};
 
 				var dgsCalibration = new DgsCalibration(
-					groupSelection: _groupSelection,
-					acquisitionController: _calibrationAcquisitionController,
-					acquisitionBusinessPipelineConfigurator: _calibrationBusinessPipelineConfigurator,
+					groupSelector: _groupSelection,
+					calibrationAcquisitionController: _calibrationAcquisitionController,
+					businessPipelineConfigurator: _calibrationBusinessPipelineConfigurator,
 					readingConfiguratorFactory: readingConfiguratorFactory,
-					calibrationService: _calibrationService,
+					businessCalibration: _calibrationService,
 					displaySettings: _displaySettings,
 					palettes: _palettes,
 					emptyCyclePublisher: _emptyCyclePublisher,
 					mergedAxisUpdater: _mergedAxisUpdater,
-					isPositionGateSynchroOnGateI: _isPositionGateSynchroOnGateI,
-					isGateSynchroOnIForVelocity: _isAScanSynchroOnGateI,
-					hideCurveFrontends: true, 
-					swapIndexToDistanceRestorable: true,
-					requiresYZero: false);
+					isPositionGateSynchro: _isPositionGateSynchroOnGateI,
+					isAScanSynchro: _isAScanSynchroOnGateI,
+					isNeedLayout: true, 
+					isNeedUpdateGate: true,
+					isAcquisitionPipelineConfigurator: false);
 
 				dgsCalibration.LayoutDisplayed.Activate(false, true, true);
 
@@ -587,12 +588,12 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
 					palettes: _palettes,
 					emptyCyclePublisher: _emptyCyclePublisher,
 					mergedAxisUpdater: _mergedAxisUpdater,
-					isPositionGateSynchroOnGateI: _isPositionGateSynchroOnGateI,
-					isAScanSynchroOnGateI: _isAScanSynchroOnGateI,
-					hideCurveFrontends: true,
-					swapIndexToDistanceRestorable: true,
-					requiresYZero: false,
-					hideGateNotifications: true);
+					isPositionGateSynchro: _isPositionGateSynchroOnGateI,
+					isAScanSynchro: _isAScanSynchroOnGateI,
+					isNeedLayout: true,
+					isNeedUpdateGate: true,
+					isAcquisitionPipelineConfigurator: false,
+					isEditableContextSelector: true);
 
 				temp.LayoutDisplayed.Activate(false, true, true);
 
@@ -651,14 +652,14 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
 			var group = (Group)_groupSelection.Value;
 
 			_readingConfiguratorFactory = new ReadingConfiguratorFactory(
-				acquisitionController: _calibrationAcquisitionController,
-				activeChannelSelector: null,
+				cScanDataAccessor: _calibrationAcquisitionController,
+				aScanDataAccessor: null,
 				readingSource: _readingSource,
 				readingDescriptorFactory: _readingDescriptorFactory,
 				businessPipelineConfigurator: _calibrationBusinessPipelineConfigurator,
 				group: group,
 				percentageMode: _displaySettings.PercentageMode,
-				totalVelocity: group.Velocity.TotalVelocity,
+				velocity: group.Velocity.TotalVelocity,
 				ultrasoundUnitType: group.UltrasoundUnitType)
 			{
 				IsExecutingTests = this.IsExecutingTests
@@ -811,21 +812,21 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
 						displaySettings,
 						palettes,
 						emptyCyclePublisher,
-						positionGateSynchroOnICrossing: isPositionGateSynchroOnGateI) :
+						firstAngle: null, lastAngle: null, isTCGSynchroWithGateI: isPositionGateSynchroOnGateI) :
 					new CalibrationScanConfigurationFactory(calibrationContextSelection,
 						groupSelector,
 						new List<INumericProperty<double>>(),
 						displaySettings: displaySettings,
 						businessPipelineConfigurator: businessPipelineConfigurator,
-						gateId: GateID.I,
+						trackingGateId: GateID.I,
 						palettes: palettes,
 						emptyCyclePublisher: emptyCyclePublisher,
-						historySize: 0,
-						positionGateSynchroOnICrossing: isPositionGateSynchroOnGateI),
+						sectionIndex: 0,
+						echoTolerance: null, referenceAmplitudeTolerance: null, firstAngle: null, lastAngle: null, isTCGSynchroWithGateI: isPositionGateSynchroOnGateI),
 				mergedAxisUpdater,
-				businessPipelineConfigurator,
+				businessPipelineConfigurator, null, null,
 				zoomCommand: new NullZoomCommand() { ThrowOnSet = true },
-				isReadOnly: () => false);
+				showCursors: () => false);
 
 			if (!isUt)
 			{
@@ -833,7 +834,7 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
 			}
 			else
 			{
-				 layoutDisposition = converter.Convert(LayoutDispositionDatabase.CreateDacTcgCalibrationUt());
+				 layoutDisposition = converter.Convert(LayoutDispositionDatabase.CreateDacTcgCalibrationUt(false));
 			}
 
 			return (builder.Build(layoutDisposition));

@@ -38,7 +38,7 @@ namespace Minoza.Model.Reading
         }
 
         internal static Minoza.Model.UltrasoundTechnology.Gate.IThicknessSource GetGateInfo(
-            ReadingDescriptor descriptor)
+            this ReadingDescriptor descriptor)
         {
             switch (descriptor.GateConfigs.Count)
             {

@@ -122,7 +122,7 @@ namespace Minoza.Model.Layout
             IInternalLayout layout = _selectedValue.Value;
             if (layout != null && !layout.IsActivated)
             {
-                layout.Activate(resetMeasurement: true, saveScans: false, saveCLdata: true);
+                layout.Activate(clearConfiguration: true, show: false, updateMergedScanAxis: true);
             }
         }
 
@@ -340,7 +340,7 @@ namespace Minoza.Model.Layout
         private List<Tuple<uint, int>> GetOrderedPhasedArrayGroupIdsAndContextCount(Predicate<double> beamIndexOffsetFilter = null, bool needOneGate = false)
         {
             return _groups.Where(group => group.GroupTechnology.Value == Technology.GroupTechnologyPA)
-                         .Where(group => !needOneGate || group.IsAnyGateEnabledOnGroup())
+                         .Where(group => !needOneGate || GateHelper.IsAnyGateEnabledOnGroup(group))
                          .Select(group =>
                              new
                              {
@@ -357,7 +357,7 @@ namespace Minoza.Model.Layout
         private List<Tuple<uint, int>> GetOrderedPhasedArrayGroupIdsAndContextCountWithGates()
         {
             return _groups.Where(group => group.GroupTechnology.Value == Technology.GroupTechnologyPA)
-                         .Where(group => group.IsAnyGateEnabledOnGroup())
+                         .Where(group => GateHelper.IsAnyGateEnabledOnGroup(group))
                          .OrderBy(GetProbeSkewAdjustedFirstBeamIndexOffset)
                          .Select(group => new Tuple<uint, int>(group.ID, group.FormationSettings.Contexts.Value.Count))
                          .ToList();
@@ -387,7 +387,7 @@ namespace Minoza.Model.Layout
             if (positioning == null)
                 return 0;
             double offset = positioning.IndexOffset.Value;
-            return positioning.SkewRelativeToProbe.Value.IsInvertedOnIndex() ? -offset : offset;
+            return SkewUtils.IsInvertedOnIndex(positioning.SkewRelativeToProbe.Value) ? -offset : offset;
         }
     }
 }

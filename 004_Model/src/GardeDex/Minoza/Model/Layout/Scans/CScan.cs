@@ -695,7 +695,7 @@ namespace Minoza.Model.Layout.Scans
                 return;
             }
 
-            Color color = ColorUtils.GetRulerColorSet(AxisType.OrientedIndex).Color;
+            Color color = ColorUtils.GetRulerColorSet(AxisType.OrientedIndex, UltrasoundCorrectionType.None).Color;
             foreach (IDisplayAxisElement e in verticalAxis.Elements)
             {
                 if (!e.HasRuler)

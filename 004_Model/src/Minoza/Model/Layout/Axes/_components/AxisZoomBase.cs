@@ -202,8 +202,8 @@ namespace Minoza.Model.Layout.Axes
         {
             TrulyCustomUnitConverter<double> unitConverter =
                 new TrulyCustomUnitConverter<double>(sourceUnit: UnitType.Percent, targetUnit: UnitType.Unity,
-                                                     sourceToTarget: ConvertToZoomedInPercent,
-                                                     targetToSource: ConvertBackFromZoomPercent);
+                                                     convertFunction: ConvertToZoomedInPercent,
+                                                     convertBackFunction: ConvertBackFromZoomPercent);
 
             NumericProperty<double> property =
                 PropertyBuilderPool.Instance.GetNumericPropertyBuilderInstance<double>(ownerName: nameof(CreateZoomedInPercentProperty)).
@@ -263,8 +263,8 @@ namespace Minoza.Model.Layout.Axes
         {
             TrulyCustomUnitConverter<double> unitConverter =
                 new TrulyCustomUnitConverter<double>(sourceUnit: UnitType.Percent, targetUnit: UnitType.Unity,
-                                                     sourceToTarget: pan => pan * 100.0,
-                                                     targetToSource: panPercent => panPercent / 100.0);
+                                                     convertFunction: pan => pan * 100.0,
+                                                     convertBackFunction: panPercent => panPercent / 100.0);
 
             NumericProperty<double> property =
                 PropertyBuilderPool.Instance.GetNumericPropertyBuilderInstance<double>(ownerName: nameof(CreatePanPercentProperty)).

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using BaseUtil.Net.Collections;
+using BaseUtil.Net.Extensions;
 using BaseUtil.Net.Math;
 using BaseUtil.Net.Utilities;
 using BaseUtil.Net.Value.Presentation;

@@ -110,7 +110,7 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
             _startProperty = new NumericPropertyDecorator<double>(_targetGate.Start);
             _widthProperty = new NumericPropertyDecorator<double>(_targetGate.Width);
             _thresholdProperty = new NumericPropertyDecorator<double>(_targetGate.Threshold);
-            _dataId = dataConfigurator.RegisterPositionGate(GateId, _targetGate.EventType.Value, UltrasoundCorrectionType.CentralPoint, AngleCorrectionType.None);
+            _dataId = dataConfigurator.RegisterPositionGate(GateId, _targetGate.EventType.Value, UltrasoundCorrectionType.CentralPoint, UltrasoundFoundation.AngleCorrectionType.None);
 
             UpdateAvailabilityAndReadOnly();
             SetGeometry(geometryType);

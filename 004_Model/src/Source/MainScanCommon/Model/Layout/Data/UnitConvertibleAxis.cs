@@ -5,7 +5,7 @@ using BaseUtil.Net.Value.Presentation;
 
 namespace Minoza.Model.Layout.Data
 {
-    internal class UnitConvertibleAxis : IAxis
+    internal class UnitConvertibleAxis : IAxis, System.IDisposable
     {
         private readonly UnitConverter<double> _converter;
         private DisposableComposite _disposables;

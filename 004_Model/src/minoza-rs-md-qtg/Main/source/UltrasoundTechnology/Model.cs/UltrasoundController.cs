@@ -565,7 +565,7 @@ namespace Minoza.Model
 
             //Group should be forced when exiting setup, otherwise when selecting setup while acquisition is running, synchronization will not occur.
             InternalGroups.ForceCurrentGroupChange();
-            DisplaySettings.Layout.Selected.Value.Activate(setupLayout: true, isSetupChanging: false, isLoadingSetup: true);
+            DisplaySettings.Layout.Selected.Value.Activate(clearConfiguration: true, show: false, updateMergedScanAxis: true);
 
             ConfigureTofdGroups();
 
@@ -921,7 +921,7 @@ namespace Minoza.Model
                 return;
             }
 
-            currentGroup.ConfigureDataSource(_businessStateMachine.CurrentState, isTrackingModeChange: true);
+            currentGroup.ConfigureDataSource(_businessStateMachine.CurrentState, applyConfiguration: true);
         }
 
         private void OnBusinessParameterAdjusted(IEnumerable<AdjustmentType> adjustment)

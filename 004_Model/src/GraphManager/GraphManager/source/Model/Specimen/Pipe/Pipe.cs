@@ -327,7 +327,7 @@ namespace Minoza.Model.Specimen
 
         private void OnShapeChanged(object sender, EventArgs e)
         {
-            if (_scanOrientation.Value == ScanOrientation.Sector)
+            if (_scanOrientation.Value == Minoza.Model.Specimen.ScanOrientation.Sector)
             {
                 AngularOpening.Value = UnitUtils.Convert(CircumferentialAngleOpening, UnitType.Degree, AngularOpening.Unit);
             }

@@ -24,7 +24,7 @@ namespace Minoza.Model.Tool
                                .BuildResult()).BuildResult();
         }
 
-        public static INumericProperty<double> DefaultIfNull(INumericProperty<double> value)
+        public static INumericProperty<double> DefaultIfNull(this INumericProperty<double> value)
         {
             return value ??
                    PropertyBuilderPool.Instance.GetNumericPropertyBuilderInstance<double>().Reset().SetSourceValue(

@@ -104,7 +104,7 @@ namespace Minoza.Model.Layout.Scans
 			_disposables.Clear();
 		}
 
-		public void AddTwoDimensionalCursor(ITwoDimensionalCursor twoDimensionalCursor)
+		public void AddTwoDimensionalCursor(TwoDimensionalCursor twoDimensionalCursor)
 		{
 			if (twoDimensionalCursor == null)
 			{

@@ -74,7 +74,7 @@ namespace Minoza.Model.Indication
                                         .BuildResult("ReferenceNumber_Property");
 
             this._evaluationStatus = PropertyBuilderPool.Instance.GetLocalChoicePropertyBuilderInstance<EvaluationStatus>(DiagnosticSingleton.HandlePropertyLogging)
-                                                .SetValue(EvaluationStatus.NotEvaluated)
+                                                .SetValue(DefectTypeDataSource.EvaluationStatus.NotEvaluated)
                                                 .SetAvailableItems(Enum.GetValues(typeof(EvaluationStatus)).Cast<EvaluationStatus>())
                                                 .BuildResult("EvaluationStatus_Property");
 

@@ -12,6 +12,7 @@ using Minoza.Model.UltrasoundTechnology.Gate;
 
 using ModelGateEventType = Minoza.Model.UltrasoundTechnology.Gate.GateEventType;
 using BusinessGateEventType = Minoza.BusinessCore.GateEventType;
+using DataType = Minoza.Model.Data.DataType;
 
 namespace Minoza.Model.Layout.Configuration.Configurators
 {

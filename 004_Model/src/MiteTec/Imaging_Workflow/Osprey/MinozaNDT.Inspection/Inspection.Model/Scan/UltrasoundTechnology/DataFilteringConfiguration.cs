@@ -56,7 +56,7 @@ namespace Minoza.Model.UltrasoundTechnology
             var builders = PropertyBuilderPool.Instance;
             Action<string> propertyHandler = DiagnosticSingleton.HandlePropertyLogging;
 
-            _pulserFrequencyAvailability = new PulserFrequencyAvailability(businessContextGroup.GroupTechnology, probe);
+            _pulserFrequencyAvailability = new PulserFrequencyAvailability(businessContextGroup.GroupTechnology.Convert(), probe);
             _averagingFactors = builders.GetChoicePropertyBuilderInstance<uint>(propertyHandler).SetSourceValue(_businessContextGroup.AveragingFactor)
                 .BuildResult("AveragingFactors_Property");
             _averagingFactors.UpdateDebugInformation(base.GetType().FullName, ".ctor");

@@ -191,7 +191,7 @@ namespace Minoza.Model.UltrasoundTechnology
         {
             if (tryReuseContexts)
             {
-                Dictionary<uint, Context> backup = Contexts.ToDictionary(context => context.ID, context => context);
+                Dictionary<uint, Context> backup = _contextsCollection.ToDictionary<Context, uint, Context>(context => context.ID, context => context);
                 var newContexts = GetSynchronizedContextsFromBusiness(backup);
                 DisposeContexts(backup.Values);
                 _contextsCollection.Swap(newContexts);
@@ -238,7 +238,7 @@ namespace Minoza.Model.UltrasoundTechnology
                     var gates = new GateCollection();
                     foreach (var businessGate in context.Gates)
                     {
-                        var modelGate = _contextGateFactory.Create(businessGate, context.BeamPositioning.RefractedAngle, _gateSynchronizerSourceUpdater, _businessContextGroup.RectificationType.Value, _aScanWindow.SourceSynchronization.Value);
+                        var modelGate = _contextGateFactory.Create(businessGate, context.BeamPositioning.RefractedAngle, _gateSynchronizerSourceUpdater, ModelEnumsConverter.RectificationTypeConverter.ConvertBack(_businessContextGroup.RectificationType.Value), _aScanWindow.SourceSynchronization.Value);
                         gates.Add(modelGate);
                     }
                     synchronizedContext.InitializeGateCollection(gates);
@@ -279,7 +279,7 @@ namespace Minoza.Model.UltrasoundTechnology
             var businessGates = _businessContextGroup.Gates.Values;
             foreach (var businessGate in businessGates)
             {
-                var gate = _contextGateFactory.Create(businessGate, _businessContextGroup.Contexts[0].BeamPositioning.RefractedAngle, _gateSynchronizerSourceUpdater, _businessContextGroup.RectificationType.Value, _aScanWindow.SourceSynchronization.Value);
+                var gate = _contextGateFactory.Create(businessGate, _businessContextGroup.Contexts[0].BeamPositioning.RefractedAngle, _gateSynchronizerSourceUpdater, ModelEnumsConverter.RectificationTypeConverter.ConvertBack(_businessContextGroup.RectificationType.Value), _aScanWindow.SourceSynchronization.Value);
                 gates.Add(gate);
             }
 

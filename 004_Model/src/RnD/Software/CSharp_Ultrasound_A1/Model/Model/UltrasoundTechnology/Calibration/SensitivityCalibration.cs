@@ -35,6 +35,7 @@ using IGate = Minoza.Model.UltrasoundTechnology.Gate.IGate;
 using Minoza.Model.UltrasoundTechnology.Zoom;
 using Minoza.Model.UltrasoundTechnology.Calibration;
 using GateConfigurationType = Minoza.Model.UltrasoundTechnology.Gate.GateConfigurationType;
+using DataType = Minoza.Model.Data.DataType;
 
 namespace Minoza.Model.UltrasoundTechnology.Calibration
 {
@@ -661,7 +662,7 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
         {
             DeactivateLayout(_layoutDisplayed.Value);
             IInternalLayout newLayout = CreateLayout();
-            newLayout.Activate();
+            newLayout.Activate(false, true, true);
             _layoutDisplayed.Value = newLayout;
             UpdateUltrasoundAxisVisibility(_geometryType);
         }
@@ -670,7 +671,7 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
         {
             var      layoutDispositionConverter = new SetupLayoutDispositionConverter();
             LayoutRoot layoutRoot = ManuallyCalibratedContexts.Value == Calibration.ManuallyCalibratedContexts.All ? layoutDispositionConverter.Convert(LayoutDispositionDatabase.SensitivityCalibration) : layoutDispositionConverter.Convert(LayoutDispositionDatabase.SensitivityCalibration23Angles);
-            var layoutBuilder = new LayoutBuilder(ContextSelection.AllContexts.Value ? (IScanConfigurationFactory)new CalibrationScanConfigurationFactory(ContextSelection, _groupSelector, new List<INumericProperty<double>>(), null, AmplitudeTolerance, _displaySettings, _businessPipelineConfigurator, GateID.One, _palettes, _emptyCyclePublisher) : new CalibrationScanConfigurationFactory(ContextSelection, _groupSelector, new List<INumericProperty<double>>(), null, AmplitudeTolerance, _displaySettings, _businessPipelineConfigurator, null, _palettes, _emptyCyclePublisher, Section.Value.SectionIndex), _mergedAxisUpdater, _businessPipelineConfigurator,
+            var layoutBuilder = new LayoutBuilder(ContextSelection.AllContexts.Value ? (IScanConfigurationFactory)new CalibrationScanConfigurationFactory(ContextSelection, _groupSelector, new List<INumericProperty<double>>(), null, AmplitudeTolerance, _displaySettings, _businessPipelineConfigurator, GateID.One, _palettes, _emptyCyclePublisher, 0, null, null) : new CalibrationScanConfigurationFactory(ContextSelection, _groupSelector, new List<INumericProperty<double>>(), null, AmplitudeTolerance, _displaySettings, _businessPipelineConfigurator, null, _palettes, _emptyCyclePublisher, Section.Value.SectionIndex, null, null), _mergedAxisUpdater, _businessPipelineConfigurator,
                                                   ConfigurePipeline, null, new NullZoomCommand { ThrowOnSet = true }, () => false);
             return layoutBuilder.Build(layoutRoot);
         }

@@ -15,12 +15,12 @@ namespace Minoza.Model.Layout.Data
         public TfmAscanCycle(IVolumetricPolylineData source,
                              Color color)
         {
-            _dataset = new TwoDimensionalDataSet(TwoDimensionalDataSetType.LineThrough,
+            _dataset = new TwoDimensionalDataSet((int)TwoDimensionalDataSetType.LineThrough,
                                                  color,
                                                  (float)source.DepthAxis.Start,
                                                  (float)source.DepthAxis.Range,
                                                  (float)source.AmplitudeAxis.Start,
-                                                 (float)source.AmplitudeAxis.Range);
+                                                 (float)source.AmplitudeAxis.Range, 1f);
 
             _dataset.UpdateXValues(source.Positions.Select(p => p.Depth).ToList());
             DataSets = new Dictionary<int, ITwoDimensionalDataSet>

@@ -216,7 +216,7 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration.DGS
 
             _dataIdPosition = singleContextCScanDataConfigurator.RegisterPositionGate(GateID.GateA,
                 _gateA.EventType.Value, UltrasoundCorrectionType.TrueDepth,
-                AngleCorrectionType.Distance);
+                UltrasoundFoundation.AngleCorrectionType.Distance);
 
             _dataIdAmplitude =
                 singleContextCScanDataConfigurator.RegisterAmplitudeGate(GateID.GateA,

@@ -25,7 +25,7 @@ namespace Minoza.Model.Layout.Disposition
         public Dimension()
         {
             IBoundedValue<int> boundedValue;
-            using(BuilderUtils.CreateBoundedValueBuilder(out BoundedValueBuilder<int> builder))
+            using(BuilderUtils.CreateBoundedValueBuilder(out BoundedValueBuilder<int> builder, BaseUtil.Net.Utilities.ValueBuilderPool.Instance.NotificationLock))
             {
                 boundedValue = builder.SetMinimumBoundary(0)
                                       .SetUnlimitedResolution()
@@ -34,7 +34,7 @@ namespace Minoza.Model.Layout.Disposition
                                       .BuildResult();
             }
 
-            using(BuilderUtils.CreateNumericPropertyBuilder(out NumericPropertyBuilder<int> builder))
+            using(BuilderUtils.CreateNumericPropertyBuilder(out NumericPropertyBuilder<int> builder, BaseUtil.Net.Utilities.PropertyBuilderPool.Instance.NotificationLock))
             {
                 RealSizePixels = builder.SetSourceValue(boundedValue)
                                         .BuildResult();
