@@ -50,6 +50,12 @@ namespace Minoza.Example
                 case "F3": return FileJobs.PlanSize(rest[0], rest[1], ParseLayout(rest.Skip(2)));
                 case "F5": return FileJobs.PlayBack(rest[0], rest[1], ParseLayout(rest.Skip(2)));
                 case "F7": return FileJobs.DeveloperSwitches(rest[0] == "on", rest[1], ParseLayout(rest.Skip(2)));
+                case "M1":
+                    using (var start = ModelStart.Create(rest[0]))
+                    {
+                        Console.WriteLine($"model started: state {start.StateMachine.CurrentState}");
+                    }
+                    return 0;
                 case "F6": return FileJobs.Validate(ParseLayout(rest));
                 default:
                     Console.WriteLine(Usage);

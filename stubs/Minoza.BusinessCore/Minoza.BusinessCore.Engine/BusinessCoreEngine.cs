@@ -56,7 +56,15 @@ namespace Minoza.BusinessCore.Engine
             CalibrationService = new CalibrationService(() => _contextGroups);
             LateralWave = new LateralWave();
             CurrentState = State.Setup;
+
+            // Like an instrument out of the box: one phased array group on the phased array connector.
+            _contextGroups.CreateContextGroup(DefaultGroupId, PhasedArrayTechnology.Connectors.Keys.First(), Technology.PhasedArray);
         }
+
+        /// <summary>
+        /// Identifier of the group the engine starts with.
+        /// </summary>
+        public const uint DefaultGroupId = 1;
 
         /// <inheritdoc />
         public event Action<IEnumerable<AdjustmentType>> ParameterAdjusted;
