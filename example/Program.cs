@@ -29,7 +29,11 @@ namespace Minoza.Example
             "  F3 <file> <patch> <layout>       data section size and disk space for a patch\n" +
             "  F5 <file> <patch> <layout>       write an encoder file, play it over a box, a sparse set, the box reversed\n" +
             "  F7 on|off <file> <layout>        developer validations and playback statistics switched by their files\n" +
-            "  F6 <layout>                      check cycles against their descriptor";
+            "  F6 <layout>                      check cycles against their descriptor\n" +
+            "  M1 <root folder>                 start the model: groups and layout, detach and attach again, dispose\n" +
+            "  M2 <root folder>                 setup, acquisition, pause/resume, analysis, acquisition, calibration, setup (refused), ...\n" +
+            "  M5 <root folder> <cycles>        save and load a setup, record cycles through a new stream, save and load them, previews\n" +
+            "  M6 <root folder> <cycles>        record cycles, export the C-scan and B-scan to text and the raw cycles";
 
         public static int Main(string[] args)
         {
@@ -50,17 +54,24 @@ namespace Minoza.Example
                 case "F3": return FileJobs.PlanSize(rest[0], rest[1], ParseLayout(rest.Skip(2)));
                 case "F5": return FileJobs.PlayBack(rest[0], rest[1], ParseLayout(rest.Skip(2)));
                 case "F7": return FileJobs.DeveloperSwitches(rest[0] == "on", rest[1], ParseLayout(rest.Skip(2)));
-                case "M1":
-                    using (var start = ModelStart.Create(rest[0]))
-                    {
-                        Console.WriteLine($"model started: state {start.StateMachine.CurrentState}");
-                    }
-                    return 0;
+                case "M1": return Print(ModelJobs.StartAttachDispose(rest[0]));
+                case "M2": return Print(ModelJobs.SwitchStates(rest[0]));
                 case "F6": return FileJobs.Validate(ParseLayout(rest));
+                case "M5": return ModelFileJobs.SaveAndLoad(rest[0], int.Parse(rest[1]));
+                case "M6": return ModelFileJobs.Export(rest[0], int.Parse(rest[1]));
                 default:
                     Console.WriteLine(Usage);
                     return 1;
             }
+        }
+
+        private static int Print(IEnumerable<string> lines)
+        {
+            foreach (string line in lines)
+            {
+                Console.WriteLine(line);
+            }
+            return 0;
         }
 
         /// <summary>Reads a layout: one group per argument, 'ascans,points,cscansPerAscan,tfmColumns,tfmPoints'.</summary>

@@ -11,6 +11,27 @@ namespace Minoza.Model.Data
         Ultrasound,
 
         /// <summary>
+        /// Same as <see cref="Ultrasound"/> (the vertical axis of the B-scan and of the beam positioning, which scales the A-scan's
+        /// ultrasound axis).
+        /// </summary>
+        Vertical = Ultrasound,
+
+        /// <summary>
+        /// Same as <see cref="Ultrasound"/>: the palette axis of distances (positions along the beam) of the position C-scans.
+        /// </summary>
+        AxisDistance = Ultrasound,
+
+        /// <summary>
+        /// Same as <see cref="Ultrasound"/> (the ultrasound positions, in seconds).
+        /// </summary>
+        XScan = Ultrasound,
+
+        /// <summary>
+        /// Same as <see cref="Ultrasound"/> (the ultrasound positions of a group: at a third and two thirds of the A-scan range).
+        /// </summary>
+        YAxis = Ultrasound,
+
+        /// <summary>
         /// Same as <see cref="Ultrasound"/>.
         /// </summary>
         ULTRASOUND = Ultrasound,
@@ -31,6 +52,16 @@ namespace Minoza.Model.Data
         Amplitude,
 
         /// <summary>
+        /// Same as <see cref="Amplitude"/> (the amplitude positions, in percent).
+        /// </summary>
+        YIndex = Amplitude,
+
+        /// <summary>
+        /// Same as <see cref="Amplitude"/> (the amplitude positions of a group: measure at 100 %).
+        /// </summary>
+        XAxis = Amplitude,
+
+        /// <summary>
         /// Same as <see cref="Amplitude"/>.
         /// </summary>
         AMPLITUDE = Amplitude,
@@ -46,6 +77,21 @@ namespace Minoza.Model.Data
         Scan,
 
         /// <summary>
+        /// Same as <see cref="Scan"/> (the scan bounds of the cursors zone).
+        /// </summary>
+        LeftScanPlane = Scan,
+
+        /// <summary>
+        /// Same as <see cref="Scan"/> (the scan positions, in millimetres).
+        /// </summary>
+        XPipe = Scan,
+
+        /// <summary>
+        /// Same as <see cref="Scan"/> (the scan positions of a group, with their data position).
+        /// </summary>
+        Gate1Axis = Scan,
+
+        /// <summary>
         /// Same as <see cref="Scan"/>.
         /// </summary>
         ScanAxis = Scan,
@@ -54,6 +100,21 @@ namespace Minoza.Model.Data
         /// The index axis.
         /// </summary>
         Index,
+
+        /// <summary>
+        /// Same as <see cref="Index"/> (the index bounds of the cursors zone).
+        /// </summary>
+        TopScanPlane = Index,
+
+        /// <summary>
+        /// Same as <see cref="Index"/> (the index positions, in millimetres).
+        /// </summary>
+        YCustom = Index,
+
+        /// <summary>
+        /// Same as <see cref="Index"/> (the index positions of a group, with their data position).
+        /// </summary>
+        Gate2Axis = Index,
 
         /// <summary>
         /// Same as <see cref="Index"/>.
@@ -91,11 +152,6 @@ namespace Minoza.Model.Data
         Thickness,
 
         /// <summary>
-        /// Same as <see cref="Thickness"/>.
-        /// </summary>
-        AxisDistance = Thickness,
-
-        /// <summary>
         /// ACQUISITION COUNTER ARRAY.
         /// </summary>
         ACQUISITION_COUNTER_ARRAY,
@@ -119,11 +175,6 @@ namespace Minoza.Model.Data
         /// Axis Type Abscissa.
         /// </summary>
         AxisTypeAbscissa,
-
-        /// <summary>
-        /// Bottom Scan Plane.
-        /// </summary>
-        BottomScanPlane,
 
         /// <summary>
         /// Bscan View Depth.
@@ -156,9 +207,14 @@ namespace Minoza.Model.Data
         Depth,
 
         /// <summary>
-        /// Depth Axis.
+        /// Same as <see cref="Depth"/> (the depth positions, in millimetres).
         /// </summary>
-        DepthAxis,
+        OtherPipe1 = Depth,
+
+        /// <summary>
+        /// Same as <see cref="Depth"/> (the depth positions of a group, with their data position).
+        /// </summary>
+        DepthAxis = Depth,
 
         /// <summary>
         /// Display Range.
@@ -211,19 +267,19 @@ namespace Minoza.Model.Data
         FullPathUltrasoundDelay,
 
         /// <summary>
-        /// Gate1 Axis.
-        /// </summary>
-        Gate1Axis,
-
-        /// <summary>
-        /// Gate2 Axis.
-        /// </summary>
-        Gate2Axis,
-
-        /// <summary>
         /// Gate3 Axis.
         /// </summary>
         Gate3Axis,
+
+        /// <summary>
+        /// Same as <see cref="Gate3Axis"/> (its positions, in millimetres).
+        /// </summary>
+        XCustom = Gate3Axis,
+
+        /// <summary>
+        /// Same as <see cref="Gate3Axis"/> (the third bounds of the cursors zone, on the third group position axis).
+        /// </summary>
+        BottomScanPlane = Gate3Axis,
 
         /// <summary>
         /// Half Path Ultrasound Delay.
@@ -271,11 +327,6 @@ namespace Minoza.Model.Data
         Intensity,
 
         /// <summary>
-        /// Left Scan Plane.
-        /// </summary>
-        LeftScanPlane,
-
-        /// <summary>
         /// Linear Primary.
         /// </summary>
         LinearPrimary,
@@ -306,16 +357,6 @@ namespace Minoza.Model.Data
         MECHANICAL_CODER,
 
         /// <summary>
-        /// Other Pipe1.
-        /// </summary>
-        OtherPipe1,
-
-        /// <summary>
-        /// Other Pipe2.
-        /// </summary>
-        OtherPipe2,
-
-        /// <summary>
         /// Other Pipe3.
         /// </summary>
         OtherPipe3,
@@ -344,11 +385,6 @@ namespace Minoza.Model.Data
         /// RECEIVER INDEX.
         /// </summary>
         RECEIVER_INDEX,
-
-        /// <summary>
-        /// Right Scan Plane.
-        /// </summary>
-        RightScanPlane,
 
         /// <summary>
         /// Scan Index.
@@ -421,11 +457,6 @@ namespace Minoza.Model.Data
         Tofd,
 
         /// <summary>
-        /// Top Scan Plane.
-        /// </summary>
-        TopScanPlane,
-
-        /// <summary>
         /// TRANSMITTER INDEX.
         /// </summary>
         TRANSMITTER_INDEX,
@@ -439,11 +470,6 @@ namespace Minoza.Model.Data
         /// Velocity Path Angle.
         /// </summary>
         VelocityPathAngle,
-
-        /// <summary>
-        /// Vertical.
-        /// </summary>
-        Vertical,
 
         /// <summary>
         /// Vertical3 D.
@@ -501,43 +527,18 @@ namespace Minoza.Model.Data
         X2Index,
 
         /// <summary>
-        /// X Axis.
-        /// </summary>
-        XAxis,
-
-        /// <summary>
-        /// X Custom.
-        /// </summary>
-        XCustom,
-
-        /// <summary>
-        /// X Pipe.
-        /// </summary>
-        XPipe,
-
-        /// <summary>
-        /// X Scan.
-        /// </summary>
-        XScan,
-
-        /// <summary>
-        /// Y Axis.
-        /// </summary>
-        YAxis,
-
-        /// <summary>
-        /// Y Custom.
-        /// </summary>
-        YCustom,
-
-        /// <summary>
-        /// Y Index.
-        /// </summary>
-        YIndex,
-
-        /// <summary>
         /// Zoom Axis.
         /// </summary>
-        ZoomAxis
+        ZoomAxis,
+
+        /// <summary>
+        /// Same as <see cref="ZoomAxis"/> (the fourth bounds of the cursors zone, on the fourth group position axis).
+        /// </summary>
+        RightScanPlane = ZoomAxis,
+
+        /// <summary>
+        /// Same as <see cref="ZoomAxis"/> (its positions, in millimetres).
+        /// </summary>
+        OtherPipe2 = ZoomAxis
     }
 }

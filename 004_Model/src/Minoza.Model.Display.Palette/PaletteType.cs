@@ -16,9 +16,29 @@ namespace Minoza.Model.Display.Palette
         Amplitude,
 
         /// <summary>
+        /// Same as <see cref="Amplitude"/>: the first palette of a C-scan (amplitude data source).
+        /// </summary>
+        Positive = Amplitude,
+
+        /// <summary>
+        /// Same as <see cref="Amplitude"/>: the palette axis of amplitudes (percent).
+        /// </summary>
+        PaletteAmplitude = Amplitude,
+
+        /// <summary>
         /// The position (depth, thickness) palette.
         /// </summary>
         Position,
+
+        /// <summary>
+        /// Same as <see cref="Position"/>: the second palette of a C-scan (position and thickness data sources).
+        /// </summary>
+        Negative = Position,
+
+        /// <summary>
+        /// Same as <see cref="Position"/>: the palette axis of distances.
+        /// </summary>
+        PaletteDistance = Position,
 
         /// <summary>
         /// The time of flight diffraction palette.
@@ -61,29 +81,9 @@ namespace Minoza.Model.Display.Palette
         TopographyPosition,
 
         /// <summary>
-        /// The first palette of a C-scan.
-        /// </summary>
-        Positive,
-
-        /// <summary>
-        /// The second palette of a C-scan.
-        /// </summary>
-        Negative,
-
-        /// <summary>
         /// The palette of the scan plan.
         /// </summary>
         Visualization,
-
-        /// <summary>
-        /// An amplitude palette axis (percent).
-        /// </summary>
-        PaletteAmplitude,
-
-        /// <summary>
-        /// A distance palette axis.
-        /// </summary>
-        PaletteDistance,
 
         /// <summary>
         /// An uncertainty palette axis (percent).

@@ -8,6 +8,11 @@ namespace Minoza.Model.Layout
         /// <summary>
         /// An area that shows a scan.
         /// </summary>
-        Scan
+        Scan,
+
+        /// <summary>
+        /// An area that shows something else than a scan (text, C-scan image).
+        /// </summary>
+        Custom
     }
 }

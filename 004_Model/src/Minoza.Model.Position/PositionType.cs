@@ -11,6 +11,11 @@ namespace Minoza.Model.Position
         Reference,
 
         /// <summary>
+        /// Same as <see cref="Reference"/> (the start bound of a cursors zone).
+        /// </summary>
+        Begin = Reference,
+
+        /// <summary>
         /// Same as <see cref="Reference"/>.
         /// </summary>
         Index = Reference,
@@ -29,6 +34,11 @@ namespace Minoza.Model.Position
         /// The measure cursor position.
         /// </summary>
         Measure,
+
+        /// <summary>
+        /// Same as <see cref="Measure"/> (the end bound of a cursors zone).
+        /// </summary>
+        End = Measure,
 
         /// <summary>
         /// Same as <see cref="Measure"/>.
@@ -68,16 +78,6 @@ namespace Minoza.Model.Position
         /// <summary>
         /// Same as <see cref="Data"/>.
         /// </summary>
-        ACQUISITION = Data,
-
-        /// <summary>
-        /// The beginning of a plane.
-        /// </summary>
-        Begin,
-
-        /// <summary>
-        /// The end of a plane.
-        /// </summary>
-        End
+        ACQUISITION = Data
     }
 }

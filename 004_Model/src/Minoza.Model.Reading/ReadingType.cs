@@ -2848,6 +2848,136 @@ namespace Minoza.Model.Reading
         /// <summary>
         /// Yield Tensile Welds.
         /// </summary>
-        YieldTensileWelds
+        YieldTensileWelds,
+
+        /// <summary>
+        /// Amplitude (a reading of the setup's reading lists).
+        /// </summary>
+        Amplitude,
+
+        /// <summary>
+        /// Best Depth Value (a reading of the setup's reading lists).
+        /// </summary>
+        BestDepthValue,
+
+        /// <summary>
+        /// Best Velocity Value (a reading of the setup's reading lists).
+        /// </summary>
+        BestVelocityValue,
+
+        /// <summary>
+        /// Corrected Amplitude (a reading of the setup's reading lists).
+        /// </summary>
+        CorrectedAmplitude,
+
+        /// <summary>
+        /// Defect Length (a reading of the setup's reading lists).
+        /// </summary>
+        DefectLength,
+
+        /// <summary>
+        /// Depth (a reading of the setup's reading lists).
+        /// </summary>
+        Depth,
+
+        /// <summary>
+        /// Diffraction Amplitude (a reading of the setup's reading lists).
+        /// </summary>
+        DiffractionAmplitude,
+
+        /// <summary>
+        /// Distance Amplitude Corrected SAFT Amplitude (a reading of the setup's reading lists).
+        /// </summary>
+        DistanceAmplitudeCorrectedSAFTAmplitude,
+
+        /// <summary>
+        /// Lateral Amplitude (a reading of the setup's reading lists).
+        /// </summary>
+        LateralAmplitude,
+
+        /// <summary>
+        /// Lateral Wave Depth (a reading of the setup's reading lists).
+        /// </summary>
+        LateralWaveDepth,
+
+        /// <summary>
+        /// Max Amplitude (a reading of the setup's reading lists).
+        /// </summary>
+        MaxAmplitude,
+
+        /// <summary>
+        /// Max Amplitude Depth (a reading of the setup's reading lists).
+        /// </summary>
+        MaxAmplitudeDepth,
+
+        /// <summary>
+        /// Max Depth (a reading of the setup's reading lists).
+        /// </summary>
+        MaxDepth,
+
+        /// <summary>
+        /// Max Flank Length (a reading of the setup's reading lists).
+        /// </summary>
+        MaxFlankLength,
+
+        /// <summary>
+        /// Max Height (a reading of the setup's reading lists).
+        /// </summary>
+        MaxHeight,
+
+        /// <summary>
+        /// Min Amplitude Position (a reading of the setup's reading lists).
+        /// </summary>
+        MinAmplitudePosition,
+
+        /// <summary>
+        /// Min Defect Length (a reading of the setup's reading lists).
+        /// </summary>
+        MinDefectLength,
+
+        /// <summary>
+        /// Min Depth (a reading of the setup's reading lists).
+        /// </summary>
+        MinDepth,
+
+        /// <summary>
+        /// Min Flank Length (a reading of the setup's reading lists).
+        /// </summary>
+        MinFlankLength,
+
+        /// <summary>
+        /// Paint Depth Value (a reading of the setup's reading lists).
+        /// </summary>
+        PaintDepthValue,
+
+        /// <summary>
+        /// SAFT Amplitude (a reading of the setup's reading lists).
+        /// </summary>
+        SAFTAmplitude,
+
+        /// <summary>
+        /// SAFT Amplitude Depth Position (a reading of the setup's reading lists).
+        /// </summary>
+        SAFTAmplitudeDepthPosition,
+
+        /// <summary>
+        /// S Position (a reading of the setup's reading lists).
+        /// </summary>
+        SPosition,
+
+        /// <summary>
+        /// Tfm Max Depth (a reading of the setup's reading lists).
+        /// </summary>
+        TfmMaxDepth,
+
+        /// <summary>
+        /// Tfm Min Depth (a reading of the setup's reading lists).
+        /// </summary>
+        TfmMinDepth,
+
+        /// <summary>
+        /// Wedge Delay Value (a reading of the setup's reading lists).
+        /// </summary>
+        WedgeDelayValue
     }
 }

@@ -8,19 +8,19 @@ namespace Minoza.Model.Setup.Enums
         /// <summary>None.</summary>
         None,
 
+        /// <summary>Same as <see cref="None"/> (the reference positions, as the default group setup names them).</summary>
+        OffsetValue = None,
+
         /// <summary>Gate0.</summary>
         Gate0,
+
+        /// <summary>Same as <see cref="Gate0"/> (the measure positions, as the default group setup names them).</summary>
+        Current = Gate0,
 
         /// <summary>Gate1.</summary>
         Gate1,
 
-        /// <summary>Current.</summary>
-        Current,
-
-        /// <summary>Offset Value.</summary>
-        OffsetValue,
-
-        /// <summary>Offset Zero.</summary>
-        OffsetZero
+        /// <summary>Same as <see cref="Gate1"/> (the data positions, as the default group setup names them).</summary>
+        OffsetZero = Gate1
     }
 }

@@ -3,9 +3,10 @@ using Minoza.Model.Reading;
 namespace Minoza.Model.UltrasoundTechnology.Calibration
 {
     /// <summary>
-    /// The readings the calibration model shows during a DAC calibration.
+    /// The readings the calibration model shows during a DAC calibration; the model is disposed as an
+    /// <see cref="System.IDisposable"/> by the state machine's transiter.
     /// </summary>
-    internal partial class CalibrationModel
+    internal partial class CalibrationModel : System.IDisposable
     {
         /// <summary>
         /// The readings of a DAC calibration: the amplitudes along the curve, as the time corrected gain calibration,

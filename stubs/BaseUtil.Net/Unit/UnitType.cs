@@ -201,8 +201,6 @@ namespace BaseUtil.Net.Unit
         /// <summary>Microsecond.</summary>
         TimeUs = Microsecond,
         /// <summary>Microsecond.</summary>
-        TimeInMicroseconds = Microsecond,
-        /// <summary>Microsecond.</summary>
         DELAY_TIME_uS = Microsecond,
 
         /// <summary>Nanosecond.</summary>
@@ -287,6 +285,8 @@ namespace BaseUtil.Net.Unit
         Angle = Degree,
         /// <summary>Degree of angle (the unit of the refracted angle in the material).</summary>
         Material = Degree,
+        /// <summary>Degree of angle (the unit of the beam angles a C-scan's angle axis spans).</summary>
+        TimeInMicroseconds = Degree,
 
         /// <summary>Radian.</summary>
         Radian = 401,

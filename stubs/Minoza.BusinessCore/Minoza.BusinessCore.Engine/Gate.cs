@@ -18,7 +18,7 @@ namespace Minoza.BusinessCore.Engine
         internal Gate(uint id, double start, double width, double threshold)
         {
             ID = id;
-            IsEnabled = ValueFactory.Observable(id == 0);
+            IsEnabled = ValueFactory.Observable(id == 1);
             Start = ValueFactory.Bounded(start, 0.0, 10.0, 1e-6, UnitType.Meter);
             Width = ValueFactory.Bounded(width, 1e-6, 10.0, 1e-6, UnitType.Meter);
             Threshold = ValueFactory.Bounded(threshold, 0.0, 100.0, 1.0, UnitType.Percent);

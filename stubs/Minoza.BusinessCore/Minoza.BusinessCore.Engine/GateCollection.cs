@@ -10,7 +10,7 @@ namespace Minoza.BusinessCore.Engine
     internal sealed class GateCollection : ObservableDictionary<uint, IGate>, IGateCollection
     {
         /// <summary>
-        /// Creates the gates A, B and I of a group (0, 1 and 2), placed in an A-scan window of <paramref name="range"/> metres.
+        /// Creates the gates I, A and B of a group (0, 1 and 2; gate A enabled), placed in an A-scan window of <paramref name="range"/> metres.
         /// </summary>
         internal GateCollection(double range)
         {

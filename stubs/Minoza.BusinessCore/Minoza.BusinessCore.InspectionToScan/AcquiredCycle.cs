@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using BaseUtil.Net.MemoryZone;
 using Minoza.DataComponent;
+using Minoza.DataComponent.RawData;
 using Minoza.DataLayerToolbox.RAWCycleData.File;
 using Minoza.DataLayerToolbox.RawCycleData;
 
@@ -11,7 +12,7 @@ namespace Minoza.BusinessCore.InspectionToScan
 {
     /// <summary>
     /// One acquired cycle: a RAW cycle laid out by 002's <see cref="RawCycleDataBuilder"/> from the group layouts, with an echo
-    /// written in each gate of each A-scan.
+    /// written in each gate of each A-scan and, in its C-scans, what each gate measures of it.
     /// </summary>
     public sealed class AcquiredCycle
     {
@@ -44,6 +45,9 @@ namespace Minoza.BusinessCore.InspectionToScan
         /// <summary>Gets the layouts of the groups, by group identifier.</summary>
         public IReadOnlyDictionary<uint, GroupLayout> Layouts { get; }
 
+        /// <summary>Gets the RAW cycle, as a data file records it.</summary>
+        public IRawCycleData Raw => _raw;
+
         /// <summary>Gets the number of encoders of the cycle.</summary>
         public int EncoderCount => _raw.Encoders.DiscreteMemoryZones.Count;
 
@@ -60,7 +64,21 @@ namespace Minoza.BusinessCore.InspectionToScan
                 throw new ArgumentNullException(nameof(layouts));
             }
 
-            List<Group> groups = layouts.OrderBy(pair => pair.Key).Select(pair => new Group
+            RawCycleDataImpl raw = new RawCycleDataBuilder(ToGroups(layouts)).CreateRawCycle(cycleId);
+            var cycle = new AcquiredCycle(raw, layouts, cycleId);
+            cycle.WriteEchoes();
+            cycle.WriteGateMeasures();
+            return cycle;
+        }
+
+        /// <summary>
+        /// Gets the RAW cycle layout (002's groups) of the group layouts, in the order of the cycle.
+        /// </summary>
+        /// <param name="layouts">The layouts of the groups, by group identifier.</param>
+        /// <returns>One group per layout.</returns>
+        public static List<Group> ToGroups(IReadOnlyDictionary<uint, GroupLayout> layouts)
+        {
+            return layouts.OrderBy(pair => pair.Key).Select(pair => new Group
             {
                 AscanCount = pair.Value.ContextCount,
                 AscanPointCount = pair.Value.PointCount,
@@ -68,11 +86,6 @@ namespace Minoza.BusinessCore.InspectionToScan
                 TfmColumnCount = pair.Value.TfmColumnCount,
                 TfmPointCountPerColumn = pair.Value.TfmPointCountPerColumn
             }).ToList();
-
-            RawCycleDataImpl raw = new RawCycleDataBuilder(groups).CreateRawCycle(cycleId);
-            var cycle = new AcquiredCycle(raw, layouts, cycleId);
-            cycle.WriteEchoes();
-            return cycle;
         }
 
         /// <summary>
@@ -143,6 +156,48 @@ namespace Minoza.BusinessCore.InspectionToScan
                     {
                         double amplitude = Math.Min(FullScreenHeight, GetEchoAmplitude(layout, contextIndex, index));
                         zone[index] = (short)Math.Round(amplitude / FullScreenHeight * short.MaxValue);
+                    }
+                }
+            }
+        }
+
+        // The C-scans of each A-scan, one per gate in the order of the layout: the gate named in the descriptor, the peak (in samples,
+        // as the A-scan) and the times of the peak and of the threshold crossing (not a number when the echo stays under it).
+        private void WriteGateMeasures()
+        {
+            int cscanIndex = 0;
+            foreach (uint groupId in Layouts.Keys.OrderBy(id => id))
+            {
+                GroupLayout layout = Layouts[groupId];
+                for (int contextIndex = 0; contextIndex < layout.ContextCount; contextIndex++)
+                {
+                    float[] amplitudes = GetAmplitudes(groupId, contextIndex);
+                    foreach (GateLayout gate in layout.Gates)
+                    {
+                        IMemoryZone<CscanDescriptor> descriptor = _raw.Descriptor.CscanDescriptors.DiscreteMemoryZones[cscanIndex];
+                        CscanDescriptor gateDescriptor = descriptor[0];
+                        gateDescriptor.GateId = gate.Id;
+                        descriptor[0] = gateDescriptor;
+
+                        GateMeasure measure = GateMeasure.Read(amplitudes, layout, gate);
+                        float crossing = float.NaN;
+                        for (int index = 0; index < amplitudes.Length && measure.IsDetected; index++)
+                        {
+                            double time = layout.AScanStart + index * layout.GetSamplePeriod();
+                            if (time >= gate.Start && amplitudes[index] >= gate.Threshold)
+                            {
+                                crossing = (float)time;
+                                break;
+                            }
+                        }
+
+                        _raw.CscanData.DiscreteMemoryZones[cscanIndex][0] = new RawCScan
+                        {
+                            Peak = (int)Math.Round(measure.Peak / FullScreenHeight * short.MaxValue),
+                            AbsolutePositionPeak = (float)(2.0 * measure.HalfPath / layout.Velocity),
+                            AbsolutePositionCrossing = crossing
+                        };
+                        cscanIndex++;
                     }
                 }
             }

@@ -31,11 +31,17 @@ namespace Minoza.BusinessCore.Mechanical
         private readonly EncoderSimulator _encoderSimulation = new EncoderSimulator();
 
         /// <summary>
-        /// Creates the encoding with two encoder inputs, time on the scan axis and the second encoder on the index axis.
+        /// Creates the encoding with two encoder inputs and time, time on the scan axis and the second encoder on the index axis.
         /// </summary>
         public EncodingSystem()
         {
             var identifiers = new List<EncoderIdentifier> { EncoderIdentifier.TimeEncoderIdentifier };
+
+            // Time is chosen like an encoder (the model forces it on both axes in calibration and reads its settings):
+            // it has its settings too, as no encoder type.
+            var time = new EncoderDevice(EncoderIdentifier.TimeEncoderIdentifier);
+            time.EncoderType.Value = Mechanical.EncoderType.None;
+            _encoders.Add(EncoderIdentifier.TimeEncoderIdentifier, time);
             for (uint index = 0; index < EncoderQuantity; index++)
             {
                 var identifier = EncoderIdentifier.Create(index);

@@ -8,13 +8,15 @@ using BaseUtil.Net.Value;
 using Minoza.BusinessCore.InspectionToScan;
 using Minoza.BusinessCore.Mechanical;
 using Minoza.BusinessCore.Pipeline.DataConfiguration;
+using Minoza.DataComponent;
 using PipelineDataConfiguration = Minoza.BusinessCore.Pipeline.DataConfiguration.DataConfiguration;
 
 namespace Minoza.BusinessCore.Pipeline
 {
     /// <summary>
     /// The stand-in data pipeline. It keeps the data configurations the model sets, and at each <see cref="PublishCycle"/> (while active)
-    /// acquires a cycle from its group layouts through 002's RawCycleDataBuilder and hands each configuration the data it asks for.
+    /// acquires a cycle from its group layouts through 002's RawCycleDataBuilder, records it into the recording file, if any, and
+    /// hands each configuration the data it asks for.
     /// </summary>
     public sealed class DataPipeline : IDataPipeline
     {
@@ -63,6 +65,9 @@ namespace Minoza.BusinessCore.Pipeline
         public IEncoding Encoding { get; set; }
 
         /// <inheritdoc />
+        public IRawCycleFile RecordingFile { get; set; }
+
+        /// <inheritdoc />
         public PipelineStatus Status => _status;
 
         /// <inheritdoc />
@@ -70,6 +75,15 @@ namespace Minoza.BusinessCore.Pipeline
 
         /// <inheritdoc />
         public bool IsClearable => true;
+
+        /// <inheritdoc />
+        public List<Group> GetCycleGroups()
+        {
+            lock (_lock)
+            {
+                return AcquiredCycle.ToGroups(GetLayouts());
+            }
+        }
 
         /// <inheritdoc />
         public IDataConfigurationCollection CreateDataConfigurationCollection()
@@ -171,6 +185,7 @@ namespace Minoza.BusinessCore.Pipeline
 
                 cycle = AcquiredCycle.Acquire(GetLayouts(), _nextCycleId++);
                 _lastCycle = cycle;
+                RecordingFile?.WriteNext(cycle.Raw);
             }
 
             Deliver(cycle);

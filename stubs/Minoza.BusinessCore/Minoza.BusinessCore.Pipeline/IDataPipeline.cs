@@ -1,8 +1,10 @@
 // Stand-in for Minoza.BusinessCore, the business and acquisition engine under the model, which can't be had.
 using System;
+using System.Collections.Generic;
 using BaseUtil.Net;
 using BaseUtil.Net.Value;
 using Minoza.BusinessCore.Pipeline.DataConfiguration;
+using Minoza.DataComponent;
 
 namespace Minoza.BusinessCore.Pipeline
 {
@@ -23,6 +25,11 @@ namespace Minoza.BusinessCore.Pipeline
         /// <summary>Occurs when the data layer overflows or restarts.</summary>
         event DataOverflowEventHandler DataOverflowed;
 
+        /// <summary>
+        /// Gets or sets the data file the acquired cycles are recorded into, one after the other; null records nothing.
+        /// </summary>
+        IRawCycleFile RecordingFile { get; set; }
+
         /// <summary>Gets the state of the pipeline.</summary>
         PipelineStatus Status { get; }
 
@@ -31,6 +38,12 @@ namespace Minoza.BusinessCore.Pipeline
 
         /// <summary>Gets whether the acquired data can be cleared.</summary>
         bool IsClearable { get; }
+
+        /// <summary>
+        /// Gets the layout of the cycles acquired now, in the order of the cycle: one group of 002's RAW cycle layout per context group.
+        /// </summary>
+        /// <returns>The groups.</returns>
+        List<Group> GetCycleGroups();
 
         /// <summary>
         /// Creates an empty collection of data configurations.

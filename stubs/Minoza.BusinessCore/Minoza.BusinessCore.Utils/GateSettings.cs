@@ -16,9 +16,17 @@ namespace Minoza.BusinessCore.Utils
         public GateSettings(GateID gateId, ModelGateEventType eventType, ModelDataType dataType)
         {
             GateId = gateId;
+            EventType = eventType;
+            DataType = dataType;
         }
 
         /// <summary>Gets the gate.</summary>
         public GateID GateId { get; }
+
+        /// <summary>Gets the event of the gate the positions are read at.</summary>
+        public ModelGateEventType EventType { get; }
+
+        /// <summary>Gets the data exported: amplitude or position.</summary>
+        public ModelDataType DataType { get; }
     }
 }

@@ -100,7 +100,7 @@ namespace Minoza.Model.File
                          new BidirectionalEnumDictionaryBuilder<Enums.          PlatformType, Version.         PlatformType>()               .AutomaticFill().BuildBidirectionalDictionary(false);
         private static readonly BidirectionalDictionary<Enums.               ReadingType,              Reading.            ReadingType>  ReadingTypeConverter =
                          new BidirectionalEnumDictionaryBuilder<Enums.               ReadingType,              Reading.            ReadingType>()      .
-                         FillFromMap(CreateReadingTypeMap())                                                              .
+                         AutomaticFill().FillFromMap(CreateReadingTypeMap())                                                        .
                          BuildBidirectionalDictionary(false);
         private static readonly BidirectionalDictionary<Enums.                 ThemeType, Display.            ThemeType>                  ThemeTypeConverter =
                          new BidirectionalEnumDictionaryBuilder<Enums.                 ThemeType, Display.            ThemeType>()                 .AutomaticFill().BuildBidirectionalDictionary(false);
@@ -195,6 +195,13 @@ namespace Minoza.Model.File
                                  {Enums.AxisType.Slice,        Data.AxisType.Slice       },
                                  {Enums.AxisType.Intensity,    Data.AxisType.Intensity   },
                                  {Enums.AxisType.Hardness,     Data.AxisType.Hardness    },
+                                 {Enums.AxisType.Encoder1,     Data.AxisType.Amplitude   },
+                                 {Enums.AxisType.Encoder2,     Data.AxisType.Ultrasound  },
+                                 {Enums.AxisType.Encoder3,     Data.AxisType.Scan        },
+                                 {Enums.AxisType.Encoder4,     Data.AxisType.Index       },
+                                 {Enums.AxisType.Speed1,       Data.AxisType.Gate3Axis   },
+                                 {Enums.AxisType.Speed2,       Data.AxisType.ZoomAxis    },
+                                 {Enums.AxisType.ColumnIndex,  Data.AxisType.VirtualProbeAppertureAxisType},
                              };
         }
 
@@ -202,6 +209,8 @@ namespace Minoza.Model.File
         {
             return new Dictionary<Enums.CursorType, Data.CursorUsage>()
                 {
+                    [Enums.CursorType.Index] = Data.CursorUsage.Reference,
+                    [Enums.CursorType.Selection] = Data.CursorUsage.Measure,
                     [Enums.CursorType.Selector] = Data.CursorUsage.Selector,
                     [Enums.CursorType.Layout] = Data.CursorUsage.Layout,
                     [Enums.CursorType.Gate] = Data.CursorUsage.Gate,

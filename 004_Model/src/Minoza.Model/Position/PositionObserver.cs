@@ -38,7 +38,7 @@ namespace Minoza.Model.Position
     private void InitializePositionsDictionary()
     {
       _positions = new Dictionary<AxisType, Dictionary<PositionType, INumericProperty<double>>>();
-      foreach (AxisType axisType in Enum.GetValues(typeof(AxisType)))
+      foreach (AxisType axisType in Enum.GetValues(typeof(AxisType)).Cast<AxisType>().Distinct())
       {
         _positions.Add(axisType, new Dictionary<PositionType, INumericProperty<double>>());
       }

@@ -82,7 +82,7 @@ namespace Minoza.Model.Layout
                                                                        probeAssemblySelector,
                                                                        palettes);
             LayoutSpecimen = _specimenLayoutCollection.Selector;
-            LayoutSpecimen.NameSelector.Value = "ScanPlanSpecimen";
+            LayoutSpecimen.NameSelector.Value = "ScanPlanSpecimenWeld";
 
             _probeLayoutCollection = CreateProbeLayoutCollection(factory,
                                                                  businessPipelineConfigurator,
@@ -93,7 +93,7 @@ namespace Minoza.Model.Layout
                                                                  probeAssemblySelector,
                                                                  palettes);
             LayoutProbe = _probeLayoutCollection.Selector;
-            LayoutProbe.NameSelector.Value = "ScanPlanProbe";
+            LayoutProbe.NameSelector.Value = "ScanPlanProbeWedge";
 
             _focalLawLayoutCollection = CreateFocalLawLayoutCollection(factory,
                                                                        businessPipelineConfigurator,

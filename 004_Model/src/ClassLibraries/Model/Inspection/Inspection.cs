@@ -562,7 +562,7 @@ namespace Minoza.Model.Inspection
                     return;
                 }
                 _pendingProcessCount++;
-                _mainThreadDispatcher.InvokeAsync(MainThreadEncoderDataHandler);
+                _mainThreadDispatcher.BeginInvoke(DispatcherPriority.Normal, (Action)MainThreadEncoderDataHandler);
             }
         }
 

@@ -8,7 +8,7 @@ namespace Minoza.Model.Tool
         public static ICollection<T> GetAllValues<T>()
             where T : struct
         {
-            return System.Enum.GetValues(typeof(T)).Cast<T>().ToArray();
+            return System.Enum.GetValues(typeof(T)).Cast<T>().Distinct().ToArray();
         }
 
         public static ICollection<T> GetAllValuesBut<T>(params T[] exclusions)

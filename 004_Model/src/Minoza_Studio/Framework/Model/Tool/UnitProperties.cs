@@ -12,6 +12,7 @@ namespace Minoza.Model.Tool
             switch (unitType)
             {
                 case UnitType.Decibel:
+                case UnitType.Percentage:
                     return new List<double> { 0.1, 1, 10 };
                 case UnitType.Milliseconds:
                 case UnitType.Microseconds:
@@ -21,6 +22,8 @@ namespace Minoza.Model.Tool
                     return new List<double> { 0.001, 0.005, 0.05, 0.5, 1, 10 };
                 case UnitType.Units:
                 case UnitType.Millimeters:
+                case UnitType.Meter:
+                case UnitType.Inch:
                 case UnitType.MillimetersPerSecond:
                 case UnitType.Degree:
                     return new List<double> { 0.01, 0.1, 1, 5, 10, 50 };
@@ -53,6 +56,7 @@ namespace Minoza.Model.Tool
             switch (unitType)
             {
                 case UnitType.Decibel:
+                case UnitType.Percentage:
                     return 0.1;
                 case UnitType.Milliseconds:
                 case UnitType.Microseconds:
@@ -62,6 +66,8 @@ namespace Minoza.Model.Tool
                     return 0.05;
                 case UnitType.Units:
                 case UnitType.Millimeters:
+                case UnitType.Meter:
+                case UnitType.Inch:
                 case UnitType.Degree:
                     return 5;
                 case UnitType.MillimetersPerSecond:
@@ -87,6 +93,7 @@ namespace Minoza.Model.Tool
             switch (unitType)
             {
                 case UnitType.Decibel:
+                case UnitType.Percentage:
                     return 1;
                 case UnitType.Milliseconds:
                 case UnitType.Microseconds:
@@ -96,6 +103,8 @@ namespace Minoza.Model.Tool
                     return 3;
                 case UnitType.Units:
                 case UnitType.Millimeters:
+                case UnitType.Meter:
+                case UnitType.Inch:
                 case UnitType.MillimetersPerSecond:
                 case UnitType.Degree:
                     return 2;

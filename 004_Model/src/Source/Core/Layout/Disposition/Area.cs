@@ -17,7 +17,7 @@ namespace Minoza.Model.Layout.Disposition
     internal class CustomNode : AreaNode
     {
         public CustomNode(ScanType scanType)
-            : base(AreaType.Scan, scanType)
+            : base(AreaType.Custom, scanType)
         {
         }
     }
