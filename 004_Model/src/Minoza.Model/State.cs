@@ -18,11 +18,6 @@ namespace Minoza.Model
         /// <summary>
         /// Same as <see cref="Setup"/>.
         /// </summary>
-        Configuration = Setup,
-
-        /// <summary>
-        /// Same as <see cref="Setup"/>.
-        /// </summary>
         CONFIG = Setup,
 
         /// <summary>
@@ -39,6 +34,11 @@ namespace Minoza.Model
         /// Same as <see cref="Calibration"/>.
         /// </summary>
         STATE_CALIBRATION = Calibration,
+
+        /// <summary>
+        /// Same as <see cref="Calibration"/> (the state machine accessor's calibration state).
+        /// </summary>
+        Configuration = Calibration,
 
         /// <summary>
         /// Same as <see cref="Calibration"/>.

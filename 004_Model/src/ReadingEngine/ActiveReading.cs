@@ -148,7 +148,7 @@ namespace Minoza.Model.Reading
                         return;
                     }
 
-                    _mainThreadDispatcher.InvokeAsync(() => UpdateValue());
+                    _mainThreadDispatcher.BeginInvoke(DispatcherPriority.Normal, (Action)(() => UpdateValue()));
                 }
             }
             else

@@ -6,7 +6,7 @@ using BaseUtil.Net.Lock;
 namespace BaseUtil.Net.Value.Presentation
 {
     /// <summary>
-    /// A presented property with a value of type <typeparamref name="T"/>: a set is refused while read-only, and
+    /// A presented property with a value of type <typeparamref name="T"/>: a set is ignored while read-only, and
     /// the callbacks run after the value was changed through the property.
     /// </summary>
     public abstract class ValuePresenterProperty<T> : PresenterProperty, IValueProperty<T>
@@ -23,7 +23,8 @@ namespace BaseUtil.Net.Value.Presentation
         }
 
         /// <summary>
-        /// The value; setting it when read-only throws <see cref="InvalidOperationException"/>.
+        /// The value; a set while read-only is ignored (the first-commit callers set read-only properties where the set must
+        /// not matter, and check IsReadOnly themselves where it must).
         /// </summary>
         public virtual T Value
         {
@@ -35,7 +36,8 @@ namespace BaseUtil.Net.Value.Presentation
             {
                 if (IsReadOnly)
                 {
-                    throw new InvalidOperationException($"The property '{DebugInformation?.DebugName}' is read-only.");
+                    Logger?.Invoke($"{DebugInformation?.NameSpace} {DebugInformation?.DebugName}: read-only, '{value}' ignored.");
+                    return;
                 }
 
                 Logger?.Invoke($"{DebugInformation?.NameSpace} {DebugInformation?.DebugName}: value set to '{value}'.");

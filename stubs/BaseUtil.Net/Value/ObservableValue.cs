@@ -104,8 +104,8 @@ namespace BaseUtil.Net.Value
         internal bool ReleaseValueAccessor { get; set; } = true;
 
         /// <summary>
-        /// The value; setting it when read-only throws <see cref="InvalidOperationException"/>
-        /// (use <see cref="SetValue"/> to set it anyway).
+        /// The value; a set while read-only is ignored, as the callers expect (they check IsReadOnly where the set must
+        /// happen; use <see cref="SetValue"/> to set it anyway).
         /// </summary>
         public virtual T Value
         {
@@ -117,7 +117,8 @@ namespace BaseUtil.Net.Value
             {
                 if (IsReadOnly)
                 {
-                    throw new InvalidOperationException($"The value '{DebugInformation?.DebugName}' is read-only.");
+                    Logger?.Invoke($"{DebugInformation?.NameSpace} {DebugInformation?.DebugName}: read-only, '{value}' ignored.");
+                    return;
                 }
 
                 Logger?.Invoke($"{DebugInformation?.NameSpace} {DebugInformation?.DebugName}: value set to '{value}'.");

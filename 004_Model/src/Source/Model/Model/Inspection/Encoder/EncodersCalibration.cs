@@ -212,7 +212,7 @@ namespace Minoza.Model.Inspection.Encoder
 
                 Copy(data.EncoderReadings);
             }
-            _mainThreadDispatcher.InvokeAsync(MainThreadDataHandler);
+            _mainThreadDispatcher.BeginInvoke(DispatcherPriority.Normal, (Action)MainThreadDataHandler);
         }
 
         private void Copy(IReadOnlyDictionary<BusinessEncoderIdentifier, IEncoderData> encoderDatas)
