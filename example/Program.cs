@@ -24,6 +24,9 @@ namespace Minoza.Example
             "  T2 <buffers> <cycles> <layout>   acquire, recycle and release GPU display buffers\n" +
             "  T3 <sampleMin> <sampleMax> <valueMin> <valueMax> <samples...>   convert samples to amplitudes\n" +
             "  T4 <dump file>                   dump the HAL state\n" +
+            "  L1 <folder> [Name=value...]      open a legacy setup file (header changed by the values) into the current setup, preview; one refused\n" +
+            "  L2 <folder> <patch> [time]       convert a legacy data file of a cycle per position into an X3 RAW file, read it back; one refused\n" +
+            "  L3 <type.value...>               map legacy values (e.g. tagESizingType.E_SIZING_TYPE_20DB) to the setup's\n" +
             "  F1 <file> historical|encoder <patch> <cycles> <layout>   write an .odat file and read it back (F1, F2)\n" +
             "  F4 <file> <patch> <layout>       write an OVD (HDF5) file at each position of the patch and read it back\n" +
             "  F3 <file> <patch> <layout>       data section size and disk space for a patch\n" +
@@ -49,6 +52,9 @@ namespace Minoza.Example
                 case "T2": return UseGpuBuffers(int.Parse(rest[0]), int.Parse(rest[1]), ParseLayout(rest.Skip(2)));
                 case "T3": return ConvertSamples(rest.Select(float.Parse).ToArray());
                 case "T4": return DumpHal(rest[0]);
+                case "L1": return LegacyJobs.OpenSetup(rest[0], rest.Skip(1).ToArray());
+                case "L2": return LegacyJobs.ConvertData(rest[0], rest[1], rest.Skip(2).Contains("time"));
+                case "L3": return LegacyJobs.MapEnums(rest);
                 case "F1": return FileJobs.WriteAndRead(rest[0], rest[1], rest[2], int.Parse(rest[3]), ParseLayout(rest.Skip(4)));
                 case "F4": return FileJobs.WriteAndReadOvd(rest[0], rest[1], ParseLayout(rest.Skip(2)));
                 case "F3": return FileJobs.PlanSize(rest[0], rest[1], ParseLayout(rest.Skip(2)));

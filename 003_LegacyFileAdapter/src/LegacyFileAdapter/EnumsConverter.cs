@@ -71,20 +71,20 @@ namespace LegacyFileAdapter
             }
         }
 
-        public static ModelEnums.AscanGridColorType ConvertGridColor(uint rdtiffValue, ISet<AdjustmentType> adjustments)
+        public static Minoza.Model.Setup.Enums.AscanGridColorType ConvertGridColor(uint rdtiffValue, ISet<AdjustmentType> adjustments)
         {
             switch (rdtiffValue)
             {
                 case 0:
-                    return ModelEnums.AscanGridColorType.Blue;
+                    return Minoza.Model.Setup.Enums.AscanGridColorType.Blue;
                 case 65535:
-                    return ModelEnums.AscanGridColorType.Red;
+                    return Minoza.Model.Setup.Enums.AscanGridColorType.Red;
                 case 65280:
-                    return ModelEnums.AscanGridColorType.Green;
+                    return Minoza.Model.Setup.Enums.AscanGridColorType.Green;
                 case 9869055:
-                    return ModelEnums.AscanGridColorType.Yellow;
+                    return Minoza.Model.Setup.Enums.AscanGridColorType.Yellow;
                 default:
-                    return ModelEnums.AscanGridColorType.White;
+                    return Minoza.Model.Setup.Enums.AscanGridColorType.White;
             }
         }
 

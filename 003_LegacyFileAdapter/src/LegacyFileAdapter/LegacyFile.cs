@@ -2,7 +2,6 @@ using Minoza.FileAccess;
 using Minoza.FileAccess.LegacyFile;
 using Minoza.Model.File;
 using Minoza.Model.Setup;
-using Minoza.Model.Validation.SetupValidation;
 using System.Runtime.InteropServices;
 
 namespace LegacyFileAdapter

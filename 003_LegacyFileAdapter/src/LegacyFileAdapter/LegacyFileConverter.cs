@@ -1,6 +1,5 @@
 using Minoza.FileAccess.LegacyFile;
 using Minoza.Model.File;
-using Minoza.Model.File.ChunkFile;
 
 namespace LegacyFileAdapter
 {

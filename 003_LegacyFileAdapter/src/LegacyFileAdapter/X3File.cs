@@ -1,7 +1,7 @@
 using Minoza.DataComponent;
 using Minoza.DataLayerToolbox.RAWCycleData.File;
 using Minoza.FileAccess;
-using Minoza.FileAccess.X3File;
+using X3File = Minoza.DataAbstraction.RawCycleFile.OdatFile;
 
 namespace LegacyFileAdapter
 {
@@ -11,13 +11,13 @@ namespace LegacyFileAdapter
         {
             // A-Scan Size
             var dataAreaSetup = setup.Business.DataAreaSetup;
-            var aScanSize = (long)((dataAreaSetup.ScanEnd - dataAreaSetup.ScanStart) / dataAreaSetup.ScanResolution) + 1;
+            var aScanSize = (long)System.Math.Round((dataAreaSetup.ScanEnd - dataAreaSetup.ScanStart) / dataAreaSetup.ScanResolution) + 1;
             var cycleCount = Technology2CycleCount(setup.Business);
 
             if (cycleCount == 2)
             {
                 // B-Scan Size
-                var bScanSize = (long)((dataAreaSetup.IndexEnd - dataAreaSetup.IndexStart) / dataAreaSetup.IndexResolution) + 1;
+                var bScanSize = (long)System.Math.Round((dataAreaSetup.IndexEnd - dataAreaSetup.IndexStart) / dataAreaSetup.IndexResolution) + 1;
 
                 destinationX3File.SetPatchSize(new Minoza.DataComponent.RawCycleStream.Size(aScanSize, bScanSize));
             }

@@ -99,6 +99,51 @@ namespace Minoza.Model.Setup.Enums
         MultiTFMSideEnd,
 
         /// <summary>Multi TFMTop End.</summary>
-        MultiTFMTopEnd
+        MultiTFMTopEnd,
+
+        /// <summary>A-scan, from legacy setup files.</summary>
+        UTAscan,
+
+        /// <summary>A-scan and C-scan, from legacy setup files.</summary>
+        UTAscan_Cscan,
+
+        /// <summary>A-scan and sized C-scan, from legacy setup files.</summary>
+        UTAscan_CscanSized,
+
+        /// <summary>A-scan and text, from legacy setup files.</summary>
+        UTAscan_Text,
+
+        /// <summary>C-scan, from legacy setup files.</summary>
+        UTCscan,
+
+        /// <summary>A-scan, C-scan and text, from legacy setup files.</summary>
+        UTAscan_CscanText,
+
+        /// <summary>A-scan, C-scan X and C-scan Y, from legacy setup files.</summary>
+        UTAscan_CscanXCscanY,
+
+        /// <summary>A-scan and 16 C-scans, from legacy setup files.</summary>
+        UTAscan_Cscan16,
+
+        /// <summary>4 ultrasonic channels, from legacy setup files.</summary>
+        Ultrasonic4,
+
+        /// <summary>Dual ultrasonic channels, from legacy setup files.</summary>
+        DualUltrasonic,
+
+        /// <summary>8 ultrasonic channels, from legacy setup files.</summary>
+        Ultrasonic8,
+
+        /// <summary>A-scan, C-scan and text, second form, from legacy setup files.</summary>
+        UTAscan_CscanText2,
+
+        /// <summary>Hybrid single, from legacy setup files.</summary>
+        HybridSingleH,
+
+        /// <summary>Compound ARF, from legacy setup files.</summary>
+        CompoundARF,
+
+        /// <summary>Time C-scan times A-scan, from legacy setup files.</summary>
+        TimeCscanTimesAscan
     }
 }

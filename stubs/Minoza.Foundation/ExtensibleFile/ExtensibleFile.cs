@@ -77,7 +77,7 @@ namespace Minoza.Foundation.ExtensibleFile
             {
                 throw new InvalidOperationException($"{Path} is already open");
             }
-            var access = allowWrite ? FileAccess.ReadWrite : FileAccess.Read;
+            var access = allowWrite ? System.IO.FileAccess.ReadWrite : System.IO.FileAccess.Read;
             var stream = new FileStream(path, fileMode, access, fileShare);
             try
             {

@@ -86,9 +86,9 @@ namespace LegacyFileAdapter
             return System.Math.Cos(num) * beamSecondaryOffset + num2;
         }
 
-        internal static ModelSetupHistory.V1_0R24.Setup.CScanSourceSetup CreateThicknessCScanSource()
+        internal static Minoza.Model.Setup.CScanSourceSetup CreateThicknessCScanSource()
         {
-            var source = new ModelSetupHistory.V1_0R24.Setup.CScanSourceSetup
+            var source = new Minoza.Model.Setup.CScanSourceSetup
             {
                 IsAmplitude = false,
                 IsThickness = true,
@@ -98,10 +98,10 @@ namespace LegacyFileAdapter
             return source;
         }
 
-        internal static ModelSetupHistory.V1_0R24.Setup.CScanSourceSetup CreateAmplitudeCScanSource
-            (ModelSetupHistory.V1_0R24.Setup.Enums.GateID gateID)
+        internal static Minoza.Model.Setup.CScanSourceSetup CreateAmplitudeCScanSource
+            (Minoza.Model.Setup.Enums.GateID gateID)
         {
-            var source = new ModelSetupHistory.V1_0R24.Setup.CScanSourceSetup
+            var source = new Minoza.Model.Setup.CScanSourceSetup
             {
                 IsAmplitude = true,
                 IsThickness = false,
@@ -646,7 +646,7 @@ namespace LegacyFileAdapter
             return output;
         }
 
-        internal static ModelSetupHistory.V1_0R24.Setup.Enums.LayoutType ConvertLayoutType
+        internal static Minoza.Model.Setup.Enums.LayoutType ConvertLayoutType
             (Rdtiff.tageLayoutID layout, ISet<AdjustmentType> adjustments)
         {
             switch (layout)
@@ -654,49 +654,49 @@ namespace LegacyFileAdapter
                 case Rdtiff.tageLayoutID.eSimpleA:
                 case Rdtiff.tageLayoutID.eCompoundA:
                 case Rdtiff.tageLayoutID.eTOFDSingleA:
-                    return ModelSetupHistory.V1_0R24.Setup.Enums.LayoutType.UTAscan;
+                    return Minoza.Model.Setup.Enums.LayoutType.UTAscan;
 
                 case Rdtiff.tageLayoutID.eSimpleX:
-                    return ModelSetupHistory.V1_0R24.Setup.Enums.LayoutType.UTAscan_Cscan;
+                    return Minoza.Model.Setup.Enums.LayoutType.UTAscan_Cscan;
 
                 case Rdtiff.tageLayoutID.eSimpleAX:
-                    return ModelSetupHistory.V1_0R24.Setup.Enums.LayoutType.UTAscan_CscanSized;
+                    return Minoza.Model.Setup.Enums.LayoutType.UTAscan_CscanSized;
 
                 case Rdtiff.tageLayoutID.eSimpleC:
                 case Rdtiff.tageLayoutID.eSimpleTXT:
-                    return ModelSetupHistory.V1_0R24.Setup.Enums.LayoutType.UTAscan_Text;
+                    return Minoza.Model.Setup.Enums.LayoutType.UTAscan_Text;
 
                 case Rdtiff.tageLayoutID.eSimpleXY:
                 case Rdtiff.tageLayoutID.eUniversal4DeadwallHybrid:
-                    return ModelSetupHistory.V1_0R24.Setup.Enums.LayoutType.UTCscan;
+                    return Minoza.Model.Setup.Enums.LayoutType.UTCscan;
 
                 case Rdtiff.tageLayoutID.eSimpleXC:
                 case Rdtiff.tageLayoutID.eAnnularScanLayout:
                 case Rdtiff.tageLayoutID.eUniversal4:
                 case Rdtiff.tageLayoutID.eAutoAscanAndCscanView:
-                    return ModelSetupHistory.V1_0R24.Setup.Enums.LayoutType.UTAscan_CscanText;
+                    return Minoza.Model.Setup.Enums.LayoutType.UTAscan_CscanText;
 
                 case Rdtiff.tageLayoutID.eAscanXCscanYLayout:
-                    return ModelSetupHistory.V1_0R24.Setup.Enums.LayoutType.UTAscan_CscanXCscanY;
+                    return Minoza.Model.Setup.Enums.LayoutType.UTAscan_CscanXCscanY;
 
                 case Rdtiff.tageLayoutID.eAscan16Layout:
                 case Rdtiff.tageLayoutID.eAscan8Layout:
                 case Rdtiff.tageLayoutID.eAscanMatrix1616Layout:
                 case Rdtiff.tageLayoutID.eAscanLogicalLayout:
                 case Rdtiff.tageLayoutID.eAscan4UltrasonicLayout:
-                    return ModelSetupHistory.V1_0R24.Setup.Enums.LayoutType.UTAscan_Cscan16;
+                    return Minoza.Model.Setup.Enums.LayoutType.UTAscan_Cscan16;
 
                 case Rdtiff.tageLayoutID.eAscan4LevelLayout:
                 case Rdtiff.tageLayoutID.eAscan4Level2Layout:
-                    return ModelSetupHistory.V1_0R24.Setup.Enums.LayoutType.Ultrasonic4;
+                    return Minoza.Model.Setup.Enums.LayoutType.Ultrasonic4;
 
                 case Rdtiff.tageLayoutID.eAscan4UltDualLayout:
                 case Rdtiff.tageLayoutID.eAscan4UltralLayout:
                 case Rdtiff.tageLayoutID.eAscan4UltralPlusLayout:
-                    return ModelSetupHistory.V1_0R24.Setup.Enums.LayoutType.DualUltrasonic;
+                    return Minoza.Model.Setup.Enums.LayoutType.DualUltrasonic;
 
                 case Rdtiff.tageLayoutID.eAscan4Ult8Layout:
-                    return ModelSetupHistory.V1_0R24.Setup.Enums.LayoutType.Ultrasonic8;
+                    return Minoza.Model.Setup.Enums.LayoutType.Ultrasonic8;
 
                 case Rdtiff.tageLayoutID.eAScanCScanCScan:
                 case Rdtiff.tageLayoutID.eLaminationLayout:
@@ -704,20 +704,20 @@ namespace LegacyFileAdapter
                 case Rdtiff.tageLayoutID.eUniversal4DualRotation:
                 case Rdtiff.tageLayoutID.eAScanCScanCScanDebug:
                 case Rdtiff.tageLayoutID.eAscan4GroupLayout:
-                    return ModelSetupHistory.V1_0R24.Setup.Enums.LayoutType.UTAscan_CscanText2;
+                    return Minoza.Model.Setup.Enums.LayoutType.UTAscan_CscanText2;
 
                 case Rdtiff.tageLayoutID.eHybridLayout:
-                    return ModelSetupHistory.V1_0R24.Setup.Enums.LayoutType.HybridSingleH;
+                    return Minoza.Model.Setup.Enums.LayoutType.HybridSingleH;
 
                 case Rdtiff.tageLayoutID.eCompoundARF:
                 case Rdtiff.tageLayoutID.eAscan4LayerLayout:
-                    return ModelSetupHistory.V1_0R24.Setup.Enums.LayoutType.CompoundARF;
+                    return Minoza.Model.Setup.Enums.LayoutType.CompoundARF;
 
                 case Rdtiff.tageLayoutID.eSimpleTimeCscanTimesAScan:
-                    return ModelSetupHistory.V1_0R24.Setup.Enums.LayoutType.TimeCscanTimesAscan;
+                    return Minoza.Model.Setup.Enums.LayoutType.TimeCscanTimesAscan;
             }
 
-            return ModelSetupHistory.V1_0R24.Setup.Enums.LayoutType.UTAscan;
+            return Minoza.Model.Setup.Enums.LayoutType.UTAscan;
         }
 
         internal static double GetAmplitudeRange(Rdtiff.tagEAScanAmplitudeMode rdtiffValue)
@@ -815,21 +815,21 @@ namespace LegacyFileAdapter
             return tagE_UTAXIS_TYPE;
         }
 
-        internal static ModelSetupHistory.V1_0R24.Setup.PaletteZoomSetup CreateDefaultPaletteZoom
-            (ModelSetupHistory.V1_0R24.Setup.Layout.Scan.Descriptors.PaletteType paletteType)
+        internal static Minoza.Model.Setup.PaletteZoomSetup CreateDefaultPaletteZoom
+            (Minoza.Model.Setup.Layout.Scan.Descriptors.PaletteType paletteType)
         {
-            var output = new ModelSetupHistory.V1_0R24.Setup.PaletteZoomSetup();
+            var output = new Minoza.Model.Setup.PaletteZoomSetup();
             output.PaletteType = paletteType;
             output.Zoom = 1.0;
             output.Pan = 0.5;
             return output;
         }
 
-        internal static ModelSetupHistory.V1_0R24.Setup.ProbeAssemblySetup CreateProbeAssemblySetup
+        internal static Minoza.Model.Setup.ProbeAssemblySetup CreateProbeAssemblySetup
             (int connectorIdentifier, [MarshalAs(UnmanagedType.U1)] bool hasReceiver,
              [MarshalAs(UnmanagedType.U1)] bool isCentered)
         {
-            var probeSetup = new ModelSetupHistory.V1_0R24.Setup.ProbeAssemblySetup
+            var probeSetup = new Minoza.Model.Setup.ProbeAssemblySetup
             {
                 ConnectorIdentifier = connectorIdentifier,
                 ProbeAssemblyHasReceiver = hasReceiver,
@@ -1025,46 +1025,46 @@ namespace LegacyFileAdapter
             return BusinessSetupHistory.V1_0R37.Setup.Enums.WeldType.Longitudinal;
         }
 
-        internal static ModelSetupHistory.V1_0R24.Setup.Enums.GateEventType? ConvertModelGateEventType(Rdtiff.tagEGateMeasurementMode gateEventType)
+        internal static Minoza.Model.Setup.Enums.GateEventType? ConvertModelGateEventType(Rdtiff.tagEGateMeasurementMode gateEventType)
         {
             switch (gateEventType)
             {
                 case Rdtiff.tagEGateMeasurementMode.eGateMeasurement:
-                    return ModelSetupHistory.V1_0R24.Setup.Enums.GateEventType.Flank;
+                    return Minoza.Model.Setup.Enums.GateEventType.Flank;
 
                 case Rdtiff.tagEGateMeasurementMode.eGateDetection:
-                    return ModelSetupHistory.V1_0R24.Setup.Enums.GateEventType.Crossing;
+                    return Minoza.Model.Setup.Enums.GateEventType.Crossing;
             }
 
             return null;
         }
 
-        internal static ModelSetupHistory.V1_0R24.Setup.Enums.GatePeakType? ConvertModelGatePeakType(Rdtiff.tagEGatePeakMode gatePeakMode)
+        internal static Minoza.Model.Setup.Enums.GatePeakType? ConvertModelGatePeakType(Rdtiff.tagEGatePeakMode gatePeakMode)
         {
             switch (gatePeakMode)
             {
                 case Rdtiff.tagEGatePeakMode.eGateTrueMaximum:
-                    return ModelSetupHistory.V1_0R24.Setup.Enums.GatePeakType.FirstPeak;
+                    return Minoza.Model.Setup.Enums.GatePeakType.FirstPeak;
 
                 case Rdtiff.tagEGatePeakMode.eGateFlankMaximum:
-                    return ModelSetupHistory.V1_0R24.Setup.Enums.GatePeakType.StrongestPeak;
+                    return Minoza.Model.Setup.Enums.GatePeakType.StrongestPeak;
             }
 
             return null;
         }
 
-        internal static ModelSetupHistory.V1_0R24.Setup.Enums.GateID? ConvertModelGateId(Rdtiff.tagEGate gateId)
+        internal static Minoza.Model.Setup.Enums.GateID? ConvertModelGateId(Rdtiff.tagEGate gateId)
         {
             switch (gateId)
             {
                 case Rdtiff.tagEGate.GATE_A:
-                    return ModelSetupHistory.V1_0R24.Setup.Enums.GateID.GateA;
+                    return Minoza.Model.Setup.Enums.GateID.GateA;
 
                 case Rdtiff.tagEGate.GATE_B:
-                    return ModelSetupHistory.V1_0R24.Setup.Enums.GateID.GateB;
+                    return Minoza.Model.Setup.Enums.GateID.GateB;
 
                 case Rdtiff.tagEGate.GATE_I:
-                    return ModelSetupHistory.V1_0R24.Setup.Enums.GateID.GateI;
+                    return Minoza.Model.Setup.Enums.GateID.GateI;
             }
 
             return null;

@@ -1,0 +1,14 @@
+namespace BusinessSetupHistory.V1_0R37.Setup.Enums
+{
+    /// <summary>
+    /// The beam formation of a group, in the business setup of version 1.0R37.
+    /// </summary>
+    public enum BeamFormationType
+    {
+        Linear,
+        AzimuthalL,
+        AzimuthalR,
+        FocalLaw,
+        CompoundS
+    }
+}

@@ -1,0 +1,13 @@
+namespace BusinessSetupHistory.V1_0R37.Setup.Enums
+{
+    /// <summary>
+    /// The filter of the receiver, in the business setup of version 1.0R37.
+    /// </summary>
+    public enum FilterType
+    {
+        Broadband,
+        Narrowband,
+        UserDefined,
+        Unknown
+    }
+}

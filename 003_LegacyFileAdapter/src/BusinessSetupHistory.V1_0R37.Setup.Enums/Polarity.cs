@@ -1,0 +1,10 @@
+namespace BusinessSetupHistory.V1_0R37.Setup.Enums
+{
+    /// <summary>
+    /// The polarity of an encoder, in the business setup of version 1.0R37.
+    /// </summary>
+    public enum Polarity
+    {
+        Unknown
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+using System.Collections.Generic;
+
+namespace ModelSetupHistory
+{
+    /// <summary>
+    /// The versions of the model setup kept in the history.
+    /// </summary>
+    public static class Versions
+    {
+        /// <summary>
+        /// Gets the converters from each version of the history to the next one, by the setup type they convert from.
+        /// None: the latest version kept, 1.0R24, is the current one.
+        /// </summary>
+        public static IReadOnlyDictionary<Type, Func<object, object>> Converters { get; } = new Dictionary<Type, Func<object, object>>();
+    }
+}

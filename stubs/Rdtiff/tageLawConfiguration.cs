@@ -1,0 +1,16 @@
+// Stand-in for the legacy RDTIFF file library (device side), which can't be had: an enumeration of its native header,
+// with only the values 003 names. Their numbers in the native header are unknown: here they follow one another from 0.
+namespace Rdtiff
+{
+    /// <summary>
+    /// The legacy focal law configurations.
+    /// </summary>
+    public enum tageLawConfiguration
+    {
+        LAW_CONFIG_LINEAR,
+        E_LAW_CONFIG_AZIMUTHAL,
+        E_LAW_CONFIG_R_AZIMUTHAL,
+        E_LAW_CONFIG_RECTIFIED_LINEAR,
+        E_LAW_CONFIG_COMPOUND
+    }
+}
