@@ -28,7 +28,7 @@ namespace BusinessSetupHistory.V1_0R37.Setup
         public DataAreaSetup DataAreaSetup { get; set; } = new DataAreaSetup();
 
         /// <summary>
-        /// Gets or sets the groups.
+        /// Gets or sets the groups. The engine stand-in's current business setup holds no groups: the groups stay here.
         /// </summary>
         public List<GroupSetup> GroupSetups { get; set; } = new List<GroupSetup>();
 

@@ -9,11 +9,6 @@ namespace BusinessSetupHistory.V1_0R37.Setup
     public class GroupSetup
     {
         /// <summary>
-        /// Gets or sets the identifier of the group.
-        /// </summary>
-        public uint Identifier { get; set; }
-
-        /// <summary>
         /// Gets or sets the technology.
         /// </summary>
         public Technology Technology { get; set; }

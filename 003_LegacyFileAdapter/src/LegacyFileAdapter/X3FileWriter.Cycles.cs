@@ -46,13 +46,10 @@ namespace LegacyFileAdapter
             };
         }
 
-        // The descriptor of the cycle: the A-scan of cycleSize samples, and an encoder per positioned axis (named by
-        // InitializeCycle).
+        // The descriptor of the cycle: the A-scan, and an encoder per positioned axis (named by InitializeCycle).
         private static void CopyDescriptor(AscanDescriptor source, IRawCycleDescriptor destination, int cycleSize, int cycleCount)
         {
             IMemoryZone<AscanDescriptor> ascan = new MemoryAllocator<AscanDescriptor>(1).Allocate(1, 1);
-            source.SampleQuantity = (uint)cycleSize;
-            source.SampleCapacity = (uint)cycleSize;
             ascan[0] = source;
             destination.AscanDescriptors.Add(ascan);
 
@@ -148,7 +145,8 @@ namespace LegacyFileAdapter
             }
         }
 
-        // The position of the cycle on a positioned axis, in cells from the start of the axis.
+        // The position of the cycle on a positioned axis, in cells from the start of the axis: axis 0 is the scan axis,
+        // the first dimension of the patch (WriteData sizes it from the scan limits), axis 1 the index axis.
         private static int GetCyclePosition(RawCycleDataImpl data, int axis)
         {
             return data.Encoders.DiscreteMemoryZones[axis][0].Position;

@@ -1,3 +1,5 @@
+// Stand-in for Minoza.SetupHistoryConverter, the maker's converter of setups between the versions of their history,
+// which can't be had.
 using System;
 using System.Collections.Generic;
 
