@@ -32,6 +32,7 @@ namespace Minoza.BusinessCore.Engine
         private readonly DataArea _dataArea;
         private readonly DataPipeline _dataPipeline;
         private readonly ContextGroupList _contextGroups;
+        private readonly AcquisitionSettings _acquisitionSettings;
         private readonly SetupChangedWatcher _setupChangedWatcher = new SetupChangedWatcher();
 
         /// <summary>
@@ -44,9 +45,10 @@ namespace Minoza.BusinessCore.Engine
             _contextGroups = new ContextGroupList(_dataArea);
             _contextGroups.CollectionChanged += OnContextGroupsChanged;
             DataStorageType = ValueFactory.Choice(BusinessCore.DataStorageType.Ram, (DataStorageType[])Enum.GetValues(typeof(DataStorageType)));
-            AcquisitionSettings = new AcquisitionSettings();
+            _acquisitionSettings = new AcquisitionSettings(() => _contextGroups.OfType<IPhasedArrayConventionalContextGroup>().Sum(group => group.Contexts.Count));
             Encoding = new EncodingSystem();
             _dataPipeline.Encoding = Encoding;
+            _dataPipeline.HardDiskSpaceStatusChanged = _dataArea.RaiseHardDiskSpaceStatusChanged;
             Mechanical = new MechanicalSystem();
             SpecimenFactory = new SpecimenFactory();
             Specimen = ValueFactory.Observable(SpecimenFactory.CreateDefaultPlate());
@@ -85,7 +87,7 @@ namespace Minoza.BusinessCore.Engine
         public IChoiceValue<DataStorageType> DataStorageType { get; }
 
         /// <inheritdoc />
-        public IAcquisitionSettings AcquisitionSettings { get; }
+        public IAcquisitionSettings AcquisitionSettings => _acquisitionSettings;
 
         /// <inheritdoc />
         public IDataPipeline DataPipeline => _dataPipeline;
@@ -151,6 +153,7 @@ namespace Minoza.BusinessCore.Engine
                 _dataPipeline.GroupLayouts[group.ID] = CreateLayout(group);
             }
 
+            _acquisitionSettings.Update();
             _dataArea.SetCanPlayback(canPlayback);
         }
 

@@ -85,6 +85,12 @@ namespace Minoza.BusinessCore.Engine
             _canPlayback.Value = canPlayback;
         }
 
+        /// <summary>Tells the space left on the disk the data are recorded to is now <paramref name="status"/>.</summary>
+        internal void RaiseHardDiskSpaceStatusChanged(HardDiskSpaceStatus status)
+        {
+            HardDiskSpaceStatusChanged?.Invoke(status);
+        }
+
         /// <inheritdoc />
         public IDataPlayback CreatePlayback(IPlaybackFilters playbackFilters)
         {

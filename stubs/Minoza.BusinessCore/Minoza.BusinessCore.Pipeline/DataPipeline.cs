@@ -1,6 +1,7 @@
 // Stand-in for Minoza.BusinessCore, the business and acquisition engine under the model, which can't be had.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using BaseUtil.Net;
 using BaseUtil.Net.Collections;
@@ -8,6 +9,7 @@ using BaseUtil.Net.Value;
 using Minoza.BusinessCore.InspectionToScan;
 using Minoza.BusinessCore.Mechanical;
 using Minoza.BusinessCore.Pipeline.DataConfiguration;
+using Minoza.DataAbstraction.RawCycleFile;
 using Minoza.DataComponent;
 using PipelineDataConfiguration = Minoza.BusinessCore.Pipeline.DataConfiguration.DataConfiguration;
 
@@ -16,11 +18,20 @@ namespace Minoza.BusinessCore.Pipeline
     /// <summary>
     /// The stand-in data pipeline. It keeps the data configurations the model sets, and at each <see cref="PublishCycle"/> (while active)
     /// acquires a cycle from its group layouts through 002's RawCycleDataBuilder, records it into the recording file, if any, and
-    /// hands each configuration the data it asks for.
+    /// hands each configuration the data it asks for. While the model pauses it, the cycles acquired wait in its buffer of
+    /// <see cref="BufferCapacity"/> cycles and are handed on at the next cycle after the pause; a cycle acquired while the buffer is
+    /// full is lost and the pipeline tells it overflowed. After each cycle recorded it tells whether the disk of the recording
+    /// file keeps <see cref="MinimumFreeDiskSpace"/>.
     /// </summary>
     public sealed class DataPipeline : IDataPipeline
     {
+        /// <summary>The number of acquired cycles the buffer holds while the pipeline is paused.</summary>
+        public const int BufferCapacity = 16;
+
         private readonly object _lock = new object();
+        private readonly Queue<AcquiredCycle> _buffer = new Queue<AcquiredCycle>();
+        private bool _isOverflowed;
+        private HardDiskSpaceStatus _diskSpaceStatus;
         private readonly ChoiceValue<RestartMode> _restartMode;
         private IDataConfigurationCollection _configurations = new DataConfigurationCollection();
         private CycleDataProducer _producer;
@@ -67,6 +78,15 @@ namespace Minoza.BusinessCore.Pipeline
         /// <inheritdoc />
         public IRawCycleFile RecordingFile { get; set; }
 
+        /// <summary>
+        /// Gets or sets the free space, in bytes, the disk of the recording file keeps before its space is low; the space the
+        /// data file planning keeps (<see cref="X3FileDiskSpace.FreeDiskSpaceToKeep"/>) at first.
+        /// </summary>
+        public long MinimumFreeDiskSpace { get; set; } = X3FileDiskSpace.FreeDiskSpaceToKeep;
+
+        /// <summary>Gets or sets what is told when the space left on the disk of the recording file becomes low or sufficient.</summary>
+        internal Action<HardDiskSpaceStatus> HardDiskSpaceStatusChanged { get; set; }
+
         /// <inheritdoc />
         public PipelineStatus Status => _status;
 
@@ -98,6 +118,7 @@ namespace Minoza.BusinessCore.Pipeline
             {
                 _configurations = configurationCollection ?? throw new ArgumentNullException(nameof(configurationCollection));
                 _producer = new CycleDataProducer(OnTrackedContextChanged);
+                _buffer.Clear();
                 _configurationNumber++;
                 _softProcessConfigurationChanged = true;
             }
@@ -133,6 +154,8 @@ namespace Minoza.BusinessCore.Pipeline
             lock (_lock)
             {
                 _producer.Clear();
+                _buffer.Clear();
+                _isOverflowed = false;
                 _lastCycle = null;
             }
 
@@ -170,25 +193,74 @@ namespace Minoza.BusinessCore.Pipeline
         }
 
         /// <summary>
-        /// Acquires a cycle and hands its data to the handlers of the data configurations; does nothing while inactive or paused.
+        /// Acquires a cycle and hands it, after the cycles waiting in the buffer, to the handlers of the data configurations; while
+        /// paused, keeps it in the buffer, or loses it when the buffer is full. Does nothing while inactive.
         /// </summary>
-        /// <returns>True when a cycle was published.</returns>
+        /// <returns>True when the cycles were published; false while inactive or paused.</returns>
         public bool PublishCycle()
         {
-            AcquiredCycle cycle;
+            List<AcquiredCycle> cycles;
+            bool overflowed = false;
+            HardDiskSpaceStatus? diskSpaceStatus = null;
             lock (_lock)
             {
-                if (_status == PipelineStatus.Inactive || _pauseCount > 0)
+                if (_status == PipelineStatus.Inactive)
                 {
                     return false;
                 }
 
-                cycle = AcquiredCycle.Acquire(GetLayouts(), _nextCycleId++);
-                _lastCycle = cycle;
-                RecordingFile?.WriteNext(cycle.Raw);
+                AcquiredCycle cycle = AcquiredCycle.Acquire(GetLayouts(), _nextCycleId++);
+                if (_pauseCount > 0)
+                {
+                    if (_buffer.Count < BufferCapacity)
+                    {
+                        _buffer.Enqueue(cycle);
+                    }
+                    else
+                    {
+                        overflowed = !_isOverflowed;
+                        _isOverflowed = true;
+                    }
+
+                    cycles = null;
+                }
+                else
+                {
+                    cycles = _buffer.ToList();
+                    cycles.Add(cycle);
+                    _buffer.Clear();
+                    _isOverflowed = false;
+                    foreach (AcquiredCycle published in cycles)
+                    {
+                        _lastCycle = published;
+                        RecordingFile?.WriteNext(published.Raw);
+                    }
+
+                    diskSpaceStatus = RecordingFile == null ? (HardDiskSpaceStatus?)null : GetDiskSpaceStatus(RecordingFile.Name);
+                }
             }
 
-            Deliver(cycle);
+            if (overflowed)
+            {
+                DataOverflowed?.Invoke(OverflowStatus.Overflowed, nameof(DataPipeline));
+            }
+
+            if (diskSpaceStatus.HasValue && diskSpaceStatus.Value != _diskSpaceStatus)
+            {
+                _diskSpaceStatus = diskSpaceStatus.Value;
+                HardDiskSpaceStatusChanged?.Invoke(_diskSpaceStatus);
+            }
+
+            if (cycles == null)
+            {
+                return false;
+            }
+
+            foreach (AcquiredCycle published in cycles)
+            {
+                Deliver(published);
+            }
+
             return true;
         }
 
@@ -271,6 +343,12 @@ namespace Minoza.BusinessCore.Pipeline
                 .Distinct();
         }
 
+        private HardDiskSpaceStatus GetDiskSpaceStatus(string recordingFilePath)
+        {
+            var drive = new DriveInfo(Path.GetPathRoot(Path.GetFullPath(recordingFilePath)));
+            return drive.IsReady && drive.AvailableFreeSpace >= MinimumFreeDiskSpace ? HardDiskSpaceStatus.Sufficient : HardDiskSpaceStatus.Low;
+        }
+
         private void SetStatus(PipelineStatus status)
         {
             if (_status == status)
@@ -279,6 +357,14 @@ namespace Minoza.BusinessCore.Pipeline
             }
 
             _status = status;
+            if (status == PipelineStatus.Inactive)
+            {
+                lock (_lock)
+                {
+                    _buffer.Clear();
+                }
+            }
+
             StatusChanged?.Invoke(this);
         }
 

@@ -2,9 +2,14 @@
 namespace Minoza.BusinessCore
 {
     /// <summary>
-    /// The space left on the disk where acquired data are stored. The stand-in stores no data on disk and names no status.
+    /// The space left on the disk where acquired data are recorded.
     /// </summary>
     public enum HardDiskSpaceStatus
     {
+        /// <summary>The disk keeps the free space it should.</summary>
+        Sufficient,
+
+        /// <summary>The disk has less free space left than it should keep.</summary>
+        Low
     }
 }
