@@ -1,5 +1,5 @@
 // Stand-in for System.Device.Location (the GPS receiver behind .NET's System.Device, which Mono does not have): a plain
-// stand-in with no receiver: permission is granted at once and no position is ever known.
+// stand-in whose receiver is given its positions by the host (GeoPositionReceiver); permission is granted at once.
 namespace System.Device.Location
 {
     /// <summary>

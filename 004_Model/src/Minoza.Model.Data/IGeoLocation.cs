@@ -45,6 +45,11 @@ namespace Minoza.Model.Data
         IValueProperty<GeoLocationConnectionStatus> ConnectionStatus { get; }
 
         /// <summary>
+        /// Gets or sets whether the next setup extracted takes a fresh location (the service is ready to grab one).
+        /// </summary>
+        bool CanExtractSetup { get; set; }
+
+        /// <summary>
         /// Asks for the location without waiting; <see cref="LocationReceived"/> tells when it comes.
         /// </summary>
         void TryGetGeoCoordinateAsync();

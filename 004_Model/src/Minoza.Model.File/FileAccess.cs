@@ -50,7 +50,6 @@ namespace Minoza.Model.File
 
         private readonly UltrasoundController _controller;
         private readonly IBusinessStateMachine _engine;
-        private readonly ModelStorageLocations _storageLocations;
         private readonly Func<byte[]> _capturePreview;
         private OdatFile _dataFile;
         private string _dataFilePath;
@@ -62,20 +61,18 @@ namespace Minoza.Model.File
         /// </summary>
         /// <param name="controller">The model whose setups are saved and loaded.</param>
         /// <param name="engine">The engine: its business setup and the pipeline that records the acquired cycles.</param>
-        /// <param name="storageLocations">The folders of the setup and data files.</param>
         /// <param name="capturePreview">Gives the preview image written into the files saved; null or returning null writes none.</param>
-        public FileAccess(UltrasoundController controller, IBusinessStateMachine engine, ModelStorageLocations storageLocations, Func<byte[]> capturePreview)
+        public FileAccess(UltrasoundController controller, IBusinessStateMachine engine, Func<byte[]> capturePreview)
         {
             _controller = controller ?? throw new ArgumentNullException(nameof(controller));
             _engine = engine ?? throw new ArgumentNullException(nameof(engine));
-            _storageLocations = storageLocations ?? throw new ArgumentNullException(nameof(storageLocations));
             _capturePreview = capturePreview;
             CanSeek = () => true;
             IsLoadingSetup = () => _isLoadingSetup;
         }
 
         /// <inheritdoc />
-        public string DefaultSetupPath => Path.Combine(_storageLocations.SetupFolder, DefaultSetupFileName);
+        public string DefaultSetupPath => Path.Combine(StorageLocations.SetupFolder, DefaultSetupFileName);
 
         /// <inheritdoc />
         public string CurrentFileName { get; private set; } = string.Empty;
@@ -92,6 +89,9 @@ namespace Minoza.Model.File
         public Func<bool> IsLoadingSetup { get; }
 
         private IDataPipeline Pipeline => _engine.BusinessCore.DataPipeline;
+
+        // The folders of the setup and data files: the storage locations the model's storage controller holds now.
+        private IModelStorageLocations StorageLocations => _controller.StorageController.StorageLocations;
 
         /// <inheritdoc />
         public FilePreviewInfo PreviewFile(string fullPath)
@@ -161,6 +161,7 @@ namespace Minoza.Model.File
             _dataFile = file;
             _dataFilePath = path;
             CurrentFileName = fileName;
+            _controller.InternalFileTraceability.DataCrc = file.ComputeChecksumOnData();
             return ApplySetup(setup);
         }
 
@@ -175,7 +176,7 @@ namespace Minoza.Model.File
             CloseDataFile();
             List<Group> groups = Pipeline.GetCycleGroups();
             long capacity = Math.Max(1, _engine.BusinessCore.MergedDataAreaAxis.Count);
-            string path = Path.Combine(_storageLocations.DataFolder,
+            string path = Path.Combine(StorageLocations.DataFolder,
                                        "Acquisition_" + DateTime.Now.ToString("yyyyMMdd_HHmmss_fff", CultureInfo.InvariantCulture) + DataFileExtension);
             var file = new OdatFile { DataSectionRequestedSizeInBytes = OdatFile.DataSectionSizeInBytesFor(capacity, groups) };
             file.Create(path, FileMode.Create, RawCycleDataPlacementType.Historical);
@@ -413,6 +414,14 @@ namespace Minoza.Model.File
             {
                 Pipeline.RecordingFile = null;
                 _isRecording = false;
+                _dataFile.Save();
+                _controller.InternalFileTraceability.DataCrc = _dataFile.ComputeChecksumOnData();
+                if (_controller.FileTraceability.IsActive.Value)
+                {
+                    // The traceability checksum of the setup covers the data recorded: the setup is written again with it.
+                    _dataFile.WriteModelSetup(Serialize(ModelSetupSerializer, _controller.ExtractSetup()), SetupSectionVersion);
+                }
+
                 _dataFile.SaveAndClose();
             }
 

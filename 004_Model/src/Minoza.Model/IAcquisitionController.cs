@@ -1,3 +1,9 @@
+using System;
+using System.Collections.Generic;
+using BaseUtil.Net.Value.Presentation;
+using Minoza.BusinessCore;
+using Minoza.BusinessCore.Data;
+
 namespace Minoza.Model
 {
     /// <summary>
@@ -5,6 +11,81 @@ namespace Minoza.Model
     /// </summary>
     public interface IAcquisitionController
     {
+        /// <summary>
+        /// Occurs when the A-scan data of the current group were updated.
+        /// </summary>
+        event Action NewAScanDataAvailable;
+
+        /// <summary>
+        /// Occurs when the status of the space left on the disk the data are recorded to changes.
+        /// </summary>
+        event Action<HardDiskSpaceStatus> HardDiskSpaceStatusChanged;
+
+        /// <summary>
+        /// Gets the acquisition rate asked for.
+        /// </summary>
+        INumericProperty<double> Rate { get; }
+
+        /// <summary>
+        /// Gets the acquisition rate applied.
+        /// </summary>
+        INumericProperty<double> AppliedRate { get; }
+
+        /// <summary>
+        /// Gets the maximum scan speed at the applied rate and the scan resolution.
+        /// </summary>
+        INumericProperty<double> MaxScanSpeed { get; }
+
+        /// <summary>
+        /// Gets whether the maximum scan speed is known (a scan axis encoder is configured).
+        /// </summary>
+        IValueProperty<bool> IsMaxScanSpeedAvailable { get; }
+
+        /// <summary>
+        /// Gets the pulse repetition frequency.
+        /// </summary>
+        INumericProperty<double> PulseRepetitionFrequency { get; }
+
+        /// <summary>
+        /// Gets whether the acquisition is started.
+        /// </summary>
+        bool IsAcquisitionStarted { get; }
+
+        /// <summary>
+        /// Sets the maximal rate.
+        /// </summary>
+        void SetMaximalRate();
+
+        /// <summary>
+        /// Sets the default rate.
+        /// </summary>
+        void SetDefaultRate();
+
+        /// <summary>
+        /// Clears the overflow status.
+        /// </summary>
+        void ClearOverflowStatus();
+
+        /// <summary>
+        /// Clears the A-scan envelope.
+        /// </summary>
+        void ClearAScanEnvelope();
+
+        /// <summary>
+        /// Pauses the acquisition.
+        /// </summary>
+        void PauseAcquisition();
+
+        /// <summary>
+        /// Resumes the acquisition paused by <see cref="PauseAcquisition"/>.
+        /// </summary>
+        void ResumeAcquisition();
+
+        /// <summary>
+        /// Gets the last A-scan data samples of the current group.
+        /// </summary>
+        IReadOnlyList<AScanSamples> GetAScanSample();
+
         /// <summary>
         /// Makes the group whose identifier is <paramref name="groupIndex"/> the one the acquisition follows.
         /// </summary>
