@@ -38,7 +38,7 @@ namespace Minoza.Tests
                     Assert.Equal("PA1", group.UserName.Value);
                     Assert.Equal(Technology.PhasedArray, group.GroupTechnology.Value);
                     Assert.Same(group, controller.Groups.CurrentSelection.Value);
-                    Assert.Equal(LayoutType.Empty, controller.DisplaySettings.LayoutId.Value);
+                    Assert.Equal(LayoutType.ACS, controller.DisplaySettings.LayoutId.Value);
 
                     using (controller.GetDetachAttachBusinessScope())
                     {

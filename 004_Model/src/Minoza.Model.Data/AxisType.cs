@@ -11,6 +11,11 @@ namespace Minoza.Model.Data
         Ultrasound,
 
         /// <summary>
+        /// Same as <see cref="Ultrasound"/> (the S-scan's ultrasound axis: its layout axis is VerticalAmplitude, the A-scan's and the B-scan's ultrasound axis).
+        /// </summary>
+        ScanIndex = Ultrasound,
+
+        /// <summary>
         /// Same as <see cref="Ultrasound"/> (the vertical axis of the B-scan and of the beam positioning, which scales the A-scan's
         /// ultrasound axis).
         /// </summary>
@@ -52,6 +57,11 @@ namespace Minoza.Model.Data
         Amplitude,
 
         /// <summary>
+        /// Same as <see cref="Amplitude"/> (the envelope scan's amplitude axis, with its reference amplitude indicators: its layout axis is VerticalReferenceAmplitude, the A-scan's amplitude axis).
+        /// </summary>
+        DisplayRange = Amplitude,
+
+        /// <summary>
         /// Same as <see cref="Amplitude"/> (the amplitude positions, in percent).
         /// </summary>
         YIndex = Amplitude,
@@ -77,6 +87,11 @@ namespace Minoza.Model.Data
         Scan,
 
         /// <summary>
+        /// Same as <see cref="Scan"/> (the positions of the S-scan's cursors on its probe axis when the probe is scan-aligned).
+        /// </summary>
+        ScanSurfaceDelay = Scan,
+
+        /// <summary>
         /// Same as <see cref="Scan"/> (the scan bounds of the cursors zone).
         /// </summary>
         LeftScanPlane = Scan,
@@ -100,6 +115,26 @@ namespace Minoza.Model.Data
         /// The index axis.
         /// </summary>
         Index,
+
+        /// <summary>
+        /// Same as <see cref="Index"/> (the S-scan's probe axis when the probe is index-aligned: its layout axis is ScanDepth, as the index axis of the end views).
+        /// </summary>
+        IndexProbe = Index,
+
+        /// <summary>
+        /// Same as <see cref="Index"/> (the positions of the S-scan's cursors on its probe axis when the probe is index-aligned).
+        /// </summary>
+        IndexSurfaceDelay = Index,
+
+        /// <summary>
+        /// Same as <see cref="Index"/> (the end scan's index axis, with its cursors: its layout axis is ScanDepth).
+        /// </summary>
+        VolumetricIndex = Index,
+
+        /// <summary>
+        /// Same as <see cref="Index"/> (the TFM end scan's index axis, with its cursors: its layout axis is ScanDepth).
+        /// </summary>
+        Horizontal3D = Index,
 
         /// <summary>
         /// Same as <see cref="Index"/> (the index bounds of the cursors zone).
@@ -207,6 +242,21 @@ namespace Minoza.Model.Data
         Depth,
 
         /// <summary>
+        /// Same as <see cref="Depth"/> (the depth in the part, as the scan plan and the end views show it: its ruler's colour).
+        /// </summary>
+        VolumetricDepth = Depth,
+
+        /// <summary>
+        /// Same as <see cref="Depth"/> (the end scan's depth axis, with its cursors: its layout axis is XCoordinate).
+        /// </summary>
+        VolumetricDepthFromSkip = Depth,
+
+        /// <summary>
+        /// Same as <see cref="Depth"/> (the TFM end scan's depth axis, with its cursors: its layout axis is XCoordinate).
+        /// </summary>
+        Vertical3D = Depth,
+
+        /// <summary>
         /// Same as <see cref="Depth"/> (the depth positions, in millimetres).
         /// </summary>
         OtherPipe1 = Depth,
@@ -215,11 +265,6 @@ namespace Minoza.Model.Data
         /// Same as <see cref="Depth"/> (the depth positions of a group, with their data position).
         /// </summary>
         DepthAxis = Depth,
-
-        /// <summary>
-        /// Display Range.
-        /// </summary>
-        DisplayRange,
 
         /// <summary>
         /// Display X.
@@ -302,24 +347,9 @@ namespace Minoza.Model.Data
         Horizontal,
 
         /// <summary>
-        /// Horizontal3 D.
-        /// </summary>
-        Horizontal3D,
-
-        /// <summary>
         /// Index3 Zero Degree Linear.
         /// </summary>
         Index3ZeroDegreeLinear,
-
-        /// <summary>
-        /// Index Probe.
-        /// </summary>
-        IndexProbe,
-
-        /// <summary>
-        /// Index Surface Delay.
-        /// </summary>
-        IndexSurfaceDelay,
 
         /// <summary>
         /// Intensity.
@@ -387,19 +417,9 @@ namespace Minoza.Model.Data
         RECEIVER_INDEX,
 
         /// <summary>
-        /// Scan Index.
-        /// </summary>
-        ScanIndex,
-
-        /// <summary>
         /// Scan Probe.
         /// </summary>
         ScanProbe,
-
-        /// <summary>
-        /// Scan Surface Delay.
-        /// </summary>
-        ScanSurfaceDelay,
 
         /// <summary>
         /// Skew Angle.
@@ -472,29 +492,9 @@ namespace Minoza.Model.Data
         VelocityPathAngle,
 
         /// <summary>
-        /// Vertical3 D.
-        /// </summary>
-        Vertical3D,
-
-        /// <summary>
-        /// Volumetric Depth.
-        /// </summary>
-        VolumetricDepth,
-
-        /// <summary>
-        /// Volumetric Depth From Skip.
-        /// </summary>
-        VolumetricDepthFromSkip,
-
-        /// <summary>
         /// Volumetric End.
         /// </summary>
         VolumetricEnd,
-
-        /// <summary>
-        /// Volumetric Index.
-        /// </summary>
-        VolumetricIndex,
 
         /// <summary>
         /// Volumetric Index End.

@@ -91,11 +91,6 @@ namespace Minoza.Model.UltrasoundTechnology
         SinglePhasedArray = PhasedArray,
 
         /// <summary>
-        /// Same as <see cref="PhasedArray"/>.
-        /// </summary>
-        NonConventionalGate = PhasedArray,
-
-        /// <summary>
         /// Full matrix capture with total focusing method.
         /// </summary>
         TotalFocusingMethod,
@@ -104,6 +99,11 @@ namespace Minoza.Model.UltrasoundTechnology
         /// Same as <see cref="TotalFocusingMethod"/>.
         /// </summary>
         TFM = TotalFocusingMethod,
+
+        /// <summary>
+        /// Same as <see cref="TotalFocusingMethod"/> (the technology of the layouts of the TFM projections: top, side and end views).
+        /// </summary>
+        NonConventionalGate = TotalFocusingMethod,
 
         /// <summary>
         /// Same as <see cref="TotalFocusingMethod"/>.

@@ -202,6 +202,9 @@ namespace Minoza.Model.File
                                  {Enums.AxisType.Speed1,       Data.AxisType.Gate3Axis   },
                                  {Enums.AxisType.Speed2,       Data.AxisType.ZoomAxis    },
                                  {Enums.AxisType.ColumnIndex,  Data.AxisType.VirtualProbeAppertureAxisType},
+                                 {Enums.AxisType.ScanDepth,    Data.AxisType.IndexProbe  },
+                                 {Enums.AxisType.XCoordinate,  Data.AxisType.VolumetricDepthFromSkip},
+                                 {Enums.AxisType.YCoordinate,  Data.AxisType.ScanProbe   },
                              };
         }
 

@@ -31,6 +31,7 @@ namespace Minoza.Model.Layout.Factories
                 UseCurrentGroup = scanDescriptor.DataDescriptor.UseCurrentGroup,
                 IsMultiGroup = scanDescriptor.DataDescriptor.IsMultiGroup,
                 ShowPaletteRuler = scanDescriptor.ShowPalette,
+                PaletteType = scanDescriptor.PaletteType,
                 GroupId = { Value = (uint)scanDescriptor.DataDescriptor.GroupId }
             };
         }
