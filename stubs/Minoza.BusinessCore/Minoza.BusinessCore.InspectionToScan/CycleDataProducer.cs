@@ -9,6 +9,7 @@ using Minoza.BusinessCore.InspectionToScan.Converter.Envelope;
 using Minoza.BusinessCore.Mechanical;
 using Minoza.BusinessCore.Pipeline;
 using Minoza.BusinessCore.Pipeline.DataConfiguration;
+using Minoza.DataComponent;
 using UltrasoundFoundation.Data;
 using PipelineDataConfiguration = Minoza.BusinessCore.Pipeline.DataConfiguration.DataConfiguration;
 
@@ -111,6 +112,77 @@ namespace Minoza.BusinessCore.InspectionToScan
             }
 
             return container;
+        }
+
+        /// <summary>
+        /// Writes the line of a cycle of the C-scans and B-scans that a data configuration sends straight to the display's GPU into the
+        /// GPU buffer of their destination: the C-scan values of each context and data source (a byte: the amplitude in percent of
+        /// 255, a position or thickness in 255ths of the A-scan's half path range), the A-scan samples of the B-scan's context.
+        /// </summary>
+        /// <param name="configuration">The data configuration.</param>
+        /// <param name="cycle">The acquired cycle.</param>
+        /// <param name="cycleData">The data produced for the cycle.</param>
+        /// <param name="bufferOf">Gives the buffer to fill for a destination; null when the destination holds them all.</param>
+        public void ProduceGpuData(PipelineDataConfiguration configuration, AcquiredCycle cycle, IUltrasoundData cycleData,
+            Func<IGpuDestination, IGpuBufferData> bufferOf)
+        {
+            List<uint> groupIds = cycle.Layouts.Keys.OrderBy(id => id).ToList();
+            foreach (MultiContextCScanDataConfiguration cScan in configuration.MultiContextCScanDatas)
+            {
+                uint groupId = cScan.SourceContextGroupsIds.FirstOrDefault(cycle.HasGroup);
+                IGpuBufferData buffer = cScan.UseDirectToGpu && cScan.Gpu != null && cycle.HasGroup(groupId) ? bufferOf(cScan.Gpu) : null;
+                if (buffer == null)
+                {
+                    continue;
+                }
+
+                GroupLayout layout = cycle.Layouts[groupId];
+                CscanBuffer target = buffer.CscanBuffer[groupIds.IndexOf(groupId)];
+                int perAScan = layout.Gates.Count;
+                int offset = target.Height * perAScan * layout.ContextCount;
+                if (offset + perAScan * layout.ContextCount > target.Amplitudes.Length)
+                {
+                    continue;
+                }
+
+                for (int context = 0; context < layout.ContextCount; context++)
+                {
+                    float[] amplitudes = cycle.GetAmplitudes(groupId, context);
+                    foreach (KeyValuePair<int, CScanDataConfiguration> source in cScan.DataSources.Where(pair => pair.Key < perAScan))
+                    {
+                        CScanDatum datum = Measure(source.Value, amplitudes, layout, null, cycleData);
+                        double ratio = IsAmplitude(source.Value.Kind) ? datum.Value / 100.0 : datum.Value / layout.ToHalfPath(layout.AScanRange);
+                        target.Amplitudes[offset + context * perAScan + source.Key] = datum.IsDetected ? (byte)Math.Round(255 * Math.Max(0, Math.Min(1, ratio))) : (byte)0;
+                    }
+                }
+
+                target.Height++;
+            }
+
+            foreach (BScanConfiguration bScan in configuration.BScans)
+            {
+                IGpuBufferData buffer = bScan.Gpu != null && cycle.HasGroup(bScan.ContextGroupId) ? bufferOf(bScan.Gpu) : null;
+                if (buffer == null)
+                {
+                    continue;
+                }
+
+                GroupLayout layout = cycle.Layouts[bScan.ContextGroupId];
+                AscanBuffer target = buffer.BscanBuffer[groupIds.IndexOf(bScan.ContextGroupId)];
+                float[] amplitudes = cycle.GetAmplitudes(bScan.ContextGroupId, Math.Min(bScan.Context.ContextId, Math.Max(0, layout.ContextCount - 1)));
+                int offset = target.Height * layout.PointCount;
+                if (offset + amplitudes.Length > target.Amplitudes.Length)
+                {
+                    continue;
+                }
+
+                for (int index = 0; index < amplitudes.Length; index++)
+                {
+                    target.Amplitudes[offset + index] = (short)Math.Round(amplitudes[index] / 100.0 * short.MaxValue);
+                }
+
+                target.Height++;
+            }
         }
 
         /// <summary>
@@ -450,6 +522,11 @@ namespace Minoza.BusinessCore.InspectionToScan
             }
 
             return peak;
+        }
+
+        private static bool IsAmplitude(CScanDataKind kind)
+        {
+            return kind == CScanDataKind.GateAmplitude || kind == CScanDataKind.Amplitude || kind == CScanDataKind.ZoneAmplitude;
         }
 
         private static CScanDataStatus CreateStatus(bool isPresent, bool isDetected, float amplitude, bool isAmplitude)

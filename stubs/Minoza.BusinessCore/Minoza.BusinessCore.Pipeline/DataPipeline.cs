@@ -9,6 +9,7 @@ using Minoza.BusinessCore.InspectionToScan;
 using Minoza.BusinessCore.Mechanical;
 using Minoza.BusinessCore.Pipeline.DataConfiguration;
 using Minoza.DataComponent;
+using Minoza.DataLayerToolbox.GpuBufferAllocator;
 using PipelineDataConfiguration = Minoza.BusinessCore.Pipeline.DataConfiguration.DataConfiguration;
 
 namespace Minoza.BusinessCore.Pipeline
@@ -16,10 +17,12 @@ namespace Minoza.BusinessCore.Pipeline
     /// <summary>
     /// The stand-in data pipeline. It keeps the data configurations the model sets, and at each <see cref="PublishCycle"/> (while active)
     /// acquires a cycle from its group layouts through 002's RawCycleDataBuilder, records it into the recording file, if any, and
-    /// hands each configuration the data it asks for.
+    /// hands each configuration the data it asks for; the C-scans and B-scans sent straight to the display's GPU go into a GPU buffer
+    /// of its pool (002's GpuBufferAllocator), pushed to their destination.
     /// </summary>
     public sealed class DataPipeline : IDataPipeline
     {
+        private const int GpuBufferCount = 8;
         private readonly object _lock = new object();
         private readonly ChoiceValue<RestartMode> _restartMode;
         private IDataConfigurationCollection _configurations = new DataConfigurationCollection();
@@ -30,6 +33,8 @@ namespace Minoza.BusinessCore.Pipeline
         private ulong _configurationNumber;
         private int _pauseCount;
         private bool _softProcessConfigurationChanged;
+        private GpuBufferAllocator _gpuBuffers;
+        private string _gpuBuffersLayout;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="DataPipeline"/> class.
@@ -232,13 +237,48 @@ namespace Minoza.BusinessCore.Pipeline
                 configurationNumber = _configurationNumber;
             }
 
+            var gpuBuffers = new Dictionary<IGpuDestination, IGpuBufferData>();
             foreach (PipelineDataConfiguration configuration in configurations)
             {
                 CycleData data = producer.Produce(configuration, cycle, configurationNumber, Encoding);
                 configuration.CycleHandler?.Invoke(data);
                 BufferContainer buffers = producer.ProduceBuffers(configuration, cycle, data);
                 configuration.BufferHandler?.Invoke(buffers);
+                producer.ProduceGpuData(configuration, cycle, data, destination => GetGpuBuffer(gpuBuffers, destination, cycle));
             }
+
+            foreach (KeyValuePair<IGpuDestination, IGpuBufferData> pair in gpuBuffers)
+            {
+                pair.Key.Push(pair.Value);
+            }
+        }
+
+        // The buffer a cycle fills for a GPU destination, from the pipeline's pool of GPU buffers for the layouts of the cycle's groups;
+        // null when the destinations hold them all (the cycle is not drawn).
+        private IGpuBufferData GetGpuBuffer(Dictionary<IGpuDestination, IGpuBufferData> buffers, IGpuDestination destination, AcquiredCycle cycle)
+        {
+            if (!buffers.TryGetValue(destination, out IGpuBufferData buffer))
+            {
+                List<Group> groups = AcquiredCycle.ToGroups(cycle.Layouts);
+                string layout = string.Join(";", groups.Select(g => $"{g.AscanCount},{g.AscanPointCount},{g.CscanCountPerAscan},{g.TfmColumnCount},{g.TfmPointCountPerColumn}"));
+                if (_gpuBuffers == null || layout != _gpuBuffersLayout)
+                {
+                    _gpuBuffers = new GpuBufferAllocator(groups, GpuBufferCount, 1);
+                    _gpuBuffersLayout = layout;
+                }
+
+                buffer = _gpuBuffers.Acquire(nameof(DataPipeline));
+                if (buffer == null)
+                {
+                    return null;
+                }
+
+                buffer.Positions_ScanAxis[0] = (long)cycle.CycleId;
+                buffer.Positions_ScanAxis_Count = 1;
+                buffers[destination] = buffer;
+            }
+
+            return buffer;
         }
 
         private IReadOnlyDictionary<uint, GroupLayout> GetLayouts()
