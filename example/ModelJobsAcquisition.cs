@@ -5,6 +5,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using BaseUtil.Net.Unit;
 using BaseUtil.Net.Value.Presentation;
 using Minoza.BusinessCore.Data;
 using Minoza.BusinessCore.Pipeline;
@@ -14,6 +15,7 @@ using Minoza.Model.Data;
 using Minoza.Model.File;
 using Minoza.Model.Inspection;
 using Minoza.Model.Setup;
+using Minoza.Model.Validation;
 using Minoza.Model.Version;
 
 namespace Minoza.Example
@@ -25,8 +27,11 @@ namespace Minoza.Example
     public static class ModelJobsAcquisition
     {
         /// <summary>
-        /// M3: the rate (refused in the setup state), applied rate, PRF and max scan speed in acquisition; the default and
-        /// maximal rate; pause and resume; the A-scan envelope cleared; the overflow reported and cleared.
+        /// M3: in the setup state, the rates and the maximal rate (refused); in acquisition, recording into a new data file
+        /// whose disk keeps less than <paramref name="diskReserveMegabytes"/> free (low disk space), the PRF and rate asked
+        /// for, the rate applied and the max scan speed, the default and maximal rate; the A-scan envelope over cycles and
+        /// cleared; <paramref name="pausedCycles"/> cycles acquired while paused (the overflow past the pipeline's buffer),
+        /// resumed, the overflow cleared; the setup state again.
         /// </summary>
         public static int ControlAcquisition(string rootFolder, double rate, double prf, int pausedCycles, long diskReserveMegabytes)
         {
@@ -36,49 +41,94 @@ namespace Minoza.Example
                 {
                     IUltrasoundController controller = start.Controller;
                     IAcquisitionController acquisition = controller.AcquisitionController;
+                    // The engine's side: the host makes the instrument acquire cycles, and sets the reserve of its recording disk.
                     var pipeline = (DataPipeline)start.Engine.BusinessCore.DataPipeline;
-                    controller.OverflowStatusNotifier.OverflowStatusChanged += (status, source) => Console.WriteLine($"  overflow status {status} (from {source})");
-                    acquisition.HardDiskSpaceStatusChanged += status => Console.WriteLine($"  disk space {status}");
-                    Console.WriteLine($"setup: {Rates(acquisition)}");
-                    Console.WriteLine($"maximal rate in setup: {Refusal(acquisition.SetMaximalRate)}");
-                    controller.Inspection.ConfiguredEncoders[EncoderAxis.Scan].SelectNext();
+                    pipeline.MinimumFreeDiskSpace = diskReserveMegabytes * 1024 * 1024;
+                    controller.OverflowStatusNotifier.OverflowStatusChanged += (status, source) => Console.WriteLine($"  overflow status: {status} (from {source})");
+                    acquisition.HardDiskSpaceStatusChanged += status => Console.WriteLine($"  disk space of the recording: {status}");
+
+                    Console.WriteLine($"setup: {Rates(acquisition)}, rate read-only {acquisition.Rate.IsReadOnly}");
+                    Console.WriteLine($"maximal rate in the setup state: {Refusal(acquisition.SetMaximalRate)}");
+                    var scanEncoder = controller.Inspection.ConfiguredEncoders[EncoderAxis.Scan];
+                    scanEncoder.SelectNext();
+                    Console.WriteLine($"scan axis encoder {scanEncoder.Value}");
                     start.StateMachine.StartAcquisition();
                     start.StateMachine.GoToAnalysis();
-                    pipeline.MinimumFreeDiskSpace = diskReserveMegabytes * 1024 * 1024;
+                    Console.WriteLine($"acquisition into a new data file, disk reserve {diskReserveMegabytes} MB:");
                     start.StateMachine.StartAcquisition();
+                    pipeline.PublishCycle();
                     Console.WriteLine($"acquisition started {acquisition.IsAcquisitionStarted}: {Rates(acquisition)}");
-                    acquisition.PulseRepetitionFrequency.Value = prf;
-                    acquisition.Rate.Value = rate;
-                    Console.WriteLine($"PRF {prf}, rate {rate}: {Rates(acquisition)}");
+                    Set(acquisition.PulseRepetitionFrequency, prf);
+                    Set(acquisition.Rate, rate);
+                    Console.WriteLine($"PRF {Format(prf)} Hz, rate {Format(rate)} Hz asked: {Rates(acquisition)}");
                     acquisition.SetDefaultRate();
                     Console.WriteLine($"default rate: {Rates(acquisition)}");
                     acquisition.SetMaximalRate();
                     Console.WriteLine($"maximal rate: {Rates(acquisition)}");
-                    for (int i = 0; i < 3; i++)
+
+                    controller.DisplaySettings.ShowEnvelope.Value = true;
+                    for (int i = 1; i <= 3; i++)
                     {
-                        Console.WriteLine($"cycle: {pipeline.PublishCycle()}");
+                        pipeline.PublishCycle();
+                        Console.WriteLine($"envelope shown, cycle {i}: {Envelope(pipeline)}");
                     }
                     acquisition.ClearAScanEnvelope();
+                    pipeline.PublishCycle();
+                    Console.WriteLine($"envelope cleared, next cycle: {Envelope(pipeline)}");
+
                     acquisition.PauseAcquisition();
-                    int published = 0;
-                    for (int i = 0; i < pausedCycles; i++)
-                    {
-                        published += pipeline.PublishCycle() ? 1 : 0;
-                    }
-                    Console.WriteLine($"paused: {published}");
+                    int handedOn = Enumerable.Range(0, pausedCycles).Count(i => pipeline.PublishCycle());
+                    Console.WriteLine($"paused: {pausedCycles} cycles acquired, {handedOn} handed on (the pipeline keeps {DataPipeline.BufferCapacity})");
                     acquisition.ResumeAcquisition();
-                    Console.WriteLine($"resumed: {pipeline.PublishCycle()}");
+                    Console.WriteLine($"resumed: next cycle handed on {pipeline.PublishCycle()}");
                     acquisition.ClearOverflowStatus();
                     start.StateMachine.GoToSetup();
-                    Console.WriteLine($"setup: started {acquisition.IsAcquisitionStarted}");
+                    Console.WriteLine($"setup again: acquisition started {acquisition.IsAcquisitionStarted}");
                 });
             }
             return 0;
         }
 
+        // Sets a rate property, given in hertz, in the unit it shows.
+        private static void Set(INumericProperty<double> property, double hertz)
+        {
+            property.Value = new UnitConverter<double>(property.Unit, UnitType.Hertz).Convert(hertz);
+        }
+
+        private static string Hertz(INumericProperty<double> property)
+        {
+            return $"{Format(new UnitConverter<double>(UnitType.Hertz, property.Unit).Convert(property.Value))} Hz";
+        }
+
+        private static string Rates(IAcquisitionController acquisition)
+        {
+            return $"rate {Hertz(acquisition.Rate)}, applied {Hertz(acquisition.AppliedRate)}, PRF {Hertz(acquisition.PulseRepetitionFrequency)}, max scan speed " +
+                   (acquisition.IsMaxScanSpeedAvailable.Value ? $"{Format(acquisition.MaxScanSpeed.Value)} {acquisition.MaxScanSpeed.Unit}" : "not available");
+        }
+
+        // The peaks of the A-scan the display shows with its envelopes, as the engine handed it on.
+        private static string Envelope(DataPipeline pipeline)
+        {
+            AScanSamples aScan = pipeline.LastAScans.FirstOrDefault(a => a.UpperEnvelopePoints != null);
+            return aScan == null
+                ? "no envelope"
+                : $"signal peak {Peak(aScan.SignalPoints)}, lower envelope peak {Peak(aScan.LowerEnvelopePoints)}, upper envelope peak {Peak(aScan.UpperEnvelopePoints)}";
+        }
+
+        private static string Peak(IAScan aScan)
+        {
+            return Format(Enumerable.Range(0, aScan.PointCount).Max(i => aScan.AmplitudeAt(i)));
+        }
+
+        private static string Format(double value)
+        {
+            return value.ToString("0.##", CultureInfo.InvariantCulture);
+        }
+
         /// <summary>
-        /// M4: extracts the setup, changes the file name prefix, validates it and a setup of an older application version,
-        /// applies it back, compares it with the setup last loaded before and after.
+        /// M4: extracts the setup in the setup state, validates it with a new file name prefix and copies made invalid one way
+        /// each, applies it (an invalid one is refused), compares it with the setup last loaded (the default one); in analysis,
+        /// applies the setup first extracted back and compares again, then after a change of the engine's scan end.
         /// </summary>
         public static int ExtractApplyCompare(string rootFolder, string prefix)
         {
@@ -87,21 +137,62 @@ namespace Minoza.Example
                 start.Run(() =>
                 {
                     IUltrasoundController controller = start.Controller;
-                    Console.WriteLine($"setup changed at start: {controller.SetupComparer.HasSetupChange()}");
-                    ModelSetup setup = controller.ExtractSetup();
-                    Console.WriteLine($"extracted: {Describe(setup)}");
-                    setup.SaveFileName = prefix;
-                    Console.WriteLine($"valid: {string.Join(",", controller.ValidateSetup(setup))}");
-                    try { controller.ApplySetup(setup); Console.WriteLine("applied in setup: " + controller.FileController.SaveNameGenerator.Prefix.Value); }
-                    catch (Exception e) { Console.WriteLine("apply in setup: " + e); }
-                    Console.WriteLine($"setup changed: {controller.SetupComparer.HasSetupChange()}");
+                    ISetupComparer comparer = controller.SetupComparer;
+                    ModelSetup original = controller.ExtractSetup();
+                    Console.WriteLine($"extracted in setup: {Describe(original)}; changed since the default setup {comparer.HasSetupChange()}");
+                    ModelSetup changed = original.Clone();
+                    changed.SaveFileName = prefix;
+                    Console.WriteLine($"with file name prefix '{prefix}': {Validations(controller.ValidateSetup(changed))}");
+                    foreach (KeyValuePair<string, ModelSetup> invalid in InvalidSetups(changed))
+                    {
+                        Console.WriteLine($"{invalid.Key}: {Validations(controller.ValidateSetup(invalid.Value))}");
+                    }
+
+                    Console.WriteLine($"applied: {controller.ApplySetup(changed).Count} adjustments, file name prefix '{controller.FileController.SaveNameGenerator.Prefix.Value}', " +
+                                      $"changed {comparer.HasSetupChange()}");
+                    Console.WriteLine($"apply the setup without group: {Refusal(() => controller.ApplySetup(InvalidSetups(changed)["no group"]))}, " +
+                                      $"groups {controller.Groups.Count}");
+
                     start.StateMachine.StartAcquisition();
                     start.StateMachine.GoToAnalysis();
-                    try { controller.ApplySetup(setup); Console.WriteLine("applied in analysis: " + controller.FileController.SaveNameGenerator.Prefix.Value); }
-                    catch (Exception e) { Console.WriteLine("apply in analysis: " + e.Message); }
+                    Console.WriteLine($"in analysis: {Describe(controller.ExtractSetup())}");
+                    controller.ApplySetup(original);
+                    Console.WriteLine($"first setup applied back: file name prefix '{controller.FileController.SaveNameGenerator.Prefix.Value}', changed {comparer.HasSetupChange()}");
+                    var scanEnd = controller.Inspection.Patch.ScanEnd;
+                    double end = scanEnd.Value;
+                    scanEnd.Value = end * 2;
+                    Console.WriteLine($"scan end {end.ToString(CultureInfo.InvariantCulture)} -> {scanEnd.Value.ToString(CultureInfo.InvariantCulture)}: changed {comparer.HasSetupChange()}");
                 });
             }
             return 0;
+        }
+
+        /// <summary>Copies of a setup, each made invalid one way, by what was done to them.</summary>
+        public static Dictionary<string, ModelSetup> InvalidSetups(ModelSetup setup)
+        {
+            var invalid = new Dictionary<string, ModelSetup>();
+            void Change(string name, Action<ModelSetup> change)
+            {
+                ModelSetup copy = setup.Clone();
+                change(copy);
+                invalid.Add(name, copy);
+            }
+
+            Change("version 0.9 of the application", s =>
+            {
+                s.SoftwareInformation.MajorVersion = 0;
+                s.SoftwareInformation.MinorVersion = 9;
+            });
+            Change("two alarms", s => s.Alarms.RemoveAt(0));
+            Change("no group", s => s.GroupSetups.GroupSetupList.Clear());
+            Change("two amplitude palettes", s => s.GeneralDisplay.PalettesSetup.AmplitudePalettes.Add(s.GeneralDisplay.PalettesSetup.AmplitudePalettes[0]));
+            return invalid;
+        }
+
+        private static string Validations(IEnumerable<ValidationType> validations)
+        {
+            var names = validations.Select(v => v.ToString()).ToList();
+            return names.Count == 0 ? "valid" : "invalid: " + string.Join(", ", names);
         }
 
         /// <summary>
@@ -181,12 +272,12 @@ namespace Minoza.Example
                     {
                         geo.LocationReceived += (sender, e) => received.Set();
                         geo.IsEnabled.Value = true;
-                        Console.WriteLine($"enabled: location received {received.Wait(TimeSpan.FromSeconds(5))}, {Describe(geo)}, location {Format(geo, geo.Location.Value)}");
+                        Console.WriteLine($"enabled: location received {received.Wait(TimeSpan.FromSeconds(5))}, status {geo.Status.Value}, location {Format(geo, geo.Location.Value)}");
                     }
 
                     Console.WriteLine($"setup extracted without asking for a fresh location: location {Format(start.Controller.ExtractSetup().GeoCoordinate)}");
                     geo.CanExtractSetup = true;
-                    Console.WriteLine($"setup extracted asking for a fresh location: location {Format(start.Controller.ExtractSetup().GeoCoordinate)}");
+                    Console.WriteLine($"setup extracted asking for a fresh location: location {Format(start.Controller.ExtractSetup().GeoCoordinate)}; {Describe(geo)}");
                     geo.IsEnabled.Value = false;
                     geo.CanExtractSetup = true;
                     Console.WriteLine($"disabled: {Describe(geo)}; setup extracted: location {Format(start.Controller.ExtractSetup().GeoCoordinate)}");
@@ -220,30 +311,6 @@ namespace Minoza.Example
                    $"hardware {hardware.PlatformId}/{hardware.ModuleId} #{hardware.CreationPlatformSerialNumber}";
         }
 
-        private static string Envelope(IAcquisitionController acquisition)
-        {
-            var samples = acquisition.GetAScanSample();
-            if (samples == null) return "none";
-            return string.Join("; ", samples.Select(s => $"{Peak(s.SignalPoints)} {Peak(s.LowerEnvelopePoints)} {Peak(s.UpperEnvelopePoints)}"));
-        }
-
-        private static string Peak(IAScan a)
-        {
-            if (a == null) return "-";
-            return Enumerable.Range(0, a.PointCount).Max(i => a.AmplitudeAt(i)).ToString("0.##", CultureInfo.InvariantCulture);
-        }
-
-        private static string Rates(IAcquisitionController acquisition)
-        {
-            return $"rate {Numeric(acquisition.Rate)}, applied {Numeric(acquisition.AppliedRate)}, PRF {Numeric(acquisition.PulseRepetitionFrequency)}, " +
-                   $"max scan speed {(acquisition.IsMaxScanSpeedAvailable.Value ? Numeric(acquisition.MaxScanSpeed) : "not available")}";
-        }
-
-        private static string Numeric(INumericProperty<double> property)
-        {
-            return $"{property.Value.ToString("0.###", CultureInfo.InvariantCulture)} {property.Unit}";
-        }
-
         private static string Refusal(Action action)
         {
             try
@@ -251,7 +318,7 @@ namespace Minoza.Example
                 action();
                 return "done";
             }
-            catch (InvalidOperationException e)
+            catch (Exception e) when (e is InvalidOperationException || e is ArgumentException)
             {
                 return $"refused ({e.Message})";
             }

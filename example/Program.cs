@@ -33,6 +33,10 @@ namespace Minoza.Example
             "  F6 <layout>                      check cycles against their descriptor\n" +
             "  M1 <root folder>                 start the model: groups and layout, detach and attach again, dispose\n" +
             "  M2 <root folder>                 setup, acquisition, pause/resume, analysis, acquisition, calibration, setup (refused), ...\n" +
+            "  M3 <root folder> <rate Hz> <PRF Hz> <cycles while paused> <disk reserve MB>   rates, PRF, max scan speed, envelope, pause, overflow, low disk space\n" +
+            "  M4 <root folder> <file name prefix>   extract, validate, apply and compare the setup\n" +
+            "  M7 <root folder> <form file> <data file name> <cycles>   identity, storage locations, traceability of a recorded data file\n" +
+            "  M8 <root folder> <latitude> <longitude>   the GPS receiver's fix geo-tags the setup while the service is enabled\n" +
             "  M5 <root folder> <cycles>        save and load a setup, record cycles through a new stream, save and load them, previews\n" +
             "  M6 <root folder> <cycles>        record cycles, export the C-scan and B-scan to text and the raw cycles";
 
@@ -60,10 +64,10 @@ namespace Minoza.Example
                 case "F6": return FileJobs.Validate(ParseLayout(rest));
                 case "M5": return ModelFileJobs.SaveAndLoad(rest[0], int.Parse(rest[1]));
                 case "M6": return ModelFileJobs.Export(rest[0], int.Parse(rest[1]));
+                case "M3": return ModelJobsAcquisition.ControlAcquisition(rest[0], double.Parse(rest[1], CultureInfo.InvariantCulture), double.Parse(rest[2], CultureInfo.InvariantCulture), int.Parse(rest[3]), long.Parse(rest[4]));
                 case "M4": return ModelJobsAcquisition.ExtractApplyCompare(rest[0], rest[1]);
                 case "M7": return ModelJobsAcquisition.TraceFiles(rest[0], rest[1], rest[2], int.Parse(rest[3]));
                 case "M8": return ModelJobsAcquisition.GeoTag(rest[0], double.Parse(rest[1], CultureInfo.InvariantCulture), double.Parse(rest[2], CultureInfo.InvariantCulture));
-                case "M3": return ModelJobsAcquisition.ControlAcquisition(rest[0], double.Parse(rest[1], CultureInfo.InvariantCulture), double.Parse(rest[2], CultureInfo.InvariantCulture), int.Parse(rest[3]), long.Parse(rest[4]));
                 default:
                     Console.WriteLine(Usage);
                     return 1;

@@ -1,8 +1,6 @@
 using System;
-using System.Collections.Generic;
 using BaseUtil.Net.Value.Presentation;
 using Minoza.BusinessCore;
-using Minoza.BusinessCore.Data;
 
 namespace Minoza.Model
 {
@@ -11,11 +9,6 @@ namespace Minoza.Model
     /// </summary>
     public interface IAcquisitionController
     {
-        /// <summary>
-        /// Occurs when the A-scan data of the current group were updated.
-        /// </summary>
-        event Action NewAScanDataAvailable;
-
         /// <summary>
         /// Occurs when the status of the space left on the disk the data are recorded to changes.
         /// </summary>
@@ -80,11 +73,6 @@ namespace Minoza.Model
         /// Resumes the acquisition paused by <see cref="PauseAcquisition"/>.
         /// </summary>
         void ResumeAcquisition();
-
-        /// <summary>
-        /// Gets the last A-scan data samples of the current group.
-        /// </summary>
-        IReadOnlyList<AScanSamples> GetAScanSample();
 
         /// <summary>
         /// Makes the group whose identifier is <paramref name="groupIndex"/> the one the acquisition follows.

@@ -6,6 +6,7 @@ using System.Linq;
 using BaseUtil.Net;
 using BaseUtil.Net.Collections;
 using BaseUtil.Net.Value;
+using Minoza.BusinessCore.Data;
 using Minoza.BusinessCore.InspectionToScan;
 using Minoza.BusinessCore.Mechanical;
 using Minoza.BusinessCore.Pipeline.DataConfiguration;
@@ -88,6 +89,9 @@ namespace Minoza.BusinessCore.Pipeline
         /// data file planning keeps (<see cref="X3FileDiskSpace.FreeDiskSpaceToKeep"/>) at first.
         /// </summary>
         public long MinimumFreeDiskSpace { get; set; } = X3FileDiskSpace.FreeDiskSpaceToKeep;
+
+        /// <summary>Gets the A-scans, with their envelopes, of the last cycle handed to the data configurations.</summary>
+        public IReadOnlyList<AScanSamples> LastAScans { get; private set; } = new AScanSamples[0];
 
         /// <summary>Gets or sets what is told when the space left on the disk of the recording file becomes low or sufficient.</summary>
         internal Action<HardDiskSpaceStatus> HardDiskSpaceStatusChanged { get; set; }
@@ -310,15 +314,18 @@ namespace Minoza.BusinessCore.Pipeline
             }
 
             var gpuBuffers = new Dictionary<IGpuDestination, IGpuBufferData>();
+            var aScans = new List<AScanSamples>();
             foreach (PipelineDataConfiguration configuration in configurations)
             {
                 CycleData data = producer.Produce(configuration, cycle, configurationNumber, Encoding);
+                aScans.AddRange(data.AScanSampleList);
                 configuration.CycleHandler?.Invoke(data);
                 BufferContainer buffers = producer.ProduceBuffers(configuration, cycle, data);
                 configuration.BufferHandler?.Invoke(buffers);
                 producer.ProduceGpuData(configuration, cycle, data, destination => GetGpuBuffer(gpuBuffers, destination, cycle));
             }
 
+            LastAScans = aScans;
             foreach (KeyValuePair<IGpuDestination, IGpuBufferData> pair in gpuBuffers)
             {
                 pair.Key.Push(pair.Value);
