@@ -9,8 +9,8 @@ using BaseUtil.Net.Unit;
 using BaseUtil.Net.Value.Presentation;
 using Minoza.BusinessCore.Data;
 using Minoza.BusinessCore.Pipeline;
-using Minoza.Model;
 using Minoza.Foundation.Storage;
+using Minoza.Model;
 using Minoza.Model.Data;
 using Minoza.Model.File;
 using Minoza.Model.Inspection;
@@ -275,12 +275,12 @@ namespace Minoza.Example
                         Console.WriteLine($"enabled: location received {received.Wait(TimeSpan.FromSeconds(5))}, status {geo.Status.Value}, location {Format(geo, geo.Location.Value)}");
                     }
 
-                    Console.WriteLine($"setup extracted without asking for a fresh location: location {Format(start.Controller.ExtractSetup().GeoCoordinate)}");
+                    Console.WriteLine($"setup extracted without asking for a fresh location: location {Format(geo, start.Controller.ExtractSetup().GeoCoordinate)}");
                     geo.CanExtractSetup = true;
-                    Console.WriteLine($"setup extracted asking for a fresh location: location {Format(start.Controller.ExtractSetup().GeoCoordinate)}; {Describe(geo)}");
+                    Console.WriteLine($"setup extracted asking for a fresh location: location {Format(geo, start.Controller.ExtractSetup().GeoCoordinate)}; {Describe(geo)}");
                     geo.IsEnabled.Value = false;
                     geo.CanExtractSetup = true;
-                    Console.WriteLine($"disabled: {Describe(geo)}; setup extracted: location {Format(start.Controller.ExtractSetup().GeoCoordinate)}");
+                    Console.WriteLine($"disabled: {Describe(geo)}; setup extracted: location {Format(geo, start.Controller.ExtractSetup().GeoCoordinate)}");
                 });
             }
             return 0;
@@ -297,9 +297,12 @@ namespace Minoza.Example
             return latitude == null ? "none" : $"{latitude} {longitude}";
         }
 
-        private static string Format(GeoCoordinateSetup coordinate)
+        private static string Format(IGeoLocation geo, GeoCoordinateSetup coordinate)
         {
-            return coordinate == null ? "none" : $"{coordinate.Latitude.ToString(CultureInfo.InvariantCulture)}, {coordinate.Longitude.ToString(CultureInfo.InvariantCulture)}";
+            return coordinate == null
+                ? "none"
+                : $"{coordinate.Latitude.ToString(CultureInfo.InvariantCulture)}, {coordinate.Longitude.ToString(CultureInfo.InvariantCulture)} " +
+                  $"({Format(geo, new GeoCoordinate(coordinate.Latitude, coordinate.Longitude))})";
         }
 
         private static string Describe(ModelSetup setup)
