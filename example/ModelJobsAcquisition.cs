@@ -7,6 +7,7 @@ using System.Linq;
 using System.Threading;
 using BaseUtil.Net.Unit;
 using BaseUtil.Net.Value.Presentation;
+using Minoza.BusinessCore;
 using Minoza.BusinessCore.Data;
 using Minoza.BusinessCore.Pipeline;
 using Minoza.Foundation.Storage;
@@ -57,7 +58,8 @@ namespace Minoza.Example
                     Console.WriteLine($"acquisition into a new data file, disk reserve {diskReserveMegabytes} MB:");
                     start.StateMachine.StartAcquisition();
                     pipeline.PublishCycle();
-                    Console.WriteLine($"acquisition started {acquisition.IsAcquisitionStarted}: {Rates(acquisition)}");
+                    int beams = start.Engine.BusinessCore.ContextGroups.OfType<IPhasedArrayConventionalContextGroup>().Sum(group => group.Contexts.Count);
+                    Console.WriteLine($"acquisition started {acquisition.IsAcquisitionStarted}, {beams} beam(s) fired per cycle: {Rates(acquisition)}");
                     Set(acquisition.PulseRepetitionFrequency, prf);
                     Set(acquisition.Rate, rate);
                     Console.WriteLine($"PRF {Format(prf)} Hz, rate {Format(rate)} Hz asked: {Rates(acquisition)}");

@@ -61,13 +61,13 @@ namespace Minoza.Example
                 case "F7": return FileJobs.DeveloperSwitches(rest[0] == "on", rest[1], ParseLayout(rest.Skip(2)));
                 case "M1": return Print(ModelJobs.StartAttachDispose(rest[0]));
                 case "M2": return Print(ModelJobs.SwitchStates(rest[0]));
-                case "F6": return FileJobs.Validate(ParseLayout(rest));
-                case "M5": return ModelFileJobs.SaveAndLoad(rest[0], int.Parse(rest[1]));
-                case "M6": return ModelFileJobs.Export(rest[0], int.Parse(rest[1]));
                 case "M3": return ModelJobsAcquisition.ControlAcquisition(rest[0], double.Parse(rest[1], CultureInfo.InvariantCulture), double.Parse(rest[2], CultureInfo.InvariantCulture), int.Parse(rest[3]), long.Parse(rest[4]));
                 case "M4": return ModelJobsAcquisition.ExtractApplyCompare(rest[0], rest[1]);
                 case "M7": return ModelJobsAcquisition.TraceFiles(rest[0], rest[1], rest[2], int.Parse(rest[3]));
                 case "M8": return ModelJobsAcquisition.GeoTag(rest[0], double.Parse(rest[1], CultureInfo.InvariantCulture), double.Parse(rest[2], CultureInfo.InvariantCulture));
+                case "F6": return FileJobs.Validate(ParseLayout(rest));
+                case "M5": return ModelFileJobs.SaveAndLoad(rest[0], int.Parse(rest[1]));
+                case "M6": return ModelFileJobs.Export(rest[0], int.Parse(rest[1]));
                 default:
                     Console.WriteLine(Usage);
                     return 1;
