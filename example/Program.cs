@@ -33,7 +33,9 @@ namespace Minoza.Example
             "  M1 <root folder>                 start the model: groups and layout, detach and attach again, dispose\n" +
             "  M2 <root folder>                 setup, acquisition, pause/resume, analysis, acquisition, calibration, setup (refused), ...\n" +
             "  M5 <root folder> <cycles>        save and load a setup, record cycles through a new stream, save and load them, previews\n" +
-            "  M6 <root folder> <cycles>        record cycles, export the C-scan and B-scan to text and the raw cycles";
+            "  M6 <root folder> <cycles>        record cycles, export the C-scan and B-scan to text and the raw cycles\n" +
+            "  M34 <root folder> <alarm> And|Or <count>   alarm with no group (refused), on the current group's gate A and thickness, enabled\n" +
+            "  M35 <root folder> <input>=<command>...     digital inputs: the host's actions, enabled in setup (refused), in acquisition, triggered";
 
         public static int Main(string[] args)
         {
@@ -59,6 +61,8 @@ namespace Minoza.Example
                 case "F6": return FileJobs.Validate(ParseLayout(rest));
                 case "M5": return ModelFileJobs.SaveAndLoad(rest[0], int.Parse(rest[1]));
                 case "M6": return ModelFileJobs.Export(rest[0], int.Parse(rest[1]));
+                case "M35": return ModelJobsAlarms.DigitalInputs(rest[0], rest.Skip(1).Select(p => p.Split('=')).ToDictionary(p => uint.Parse(p[0]), p => (Minoza.Model.DigitalInput.DigitalInputCommand)Enum.Parse(typeof(Minoza.Model.DigitalInput.DigitalInputCommand), p[1])));
+                case "M34": return ModelJobsAlarms.Alarms(rest[0], uint.Parse(rest[1]), (Minoza.Model.Tool.BooleanOperator)Enum.Parse(typeof(Minoza.Model.Tool.BooleanOperator), rest[2]), int.Parse(rest[3]));
                 default:
                     Console.WriteLine(Usage);
                     return 1;

@@ -1,0 +1,163 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Minoza.BusinessCore;
+using Minoza.BusinessCore.DigitalInput;
+using Minoza.Model;
+using Minoza.Model.Alarm;
+using Minoza.Model.DigitalInput;
+using Minoza.Model.Tool;
+using Minoza.Model.UltrasoundTechnology;
+using Minoza.Model.UltrasoundTechnology.Gate;
+using BusinessAlarm = Minoza.BusinessCore.Alarm.IAlarm;
+using BusinessCondition = Minoza.BusinessCore.Alarm.AlarmCondition;
+
+namespace Minoza.Example
+{
+    /// <summary>
+    /// The jobs of the alarms and the digital inputs (M34, M35), through the model's public surface.
+    /// </summary>
+    public static class ModelJobsAlarms
+    {
+        /// <summary>
+        /// M34: alarm <paramref name="alarmId"/> enabled with no group (refused); then it watches the current group, on gate A
+        /// and a thickness below the minimum combined by <paramref name="combination"/>, raising after
+        /// <paramref name="countToRaise"/> times; enabled (the engine's alarm of the group set as the model set it), disabled.
+        /// </summary>
+        public static int Alarms(string rootFolder, uint alarmId, BooleanOperator combination, int countToRaise)
+        {
+            using (var start = ModelStart.Create(rootFolder))
+            {
+                start.Run(() =>
+                {
+                    IUltrasoundController controller = start.Controller;
+                    Console.WriteLine($"alarms: {string.Join(", ", controller.Alarms.AvailableValues.Select(a => $"{a.ID} {OnOff(a.IsEnabled.Value)}"))}");
+                    IAlarm alarm = controller.Alarms.AvailableValues.First(a => a.ID.ToUint() == alarmId);
+                    controller.Alarms.Value = alarm;
+                    alarm.IsEnabled.Value = true;
+                    Console.WriteLine($"enable alarm {alarm.ID} watching no group: {(alarm.IsEnabled.Value ? "enabled" : "refused")} (read only {alarm.IsEnabled.IsReadOnly})");
+
+                    IGroup group = controller.Groups.CurrentSelection.Value;
+                    alarm.Groups.SelectedValues.Add(group);
+                    var gates = group.FormationSettings.UltrasoundFormation.Value.CScanGateAccessor.GetCurrentGateSelector().AvailableValues;
+                    Console.WriteLine($"alarm {alarm.ID} watches {string.Join(", ", alarm.Groups.SelectedValues.Select(g => g.UserName.Value))} " +
+                                      $"(gates {string.Join(", ", gates.Select(g => $"{(GateID)g.ID} {OnOff(g.IsEnabled.Value)}"))}): " +
+                                      $"read only {alarm.IsEnabled.IsReadOnly}, first conditions {string.Join(", ", alarm.FirstCondition.AvailableValues)}");
+
+                    alarm.FirstCondition.Value = alarm.FirstCondition.AvailableValues.First(c => c.GateCondition != null && c.GateCondition.IsSignaled);
+                    alarm.HasSecondCondition.Value = true;
+                    Console.WriteLine($"  second conditions (first {alarm.FirstCondition.Value}): {string.Join(", ", alarm.SecondCondition.AvailableValues)}");
+                    alarm.SecondCondition.Value = alarm.SecondCondition.AvailableValues.First(c => c.ThicknessCondition == ThicknessLimitType.Lower);
+                    alarm.Operator.Value = combination;
+                    alarm.CountToRaise.Value = countToRaise;
+                    Console.WriteLine($"  {Describe(alarm)}");
+
+                    alarm.IsEnabled.Value = true;
+                    Console.WriteLine($"enabled: {Describe(alarm)}");
+                    Console.WriteLine($"  engine: {Describe(EngineAlarm(start, group, alarmId))}");
+                    alarm.IsEnabled.Value = false;
+                    Console.WriteLine($"disabled: engine alarm {OnOff(EngineAlarm(start, group, alarmId).Enabled.Value)}");
+                });
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// M35: the host gives its actions (one for <see cref="DigitalInputCommand.SynchroBeamform"/>); a digital input enabled in
+        /// setup (refused: inputs are set in acquisition); in acquisition each input of <paramref name="commands"/> gets its command
+        /// and is enabled (the engine's input gets the engine's built-in command or the host's action), then triggered on the engine;
+        /// the inputs disabled (the engine's inputs run nothing).
+        /// </summary>
+        public static int DigitalInputs(string rootFolder, IDictionary<uint, DigitalInputCommand> commands)
+        {
+            using (var start = ModelStart.Create(rootFolder))
+            {
+                start.Run(() =>
+                {
+                    IUltrasoundController controller = start.Controller;
+                    int hostActions = 0;
+                    controller.UpdateDigitalInputActions(new Dictionary<DigitalInputCommand, Action> { { DigitalInputCommand.SynchroBeamform, () => hostActions++ } });
+                    foreach (IDigitalInput each in controller.DigitalInputs.AvailableValues)
+                    {
+                        Console.WriteLine($"input {each.ID} {OnOff(each.IsEnabled.Value)}, command {each.InputCommand.Value} of {string.Join(", ", each.InputCommand.AvailableValues)}");
+                    }
+
+                    IDigitalInput first = controller.DigitalInputs.AvailableValues.First(i => i.ID.ToUint() == commands.Keys.First());
+                    first.IsEnabled.Value = true;
+                    Console.WriteLine($"enable input {first.ID} in setup: {(first.IsEnabled.Value ? "enabled" : "refused")} (read only {first.IsEnabled.IsReadOnly})");
+
+                    start.StateMachine.StartAcquisition();
+                    foreach (var pair in commands)
+                    {
+                        IDigitalInput input = controller.DigitalInputs.AvailableValues.First(i => i.ID.ToUint() == pair.Key);
+                        input.InputCommand.Value = pair.Value;
+                        input.IsEnabled.Value = true;
+                        Console.WriteLine($"input {input.ID} {OnOff(input.IsEnabled.Value)} on {input.InputCommand.Value} (command read only {input.InputCommand.IsReadOnly}): " +
+                                          $"engine input {Describe(EngineInput(start, pair.Key).Command.Value)}");
+                    }
+                    foreach (uint id in commands.Keys)
+                    {
+                        EngineInput(start, id).Trigger();
+                        Console.WriteLine($"input {id} triggered: engine input {Describe(EngineInput(start, id).Command.Value)}, host's action ran {hostActions} time(s)");
+                    }
+
+                    foreach (uint id in commands.Keys)
+                    {
+                        controller.DigitalInputs.AvailableValues.First(i => i.ID.ToUint() == id).IsEnabled.Value = false;
+                        EngineInput(start, id).Trigger();
+                        Console.WriteLine($"input {id} disabled and triggered: engine input {Describe(EngineInput(start, id).Command.Value)}, host's action ran {hostActions} time(s)");
+                    }
+                });
+            }
+            return 0;
+        }
+
+        // A digital input of the instrument: the device's side, the engine stand-in's input.
+        private static DigitalInputConfig EngineInput(ModelStart start, uint id)
+        {
+            return (DigitalInputConfig)start.Engine.BusinessCore.Mechanical.DigitalInputs.First(i => i.ID == id);
+        }
+
+        private static string Describe(IDigitalInputCommand command)
+        {
+            switch (command)
+            {
+                case null: return "no command";
+                case BuiltinDigitalInputCommand builtin: return $"built-in {builtin.ActionType} (run {builtin.ExecutionCount} time(s))";
+                case CustomDigitalInputCommand custom: return $"the host's command {custom.Identifier} on {custom.TriggerEventType}";
+                default: return command.GetType().Name;
+            }
+        }
+
+        private static string OnOff(bool on)
+        {
+            return on ? "on" : "off";
+        }
+
+        // The engine's alarm of a group: the instrument's side, read from the engine stand-in.
+        private static BusinessAlarm EngineAlarm(ModelStart start, IGroup group, uint alarmId)
+        {
+            var businessGroup = (IPhasedArrayConventionalContextGroup)start.Engine.BusinessCore.ContextGroups.First(g => g.ID == group.ID);
+            return businessGroup.Alarms.First(a => a.ID == alarmId);
+        }
+
+        private static string Describe(IAlarm alarm)
+        {
+            return $"alarm {alarm.ID} {OnOff(alarm.IsEnabled.Value)}: {alarm.FirstCondition.Value}" +
+                   (alarm.HasSecondCondition.Value ? $" {alarm.Operator.Value} {alarm.SecondCondition.Value}" : "") +
+                   $", count {alarm.CountToRaise.Value}";
+        }
+
+        private static string Describe(BusinessAlarm alarm)
+        {
+            return $"alarm {alarm.ID} {OnOff(alarm.Enabled.Value)}: {Describe(alarm.FirstCondition.Value)}" +
+                   (alarm.SecondConditionEnabled.Value ? $" {alarm.SecondOperator.Value} {Describe(alarm.SecondCondition.Value)}" : "") +
+                   $", count {alarm.CountToRaise.Value}";
+        }
+
+        private static string Describe(BusinessCondition condition)
+        {
+            return $"{condition.Kind} gate {condition.GateId}{(condition.SecondGateId.HasValue ? "/" + condition.SecondGateId : "")} {condition.LimitType} {condition.LimitValue}";
+        }
+    }
+}
