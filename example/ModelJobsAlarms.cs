@@ -9,6 +9,7 @@ using Minoza.Model.DigitalInput;
 using Minoza.Model.Tool;
 using Minoza.Model.UltrasoundTechnology;
 using Minoza.Model.UltrasoundTechnology.Gate;
+using AlarmConditionKind = Minoza.BusinessCore.Alarm.AlarmConditionKind;
 using BusinessAlarm = Minoza.BusinessCore.Alarm.IAlarm;
 using BusinessCondition = Minoza.BusinessCore.Alarm.AlarmCondition;
 
@@ -41,19 +42,20 @@ namespace Minoza.Example
                     alarm.Groups.SelectedValues.Add(group);
                     var gates = group.FormationSettings.UltrasoundFormation.Value.CScanGateAccessor.GetCurrentGateSelector().AvailableValues;
                     Console.WriteLine($"alarm {alarm.ID} watches {string.Join(", ", alarm.Groups.SelectedValues.Select(g => g.UserName.Value))} " +
-                                      $"(gates {string.Join(", ", gates.Select(g => $"{(GateID)g.ID} {OnOff(g.IsEnabled.Value)}"))}): " +
-                                      $"read only {alarm.IsEnabled.IsReadOnly}, first conditions {string.Join(", ", alarm.FirstCondition.AvailableValues)}");
+                                      $"(gates {string.Join(", ", gates.Select(g => $"{GateName(g.ID)} {OnOff(g.IsEnabled.Value)}"))}): " +
+                                      $"read only {alarm.IsEnabled.IsReadOnly}, first conditions {string.Join(", ", alarm.FirstCondition.AvailableValues.Select(Describe))}");
 
                     alarm.FirstCondition.Value = alarm.FirstCondition.AvailableValues.First(c => c.GateCondition != null && c.GateCondition.IsSignaled);
                     alarm.HasSecondCondition.Value = true;
-                    Console.WriteLine($"  second conditions (first {alarm.FirstCondition.Value}): {string.Join(", ", alarm.SecondCondition.AvailableValues)}");
+                    Console.WriteLine($"  second conditions (first {Describe(alarm.FirstCondition.Value)}): {string.Join(", ", alarm.SecondCondition.AvailableValues.Select(Describe))}");
                     alarm.SecondCondition.Value = alarm.SecondCondition.AvailableValues.First(c => c.ThicknessCondition == ThicknessLimitType.Lower);
                     alarm.Operator.Value = combination;
                     alarm.CountToRaise.Value = countToRaise;
-                    Console.WriteLine($"  {Describe(alarm)}");
+                    Console.WriteLine($"  {Describe(alarm)} (asked {countToRaise}, {alarm.CountToRaise.Minimum}..{alarm.CountToRaise.Maximum}); " +
+                                      $"thickness minimum {group.ThicknessSettings.ThicknessMinimum.Value} mm");
 
                     alarm.IsEnabled.Value = true;
-                    Console.WriteLine($"enabled: {Describe(alarm)}");
+                    Console.WriteLine($"enabled: {Describe(alarm)}; read only: groups {alarm.Groups.IsReadOnly}, conditions {alarm.FirstCondition.IsReadOnly}, count {alarm.CountToRaise.IsReadOnly}");
                     Console.WriteLine($"  engine: {Describe(EngineAlarm(start, group, alarmId))}");
                     alarm.IsEnabled.Value = false;
                     Console.WriteLine($"disabled: engine alarm {OnOff(EngineAlarm(start, group, alarmId).Enabled.Value)}");
@@ -129,6 +131,32 @@ namespace Minoza.Example
             }
         }
 
+        /// <summary>M33 draft.</summary>
+        public static int Playback(string rootFolder, int cycleCount)
+        {
+            using (var start = ModelStart.Create(rootFolder))
+            {
+                ModelFileJobs.Record(start, cycleCount);
+                start.Run(() =>
+                {
+                    IUltrasoundController controller = start.Controller;
+                    Console.WriteLine($"state {ModelJobs.Name(start.StateMachine.CurrentState)}, layouts {string.Join(",", controller.DisplaySettings.LayoutId.AvailableValues)}");
+                    controller.DisplaySettings.LayoutId.Value = Minoza.Model.Display.LayoutType.ACC;
+                    Console.WriteLine($"layout {controller.DisplaySettings.LayoutId.Value} {controller.DisplaySettings.Layout.Selected.Value?.Name}");
+                    controller.Events.PlayBackTracker += e => Console.WriteLine("  tracker: " + e.PlaybackType);
+                    var cursor = controller.Inspection.ScanPosition;
+                    Console.WriteLine($"cursor {cursor.Value} {cursor.Unit} [{cursor.Minimum}, {cursor.Maximum}] ro {cursor.IsReadOnly}");
+                    for (int cell = 0; cell <= cycleCount; cell++)
+                    {
+                        cursor.Value = cell;
+                        Console.WriteLine($"cursor {cursor.Value}");
+                    }
+                    controller.DebugMenuPlaybackCommand.ForcePlayAll();
+                });
+            }
+            return 0;
+        }
+
         private static string OnOff(bool on)
         {
             return on ? "on" : "off";
@@ -143,8 +171,8 @@ namespace Minoza.Example
 
         private static string Describe(IAlarm alarm)
         {
-            return $"alarm {alarm.ID} {OnOff(alarm.IsEnabled.Value)}: {alarm.FirstCondition.Value}" +
-                   (alarm.HasSecondCondition.Value ? $" {alarm.Operator.Value} {alarm.SecondCondition.Value}" : "") +
+            return $"alarm {alarm.ID} {OnOff(alarm.IsEnabled.Value)}: {Describe(alarm.FirstCondition.Value)}" +
+                   (alarm.HasSecondCondition.Value ? $" {alarm.Operator.Value} {Describe(alarm.SecondCondition.Value)}" : "") +
                    $", count {alarm.CountToRaise.Value}";
         }
 
@@ -157,7 +185,21 @@ namespace Minoza.Example
 
         private static string Describe(BusinessCondition condition)
         {
-            return $"{condition.Kind} gate {condition.GateId}{(condition.SecondGateId.HasValue ? "/" + condition.SecondGateId : "")} {condition.LimitType} {condition.LimitValue}";
+            return $"{condition.Kind} of gate {GateName(condition.GateId)}{(condition.SecondGateId.HasValue ? " to gate " + GateName(condition.SecondGateId.Value) : "")} " +
+                   $"{condition.LimitType}{(condition.Kind == AlarmConditionKind.GateAmplitudeOnAlarmLevel ? "" : " than " + condition.LimitValue)}";
+        }
+
+        private static string Describe(IAlarmCondition condition)
+        {
+            return condition.GateCondition != null
+                ? $"{(condition.GateCondition.IsSignaled ? "" : "not ")}gate {GateName(condition.GateCondition.GateId)}"
+                : $"thickness {(condition.ThicknessCondition == ThicknessLimitType.Lower ? "below the minimum" : "above the maximum")}";
+        }
+
+        // The gates by identifier: I (the interface gate), A, B.
+        private static string GateName(uint gateId)
+        {
+            return gateId < 3 ? "IAB"[(int)gateId].ToString() : gateId.ToString();
         }
     }
 }

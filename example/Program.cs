@@ -61,6 +61,7 @@ namespace Minoza.Example
                 case "F6": return FileJobs.Validate(ParseLayout(rest));
                 case "M5": return ModelFileJobs.SaveAndLoad(rest[0], int.Parse(rest[1]));
                 case "M6": return ModelFileJobs.Export(rest[0], int.Parse(rest[1]));
+                case "M33": return ModelJobsAlarms.Playback(rest[0], int.Parse(rest[1]));
                 case "M35": return ModelJobsAlarms.DigitalInputs(rest[0], rest.Skip(1).Select(p => p.Split('=')).ToDictionary(p => uint.Parse(p[0]), p => (Minoza.Model.DigitalInput.DigitalInputCommand)Enum.Parse(typeof(Minoza.Model.DigitalInput.DigitalInputCommand), p[1])));
                 case "M34": return ModelJobsAlarms.Alarms(rest[0], uint.Parse(rest[1]), (Minoza.Model.Tool.BooleanOperator)Enum.Parse(typeof(Minoza.Model.Tool.BooleanOperator), rest[2]), int.Parse(rest[3]));
                 default:

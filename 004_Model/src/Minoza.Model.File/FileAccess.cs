@@ -161,6 +161,7 @@ namespace Minoza.Model.File
             _dataFile = file;
             _dataFilePath = path;
             CurrentFileName = fileName;
+            Pipeline.PlaybackFile = file;
             return ApplySetup(setup);
         }
 
@@ -219,6 +220,7 @@ namespace Minoza.Model.File
             _dataFile = OpenForReading(path);
             _dataFilePath = path;
             CurrentFileName = fileName;
+            Pipeline.PlaybackFile = _dataFile;
         }
 
         /// <inheritdoc />
@@ -416,6 +418,7 @@ namespace Minoza.Model.File
                 _dataFile.SaveAndClose();
             }
 
+            Pipeline.PlaybackFile = null;
             _dataFile.Dispose();
             _dataFile = null;
         }

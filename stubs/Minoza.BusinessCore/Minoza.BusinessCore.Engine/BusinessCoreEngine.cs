@@ -41,7 +41,7 @@ namespace Minoza.BusinessCore.Engine
         public BusinessCoreEngine()
         {
             _dataPipeline = new DataPipeline();
-            _dataArea = new DataArea(filters => new DataPlayback(_dataPipeline, filters));
+            _dataArea = new DataArea(filters => new DataPlayback(_dataPipeline, _dataArea, filters));
             _contextGroups = new ContextGroupList(_dataArea);
             _contextGroups.CollectionChanged += OnContextGroupsChanged;
             DataStorageType = ValueFactory.Choice(BusinessCore.DataStorageType.Ram, (DataStorageType[])Enum.GetValues(typeof(DataStorageType)));

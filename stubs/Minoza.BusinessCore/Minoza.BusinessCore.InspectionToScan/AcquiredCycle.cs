@@ -18,11 +18,11 @@ namespace Minoza.BusinessCore.InspectionToScan
     {
         private const double FullScreenHeight = 100.0;
 
-        private readonly RawCycleDataImpl _raw;
+        private readonly IRawCycleData _raw;
         private readonly Dictionary<uint, int> _firstAScanOfGroup = new Dictionary<uint, int>();
         private readonly Dictionary<uint, int> _firstTfmColumnOfGroup = new Dictionary<uint, int>();
 
-        private AcquiredCycle(RawCycleDataImpl raw, IReadOnlyDictionary<uint, GroupLayout> layouts, ulong cycleId)
+        private AcquiredCycle(IRawCycleData raw, IReadOnlyDictionary<uint, GroupLayout> layouts, ulong cycleId)
         {
             _raw = raw;
             Layouts = layouts;
@@ -69,6 +69,17 @@ namespace Minoza.BusinessCore.InspectionToScan
             cycle.WriteEchoes();
             cycle.WriteGateMeasures();
             return cycle;
+        }
+
+        /// <summary>
+        /// Takes a cycle recorded in a data file again (a playback), read with the group layouts it was acquired with.
+        /// </summary>
+        /// <param name="raw">The RAW cycle read from the file.</param>
+        /// <param name="layouts">The layouts of the groups, by group identifier.</param>
+        /// <returns>The cycle.</returns>
+        public static AcquiredCycle FromRecorded(IRawCycleData raw, IReadOnlyDictionary<uint, GroupLayout> layouts)
+        {
+            return new AcquiredCycle(raw ?? throw new ArgumentNullException(nameof(raw)), layouts, raw.Information.CycleId);
         }
 
         /// <summary>

@@ -11,6 +11,7 @@ using Minoza.BusinessCore.Mechanical;
 using Minoza.BusinessCore.Pipeline.DataConfiguration;
 using Minoza.DataAbstraction.RawCycleFile;
 using Minoza.DataComponent;
+using Minoza.DataComponent.RawData;
 using PipelineDataConfiguration = Minoza.BusinessCore.Pipeline.DataConfiguration.DataConfiguration;
 
 namespace Minoza.BusinessCore.Pipeline
@@ -35,7 +36,6 @@ namespace Minoza.BusinessCore.Pipeline
         private readonly ChoiceValue<RestartMode> _restartMode;
         private IDataConfigurationCollection _configurations = new DataConfigurationCollection();
         private CycleDataProducer _producer;
-        private AcquiredCycle _lastCycle;
         private PipelineStatus _status = PipelineStatus.Inactive;
         private ulong _nextCycleId;
         private ulong _configurationNumber;
@@ -86,6 +86,9 @@ namespace Minoza.BusinessCore.Pipeline
 
         /// <summary>Gets or sets what is told when the space left on the disk of the recording file becomes low or sufficient.</summary>
         internal Action<HardDiskSpaceStatus> HardDiskSpaceStatusChanged { get; set; }
+
+        /// <inheritdoc />
+        public IRawCycleFile PlaybackFile { get; set; }
 
         /// <inheritdoc />
         public PipelineStatus Status => _status;
@@ -156,7 +159,6 @@ namespace Minoza.BusinessCore.Pipeline
                 _producer.Clear();
                 _buffer.Clear();
                 _isOverflowed = false;
-                _lastCycle = null;
             }
 
             DataCleared?.Invoke(this, EventArgs.Empty);
@@ -232,7 +234,6 @@ namespace Minoza.BusinessCore.Pipeline
                     _isOverflowed = false;
                     foreach (AcquiredCycle published in cycles)
                     {
-                        _lastCycle = published;
                         RecordingFile?.WriteNext(published.Raw);
                     }
 
@@ -265,18 +266,29 @@ namespace Minoza.BusinessCore.Pipeline
         }
 
         /// <summary>
-        /// Hands the data of the last acquired cycle again to the handlers of the data configurations (a playback).
+        /// Gets the positions of the cycles of the data file played back (<see cref="PlaybackFile"/>, else <see cref="RecordingFile"/>).
         /// </summary>
-        /// <returns>True when a cycle was acquired since the last clear.</returns>
-        public bool ReplayLastCycle()
+        /// <returns>The positions, none without a file.</returns>
+        public IReadOnlyList<Position> GetRecordedPositions()
         {
-            AcquiredCycle cycle = _lastCycle;
-            if (cycle == null)
+            return (PlaybackFile ?? RecordingFile)?.GetAllPositions() ?? new List<Position>();
+        }
+
+        /// <summary>
+        /// Hands the data of the cycle recorded at <paramref name="position"/> in the data file played back again to the handlers of
+        /// the data configurations (a playback), read with the group layouts of the pipeline.
+        /// </summary>
+        /// <param name="position">The position of the cycle in the file.</param>
+        /// <returns>True when the file holds a cycle there.</returns>
+        public bool Replay(Position position)
+        {
+            IRawCycleFile file = PlaybackFile ?? RecordingFile;
+            if (file == null || file.ReadAt(position, out IRawCycleData raw) != PositionStatus.Existing)
             {
                 return false;
             }
 
-            Deliver(cycle);
+            Deliver(AcquiredCycle.FromRecorded(raw, GetLayouts()));
             return true;
         }
 

@@ -30,6 +30,11 @@ namespace Minoza.BusinessCore.Pipeline
         /// </summary>
         IRawCycleFile RecordingFile { get; set; }
 
+        /// <summary>
+        /// Gets or sets the data file played back (a file loaded); null plays back the file recorded into.
+        /// </summary>
+        IRawCycleFile PlaybackFile { get; set; }
+
         /// <summary>Gets the state of the pipeline.</summary>
         PipelineStatus Status { get; }
 
