@@ -9,7 +9,7 @@ namespace Minoza.Model.Layout.Scans
     /// <summary>
     /// An A-scan: the signal of a beam with its gates, legs, sizing curve and grid.
     /// </summary>
-    internal interface IAscan : IPolylineScan, IConfigurableScan
+    public interface IAscan : IPolylineScan
     {
         /// <summary>
         /// Gets the gates drawn on the A-scan.

@@ -8,7 +8,7 @@ namespace Minoza.Model.Layout.Scans
     /// <summary>
     /// A C-scan: data of a gate over the scan and index axes.
     /// </summary>
-    internal interface ICScan : ISurfaceScan, IConfigurableScan
+    public interface ICScan : ISurfaceScan
     {
         /// <summary>
         /// Gets the index of the data source shown.

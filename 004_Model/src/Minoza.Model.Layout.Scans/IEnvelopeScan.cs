@@ -6,7 +6,7 @@ namespace Minoza.Model.Layout.Scans
     /// <summary>
     /// The envelope of the A-scans of a formation.
     /// </summary>
-    internal interface IEnvelopeScan : IPolylineScan, IConfigurableScan
+    public interface IEnvelopeScan : IPolylineScan
     {
         /// <summary>
         /// Gets the angular sectors drawn over the envelope.

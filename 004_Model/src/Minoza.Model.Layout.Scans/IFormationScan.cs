@@ -9,7 +9,7 @@ namespace Minoza.Model.Layout.Scans
     /// <summary>
     /// A scan of a whole formation (S-scan, end view): its gates, legs, context cursor and weld overlay.
     /// </summary>
-    internal interface IFormationScan : ISurfaceScan, IConfigurableScan
+    public interface IFormationScan : ISurfaceScan
     {
         /// <summary>
         /// Gets the gates drawn on the scan.

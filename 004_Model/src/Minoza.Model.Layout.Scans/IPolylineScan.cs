@@ -10,7 +10,7 @@ namespace Minoza.Model.Layout.Scans
     /// <summary>
     /// A scan that draws curves (A-scan, envelope...).
     /// </summary>
-    internal interface IPolylineScan : IScan
+    public interface IPolylineScan : IScan
     {
         /// <summary>
         /// Gets the lines of the reference amplitudes.

@@ -11,7 +11,7 @@ namespace Minoza.Model.Layout.Scans
     /// <summary>
     /// The scan plan: the specimen, the weld, the probes and the formations seen from a perspective.
     /// </summary>
-    internal interface IScanPlan
+    public interface IScanPlan
     {
         /// <summary>
         /// Gets the display axes of the plan.

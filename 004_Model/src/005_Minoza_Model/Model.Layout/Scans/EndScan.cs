@@ -32,7 +32,7 @@ namespace Minoza.Model.Layout.Scans
 	/// <summary>
 	/// An extended <see cref="SurfaceScanBase" /> for EndScans.
 	/// </summary>
-	internal sealed class EndScan : SurfaceScanBase, IFormationScan
+	internal sealed class EndScan : SurfaceScanBase, IFormationScan, IConfigurableScan
 	{
 		private readonly FormationCycleBusinessPipelineAdapter _pipelineAdapter = new FormationCycleBusinessPipelineAdapter();
 

@@ -29,7 +29,7 @@ using Minoza.Model.UltrasoundTechnology.Zoom;
 
 namespace Minoza.Model.Layout.Scans
 {
-    internal sealed class SScan : SurfaceScanBase, IFormationScan
+    internal sealed class SScan : SurfaceScanBase, IFormationScan, IConfigurableScan
     {
         private readonly List<PropertyChangeActionTrigger> _configurationBoundObservers = new List<PropertyChangeActionTrigger>();
         private readonly DisposableComposite _contextAscanWindowObservers = new DisposableComposite();

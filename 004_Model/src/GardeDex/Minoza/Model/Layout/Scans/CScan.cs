@@ -52,7 +52,7 @@ using DataCursor = Minoza.Model.Layout.Cursors.DataCursor;
 
 namespace Minoza.Model.Layout.Scans
 {
-    internal sealed class CScan : SurfaceScanBase, ICScan
+    internal sealed class CScan : SurfaceScanBase, ICScan, IConfigurableScan
     {
         #region Private Member Variables
 

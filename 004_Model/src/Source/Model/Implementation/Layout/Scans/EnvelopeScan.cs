@@ -29,7 +29,7 @@ using Minoza.Model.UltrasoundTechnology.Zoom;
 
 namespace Minoza.Model.Layout.Scans
 {
-	internal sealed class EnvelopeScan : PolylineScanBase, IEnvelopeScan
+	internal sealed class EnvelopeScan : PolylineScanBase, IEnvelopeScan, IConfigurableScan
 	{
 		#region Fields
 

@@ -45,7 +45,7 @@ namespace Minoza.Model.Layout.Scans
     /// <summary>
     ///     The ultrasound physical display of an A-scan
     /// </summary>
-    internal sealed class AScan : PolylineScanBase, IAscan
+    internal sealed class AScan : PolylineScanBase, IAscan, IConfigurableScan
     {
         private readonly AScanLegsUpdater _legsUpdater = new AScanLegsUpdater();
         private readonly GainReferenceOverlaysUpdater _gainReferenceOverlaysUpdater = new GainReferenceOverlaysUpdater();
