@@ -116,15 +116,13 @@ namespace Minoza.BusinessCore.InspectionToScan
 
         /// <summary>
         /// Writes the line of a cycle of the C-scans and B-scans that a data configuration sends straight to the display's GPU into the
-        /// GPU buffer of their destination: the C-scan values of each context and data source (a byte: the amplitude in percent of
-        /// 255, a position or thickness in 255ths of the A-scan's half path range), the A-scan samples of the B-scan's context.
+        /// GPU buffer of their destination: the C-scans of each context, one per gate as in the raw cycle (the peak amplitude in the
+        /// gate, 255 for full screen height), the A-scan samples of the B-scan's context.
         /// </summary>
         /// <param name="configuration">The data configuration.</param>
         /// <param name="cycle">The acquired cycle.</param>
-        /// <param name="cycleData">The data produced for the cycle.</param>
         /// <param name="bufferOf">Gives the buffer to fill for a destination; null when the destination holds them all.</param>
-        public void ProduceGpuData(PipelineDataConfiguration configuration, AcquiredCycle cycle, IUltrasoundData cycleData,
-            Func<IGpuDestination, IGpuBufferData> bufferOf)
+        public void ProduceGpuData(PipelineDataConfiguration configuration, AcquiredCycle cycle, Func<IGpuDestination, IGpuBufferData> bufferOf)
         {
             List<uint> groupIds = cycle.Layouts.Keys.OrderBy(id => id).ToList();
             foreach (MultiContextCScanDataConfiguration cScan in configuration.MultiContextCScanDatas)
@@ -138,9 +136,8 @@ namespace Minoza.BusinessCore.InspectionToScan
 
                 GroupLayout layout = cycle.Layouts[groupId];
                 CscanBuffer target = buffer.CscanBuffer[groupIds.IndexOf(groupId)];
-                int perAScan = layout.Gates.Count;
-                int offset = target.Height * perAScan * layout.ContextCount;
-                if (offset + perAScan * layout.ContextCount > target.Amplitudes.Length)
+                int offset = target.Height * layout.Gates.Count * layout.ContextCount;
+                if (offset + layout.Gates.Count * layout.ContextCount > target.Amplitudes.Length)
                 {
                     continue;
                 }
@@ -148,11 +145,10 @@ namespace Minoza.BusinessCore.InspectionToScan
                 for (int context = 0; context < layout.ContextCount; context++)
                 {
                     float[] amplitudes = cycle.GetAmplitudes(groupId, context);
-                    foreach (KeyValuePair<int, CScanDataConfiguration> source in cScan.DataSources.Where(pair => pair.Key < perAScan))
+                    for (int gate = 0; gate < layout.Gates.Count; gate++)
                     {
-                        CScanDatum datum = Measure(source.Value, amplitudes, layout, null, cycleData);
-                        double ratio = IsAmplitude(source.Value.Kind) ? datum.Value / 100.0 : datum.Value / layout.ToHalfPath(layout.AScanRange);
-                        target.Amplitudes[offset + context * perAScan + source.Key] = datum.IsDetected ? (byte)Math.Round(255 * Math.Max(0, Math.Min(1, ratio))) : (byte)0;
+                        GateMeasure measure = GateMeasure.Read(amplitudes, layout, layout.Gates[gate]);
+                        target.Amplitudes[offset + context * layout.Gates.Count + gate] = (byte)Math.Round(2.55 * Math.Max(0f, Math.Min(100f, measure.Peak)));
                     }
                 }
 
@@ -522,11 +518,6 @@ namespace Minoza.BusinessCore.InspectionToScan
             }
 
             return peak;
-        }
-
-        private static bool IsAmplitude(CScanDataKind kind)
-        {
-            return kind == CScanDataKind.GateAmplitude || kind == CScanDataKind.Amplitude || kind == CScanDataKind.ZoneAmplitude;
         }
 
         private static CScanDataStatus CreateStatus(bool isPresent, bool isDetected, float amplitude, bool isAmplitude)

@@ -244,7 +244,7 @@ namespace Minoza.BusinessCore.Pipeline
                 configuration.CycleHandler?.Invoke(data);
                 BufferContainer buffers = producer.ProduceBuffers(configuration, cycle, data);
                 configuration.BufferHandler?.Invoke(buffers);
-                producer.ProduceGpuData(configuration, cycle, data, destination => GetGpuBuffer(gpuBuffers, destination, cycle));
+                producer.ProduceGpuData(configuration, cycle, destination => GetGpuBuffer(gpuBuffers, destination, cycle));
             }
 
             foreach (KeyValuePair<IGpuDestination, IGpuBufferData> pair in gpuBuffers)
