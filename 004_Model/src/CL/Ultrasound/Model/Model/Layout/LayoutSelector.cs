@@ -133,7 +133,11 @@ namespace Minoza.Model.Layout
 
             _layoutId = layoutId;
 
+            int index = _layoutList.IndexOf(_selectedValue.Value);
             ChangeLayout(layout);
+            _layoutList[index] = layout;
+            _idSelectorValue.Items.Swap(_layoutList.Select(l => l.Id));
+            _nameSelectorValue.Items.Swap(_layoutList.Select(l => l.Name));
         }
 
         public void ChangeCurrentGroup() { _selectedValue.Value.ChangeCurrentGroup();}
