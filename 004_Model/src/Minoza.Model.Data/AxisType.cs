@@ -117,24 +117,9 @@ namespace Minoza.Model.Data
         Index,
 
         /// <summary>
-        /// Same as <see cref="Index"/> (the S-scan's probe axis when the probe is index-aligned: its layout axis is ScanDepth, as the index axis of the end views).
-        /// </summary>
-        IndexProbe = Index,
-
-        /// <summary>
         /// Same as <see cref="Index"/> (the positions of the S-scan's cursors on its probe axis when the probe is index-aligned).
         /// </summary>
         IndexSurfaceDelay = Index,
-
-        /// <summary>
-        /// Same as <see cref="Index"/> (the end scan's index axis, with its cursors: its layout axis is ScanDepth).
-        /// </summary>
-        VolumetricIndex = Index,
-
-        /// <summary>
-        /// Same as <see cref="Index"/> (the TFM end scan's index axis, with its cursors: its layout axis is ScanDepth).
-        /// </summary>
-        Horizontal3D = Index,
 
         /// <summary>
         /// Same as <see cref="Index"/> (the index bounds of the cursors zone).
@@ -315,6 +300,26 @@ namespace Minoza.Model.Data
         /// Gate3 Axis.
         /// </summary>
         Gate3Axis,
+
+        /// <summary>
+        /// Same as <see cref="Gate3Axis"/> (the S-scan's probe axis when the probe is index-aligned, on the group's own zoom: its layout axis is ScanDepth, the end views' index axis).
+        /// </summary>
+        IndexProbe = Gate3Axis,
+
+        /// <summary>
+        /// Same as <see cref="Gate3Axis"/> (the end scan's index axis in the part, with its cursors: its layout axis is ScanDepth).
+        /// </summary>
+        VolumetricIndex = Gate3Axis,
+
+        /// <summary>
+        /// Same as <see cref="Gate3Axis"/> (the TFM end scan's index axis in the part, with its cursors: its layout axis is ScanDepth).
+        /// </summary>
+        Horizontal3D = Gate3Axis,
+
+        /// <summary>
+        /// Same as <see cref="Gate3Axis"/> (the index in the part: its ruler's colour).
+        /// </summary>
+        VolumetricIndexOffset = Gate3Axis,
 
         /// <summary>
         /// Same as <see cref="Gate3Axis"/> (its positions, in millimetres).
@@ -500,11 +505,6 @@ namespace Minoza.Model.Data
         /// Volumetric Index End.
         /// </summary>
         VolumetricIndexEnd,
-
-        /// <summary>
-        /// Volumetric Index Offset.
-        /// </summary>
-        VolumetricIndexOffset,
 
         /// <summary>
         /// Volumetric Scan End.
