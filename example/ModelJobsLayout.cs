@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using Minoza.BusinessCore.Pipeline;
 using Minoza.Model;
+using Minoza.Model.Data;
 using Minoza.Model.Display;
 using Minoza.Model.Layout;
+using Minoza.Model.Layout.Axes;
 using Minoza.Model.Layout.Disposition;
 using Minoza.Model.Layout.Scans;
 using ScanType = Minoza.Model.Layout.ScanType;
@@ -66,6 +68,93 @@ namespace Minoza.Example
                 });
             }
             return lines;
+        }
+
+        /// <summary>
+        /// M30: records <paramref name="cycleCount"/> cycles, then in analysis on the ACS layout: zooms the A-scan's ultrasound axis
+        /// (the S-scan's, on the same group zoom, follows) and pans it by its zoom centre, zooms both axes of the S-scan at once,
+        /// zooms the C-scan's scan axis on a position by the default scan zoom, resets an axis and all of the layout; in
+        /// acquisition the axes are not zoomable and a zoom is refused.
+        /// </summary>
+        public static List<string> Zoom(string rootFolder, int cycleCount, double zoomFactor, double panFactor)
+        {
+            var lines = new List<string>();
+            using (var start = ModelStart.Create(rootFolder))
+            {
+                ModelFileJobs.Record(start, cycleCount);
+                start.Run(() =>
+                {
+                    var display = start.Controller.DisplaySettings;
+                    ILayout layout = display.Layout.Selected.Value;
+                    layout.Show();
+                    var ascan = layout.GetScansOfType<IAscan>().Single();
+                    var sscan = layout.GetScansOfType<IFormationScan>().Single();
+                    var cscan = layout.GetScansOfType<ICScan>().Single();
+                    IDisplayAxis ultrasound = ascan.DisplayAxes.DataAxes[AxisType.Ultrasound];
+                    IDisplayAxis depth = sscan.DisplayAxes.DataAxes[AxisType.ScanIndex];
+                    lines.Add($"analysis, layout '{layout.Name}': zoomable scans {layout.ContainZoomableScan}");
+                    lines.Add($"  A-scan ultrasound axis {Describe(ultrasound)}");
+                    ultrasound.Zoom.SetZoomPan(zoomFactor, panFactor);
+                    lines.Add($"zoom {zoomFactor}, pan {panFactor}: A-scan ultrasound {Describe(ultrasound)}");
+                    lines.Add($"  S-scan ultrasound {Describe(depth)}");
+                    ultrasound.Zoom.ZoomCenter.Value = ultrasound.Zoom.ZoomCenter.Value + ultrasound.ReferenceAxis.Range.Value / 10;
+                    lines.Add($"centre moved by a tenth of the axis: {Describe(ultrasound)}");
+                    sscan.Zoom.SetAll(zoomFactor, panFactor, zoomFactor * 2, panFactor);
+                    lines.Add($"S-scan zoomed on both axes ({zoomFactor}, {panFactor}) and ({zoomFactor * 2}, {panFactor}): horizontal zoom {sscan.Zoom.HorizontalZoomFactor.Value:0.###} pan {sscan.Zoom.HorizontalPanFactor.Value:0.###}, vertical zoom {sscan.Zoom.VerticalZoomFactor.Value:0.###} pan {sscan.Zoom.VerticalPanFactor.Value:0.###}");
+                    foreach (var axis in sscan.DisplayAxes.DataAxes)
+                    {
+                        lines.Add($"  S-scan {Name(axis.Key)} axis: {Describe(axis.Value)}");
+                    }
+                    IDisplayAxis scan = cscan.DisplayAxes.DataAxes[AxisType.Scan];
+                    layout.DefaultScanAxisZoom(cycleCount / 2.0, display.ScanDefaultZoom.Value);
+                    lines.Add($"scan axis zoomed on {cycleCount / 2.0} by the default scan zoom ({display.ScanDefaultZoom.Value}): C-scan scan axis {Describe(scan)}");
+                    ultrasound.Zoom.Reset();
+                    lines.Add($"A-scan ultrasound axis reset: {Describe(ultrasound)}");
+                    layout.ResetZoom();
+                    lines.Add($"layout zooms reset: S-scan {string.Join(", ", sscan.DisplayAxes.DataAxes.Select(a => Describe(a.Value)))}; C-scan scan axis {Describe(scan)}");
+                });
+                start.Run(() =>
+                {
+                    start.StateMachine.StartAcquisition();
+                    ILayout layout = start.Controller.DisplaySettings.Layout.Selected.Value;
+                    IDisplayAxis ultrasound = layout.GetScansOfType<IAscan>().Single().DisplayAxes.DataAxes[AxisType.Ultrasound];
+                    lines.Add($"acquisition, layout '{layout.Name}': A-scan ultrasound {Describe(ultrasound)}");
+                    try
+                    {
+                        ultrasound.Zoom.SetZoomPan(zoomFactor, panFactor);
+                        lines.Add("zoom accepted");
+                    }
+                    catch (InvalidOperationException e)
+                    {
+                        lines.Add($"zoom refused: {e.Message}");
+                    }
+                });
+            }
+            return lines;
+        }
+
+        private static string Describe(IDisplayAxis axis)
+        {
+            var zoom = axis.Zoom;
+            return $"[{axis.ReferenceAxis.Start.Value:0.######}, {axis.ReferenceAxis.End.Value:0.######}] zoomable {zoom.IsZoomable.Value}, zoom {zoom.ZoomFactor.Value:0.###}, " +
+                   $"pan {zoom.PanFactor.Value:0.###}, shown [{zoom.ZoomStart.Value:0.######}, {zoom.ZoomEnd.Value:0.######}]";
+        }
+
+        /// <summary>The name of an axis type (the enumeration has synonyms).</summary>
+        public static string Name(AxisType type)
+        {
+            switch (type)
+            {
+                case AxisType.Ultrasound: return "ultrasound";
+                case AxisType.Amplitude: return "amplitude";
+                case AxisType.Scan: return "scan";
+                case AxisType.Index: return "index";
+                case AxisType.IndexProbe: return "probe index";
+                case AxisType.ScanProbe: return "probe scan";
+                case AxisType.Depth: return "depth";
+                case AxisType.Angle: return "angle";
+                default: return type.ToString();
+            }
         }
 
         /// <summary>The name of a layout: its disposition's (the enumeration has synonyms).</summary>

@@ -34,7 +34,8 @@ namespace Minoza.Example
             "  M2 <root folder>                 setup, acquisition, pause/resume, analysis, acquisition, calibration, setup (refused), ...\n" +
             "  M5 <root folder> <cycles>        save and load a setup, record cycles through a new stream, save and load them, previews\n" +
             "  M6 <root folder> <cycles>        record cycles, export the C-scan and B-scan to text and the raw cycles\n" +
-            "  M29 <root folder> <cycles> [layouts...]   layouts offered (TFM end refused); each shown in acquisition: what its scans received";
+            "  M29 <root folder> <cycles> [layouts...]   layouts offered (TFM end refused); each shown in acquisition: what its scans received\n" +
+            "  M30 <root folder> <cycles> <zoom> <pan>   record, zoom and pan the ACS layout's axes in analysis, reset; refused in acquisition";
 
         public static int Main(string[] args)
         {
@@ -61,6 +62,7 @@ namespace Minoza.Example
                 case "M5": return ModelFileJobs.SaveAndLoad(rest[0], int.Parse(rest[1]));
                 case "M6": return ModelFileJobs.Export(rest[0], int.Parse(rest[1]));
                 case "M29": return Print(ModelJobsLayout.Layouts(rest[0], int.Parse(rest[1]), rest.Skip(2)));
+                case "M30": return Print(ModelJobsLayout.Zoom(rest[0], int.Parse(rest[1]), double.Parse(rest[2]), double.Parse(rest[3])));
                 default:
                     Console.WriteLine(Usage);
                     return 1;

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using Minoza.BusinessCore.Pipeline;
 using Minoza.Example;
+using Minoza.Model.Data;
 using Minoza.Model.Display;
 using Minoza.Model.Layout;
 using Minoza.Model.Layout.Scans;
@@ -67,6 +68,42 @@ namespace Minoza.Tests
                         Assert.Equal(scans.Contains(ScanType.CScan) ? 2 : 0, start.Gpu.CScanLines(0).Count);
                         Assert.Equal(scans.Contains(ScanType.BScan) ? 2 : 0, start.Gpu.BScanLines(0).Count);
                     }
+                });
+            }
+        }
+        [Fact]
+        public void M30_AxesOfTheShownScansZoomAndPanInAnalysisAndAreRefusedInAcquisition()
+        {
+            using (var start = ModelStart.Create(NewFolder()))
+            {
+                ModelFileJobs.Record(start, 4);
+                start.Run(() =>
+                {
+                    ILayout layout = start.Controller.DisplaySettings.Layout.Selected.Value;
+                    layout.Show();
+                    var ultrasound = layout.GetScansOfType<IAscan>().Single().DisplayAxes.DataAxes[AxisType.Ultrasound];
+                    var sscan = layout.GetScansOfType<IFormationScan>().Single();
+                    var depth = sscan.DisplayAxes.DataAxes[AxisType.ScanIndex];
+                    var probe = sscan.DisplayAxes.DataAxes[AxisType.IndexProbe];
+
+                    ultrasound.Zoom.SetZoomPan(2, 0.25);
+                    Assert.Equal(2, ultrasound.Zoom.ZoomFactor.Value, 6);
+                    Assert.Equal(ultrasound.Zoom.ZoomStart.Value, depth.Zoom.ZoomStart.Value, 6);
+                    Assert.Equal(ultrasound.Zoom.ZoomEnd.Value, depth.Zoom.ZoomEnd.Value, 6);
+
+                    sscan.Zoom.SetAll(2, 0.25, 4, 0.25);
+                    Assert.Equal(2, probe.Zoom.ZoomFactor.Value, 6);
+                    Assert.Equal(0.25, probe.Zoom.PanFactor.Value, 6);
+                    Assert.Equal(4, sscan.Zoom.VerticalZoomFactor.Value, 6);
+                    Assert.Equal(probe.ReferenceAxis.Start.Value + 0.125 * probe.ReferenceAxis.Range.Value, probe.Zoom.ZoomStart.Value, 6);
+
+                    layout.ResetZoom();
+                    Assert.Equal(1, probe.Zoom.ZoomFactor.Value, 6);
+                    Assert.Equal(1, depth.Zoom.ZoomFactor.Value, 6);
+
+                    start.StateMachine.StartAcquisition();
+                    Assert.False(ultrasound.Zoom.IsZoomable.Value);
+                    Assert.Throws<InvalidOperationException>(() => ultrasound.Zoom.SetZoomPan(2, 0.25));
                 });
             }
         }
