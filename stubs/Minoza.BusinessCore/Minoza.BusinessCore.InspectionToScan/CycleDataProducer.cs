@@ -9,6 +9,7 @@ using Minoza.BusinessCore.InspectionToScan.Converter.Envelope;
 using Minoza.BusinessCore.Mechanical;
 using Minoza.BusinessCore.Pipeline;
 using Minoza.BusinessCore.Pipeline.DataConfiguration;
+using Minoza.DataComponent;
 using UltrasoundFoundation.Data;
 using PipelineDataConfiguration = Minoza.BusinessCore.Pipeline.DataConfiguration.DataConfiguration;
 
@@ -111,6 +112,73 @@ namespace Minoza.BusinessCore.InspectionToScan
             }
 
             return container;
+        }
+
+        /// <summary>
+        /// Writes the line of a cycle of the C-scans and B-scans that a data configuration sends straight to the display's GPU into the
+        /// GPU buffer of their destination: the C-scans of each context, one per gate as in the raw cycle (the peak amplitude in the
+        /// gate, 255 for full screen height), the A-scan samples of the B-scan's context.
+        /// </summary>
+        /// <param name="configuration">The data configuration.</param>
+        /// <param name="cycle">The acquired cycle.</param>
+        /// <param name="bufferOf">Gives the buffer to fill for a destination; null when the destination holds them all.</param>
+        public void ProduceGpuData(PipelineDataConfiguration configuration, AcquiredCycle cycle, Func<IGpuDestination, IGpuBufferData> bufferOf)
+        {
+            List<uint> groupIds = cycle.Layouts.Keys.OrderBy(id => id).ToList();
+            foreach (MultiContextCScanDataConfiguration cScan in configuration.MultiContextCScanDatas)
+            {
+                uint groupId = cScan.SourceContextGroupsIds.FirstOrDefault(cycle.HasGroup);
+                IGpuBufferData buffer = cScan.UseDirectToGpu && cScan.Gpu != null && cycle.HasGroup(groupId) ? bufferOf(cScan.Gpu) : null;
+                if (buffer == null)
+                {
+                    continue;
+                }
+
+                GroupLayout layout = cycle.Layouts[groupId];
+                CscanBuffer target = buffer.CscanBuffer[groupIds.IndexOf(groupId)];
+                int offset = target.Height * layout.Gates.Count * layout.ContextCount;
+                if (offset + layout.Gates.Count * layout.ContextCount > target.Amplitudes.Length)
+                {
+                    continue;
+                }
+
+                for (int context = 0; context < layout.ContextCount; context++)
+                {
+                    float[] amplitudes = cycle.GetAmplitudes(groupId, context);
+                    for (int gate = 0; gate < layout.Gates.Count; gate++)
+                    {
+                        GateMeasure measure = GateMeasure.Read(amplitudes, layout, layout.Gates[gate]);
+                        target.Amplitudes[offset + context * layout.Gates.Count + gate] = (byte)Math.Round(2.55 * Math.Max(0f, Math.Min(100f, measure.Peak)));
+                    }
+                }
+
+                target.Height++;
+            }
+
+            foreach (BScanConfiguration bScan in configuration.BScans)
+            {
+                IGpuBufferData buffer = bScan.Gpu != null && cycle.HasGroup(bScan.ContextGroupId) ? bufferOf(bScan.Gpu) : null;
+                if (buffer == null)
+                {
+                    continue;
+                }
+
+                GroupLayout layout = cycle.Layouts[bScan.ContextGroupId];
+                AscanBuffer target = buffer.BscanBuffer[groupIds.IndexOf(bScan.ContextGroupId)];
+                float[] amplitudes = cycle.GetAmplitudes(bScan.ContextGroupId, Math.Min(bScan.Context.ContextId, Math.Max(0, layout.ContextCount - 1)));
+                int offset = target.Height * layout.PointCount;
+                if (offset + amplitudes.Length > target.Amplitudes.Length)
+                {
+                    continue;
+                }
+
+                for (int index = 0; index < amplitudes.Length; index++)
+                {
+                    target.Amplitudes[offset + index] = (short)Math.Round(amplitudes[index] / 100.0 * short.MaxValue);
+                }
+
+                target.Height++;
+            }
         }
 
         /// <summary>
