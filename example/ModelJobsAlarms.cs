@@ -1,11 +1,19 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Minoza.BusinessCore;
 using Minoza.BusinessCore.DigitalInput;
 using Minoza.Model;
 using Minoza.Model.Alarm;
 using Minoza.Model.DigitalInput;
+using Minoza.Model.Display;
+using Minoza.Foundation.Storage;
+using Minoza.Model.Layout;
+using Minoza.Model.Layout.Data;
+using Minoza.Model.Layout.Scans;
+using Minoza.Model.Playback;
+using BaseUtil.Net.Value.Presentation;
 using Minoza.Model.Tool;
 using Minoza.Model.UltrasoundTechnology;
 using Minoza.Model.UltrasoundTechnology.Gate;
@@ -16,7 +24,7 @@ using BusinessCondition = Minoza.BusinessCore.Alarm.AlarmCondition;
 namespace Minoza.Example
 {
     /// <summary>
-    /// The jobs of the alarms and the digital inputs (M34, M35), through the model's public surface.
+    /// The jobs of the playback of recorded data, the alarms and the digital inputs (M33, M34, M35), through the model's public surface.
     /// </summary>
     public static class ModelJobsAlarms
     {
@@ -62,6 +70,83 @@ namespace Minoza.Example
                 });
             }
             return 0;
+        }
+
+        /// <summary>
+        /// M33: <paramref name="cycleCount"/> cycles recorded (what the A-scan of the layout shown got live); in analysis the data cursor
+        /// moved cell by cell plays the cycle recorded there into the A-scan (past the last one: no data); a play all (debug menu)
+        /// replays every cycle into the A-scan and the C-scan; on the A-scan only layout a play all replays nothing (no C-scan nor
+        /// B-scan to fill); the data saved and loaded back, the data cursor plays the cycles of the loaded file.
+        /// </summary>
+        public static int Playback(string rootFolder, int cycleCount)
+        {
+            using (var start = ModelStart.Create(rootFolder))
+            {
+                IUltrasoundController controller = start.Controller;
+                var played = new List<string>();
+                var peaks = new List<string>();
+                start.Run(() =>
+                {
+                    controller.Events.PlayBackTracker += e => played.Add(e.PlaybackType == PlaybackType.PlayAll ? "play all" : "play at");
+                    SubscribeAscan(controller, peaks);
+                });
+
+                ModelFileJobs.Record(start, cycleCount);
+                start.Run(() =>
+                {
+                    Console.WriteLine($"recorded {cycleCount} cycles, the A-scan of '{controller.DisplaySettings.Layout.Selected.Value.Name}' got [{string.Join(", ", peaks.Take(cycleCount))}]; " +
+                                      $"going to analysis: {string.Join(", ", played)}, it got [{string.Join(", ", peaks.Skip(cycleCount))}]");
+                    INumericProperty<double> cursor = controller.Inspection.ScanPosition;
+                    Console.WriteLine($"analysis: data cursor at {cursor.Value} mm (the last cycle)");
+                    for (int cell = 0; cell <= cycleCount; cell++)
+                    {
+                        MoveDataCursor(controller, cell, played, peaks);
+                    }
+
+                    played.Clear();
+                    peaks.Clear();
+                    start.Gpu.Reset();
+                    controller.DebugMenuPlaybackCommand.ForcePlayAll();
+                    Console.WriteLine($"{string.Join(", ", played)}: the A-scan got [{string.Join(", ", peaks)}], the C-scan {start.Gpu.CScanLines(0).Count} line(s) on the GPU");
+
+                    played.Clear();
+                    controller.DisplaySettings.LayoutId.Value = LayoutType.A;
+                    controller.DebugMenuPlaybackCommand.ForcePlayAll();
+                    Console.WriteLine($"play all on layout '{controller.DisplaySettings.Layout.Selected.Value.Name}': " +
+                                      $"{(played.Count == 0 ? "nothing replayed (no C-scan nor B-scan to fill)" : string.Join(", ", played))}");
+
+                    var data = ModelFileJobs.Location(Path.Combine(start.RootFolder, "Data"));
+                    controller.FileController.SaveData(data, "M33.odat");
+                    OpenResult loaded = controller.FileController.LoadData(data, "M33.odat", true);
+                    Console.WriteLine($"saved and loaded M33.odat ({(loaded.AnyValidation ? "refused" : "applied")}), layout '{controller.DisplaySettings.Layout.Selected.Value.Name}'");
+                    SubscribeAscan(controller, peaks);
+                    MoveDataCursor(controller, cycleCount - 1, played, peaks);
+                    MoveDataCursor(controller, 0, played, peaks);
+                });
+            }
+            return 0;
+        }
+
+        private static void SubscribeAscan(IUltrasoundController controller, List<string> peaks)
+        {
+            ILayout layout = controller.DisplaySettings.Layout.Selected.Value;
+            layout.Show();
+            layout.GetScansOfType<IAscan>().Single().SubscribeCycleHandler(cycle => peaks.Add(Peak(cycle)));
+        }
+
+        private static void MoveDataCursor(IUltrasoundController controller, double position, List<string> played, List<string> peaks)
+        {
+            played.Clear();
+            peaks.Clear();
+            controller.Inspection.ScanPosition.Value = position;
+            Console.WriteLine($"  data cursor at {controller.Inspection.ScanPosition.Value} mm: {string.Join(", ", played)}, the A-scan got [{string.Join(", ", peaks)}]");
+        }
+
+        // The peak of an A-scan cycle, or that it holds no data.
+        private static string Peak(IAscanCycle cycle)
+        {
+            var set = cycle.DataSets.Values.FirstOrDefault();
+            return set == null || set.PointCount == 0 ? "no data" : $"{set.AbsoluteYValues.Take(set.PointCount).Max():0.00} %";
         }
 
         /// <summary>
@@ -129,32 +214,6 @@ namespace Minoza.Example
                 case CustomDigitalInputCommand custom: return $"the host's command {custom.Identifier} on {custom.TriggerEventType}";
                 default: return command.GetType().Name;
             }
-        }
-
-        /// <summary>M33 draft.</summary>
-        public static int Playback(string rootFolder, int cycleCount)
-        {
-            using (var start = ModelStart.Create(rootFolder))
-            {
-                ModelFileJobs.Record(start, cycleCount);
-                start.Run(() =>
-                {
-                    IUltrasoundController controller = start.Controller;
-                    Console.WriteLine($"state {ModelJobs.Name(start.StateMachine.CurrentState)}, layouts {string.Join(",", controller.DisplaySettings.LayoutId.AvailableValues)}");
-                    controller.DisplaySettings.LayoutId.Value = Minoza.Model.Display.LayoutType.ACC;
-                    Console.WriteLine($"layout {controller.DisplaySettings.LayoutId.Value} {controller.DisplaySettings.Layout.Selected.Value?.Name}");
-                    controller.Events.PlayBackTracker += e => Console.WriteLine("  tracker: " + e.PlaybackType);
-                    var cursor = controller.Inspection.ScanPosition;
-                    Console.WriteLine($"cursor {cursor.Value} {cursor.Unit} [{cursor.Minimum}, {cursor.Maximum}] ro {cursor.IsReadOnly}");
-                    for (int cell = 0; cell <= cycleCount; cell++)
-                    {
-                        cursor.Value = cell;
-                        Console.WriteLine($"cursor {cursor.Value}");
-                    }
-                    controller.DebugMenuPlaybackCommand.ForcePlayAll();
-                });
-            }
-            return 0;
         }
 
         private static string OnOff(bool on)

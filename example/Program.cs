@@ -36,6 +36,7 @@ namespace Minoza.Example
             "  M6 <root folder> <cycles>        record cycles, export the C-scan and B-scan to text and the raw cycles\n" +
             "  M29 <root folder> <cycles> [layouts...]   layouts offered (TFM end refused); each shown in acquisition: what its scans received\n" +
             "  M30 <root folder> <cycles> <zoom> <pan>   record, zoom and pan the ACS layout's axes in analysis, reset; refused in acquisition\n" +
+            "  M33 <root folder> <cycles>       record; in analysis the data cursor plays each cycle, play all, not on layout A (refused), a loaded file\n" +
             "  M34 <root folder> <alarm> And|Or <count>   alarm with no group (refused), on the current group's gate A and thickness, enabled\n" +
             "  M35 <root folder> <input>=<command>...     digital inputs: the host's actions, enabled in setup (refused), in acquisition, triggered";
 
@@ -66,8 +67,8 @@ namespace Minoza.Example
                 case "M29": return Print(ModelJobsLayout.Layouts(rest[0], int.Parse(rest[1]), rest.Skip(2)));
                 case "M30": return Print(ModelJobsLayout.Zoom(rest[0], int.Parse(rest[1]), double.Parse(rest[2]), double.Parse(rest[3])));
                 case "M33": return ModelJobsAlarms.Playback(rest[0], int.Parse(rest[1]));
-                case "M35": return ModelJobsAlarms.DigitalInputs(rest[0], rest.Skip(1).Select(p => p.Split('=')).ToDictionary(p => uint.Parse(p[0]), p => (Minoza.Model.DigitalInput.DigitalInputCommand)Enum.Parse(typeof(Minoza.Model.DigitalInput.DigitalInputCommand), p[1])));
                 case "M34": return ModelJobsAlarms.Alarms(rest[0], uint.Parse(rest[1]), (Minoza.Model.Tool.BooleanOperator)Enum.Parse(typeof(Minoza.Model.Tool.BooleanOperator), rest[2]), int.Parse(rest[3]));
+                case "M35": return ModelJobsAlarms.DigitalInputs(rest[0], rest.Skip(1).Select(p => p.Split('=')).ToDictionary(p => uint.Parse(p[0]), p => (Minoza.Model.DigitalInput.DigitalInputCommand)Enum.Parse(typeof(Minoza.Model.DigitalInput.DigitalInputCommand), p[1])));
                 default:
                     Console.WriteLine(Usage);
                     return 1;

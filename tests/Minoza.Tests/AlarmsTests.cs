@@ -9,6 +9,10 @@ using Minoza.Example;
 using Minoza.Model;
 using Minoza.Model.Alarm;
 using Minoza.Model.DigitalInput;
+using Minoza.Model.Display;
+using Minoza.Model.Layout.Data;
+using Minoza.Model.Layout.Scans;
+using Minoza.Model.Playback;
 using Minoza.Model.Tool;
 using Minoza.Model.UltrasoundTechnology;
 using Xunit;
@@ -32,6 +36,57 @@ namespace Minoza.Tests
         private static DigitalInputConfig EngineInput(ModelStart start, uint id)
         {
             return (DigitalInputConfig)start.Engine.BusinessCore.Mechanical.DigitalInputs.First(i => i.ID == id);
+        }
+
+        [Fact]
+        public void M33_TheDataCursorPlaysTheCycleRecordedThereAndPlayAllReplaysThemAllFromTheFileRecordedOrLoaded()
+        {
+            using (var start = Start())
+            {
+                IUltrasoundController controller = start.Controller;
+                var peaks = new List<float>();
+                var played = new List<PlaybackType>();
+                AscanCycleHandler keepPeak = cycle => peaks.Add(cycle.DataSets.Values.Select(set => set.AbsoluteYValues.Take(set.PointCount).DefaultIfEmpty(float.NaN).Max()).DefaultIfEmpty(float.NaN).First());
+                start.Run(() =>
+                {
+                    controller.Events.PlayBackTracker += e => played.Add(e.PlaybackType);
+                    controller.DisplaySettings.Layout.Selected.Value.Show();
+                    controller.DisplaySettings.Layout.Selected.Value.GetScansOfType<IAscan>().Single().SubscribeCycleHandler(keepPeak);
+                });
+                ModelFileJobs.Record(start, 3);
+                start.Run(() =>
+                {
+                    var recorded = peaks.Take(3).ToList();
+                    Assert.Equal(3, recorded.Distinct().Count());
+                    Func<double, float?> playAt = position =>
+                    {
+                        peaks.Clear();
+                        controller.Inspection.ScanPosition.Value = position;
+                        return peaks.Count == 1 ? peaks[0] : (float?)null;
+                    };
+                    Assert.Equal(recorded[1], playAt(1));
+                    Assert.Equal(recorded[0], playAt(0));
+                    Assert.True(float.IsNaN(playAt(3).Value));
+
+                    peaks.Clear();
+                    start.Gpu.Reset();
+                    controller.DebugMenuPlaybackCommand.ForcePlayAll();
+                    Assert.Equal(recorded, peaks);
+                    Assert.Equal(3, start.Gpu.CScanLines(0).Count);
+
+                    played.Clear();
+                    controller.DisplaySettings.LayoutId.Value = LayoutType.A;
+                    controller.DebugMenuPlaybackCommand.ForcePlayAll();
+                    Assert.Empty(played);
+
+                    var data = ModelFileJobs.Location(Path.Combine(start.RootFolder, "Data"));
+                    controller.FileController.SaveData(data, "M33.odat");
+                    Assert.False(controller.FileController.LoadData(data, "M33.odat", true).AnyValidation);
+                    controller.DisplaySettings.Layout.Selected.Value.Show();
+                    controller.DisplaySettings.Layout.Selected.Value.GetScansOfType<IAscan>().Single().SubscribeCycleHandler(keepPeak);
+                    Assert.Equal(recorded[2], playAt(2));
+                });
+            }
         }
 
         [Fact]
