@@ -179,7 +179,7 @@ namespace Minoza.Example
                         IDigitalInput input = controller.DigitalInputs.AvailableValues.First(i => i.ID.ToUint() == pair.Key);
                         input.InputCommand.Value = pair.Value;
                         input.IsEnabled.Value = true;
-                        Console.WriteLine($"input {input.ID} {OnOff(input.IsEnabled.Value)} on {input.InputCommand.Value} (command read only {input.InputCommand.IsReadOnly}): " +
+                        Console.WriteLine($"input {input.ID} {OnOff(input.IsEnabled.Value)}, command {input.InputCommand.Value} (read only {input.InputCommand.IsReadOnly}): " +
                                           $"engine input {Describe(EngineInput(start, pair.Key).Command.Value)}");
                     }
                     foreach (uint id in commands.Keys)
