@@ -162,6 +162,7 @@ namespace Minoza.Model.File
             _dataFilePath = path;
             CurrentFileName = fileName;
             _controller.InternalFileTraceability.DataCrc = file.ComputeChecksumOnData();
+            Pipeline.PlaybackFile = file;
             return ApplySetup(setup);
         }
 
@@ -220,6 +221,7 @@ namespace Minoza.Model.File
             _dataFile = OpenForReading(path);
             _dataFilePath = path;
             CurrentFileName = fileName;
+            Pipeline.PlaybackFile = _dataFile;
         }
 
         /// <inheritdoc />
@@ -425,6 +427,7 @@ namespace Minoza.Model.File
                 _dataFile.SaveAndClose();
             }
 
+            Pipeline.PlaybackFile = null;
             _dataFile.Dispose();
             _dataFile = null;
         }
