@@ -5,5 +5,24 @@ namespace Minoza.Model.Reading
     /// </summary>
     public enum MeasurementMode
     {
+        /// <summary>
+        /// Conventional ultrasound (pulse echo).
+        /// </summary>
+        UT,
+
+        /// <summary>
+        /// Phased array.
+        /// </summary>
+        PA,
+
+        /// <summary>
+        /// Total focusing method.
+        /// </summary>
+        TFM,
+
+        /// <summary>
+        /// Time of flight diffraction.
+        /// </summary>
+        TOFD
     }
 }

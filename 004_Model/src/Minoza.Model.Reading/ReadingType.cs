@@ -61,11 +61,6 @@ namespace Minoza.Model.Reading
         AmplitudeB,
 
         /// <summary>
-        /// Amplitude C.
-        /// </summary>
-        AmplitudeC,
-
-        /// <summary>
         /// Amplitude Error.
         /// </summary>
         AmplitudeError,
@@ -84,11 +79,6 @@ namespace Minoza.Model.Reading
         /// Amplitude Measurement Reference Delta.
         /// </summary>
         AmplitudeMeasurementReferenceDelta,
-
-        /// <summary>
-        /// Amplitude Percent.
-        /// </summary>
-        AmplitudePercent,
 
         /// <summary>
         /// Amplitude Reference Ultrasound.
@@ -254,11 +244,6 @@ namespace Minoza.Model.Reading
         /// C Scan Amplitude Max To Reference Percent.
         /// </summary>
         CScanAmplitudeMaxToReferencePercent,
-
-        /// <summary>
-        /// C Scan Amplitude Three Points Or Flank.
-        /// </summary>
-        CScanAmplitudeThreePointsOrFlank,
 
         /// <summary>
         /// C Scan Amplitude Three Points Or Flank To Reference Percent.
@@ -981,11 +966,6 @@ namespace Minoza.Model.Reading
         GateAmplitude,
 
         /// <summary>
-        /// Gate Amplitude1 A.
-        /// </summary>
-        GateAmplitude1A,
-
-        /// <summary>
         /// Gate Amplitude2 A.
         /// </summary>
         GateAmplitude2A,
@@ -1044,11 +1024,6 @@ namespace Minoza.Model.Reading
         /// Gate Maximum Amplitude.
         /// </summary>
         GateMaximumAmplitude,
-
-        /// <summary>
-        /// Gate Peak Position Max.
-        /// </summary>
-        GatePeakPositionMax,
 
         /// <summary>
         /// Gate Peak Position Min.
@@ -1281,11 +1256,6 @@ namespace Minoza.Model.Reading
         HybridTof,
 
         /// <summary>
-        /// Hybrid Tof Amp Depth1.
-        /// </summary>
-        HybridTofAmpDepth1,
-
-        /// <summary>
         /// Hybrid Tof Amp Depth1 Amp 90 Degree.
         /// </summary>
         HybridTofAmpDepth1Amp_90Degree,
@@ -1334,11 +1304,6 @@ namespace Minoza.Model.Reading
         /// Hybrid Tof Amp Depth2 Phase.
         /// </summary>
         HybridTofAmpDepth2Phase,
-
-        /// <summary>
-        /// Hybrid Tof Amp Depth2 Phase 90 Degree.
-        /// </summary>
-        HybridTofAmpDepth2Phase_90Degree,
 
         /// <summary>
         /// Hybrid Tof Amp Depth3.
@@ -1439,11 +1404,6 @@ namespace Minoza.Model.Reading
         /// Instrument Minimum Thickness In Gate Zone D5088.
         /// </summary>
         InstrumentMinimumThicknessInGateZoneD5088,
-
-        /// <summary>
-        /// Instrument Thickness.
-        /// </summary>
-        InstrumentThickness,
 
         /// <summary>
         /// Instrument Transmitter Receiver Minimum Thickness.
@@ -1689,11 +1649,6 @@ namespace Minoza.Model.Reading
         /// Nd Circ Bind HM.
         /// </summary>
         NdCircBindHM,
-
-        /// <summary>
-        /// Nm Amp1.
-        /// </summary>
-        NmAmp1,
 
         /// <summary>
         /// Nm Amp1 Amp 90 Degree.
@@ -2220,20 +2175,7 @@ namespace Minoza.Model.Reading
         /// </summary>
         RfProbeSkew,
 
-        /// <summary>
-        /// Scan Position.
-        /// </summary>
-        Scan_Position,
 
-        /// <summary>
-        /// Scan Position Remote.
-        /// </summary>
-        Scan_Position_Remote,
-
-        /// <summary>
-        /// Scan Position Remote 2.
-        /// </summary>
-        Scan_Position_Remote_2,
 
         /// <summary>
         /// Scan Measurement.
@@ -2384,11 +2326,6 @@ namespace Minoza.Model.Reading
         /// Tgc Db Rate Amplitude.
         /// </summary>
         TgcDbRateAmplitude,
-
-        /// <summary>
-        /// Thickness1.
-        /// </summary>
-        Thickness1,
 
         /// <summary>
         /// Thickness2.
@@ -2978,6 +2915,71 @@ namespace Minoza.Model.Reading
         /// <summary>
         /// Wedge Delay Value (a reading of the setup's reading lists).
         /// </summary>
-        WedgeDelayValue
+        WedgeDelayValue,
+
+        /// <summary>
+        /// The peak amplitude in gate A, as the C-scan reading accessor reads it (same as <see cref="GateAmplitude"/>, the data the pipeline configuration asks for).
+        /// </summary>
+        AmplitudeC = GateAmplitude,
+
+        /// <summary>
+        /// The peak amplitude in gate A, as the reading requirements name it (same as <see cref="GateAmplitude"/>).
+        /// </summary>
+        NmAmp1 = GateAmplitude,
+
+        /// <summary>
+        /// The peak amplitude in gate A (A%) that the readings configurator always asks for (same as <see cref="GateAmplitude"/>: it is not added again when that reading is shown).
+        /// </summary>
+        AmplitudePercent = GateAmplitude,
+
+        /// <summary>
+        /// The peak amplitude in gate A that the sizing and ERS readings read beside their position (same as <see cref="GateAmplitude"/>, the amplitude the pipeline configuration of a peak position asks for).
+        /// </summary>
+        CScanAmplitudeThreePointsOrFlank = GateAmplitude,
+
+        /// <summary>
+        /// The thickness between the events of the group's thickness source, as the reading descriptor factory names it (same as <see cref="ThicknessC"/>).
+        /// </summary>
+        Thickness1 = ThicknessC,
+
+        /// <summary>
+        /// The thickness between the events of the group's thickness source, as the pipeline configuration names it (same as <see cref="ThicknessC"/>).
+        /// </summary>
+        InstrumentThickness = ThicknessC,
+
+        /// <summary>
+        /// The thickness, as the reading requirements name it: any gate on, a part with a thickness (same as <see cref="ThicknessC"/>).
+        /// </summary>
+        HybridTofAmpDepth2Phase_90Degree = ThicknessC,
+
+        /// <summary>
+        /// The sizing reading at the peak of gate A, as the reading descriptor factory names it (same as <see cref="SizingDacAmplitudeC"/>).
+        /// </summary>
+        GateAmplitude1A = SizingDacAmplitudeC,
+
+        /// <summary>
+        /// The position of the peak of gate A with its amplitude, as the pipeline configuration names the sizing reading (same as <see cref="SizingDacAmplitudeC"/>).
+        /// </summary>
+        GatePeakPositionMax = SizingDacAmplitudeC,
+
+        /// <summary>
+        /// The sizing reading (time of flight and amplitude in gate A), as the reading requirements name it (same as <see cref="SizingDacAmplitudeC"/>).
+        /// </summary>
+        HybridTofAmpDepth1 = SizingDacAmplitudeC,
+
+        /// <summary>
+        /// The measure cursor on the scan axis, as the reading descriptor factory names it (same as <see cref="ScanMeasurement"/>).
+        /// </summary>
+        Scan_Position = ScanMeasurement,
+
+        /// <summary>
+        /// The reference cursor on the scan axis, as the reading descriptor factory names it (same as <see cref="ScanReference"/>).
+        /// </summary>
+        Scan_Position_Remote = ScanReference,
+
+        /// <summary>
+        /// The distance between the scan cursors, as the reading descriptor factory names it (same as <see cref="ScanMeasurementReferenceDelta"/>).
+        /// </summary>
+        Scan_Position_Remote_2 = ScanMeasurementReferenceDelta
     }
 }

@@ -387,6 +387,24 @@ namespace Minoza.Model.Setup.Enums
         DiffractionAmplitude,
 
         /// <summary>SAFTAmplitude.</summary>
-        SAFTAmplitude
+        SAFTAmplitude,
+
+        /// <summary>The peak amplitude in gate A (A%), of the C-scan data.</summary>
+        AmplitudeC,
+
+        /// <summary>The thickness between the events of the thickness source, of the C-scan data.</summary>
+        ThicknessC,
+
+        /// <summary>The sizing reading at the peak of gate A, against the group's sizing curve.</summary>
+        SizingDacAmplitudeC,
+
+        /// <summary>The reference cursor on the scan axis.</summary>
+        ScanReference,
+
+        /// <summary>The measure cursor on the scan axis.</summary>
+        ScanMeasurement,
+
+        /// <summary>The distance between the scan cursors.</summary>
+        ScanMeasurementReferenceDelta
     }
 }
