@@ -1,38 +1,39 @@
 namespace Minoza.Model.Data
 {
     /// <summary>
-    /// How cursors move: by jumps or steps, the reference or the measure, and what a difference moves.
+    /// How cursors move, the two modes offered: by jumps, the reference cursor moving alone, or by steps, the measure cursor
+    /// following the reference. The names the cursor position pairs switch on are synonyms of these two.
     /// </summary>
     public enum CursorMovingMode
     {
         /// <summary>
-        /// The cursor jumps to the position.
+        /// The cursor jumps to the position: moving the reference changes the difference.
         /// </summary>
         Jump,
 
         /// <summary>
-        /// The cursor moves by steps.
+        /// Same as <see cref="Jump"/>: moving the reference changes the difference, the indication.
+        /// </summary>
+        DifferenceMovesIndication = Jump,
+
+        /// <summary>
+        /// Same as <see cref="Jump"/>: the reference cursor moves alone.
+        /// </summary>
+        Reference = Jump,
+
+        /// <summary>
+        /// The cursor moves by steps: the measure follows the reference, keeping the difference.
         /// </summary>
         Step,
 
         /// <summary>
-        /// The measure cursor moves.
+        /// Same as <see cref="Step"/>: moving the reference or changing the difference moves the measure, the source.
         /// </summary>
-        Measure,
+        DifferenceMovesSource = Step,
 
         /// <summary>
-        /// The reference cursor moves.
+        /// Same as <see cref="Step"/>: the measure cursor moves with the reference.
         /// </summary>
-        Reference,
-
-        /// <summary>
-        /// Changing the difference moves the source cursor.
-        /// </summary>
-        DifferenceMovesSource,
-
-        /// <summary>
-        /// Changing the difference moves the indication cursor.
-        /// </summary>
-        DifferenceMovesIndication
+        Measure = Step
     }
 }

@@ -16,9 +16,9 @@ namespace Minoza.Model.Data
         Index = Reference,
 
         /// <summary>
-        /// Same as <see cref="Reference"/>.
+        /// Same as <see cref="Reference"/>: the cursor the position pairs take as their reference.
         /// </summary>
-        RequestedCursor = Reference,
+        MeasuredCursor = Reference,
 
         /// <summary>
         /// Same as <see cref="Reference"/>.
@@ -51,9 +51,9 @@ namespace Minoza.Model.Data
         Scan = Measure,
 
         /// <summary>
-        /// Same as <see cref="Measure"/>.
+        /// Same as <see cref="Measure"/>: the cursor the position pairs take as their measure.
         /// </summary>
-        MeasuredCursor = Measure,
+        RequestedCursor = Measure,
 
         /// <summary>
         /// Same as <see cref="Measure"/>.

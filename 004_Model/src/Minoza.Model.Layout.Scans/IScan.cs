@@ -8,7 +8,7 @@ namespace Minoza.Model.Layout.Scans
     /// <summary>
     /// A scan of a layout: its display axes, its zoom and its cursors.
     /// </summary>
-    internal interface IScan : IScanBase
+    public interface IScan : IScanBase
     {
         /// <summary>
         /// Gets the display axes of the scan.

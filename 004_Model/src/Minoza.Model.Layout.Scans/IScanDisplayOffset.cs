@@ -5,7 +5,7 @@ namespace Minoza.Model.Layout.Scans
     /// <summary>
     /// The part of the scan axis a scan shows, as ratios of its width.
     /// </summary>
-    internal interface IScanDisplayOffset
+    public interface IScanDisplayOffset
     {
         /// <summary>
         /// Raised when the ratios change.

@@ -10,7 +10,7 @@ namespace Minoza.Model.Layout.Scans
     /// <summary>
     /// A scan that draws data over a surface (B-scan, C-scan, S-scan, end view...).
     /// </summary>
-    internal interface ISurfaceScan : IScan
+    public interface ISurfaceScan : IScan
     {
         /// <summary>
         /// Gets how the scan compresses its data.

@@ -4,7 +4,7 @@ using Minoza.Model.Display.Palette;
 
 namespace Minoza.Model.Layout.Scans
 {
-    interface IScanBase
+    public interface IScanBase
     {
         IObservableValue<uint> GroupId { get; }
 
