@@ -3,14 +3,15 @@ using System;
 using System.Collections.Generic;
 using BaseUtil.Net.Unit;
 using BaseUtil.Net.Value;
+using Minoza.BusinessCore.Calibration;
 using Minoza.BusinessCore.Calibration.Dgs;
 using IReadOnlySizingCurve = Minoza.Model.UltrasoundTechnology.Sizing.IReadOnlySizingCurve;
 
 namespace Minoza.BusinessCore.Engine
 {
     /// <summary>
-    /// A context of a phased array or conventional group: one beam, sharing the A-scan window of its group. It has no
-    /// sizing curve until a calibration gives it one.
+    /// A context of a phased array or conventional group: one beam, sharing the A-scan window of its group. It keeps its
+    /// sizing curves: DAC and DGS without points, and the flat TCG curve, until a calibration sets their points.
     /// </summary>
     internal sealed class Context : IContext
     {
@@ -31,7 +32,9 @@ namespace Minoza.BusinessCore.Engine
             SumGain = ValueFactory.Bounded(0.0, -40.0, 40.0, 0.1, UnitType.Decibel);
             SumGainMode = ValueFactory.Choice(BusinessCore.SumGainMode.Automatic, (SumGainMode[])Enum.GetValues(typeof(SumGainMode)));
             DgsInfo = new DgsContextInfo();
-            TimeCorrectedGainCurve = ValueFactory.Observable<IReadOnlySizingCurve>(null);
+            DistanceAmplitudeCorrection = new SizingCurve(null);
+            DistanceGainSizing = new SizingCurve(null);
+            TimeCorrectedGainCurve = ValueFactory.Observable<IReadOnlySizingCurve>(new TcgPointCurve(new[] { new TcgPoint(0.0, 0.0) }));
         }
 
         /// <inheritdoc />
@@ -63,10 +66,10 @@ namespace Minoza.BusinessCore.Engine
         public IDGSContextInfo DgsInfo { get; }
 
         /// <inheritdoc />
-        public IReadOnlySizingCurve DistanceAmplitudeCorrection => null;
+        public IReadOnlySizingCurve DistanceAmplitudeCorrection { get; }
 
         /// <inheritdoc />
-        public IReadOnlySizingCurve DistanceGainSizing => null;
+        public IReadOnlySizingCurve DistanceGainSizing { get; }
 
         /// <inheritdoc />
         public IObservableValue<IReadOnlySizingCurve> TimeCorrectedGainCurve { get; }
