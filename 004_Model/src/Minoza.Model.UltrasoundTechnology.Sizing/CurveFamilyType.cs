@@ -11,11 +11,6 @@ namespace Minoza.Model.UltrasoundTechnology.Sizing
         DependencyMode,
 
         /// <summary>
-        /// Same as <see cref="DependencyMode"/>.
-        /// </summary>
-        Selection = DependencyMode,
-
-        /// <summary>
         /// The curves are set independently.
         /// </summary>
         IndependentMode,
@@ -33,6 +28,11 @@ namespace Minoza.Model.UltrasoundTechnology.Sizing
         /// <summary>
         /// Same as <see cref="FamilyMode"/>.
         /// </summary>
-        CalibrationReference = FamilyMode
+        CalibrationReference = FamilyMode,
+
+        /// <summary>
+        /// A curve of the family is being selected: the DAC curve, which tells it apart from every mode, hides.
+        /// </summary>
+        Selection
     }
 }
