@@ -34,6 +34,10 @@ namespace Minoza.Example
             "  M2 <root folder>                 setup, acquisition, pause/resume, analysis, acquisition, calibration, setup (refused), ...\n" +
             "  M5 <root folder> <cycles>        save and load a setup, record cycles through a new stream, save and load them, previews\n" +
             "  M6 <root folder> <cycles>        record cycles, export the C-scan and B-scan to text and the raw cycles\n" +
+            "  M25 <root folder> <cycles> DAC|DGS|TCG <µs:value...>   the sizing type, the engine's curve: the A-scan's curve, the sizing reading\n" +
+            "  M26 <root folder> <cycles> <scan reference> <scan measure> <list> <readings...>   the reading catalogue; readings set into a list, their values\n" +
+            "  M27 <root folder> <cycles> <scan> <reference> <measure>   data cursor, cursor pairs of each axis, moving modes, C-scan clicks\n" +
+            "  M28 <root folder> <cycles> <scan> <comment> <defect type>   indications: add, edit, remove (twice), capacity, cleared by setup\n" +
             "  M29 <root folder> <cycles> [layouts...]   layouts offered (TFM end refused); each shown in acquisition: what its scans received";
 
         public static int Main(string[] args)
@@ -60,6 +64,11 @@ namespace Minoza.Example
                 case "F6": return FileJobs.Validate(ParseLayout(rest));
                 case "M5": return ModelFileJobs.SaveAndLoad(rest[0], int.Parse(rest[1]));
                 case "M6": return ModelFileJobs.Export(rest[0], int.Parse(rest[1]));
+                case "M25": return Print(ModelJobsReadings.Sizing(rest[0], int.Parse(rest[1]), rest[2], rest.Skip(3).ToList()));
+                case "M26": return Print(ModelJobsReadings.Readings(rest[0], int.Parse(rest[1]), double.Parse(rest[2]), double.Parse(rest[3]), int.Parse(rest[4]),
+                                                                    rest.Skip(5).Select(name => (Minoza.Model.Reading.ReadingType)Enum.Parse(typeof(Minoza.Model.Reading.ReadingType), name)).ToList()));
+                case "M27": return Print(ModelJobsReadings.Cursors(rest[0], int.Parse(rest[1]), double.Parse(rest[2]), double.Parse(rest[3]), double.Parse(rest[4])));
+                case "M28": return Print(ModelJobsReadings.Indications(rest[0], int.Parse(rest[1]), double.Parse(rest[2]), rest[3], rest[4]));
                 case "M29": return Print(ModelJobsLayout.Layouts(rest[0], int.Parse(rest[1]), rest.Skip(2)));
                 default:
                     Console.WriteLine(Usage);

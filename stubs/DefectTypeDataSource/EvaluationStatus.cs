@@ -8,5 +8,11 @@ namespace DefectTypeDataSource
     {
         /// <summary>The indication is not evaluated yet.</summary>
         NotEvaluated,
+
+        /// <summary>The indication is evaluated and accepted.</summary>
+        Accepted,
+
+        /// <summary>The indication is evaluated and rejected.</summary>
+        Rejected,
     }
 }

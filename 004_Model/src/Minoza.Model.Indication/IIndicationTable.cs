@@ -41,5 +41,11 @@ namespace Minoza.Model.Indication
         /// <param name="identifier">The identifier of the indication.</param>
         /// <returns>True when it was removed.</returns>
         bool Remove(IndicationIdentifier identifier);
+
+        /// <summary>
+        /// Sets how many indication identifiers the table can give (no more indications can be added past them).
+        /// </summary>
+        /// <param name="maximumCapacity">The number of identifiers.</param>
+        void SetMaximumIdSupported(uint maximumCapacity);
     }
 }

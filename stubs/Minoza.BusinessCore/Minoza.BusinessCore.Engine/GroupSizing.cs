@@ -1,5 +1,6 @@
 // Stand-in for Minoza.BusinessCore, the business and acquisition engine under the model, which can't be had.
 using System;
+using System.Linq;
 using BaseUtil.Net.Value;
 using BaseUtil.Net.Value.Presentation;
 using ISizing = Minoza.Model.UltrasoundTechnology.ISizing;
@@ -18,7 +19,7 @@ namespace Minoza.BusinessCore.Engine
         /// </summary>
         internal GroupSizing()
         {
-            SizingType = new ChoiceProperty<SizingType>(ValueFactory.Choice(Minoza.Model.UltrasoundTechnology.Sizing.SizingType.None, (SizingType[])Enum.GetValues(typeof(SizingType))));
+            SizingType = new ChoiceProperty<SizingType>(ValueFactory.Choice(Minoza.Model.UltrasoundTechnology.Sizing.SizingType.None, ((SizingType[])Enum.GetValues(typeof(SizingType))).Distinct().ToArray()));
             Compliance = new SizingCompliance();
             SelectedSizingPointIndex = ValueFactory.Observable(-1);
         }
