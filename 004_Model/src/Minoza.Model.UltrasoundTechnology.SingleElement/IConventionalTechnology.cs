@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace Minoza.Model.UltrasoundTechnology.SingleElement
 {
     /// <summary>
@@ -5,5 +7,14 @@ namespace Minoza.Model.UltrasoundTechnology.SingleElement
     /// </summary>
     public interface IConventionalTechnology
     {
+        /// <summary>
+        /// Gets the conventional (UT-UT) connectors.
+        /// </summary>
+        ISingleElementConnector Connector { get; }
+
+        /// <summary>
+        /// Gets the identifiers of the conventional connectors.
+        /// </summary>
+        IReadOnlyList<ConnectorIdentifier> AvailableSingleElementConnectors { get; }
     }
 }

@@ -13,11 +13,6 @@ namespace Minoza.Model.UltrasoundTechnology
         /// <summary>
         /// Same as <see cref="PhasedArray"/>.
         /// </summary>
-        Phasedarray = PhasedArray,
-
-        /// <summary>
-        /// Same as <see cref="PhasedArray"/>.
-        /// </summary>
         MultiElement = PhasedArray,
 
         /// <summary>
@@ -28,6 +23,12 @@ namespace Minoza.Model.UltrasoundTechnology
         /// <summary>
         /// Same as <see cref="Conventional"/>.
         /// </summary>
-        SingleElement = Conventional
+        SingleElement = Conventional,
+
+        /// <summary>
+        /// Same as <see cref="Conventional"/>: ProbeAssembly makes its pitch-catch assembly from the conventional probes of
+        /// the pulser and the receiver, and only the conventional connectors have a receiver.
+        /// </summary>
+        Phasedarray = Conventional
     }
 }

@@ -15,7 +15,7 @@ namespace Minoza.BusinessCore.Conventional
         private readonly ConventionalTransducerBuilder _pulserTransducerBuilder = new ConventionalTransducerBuilder();
         private readonly ConventionalWedgeBuilder _wedgeBuilder = new ConventionalWedgeBuilder();
         private readonly ObservableValue<bool> _isIntegratedWedge = EquipmentValues.Observable(false, nameof(IsIntegratedWedge));
-        private readonly ObservableValue<ProbeConfigurationType> _type = EquipmentValues.Observable(default(ProbeConfigurationType), nameof(Type));
+        private readonly ObservableValue<ProbeConfigurationType> _type = EquipmentValues.Observable(ProbeConfigurationType.PulseEchoSingleElement, nameof(Type));
 
         internal ConventionalProbeBuilder(string defaultWedgeModel, double defaultWedgeVelocity)
         {
@@ -45,7 +45,7 @@ namespace Minoza.BusinessCore.Conventional
         public IObservableValue<ProbeConfigurationType> Type => _type;
 
         /// <summary>
-        /// Puts the default probe back: an "Unknown" 5 MHz transducer with a 6 mm round element on the default wedge.
+        /// Puts the default probe back: an "Unknown" 5 MHz pulse-echo transducer with a 6 mm round element on the default wedge.
         /// </summary>
         public void Reset()
         {
@@ -67,7 +67,7 @@ namespace Minoza.BusinessCore.Conventional
                 Offset = new ConventionalWedgeOffset { Primary = ConventionalWedgeOffset.DefaultPrimaryOffsetInMeter }
             });
             _isIntegratedWedge.SetValue(false);
-            _type.SetValue(default(ProbeConfigurationType));
+            _type.SetValue(ProbeConfigurationType.PulseEchoSingleElement);
         }
 
         /// <summary>

@@ -24,6 +24,7 @@ namespace Minoza.BusinessCore.PhasedArray
         private readonly BoundedValue<uint> _elementOffset;
         private readonly BoundedValue<uint> _receiverElementOffset;
         private readonly Dictionary<ConnectorIdentifier, IConventionalConnector> _conventionalConnectors = new Dictionary<ConnectorIdentifier, IConventionalConnector>();
+        private readonly Dictionary<ConnectorIdentifier, IPhasedArrayConnector> _phasedArrayConnectors = new Dictionary<ConnectorIdentifier, IPhasedArrayConnector>();
 
         /// <summary>
         /// Creates a connector of the given number of elements.
@@ -31,6 +32,7 @@ namespace Minoza.BusinessCore.PhasedArray
         public PhasedArrayConnector(ConnectorIdentifier identifier, uint elementQuantity)
         {
             Identifier = identifier;
+            _phasedArrayConnectors.Add(identifier, this);
             _elementOffset = EquipmentValues.Bounded(0u, 0u, elementQuantity - 1, UnitType.None, nameof(ElementOffset));
             _receiverElementOffset = EquipmentValues.Bounded(0u, 0u, elementQuantity - 1, UnitType.None, nameof(ReceiverElementOffset));
             SupportedProbeConfigurationTypes = Enum.GetValues(typeof(ProbeConfigurationType)).Cast<ProbeConfigurationType>().ToList();
@@ -177,10 +179,17 @@ namespace Minoza.BusinessCore.PhasedArray
             _conventionalConnectors.Add(connector.Identifier, connector);
         }
 
+        /// <summary>
+        /// Adds a phased array connector to the ones the adapter gives (this connector first).
+        /// </summary>
+        internal void AddPhasedArrayConnector(IPhasedArrayConnector connector)
+        {
+            _phasedArrayConnectors.Add(connector.Identifier, connector);
+        }
+
         private PhasedArrayAdapter CreateAdapter(IPhasedArrayAdapterInformation information)
         {
-            var phasedArrayConnectors = new Dictionary<ConnectorIdentifier, IPhasedArrayConnector> { { Identifier, this } };
-            return new PhasedArrayAdapter(information, phasedArrayConnectors, _conventionalConnectors);
+            return new PhasedArrayAdapter(information, _phasedArrayConnectors, _conventionalConnectors);
         }
     }
 }

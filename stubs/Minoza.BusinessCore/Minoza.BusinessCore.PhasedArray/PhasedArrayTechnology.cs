@@ -11,8 +11,9 @@ using ConnectorType = Minoza.Model.UltrasoundTechnology.ConnectorType;
 namespace Minoza.BusinessCore.PhasedArray
 {
     /// <summary>
-    /// The phased array technology: one phased array connector of 64 elements whose adapter also gives a conventional
-    /// connector on its elements, and the focal law generation of its groups.
+    /// The phased array technology: one phased array connector of 64 elements whose adapter gives it and a second phased
+    /// array connector (the model puts one probe assembly on each) and a conventional connector on its elements, and the
+    /// focal law generation of its groups.
     /// </summary>
     public sealed class PhasedArrayTechnology : IPhasedArrayTechnology
     {
@@ -32,6 +33,7 @@ namespace Minoza.BusinessCore.PhasedArray
             var phasedArrayIdentifier = new ConnectorIdentifier(1, "PA", ConnectorType.PhasedArray);
             var conventionalIdentifier = new ConnectorIdentifier(2, "PA-UT", ConnectorType.Conventional);
             var mainConnector = new PhasedArrayConnector(phasedArrayIdentifier, ElementQuantity);
+            mainConnector.AddPhasedArrayConnector(new PhasedArrayConnector(new ConnectorIdentifier(5, "PA2", ConnectorType.PhasedArray), ElementQuantity));
             mainConnector.AddConventionalConnector(new ConventionalConnector(conventionalIdentifier, 1, 1, 1, ElementQuantity, true, mainConnector.PulserVoltage));
             _connectors = new Dictionary<ConnectorIdentifier, IPhasedArrayConnector> { { phasedArrayIdentifier, mainConnector } };
             DefaultBeamParametersFactory = new BeamGenerationParametersFactory(specimen);

@@ -3,7 +3,8 @@ namespace Minoza.BusinessCore
 {
     /// <summary>
     /// The numbering of the instrument's connectors: 1 is the phased array connector, 2 its conventional (PA-UT)
-    /// connector, and the conventional UT-UT connectors (P1R1, P2R2) follow from 3 (see ConventionalTechnology).
+    /// connector, the conventional UT-UT connectors (P1R1, P2R2) follow from 3 (see ConventionalTechnology), and 5 is the
+    /// second phased array connector of the adapter (see PhasedArrayTechnology).
     /// </summary>
     public static class ConnectorIdentifierGenerator
     {

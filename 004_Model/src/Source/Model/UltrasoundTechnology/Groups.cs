@@ -532,7 +532,7 @@ namespace Minoza.Model.UltrasoundTechnology
 
         public void RemoveAllGroupsUsingProbeAssembly(IProbeAssembly probeAssembly)
         {
-            foreach (Group group in _groupCollection)
+            foreach (Group group in _groupCollection.ToList())
             {
                 if (group.SourceProbeAssembly.Value == probeAssembly)
                 {
