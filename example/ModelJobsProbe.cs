@@ -114,6 +114,86 @@ namespace Minoza.Example
             return lines;
         }
 
+        /// <summary>
+        /// M9: the probe and wedge databases. Writes a factory phased array probe and wedge of the given model, starts the
+        /// model, browses the factory and user probes, adds a user probe and a user wedge made from the factory ones under
+        /// the given serial number, updates the probe's frequency, removes the wedge, exports the user database to an .xdb
+        /// file, removes the probe, imports the .xdb back (the model rereads its user probes), and refuses a probe with no
+        /// serial number and one added to the factory database; in calibration the user probes are read-only.
+        /// Returns the lines printed.
+        /// </summary>
+        public static List<string> Database(string rootFolder, string probeModel, string serialNumber, double frequencyMHz)
+        {
+            var lines = new List<string>();
+            var root = Path.GetFullPath(rootFolder);
+            WriteFactoryProbe(root, "M9", probeModel, 5, 16, 0.5);
+            WriteFactoryWedge(root, "M9", probeModel + "-W", 45, 2330);
+            using (var start = ModelStart.Create(rootFolder))
+            {
+                start.Run(() =>
+                {
+                    IUltrasoundController controller = start.Controller;
+                    IProbeDataSources sources = controller.ProbeSources;
+                    lines.Add(Browse(sources));
+                    IProbeData factoryProbe = sources.FactorySource[sources.FactorySource.Keys.First(k => k.ProbeKeyType == ProbeKeyType.Transducer && k.Model == probeModel)];
+                    IProbeData factoryWedge = sources.FactorySource[sources.FactorySource.Keys.First(k => k.ProbeKeyType == ProbeKeyType.Wedge && k.Model == probeModel + "-W")];
+                    lines.Add($"factory {Describe(factoryProbe)}; wedge {factoryWedge.LongName}: {factoryWedge.MultiElementWedge.Angle.Value} deg");
+
+                    IProbeData probe = sources.ProbeFactory.CreateEditable(factoryProbe);
+                    lines.Add($"user probe from it: key valid {probe.IsProbeKeyValid.Value} (no serial number); adding it: refused, {Refused(() => sources.UserSource.Add(probe))}");
+                    probe.UserDefinedIdentifier.Value = serialNumber;
+                    IProbeData wedge = sources.ProbeFactory.CreateEditable(factoryWedge);
+                    wedge.UserDefinedIdentifier.Value = serialNumber;
+                    lines.Add($"serial number {serialNumber}: probe key valid {probe.IsProbeKeyValid.Value}, wedge key valid {wedge.IsProbeKeyValid.Value}; " +
+                              $"into the factory database: refused, {Refused(() => sources.FactorySource.Add(probe))}");
+                    sources.UserSource.Add(probe);
+                    sources.UserSource.Add(wedge);
+                    lines.Add($"added {probe.LongName} and {wedge.LongName}: {Browse(sources)}; files {Files(root, "User")}");
+
+                    IProbeData changed = sources.ProbeFactory.CreateEditable(sources.UserSource[probe.ProbeKey]);
+                    changed.MultiElementTransducer.Frequency.Value = frequencyMHz;
+                    sources.UserSource[changed.ProbeKey] = changed;
+                    lines.Add($"updated {Describe(sources.UserSource[probe.ProbeKey])}");
+                    lines.Add($"removed {wedge.LongName}: {sources.UserSource.Remove(wedge.ProbeKey)}; {Browse(sources)}");
+
+                    string exported = start.UserDataBase.Export(Directory.CreateDirectory(Path.Combine(root, "Export")).FullName);
+                    lines.Add($"exported the user database: {Path.GetFileName(Path.GetDirectoryName(exported))}{Path.DirectorySeparatorChar}{Path.GetFileName(exported).Substring(0, 9)}....xdb, " +
+                              $"{new FileInfo(exported).Length} bytes");
+                    lines.Add($"removed {probe.LongName}: {sources.UserSource.Remove(probe.ProbeKey)}; {Browse(sources)}");
+                    start.UserDataBase.Import(exported, true);
+                    controller.FileController.ProbeFileServices.ImportProbesToModel();
+                    lines.Add($"imported it back: {Browse(sources)}; {Describe(sources.UserSource[probe.ProbeKey])}");
+
+                    start.StateMachine.StartAcquisition();
+                    start.StateMachine.GoToCalibration();
+                    lines.Add($"in calibration: user probes read-only {sources.UserSource.IsReadOnly}, removing {probe.LongName}: refused, {Refused(() => sources.UserSource.Remove(probe.ProbeKey))}");
+                    start.StateMachine.StartAcquisition();
+                    start.StateMachine.GoToSetup();
+                    lines.Add($"back in setup: user probes read-only {sources.UserSource.IsReadOnly}");
+                });
+            }
+            return lines;
+        }
+
+        private static string Browse(IProbeDataSources sources)
+        {
+            return $"probes: all {sources.AllProbes.Count}, factory {sources.FactorySource.Count} [{string.Join(", ", sources.FactorySource.Keys.Select(k => k.Model).OrderBy(m => m))}], " +
+                   $"user {sources.UserSource.Count} [{string.Join(", ", sources.UserSource.Keys.Select(k => $"{k.Model} {k.UserDefinedIdentifier}").OrderBy(m => m))}], special {sources.SpecialProbes.Keys.Count}";
+        }
+
+        private static string Describe(IProbeData probe)
+        {
+            var transducer = probe.MultiElementTransducer;
+            return $"{probe.LongName}: {transducer.ElementQuantity.Value} elements, {transducer.Frequency.Value} MHz";
+        }
+
+        // The files of a probe database under the root folder, relative to it.
+        private static string Files(string root, string database)
+        {
+            var folder = Path.Combine(root, "Probes", database);
+            return "[" + string.Join(", ", Directory.GetFiles(folder, "*", SearchOption.AllDirectories).Select(f => f.Substring(folder.Length + 1)).OrderBy(f => f)) + "]";
+        }
+
         private static string Describe(IUltrasoundController controller)
         {
             var assemblies = controller.ProbeAssemblySelector.AvailableValues;

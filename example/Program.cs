@@ -34,6 +34,7 @@ namespace Minoza.Example
             "  M2 <root folder>                 setup, acquisition, pause/resume, analysis, acquisition, calibration, setup (refused), ...\n" +
             "  M5 <root folder> <cycles>        save and load a setup, record cycles through a new stream, save and load them, previews\n" +
             "  M6 <root folder> <cycles>        record cycles, export the C-scan and B-scan to text and the raw cycles\n" +
+            "  M9 <root folder> <probe model> <serial number> <frequency MHz>   probe database: browse, add, update, remove, export, import, refusals\n" +
             "  M10 <root folder> <probe model> <elements> <wedge angle>   probe assemblies: configure, add, refuse, remove, clone, receiver";
 
         public static int Main(string[] args)
@@ -60,6 +61,7 @@ namespace Minoza.Example
                 case "F6": return FileJobs.Validate(ParseLayout(rest));
                 case "M5": return ModelFileJobs.SaveAndLoad(rest[0], int.Parse(rest[1]));
                 case "M6": return ModelFileJobs.Export(rest[0], int.Parse(rest[1]));
+                case "M9": return Print(ModelJobsProbe.Database(rest[0], rest[1], rest[2], double.Parse(rest[3])));
                 case "M10": return Print(ModelJobsProbe.Assemblies(rest[0], rest[1], int.Parse(rest[2]), double.Parse(rest[3])));
                 default:
                     Console.WriteLine(Usage);

@@ -600,7 +600,7 @@ namespace Minoza.Model.Probe.Persistence
         /// <returns></returns>
         private string BuildFilePath(string serie, string fileName)
         {
-            return RootPath + serie + @"\" + fileName + _supportedExtensions.First();
+            return Path.Combine(RootPath, serie, fileName + _supportedExtensions.First());
         }
 
         private bool TryReadProbe(out T probe, ProbeIdentifier probeId)

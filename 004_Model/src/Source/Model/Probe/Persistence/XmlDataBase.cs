@@ -54,7 +54,7 @@ namespace Minoza.Model.Probe.Persistence
             var conventionalWedgesPath = Directory.CreateDirectory(Path.Combine(folderPath, "Wedge", "UT")).FullName;
 
             // Create XDB file
-            var destination = String.Format("{0}database-{1:yyyy-dd-M--HH-mm-ss}.xdb", destinationPath, DateTime.Now);
+            var destination = Path.Combine(destinationPath, String.Format("database-{0:yyyy-dd-M--HH-mm-ss}.xdb", DateTime.Now));
 
             try
             {
