@@ -72,56 +72,7 @@ namespace Minoza.Model.Specimen
                             var ellipse = (DxfEllipse)entity;
                             if (ellipse.IsVisible)
                             {
-                                //Calculate values for our ellipse
-                                var majorAxisLength = ellipse.MajorAxis.Length;
-                                var minorAxisLength = majorAxisLength * ellipse.MinorAxisRatio;
-                                var ellipseAngle = Math.Atan2(ellipse.MajorAxis.Y, ellipse.MajorAxis.X);
-                                var ellipseAngleDeg = ellipseAngle * 180 / System.Math.PI;
-
-                                //Create PathGeometry to get ellipse points
-                                var pg = new System.Windows.Media.PathGeometry();
-                                var ellipsePathGeometryFigure = new System.Windows.Media.PathFigure();
-                                pg.Figures.Add(ellipsePathGeometryFigure);
-
-                                //Create the PathFigure (ellipse) by starting at the start parameter then drawing an arc to the end parameter
-                                var startPoint = DxfEntityExtensions.GetPointFromAngle(ellipse, ellipse.StartParameter);
-                                var endPoint = DxfEntityExtensions.GetPointFromAngle(ellipse, ellipse.EndParameter);
-                                ellipsePathGeometryFigure.StartPoint = new System.Windows.Point(startPoint.X, startPoint.Y);
-                                ellipsePathGeometryFigure.Segments.Add(new System.Windows.Media.ArcSegment(new System.Windows.Point(endPoint.X, endPoint.Y), new System.Windows.Size(majorAxisLength, minorAxisLength), Math.Abs(ellipseAngle), false, System.Windows.Media.SweepDirection.Clockwise, true));
-
-                                //Create a rotation transform with the angle of the ellipse and the center of the ellipse
-                                var rotationTransform = new System.Windows.Media.RotateTransform(ellipseAngleDeg, ellipse.Center.X, ellipse.Center.Y);
-                                System.Windows.Point rotatedStartPoint = rotationTransform.Transform(new System.Windows.Point(startPoint.X, startPoint.Y));
-
-                                //We have rotated our start point to where it would be placed on the x-axis if our ellipse was at an angle of 0 and now we set the
-                                //transform for our PathGeometry to apply the same matrix (rotation) to the whole geometry.
-                                //Result is placing our ellipse into its correct space with the DXF file, the DXF file is for viewing from the top on the x-axis
-                                //the Probe Positioning Visulization file has the y-axis as up and the camera is pointed to 0,0,0 (so at 0 rotation the ellipse will be oriented toward us)
-                                pg.Transform = rotationTransform;
-                                foreach (var figure in pg.GetFlattenedPathGeometry().Figures)
-                                {
-                                    foreach (var plPathSegment in figure.Segments)
-                                    {
-                                        var lpPathSegment = plPathSegment as System.Windows.Media.PolyLineSegment;
-                                        if (lpPathSegment != null)
-                                        {
-                                            var points = lpPathSegment.Points.Reverse().ToArray();
-                                            for (int i = 0; i < points.Length; i++)
-                                            {
-                                                if (i + 1 == points.Length)
-                                                {
-                                                    var lastPoint = points[i];
-                                                    segments.Add(new LineSegment(new Point(0, lastPoint.X, lastPoint.Y), new Point(0, rotatedStartPoint.X, rotatedStartPoint.Y)));
-                                                    break;
-                                                }
-
-                                                var pt1 = points[i];
-                                                var pt2 = points[i + 1];
-                                                segments.Add(new LineSegment(new Point(0, pt1.X, pt1.Y), new Point(0, pt2.X, pt2.Y)));
-                                            }
-                                        }
-                                    }
-                                }
+                                AddEllipseSegments(ellipse, segments);
                             }
                             break;
                         case DxfEntityType.Polyline:
@@ -211,6 +162,62 @@ namespace Minoza.Model.Specimen
 
             segments.Clear();
             return segments;
+        }
+
+        // The ellipse goes through WPF's PathGeometry (PresentationCore), in a method of its own: a runtime without WPF
+        // (Mono) then loads the other entities and only an ellipse fails.
+        private static void AddEllipseSegments(DxfEllipse ellipse, List<ISegment> segments)
+        {
+            //Calculate values for our ellipse
+            var majorAxisLength = ellipse.MajorAxis.Length;
+            var minorAxisLength = majorAxisLength * ellipse.MinorAxisRatio;
+            var ellipseAngle = Math.Atan2(ellipse.MajorAxis.Y, ellipse.MajorAxis.X);
+            var ellipseAngleDeg = ellipseAngle * 180 / System.Math.PI;
+
+            //Create PathGeometry to get ellipse points
+            var pg = new System.Windows.Media.PathGeometry();
+            var ellipsePathGeometryFigure = new System.Windows.Media.PathFigure();
+            pg.Figures.Add(ellipsePathGeometryFigure);
+
+            //Create the PathFigure (ellipse) by starting at the start parameter then drawing an arc to the end parameter
+            var startPoint = DxfEntityExtensions.GetPointFromAngle(ellipse, ellipse.StartParameter);
+            var endPoint = DxfEntityExtensions.GetPointFromAngle(ellipse, ellipse.EndParameter);
+            ellipsePathGeometryFigure.StartPoint = new System.Windows.Point(startPoint.X, startPoint.Y);
+            ellipsePathGeometryFigure.Segments.Add(new System.Windows.Media.ArcSegment(new System.Windows.Point(endPoint.X, endPoint.Y), new System.Windows.Size(majorAxisLength, minorAxisLength), Math.Abs(ellipseAngle), false, System.Windows.Media.SweepDirection.Clockwise, true));
+
+            //Create a rotation transform with the angle of the ellipse and the center of the ellipse
+            var rotationTransform = new System.Windows.Media.RotateTransform(ellipseAngleDeg, ellipse.Center.X, ellipse.Center.Y);
+            System.Windows.Point rotatedStartPoint = rotationTransform.Transform(new System.Windows.Point(startPoint.X, startPoint.Y));
+
+            //We have rotated our start point to where it would be placed on the x-axis if our ellipse was at an angle of 0 and now we set the
+            //transform for our PathGeometry to apply the same matrix (rotation) to the whole geometry.
+            //Result is placing our ellipse into its correct space with the DXF file, the DXF file is for viewing from the top on the x-axis
+            //the Probe Positioning Visulization file has the y-axis as up and the camera is pointed to 0,0,0 (so at 0 rotation the ellipse will be oriented toward us)
+            pg.Transform = rotationTransform;
+            foreach (var figure in pg.GetFlattenedPathGeometry().Figures)
+            {
+                foreach (var plPathSegment in figure.Segments)
+                {
+                    var lpPathSegment = plPathSegment as System.Windows.Media.PolyLineSegment;
+                    if (lpPathSegment != null)
+                    {
+                        var points = lpPathSegment.Points.Reverse().ToArray();
+                        for (int i = 0; i < points.Length; i++)
+                        {
+                            if (i + 1 == points.Length)
+                            {
+                                var lastPoint = points[i];
+                                segments.Add(new LineSegment(new Point(0, lastPoint.X, lastPoint.Y), new Point(0, rotatedStartPoint.X, rotatedStartPoint.Y)));
+                                break;
+                            }
+
+                            var pt1 = points[i];
+                            var pt2 = points[i + 1];
+                            segments.Add(new LineSegment(new Point(0, pt1.X, pt1.Y), new Point(0, pt2.X, pt2.Y)));
+                        }
+                    }
+                }
+            }
         }
 
         private static Point ToPoint(DxfLwPolylineVertex vertex)
