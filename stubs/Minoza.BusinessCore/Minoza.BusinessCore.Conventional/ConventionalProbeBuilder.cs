@@ -15,7 +15,7 @@ namespace Minoza.BusinessCore.Conventional
         private readonly ConventionalTransducerBuilder _pulserTransducerBuilder = new ConventionalTransducerBuilder();
         private readonly ConventionalWedgeBuilder _wedgeBuilder = new ConventionalWedgeBuilder();
         private readonly ObservableValue<bool> _isIntegratedWedge = EquipmentValues.Observable(false, nameof(IsIntegratedWedge));
-        private readonly ObservableValue<ProbeConfigurationType> _type = EquipmentValues.Observable(default(ProbeConfigurationType), nameof(Type));
+        private readonly ObservableValue<ProbeConfigurationType> _type = EquipmentValues.Observable(ProbeConfigurationType.PulseEchoSingleElement, nameof(Type));
 
         internal ConventionalProbeBuilder(string defaultWedgeModel, double defaultWedgeVelocity)
         {
@@ -67,7 +67,7 @@ namespace Minoza.BusinessCore.Conventional
                 Offset = new ConventionalWedgeOffset { Primary = ConventionalWedgeOffset.DefaultPrimaryOffsetInMeter }
             });
             _isIntegratedWedge.SetValue(false);
-            _type.SetValue(default(ProbeConfigurationType));
+            _type.SetValue(ProbeConfigurationType.PulseEchoSingleElement);
         }
 
         /// <summary>
