@@ -18,22 +18,7 @@ namespace Minoza.Model.UltrasoundTechnology
         /// <summary>
         /// Same as <see cref="Conventional"/>.
         /// </summary>
-        Conventional0 = Conventional,
-
-        /// <summary>
-        /// Same as <see cref="Conventional"/>.
-        /// </summary>
-        Single = Conventional,
-
-        /// <summary>
-        /// Same as <see cref="Conventional"/>.
-        /// </summary>
         Contact = Conventional,
-
-        /// <summary>
-        /// Same as <see cref="Conventional"/>.
-        /// </summary>
-        Tofd = Conventional,
 
         /// <summary>
         /// Same as <see cref="Conventional"/>.
@@ -236,6 +221,16 @@ namespace Minoza.Model.UltrasoundTechnology
         PathPlanning = TotalFocusingMethod,
 
         /// <summary>
+        /// Same as <see cref="TotalFocusingMethod"/> (the formation Groups makes a full matrix capture group for).
+        /// </summary>
+        DualLinear = TotalFocusingMethod,
+
+        /// <summary>
+        /// Same as <see cref="TotalFocusingMethod"/> (the formation without gates).
+        /// </summary>
+        Single = TotalFocusingMethod,
+
+        /// <summary>
         /// A linear scan used to check the coupling (pitch and catch).
         /// </summary>
         CouplingCheck,
@@ -286,48 +281,53 @@ namespace Minoza.Model.UltrasoundTechnology
         Secondary = CouplingCheck,
 
         /// <summary>
-        /// Same as <see cref="CouplingCheck"/>.
+        /// A linear phased array scan at zero degree with overlap (one group, probe flat on the part: corrosion).
         /// </summary>
-        NoModification = CouplingCheck,
+        LinearScan,
 
         /// <summary>
-        /// A dual linear scan at zero degree with overlap (corrosion).
+        /// Same as <see cref="LinearScan"/>.
         /// </summary>
-        DualLinear,
+        ZeroWithOverlap = LinearScan,
 
         /// <summary>
-        /// Same as <see cref="DualLinear"/>.
+        /// Same as <see cref="LinearScan"/>.
         /// </summary>
-        LinearScan = DualLinear,
+        Matrix = LinearScan,
 
         /// <summary>
-        /// Same as <see cref="DualLinear"/>.
+        /// Same as <see cref="LinearScan"/>.
         /// </summary>
-        ZeroWithOverlap = DualLinear,
+        TemporallyAndSpatiallyLinear = LinearScan,
 
         /// <summary>
-        /// Same as <see cref="DualLinear"/>.
+        /// Same as <see cref="LinearScan"/>.
         /// </summary>
-        Matrix = DualLinear,
+        RasterScan = LinearScan,
 
         /// <summary>
-        /// Same as <see cref="DualLinear"/>.
+        /// Same as <see cref="LinearScan"/>.
         /// </summary>
-        TemporallyAndSpatiallyLinear = DualLinear,
+        VTMultiElementGeneratorMask = LinearScan,
 
         /// <summary>
-        /// Same as <see cref="DualLinear"/>.
+        /// Same as <see cref="LinearScan"/>.
         /// </summary>
-        RasterScan = DualLinear,
+        LinearComb = LinearScan,
 
         /// <summary>
-        /// Same as <see cref="DualLinear"/>.
+        /// Same as <see cref="LinearScan"/> (the zero degree formation the C-scan tells from a conventional one).
         /// </summary>
-        VTMultiElementGeneratorMask = DualLinear,
+        Conventional0 = LinearScan,
 
         /// <summary>
-        /// Same as <see cref="DualLinear"/>.
+        /// Same as <see cref="LinearScan"/> (the formation a group gives the linear at zero degree defaults).
         /// </summary>
-        LinearComb = DualLinear
+        Tofd = LinearScan,
+
+        /// <summary>
+        /// No formation: a group can't be changed to it.
+        /// </summary>
+        NoModification
     }
 }

@@ -6,14 +6,14 @@ namespace Minoza.Model.UltrasoundTechnology
     public static class FormationTypeExtensions
     {
         /// <summary>
-        /// Tells whether a formation is a linear scan (linear, coupling check or dual linear), whose contexts are
+        /// Tells whether a formation is a linear scan (linear, coupling check or linear at zero degree), whose contexts are
         /// those of the linear formation.
         /// </summary>
         public static bool IsLinear(this FormationType formationType)
         {
             return formationType == FormationType.Linear
                    || formationType == FormationType.CouplingCheck
-                   || formationType == FormationType.DualLinear;
+                   || formationType == FormationType.LinearScan;
         }
     }
 }

@@ -57,8 +57,11 @@ namespace Minoza.BusinessCore.Engine
             LateralWave = new LateralWave();
             CurrentState = State.Setup;
 
-            // Like an instrument out of the box: one phased array group on the phased array connector.
-            _contextGroups.CreateContextGroup(DefaultGroupId, PhasedArrayTechnology.Connectors.Keys.First(), Technology.PhasedArray);
+            // Like an instrument out of the box: one phased array group on the phased array connector, with the beams of its
+            // default formation.
+            IContextGroup group = _contextGroups.CreateContextGroup(DefaultGroupId, PhasedArrayTechnology.Connectors.Keys.First(), Technology.PhasedArray);
+            PhasedArrayTechnology.GroupBeamParametersFactory.SetContextGroup(group);
+            PhasedArrayTechnology.BeamGenerator.Configure(PhasedArrayTechnology.GroupBeamParametersFactory.RecreateBeamGenerationParameters(), (IPhasedArrayConventionalContextGroup)group);
         }
 
         /// <summary>

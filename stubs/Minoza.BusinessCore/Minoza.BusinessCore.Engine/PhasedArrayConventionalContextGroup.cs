@@ -28,6 +28,7 @@ namespace Minoza.BusinessCore.Engine
         private const double LongitudinalVelocity = 5920.0;
         private const double ShearVelocity = 3240.0;
         private readonly List<IContext> _contexts = new List<IContext>();
+        private readonly Dictionary<FormationType, ICommonBeamGenerationParameters> _parametersByFormation = new Dictionary<FormationType, ICommonBeamGenerationParameters>();
         private readonly AScanWindowSettings _ascanWindow;
         private readonly Dictionary<WaveType, IVelocity> _velocities;
         private readonly CalibrationState _calibrationState;
@@ -209,7 +210,10 @@ namespace Minoza.BusinessCore.Engine
         /// <inheritdoc />
         public override bool CanChangeFormationTypeTo(FormationType formationType)
         {
-            return _beamFormationType.AvailableValues.Contains(formationType);
+            // A phased array group on the phased array connector can also become a full matrix capture one (the model
+            // replaces it then).
+            return _beamFormationType.AvailableValues.Contains(formationType)
+                   || (formationType == FormationType.TotalFocusingMethod && GroupTechnology == Technology.PhasedArray && ConnectorTechnology == Technology.PhasedArray);
         }
 
         /// <inheritdoc />
@@ -228,9 +232,23 @@ namespace Minoza.BusinessCore.Engine
         public void ConfigureBeamFormation(FormationType formationType)
         {
             _beamFormationType.Value = formationType;
+
+            // The beams of the formation, from the parameters it had last (new ones from the current ones the first time;
+            // a custom formation has none until a law file is loaded).
+            if (!_parametersByFormation.TryGetValue(formationType, out ICommonBeamGenerationParameters parameters) && formationType != FormationType.Custom
+                && BeamGenerationParameters != null)
+            {
+                var factory = new ContextGroupBeamGenerationParametersFactory(BeamGenerationParameters.Specimen, null);
+                factory.SetContextGroup(this);
+                parameters = factory.CreatePaBeamGenerationParameters(formationType);
+            }
+
+            if (parameters != null)
+            {
+                ConfigureBeamParameters(parameters, true);
+            }
         }
 
-        /// <inheritdoc />
         public void ConfigureBeamParameters(ICommonBeamGenerationParameters parameters, bool generateBeams)
         {
             IReadOnlyList<FocalLaw> laws = FocalLaw.Calculate(parameters);
@@ -240,6 +258,7 @@ namespace Minoza.BusinessCore.Engine
             }
 
             BeamGenerationParameters = parameters;
+            _parametersByFormation[parameters.BeamFormationType] = parameters;
             if (!generateBeams || laws.Count == 0)
             {
                 return;

@@ -82,6 +82,14 @@ namespace Minoza.BusinessCore.FocalLaws
         }
 
         /// <summary>
+        /// Parameters of a custom formation whose beams are read from a focal law file.
+        /// </summary>
+        public ICommonBeamGenerationParameters CreateCustomBeamGenerationParameters(string lawFilePath)
+        {
+            return new CustomBeamGenerationParameters(lawFilePath, GroupParameters?.Specimen ?? _specimen);
+        }
+
+        /// <summary>
         /// New parameters of the group's formation from its current ones: conventional parameters on the probe of the
         /// group's connector for a conventional group.
         /// </summary>

@@ -1,6 +1,9 @@
 // Stand-in for Minoza.BusinessCore, the business and acquisition engine under the model, which can't be had.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
 
 namespace Minoza.BusinessCore.FocalLaws
 {
@@ -33,7 +36,8 @@ namespace Minoza.BusinessCore.FocalLaws
 
         /// <summary>
         /// The beams the parameters describe: the angles of a sectorial formation, the aperture positions of a linear
-        /// one, both for a compound one, the single beam of a conventional one.
+        /// one, consecutive angles each on its own aperture position for a compound one, the laws of the law file of a
+        /// custom one, the single beam of a conventional one.
         /// </summary>
         public static IReadOnlyList<FocalLaw> Calculate(ICommonBeamGenerationParameters parameters)
         {
@@ -55,18 +59,52 @@ namespace Minoza.BusinessCore.FocalLaws
 
                     break;
                 case ICompoundBeamGenerationParameters compound:
-                    foreach (int element in Positions(compound.FirstElement.Value, compound.LastElement.Value, compound.ElementAperture.Value, 1.0))
+                    // One beam per angle, the angles in order, the aperture moving evenly from the first position to the last.
+                    List<double> angles = Angles(compound.FirstBeamRefractedAngle.Value, compound.LastBeamRefractedAngle.Value, compound.BeamRefractedAngleStep.Value).ToList();
+                    List<int> positions = Positions(compound.FirstElement.Value, compound.LastElement.Value, compound.ElementAperture.Value, 1.0).ToList();
+                    for (int i = 0; i < angles.Count; i++)
                     {
-                        foreach (double angle in Angles(compound.FirstBeamRefractedAngle.Value, compound.LastBeamRefractedAngle.Value, compound.BeamRefractedAngleStep.Value))
-                        {
-                            laws.Add(new FocalLaw(angle, element, compound.ElementAperture.Value));
-                        }
+                        int position = positions[angles.Count == 1 ? 0 : (int)Math.Round(i * (positions.Count - 1) / (double)(angles.Count - 1))];
+                        laws.Add(new FocalLaw(angles[i], position, compound.ElementAperture.Value));
                     }
 
+                    break;
+                case CustomBeamGenerationParameters custom:
+                    laws.AddRange(Read(custom.LawFilePath));
                     break;
                 case IConventionalBeamGenerationParameters conventional:
                     laws.Add(new FocalLaw(conventional.RefractedAngle.Value, 1, 1));
                     break;
+            }
+
+            return laws;
+        }
+
+        /// <summary>
+        /// Reads a focal law file: one law per line, its refracted angle (degrees), first element (from 1) and number of
+        /// elements, separated by spaces; blank lines and lines starting with '#' are skipped.
+        /// </summary>
+        /// <exception cref="FormatException">A line is not a law.</exception>
+        public static IReadOnlyList<FocalLaw> Read(string lawFilePath)
+        {
+            var laws = new List<FocalLaw>();
+            string[] lines = File.ReadAllLines(lawFilePath);
+            for (int i = 0; i < lines.Length; i++)
+            {
+                string line = lines[i].Trim();
+                if (line.Length == 0 || line.StartsWith("#", StringComparison.Ordinal))
+                {
+                    continue;
+                }
+
+                string[] fields = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+                if (fields.Length != 3 || !double.TryParse(fields[0], NumberStyles.Float, CultureInfo.InvariantCulture, out double angle)
+                    || !int.TryParse(fields[1], out int firstElement) || !int.TryParse(fields[2], out int aperture) || firstElement < 1 || aperture < 1)
+                {
+                    throw new FormatException($"{Path.GetFileName(lawFilePath)}, line {i + 1}: '{line}' is not 'angle first-element aperture'.");
+                }
+
+                laws.Add(new FocalLaw(angle, firstElement, aperture));
             }
 
             return laws;

@@ -23,5 +23,10 @@ namespace Minoza.BusinessCore.FocalLaws
         /// New parameters of the group's formation, from its current ones.
         /// </summary>
         ICommonBeamGenerationParameters RecreateBeamGenerationParameters();
+
+        /// <summary>
+        /// Parameters of a custom formation whose beams are read from a focal law file.
+        /// </summary>
+        ICommonBeamGenerationParameters CreateCustomBeamGenerationParameters(string lawFilePath);
     }
 }
