@@ -35,9 +35,9 @@ namespace Minoza.Example
             "  M5 <root folder> <cycles>        save and load a setup, record cycles through a new stream, save and load them, previews\n" +
             "  M6 <root folder> <cycles>        record cycles, export the C-scan and B-scan to text and the raw cycles\n" +
             "  M9 <root folder> <probe model> <serial number> <frequency MHz>   probe database: browse, add, update, remove, export, import, refusals\n" +
+            "  M10 <root folder> <probe model> <elements> <wedge angle>   probe assemblies: configure, add, refuse, remove, clone, receiver\n" +
             "  M11 <root folder> <plate thickness> <pipe diameter> <pipe thickness> <bar diameter> <material>   specimen: plate, pipe, bar, material\n" +
-            "  M12 <root folder> <plate thickness> <groove depth> <groove width>   weld templates, HAZ, fill; custom DXF weld overlay\n" +
-            "  M10 <root folder> <probe model> <elements> <wedge angle>   probe assemblies: configure, add, refuse, remove, clone, receiver";
+            "  M12 <root folder> <plate thickness> <groove depth> <groove width>   weld templates, HAZ, fill; custom DXF weld overlay";
 
         public static int Main(string[] args)
         {
@@ -64,9 +64,9 @@ namespace Minoza.Example
                 case "M5": return ModelFileJobs.SaveAndLoad(rest[0], int.Parse(rest[1]));
                 case "M6": return ModelFileJobs.Export(rest[0], int.Parse(rest[1]));
                 case "M9": return Print(ModelJobsProbe.Database(rest[0], rest[1], rest[2], double.Parse(rest[3])));
+                case "M10": return Print(ModelJobsProbe.Assemblies(rest[0], rest[1], int.Parse(rest[2]), double.Parse(rest[3])));
                 case "M11": return Print(ModelJobsSpecimen.Specimen(rest[0], double.Parse(rest[1]), double.Parse(rest[2]), double.Parse(rest[3]), double.Parse(rest[4]), rest[5]));
                 case "M12": return Print(ModelJobsSpecimen.Weld(rest[0], double.Parse(rest[1]), double.Parse(rest[2]), double.Parse(rest[3])));
-                case "M10": return Print(ModelJobsProbe.Assemblies(rest[0], rest[1], int.Parse(rest[2]), double.Parse(rest[3])));
                 default:
                     Console.WriteLine(Usage);
                     return 1;
