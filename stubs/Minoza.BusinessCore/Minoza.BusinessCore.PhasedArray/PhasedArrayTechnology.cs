@@ -66,11 +66,11 @@ namespace Minoza.BusinessCore.PhasedArray
         public IContextGroupBeamGenerationParametersFactory GroupBeamParametersFactory { get; }
 
         /// <summary>
-        /// The connector of the given identifier.
+        /// The connector of the given identifier, among the phased array connectors the adapter gives (a group may be on any).
         /// </summary>
         public bool TryGetConnector(ConnectorIdentifier identifier, out IPhasedArrayConnector connector)
         {
-            return _connectors.TryGetValue(identifier, out connector);
+            return _connectors.Values.First().ConfiguredAdapter.Value.PhasedArrayConnectors.TryGetValue(identifier, out connector);
         }
 
         private IConventionalProbe ConventionalProbeOf(ConnectorIdentifier identifier)
