@@ -50,7 +50,11 @@ namespace Minoza.Example
             "  M30 <root folder> <cycles> <zoom> <pan>   record, zoom and pan the ACS layout's axes in analysis, reset; refused in acquisition\n" +
             "  M33 <root folder> <cycles>       record; in analysis the data cursor plays each cycle, play all, not on layout A (refused), a loaded file\n" +
             "  M34 <root folder> <alarm> And|Or <count>   alarm with no group (refused), on the current group's gate A and thickness, enabled\n" +
-            "  M35 <root folder> <input>=<command>...     digital inputs: the host's actions, enabled in setup (refused), in acquisition, triggered";
+            "  M35 <root folder> <input>=<command>...     digital inputs: the host's actions, enabled in setup (refused), in acquisition, triggered\n" +
+            "  M9 <root folder> <probe model> <serial number> <frequency MHz>   probe database: browse, add, update, remove, export, import, refusals\n" +
+            "  M10 <root folder> <probe model> <elements> <wedge angle>   probe assemblies: configure, add, refuse, remove, clone, receiver\n" +
+            "  M11 <root folder> <plate thickness> <pipe diameter> <pipe thickness> <bar diameter> <material>   specimen: plate, pipe, bar, material\n" +
+            "  M12 <root folder> <plate thickness> <groove depth> <groove width>   weld templates, HAZ, fill; custom DXF weld overlay";
 
         public static int Main(string[] args)
         {
@@ -93,6 +97,10 @@ namespace Minoza.Example
                 case "M33": return ModelJobsAlarms.Playback(rest[0], int.Parse(rest[1]));
                 case "M34": return ModelJobsAlarms.Alarms(rest[0], uint.Parse(rest[1]), (Minoza.Model.Tool.BooleanOperator)Enum.Parse(typeof(Minoza.Model.Tool.BooleanOperator), rest[2]), int.Parse(rest[3]));
                 case "M35": return ModelJobsAlarms.DigitalInputs(rest[0], rest.Skip(1).Select(p => p.Split('=')).ToDictionary(p => uint.Parse(p[0]), p => (Minoza.Model.DigitalInput.DigitalInputCommand)Enum.Parse(typeof(Minoza.Model.DigitalInput.DigitalInputCommand), p[1])));
+                case "M9": return Print(ModelJobsProbe.Database(rest[0], rest[1], rest[2], double.Parse(rest[3])));
+                case "M10": return Print(ModelJobsProbe.Assemblies(rest[0], rest[1], int.Parse(rest[2]), double.Parse(rest[3])));
+                case "M11": return Print(ModelJobsSpecimen.Specimen(rest[0], double.Parse(rest[1]), double.Parse(rest[2]), double.Parse(rest[3]), double.Parse(rest[4]), rest[5]));
+                case "M12": return Print(ModelJobsSpecimen.Weld(rest[0], double.Parse(rest[1]), double.Parse(rest[2]), double.Parse(rest[3])));
                 default:
                     Console.WriteLine(Usage);
                     return 1;
