@@ -33,7 +33,8 @@ namespace Minoza.Example
             "  M1 <root folder>                 start the model: groups and layout, detach and attach again, dispose\n" +
             "  M2 <root folder>                 setup, acquisition, pause/resume, analysis, acquisition, calibration, setup (refused), ...\n" +
             "  M5 <root folder> <cycles>        save and load a setup, record cycles through a new stream, save and load them, previews\n" +
-            "  M6 <root folder> <cycles>        record cycles, export the C-scan and B-scan to text and the raw cycles";
+            "  M6 <root folder> <cycles>        record cycles, export the C-scan and B-scan to text and the raw cycles\n" +
+            "  M13 <root folder> <PA transducer,wedge> <UT transducer,wedge>   create, clone, select and remove groups; the group limit";
 
         public static int Main(string[] args)
         {
@@ -59,6 +60,7 @@ namespace Minoza.Example
                 case "F6": return FileJobs.Validate(ParseLayout(rest));
                 case "M5": return ModelFileJobs.SaveAndLoad(rest[0], int.Parse(rest[1]));
                 case "M6": return ModelFileJobs.Export(rest[0], int.Parse(rest[1]));
+                case "M13": return Print(ModelJobsGroups.CreateCloneSelectRemove(rest[0], rest[1], rest[2]));
                 default:
                     Console.WriteLine(Usage);
                     return 1;

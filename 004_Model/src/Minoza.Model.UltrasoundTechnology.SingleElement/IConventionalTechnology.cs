@@ -5,5 +5,19 @@ namespace Minoza.Model.UltrasoundTechnology.SingleElement
     /// </summary>
     public interface IConventionalTechnology
     {
+        /// <summary>
+        /// Gets the conventional connectors.
+        /// </summary>
+        ISingleElementConnector Connector { get; }
+
+        /// <summary>
+        /// Tells whether a group can be created on a conventional connector.
+        /// </summary>
+        bool CanCreateGroup();
+
+        /// <summary>
+        /// Creates a group on a probe assembly of the conventional connectors.
+        /// </summary>
+        IGroup CreateGroup(Minoza.Model.Probe.IProbeAssembly probeAssembly);
     }
 }

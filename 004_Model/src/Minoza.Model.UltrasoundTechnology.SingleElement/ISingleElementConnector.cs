@@ -12,5 +12,10 @@ namespace Minoza.Model.UltrasoundTechnology.SingleElement
         /// Gets the probe assemblies.
         /// </summary>
         IObservableReadOnlyList<IProbeAssembly> ProbeAssemblies { get; }
+
+        /// <summary>
+        /// Adds a probe assembly on the next free connector, with its default group.
+        /// </summary>
+        IProbeAssembly AddProbeAssembly();
     }
 }

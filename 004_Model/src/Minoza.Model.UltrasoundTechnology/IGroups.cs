@@ -17,5 +17,10 @@ namespace Minoza.Model.UltrasoundTechnology
         /// Gets a group by its identifier.
         /// </summary>
         bool TryGetById(uint id, out IGroup group);
+
+        /// <summary>
+        /// Removes a group (nothing happens when it is not among the groups).
+        /// </summary>
+        void Remove(IGroup group);
     }
 }

@@ -17,7 +17,9 @@ namespace Minoza.BusinessCore.Engine
     /// </summary>
     internal sealed class ContextGroupList : IContextGroupList
     {
-        private const int MaximumGroupQuantity = 8;
+        // The groups the instrument takes: the model's layouts that show each group side by side take four at most
+        // (LayoutDispositionDatabase.CreateMultiTFMEnd, the legacy four group A-scan layout).
+        private const int MaximumGroupQuantity = 4;
         private readonly ObservableList<IContextGroup> _groups = new ObservableList<IContextGroup>();
         private readonly IDataArea _dataArea;
 
@@ -45,6 +47,7 @@ namespace Minoza.BusinessCore.Engine
         /// <inheritdoc />
         public IContextGroup CreateContextGroup(uint id, ConnectorIdentifier connectorIdentifier, Technology groupTechnology)
         {
+            RefuseWhenFull();
             ContextGroupBase group = Create(id, connectorIdentifier, groupTechnology);
             Add(group);
             return group;
@@ -53,6 +56,7 @@ namespace Minoza.BusinessCore.Engine
         /// <inheritdoc />
         public IContextGroup CreateContextGroup(uint id, ConnectorIdentifier connectorIdentifier, IContextGroup source)
         {
+            RefuseWhenFull();
             ContextGroupBase group = Create(id, connectorIdentifier, source.GroupTechnology);
             group.CopyFrom(source);
             Add(group);
@@ -125,6 +129,14 @@ namespace Minoza.BusinessCore.Engine
         IEnumerator IEnumerable.GetEnumerator()
         {
             return GetEnumerator();
+        }
+
+        private void RefuseWhenFull()
+        {
+            if (_groups.Count >= MaximumGroupQuantity)
+            {
+                throw new InvalidOperationException($"The instrument takes {MaximumGroupQuantity} groups.");
+            }
         }
 
         private void Add(IContextGroup group)
