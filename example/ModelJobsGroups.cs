@@ -62,6 +62,76 @@ namespace Minoza.Example
             return lines;
         }
 
+        /// <summary>
+        /// M14: the focal laws of the first group on the phased array probe of the factory database: a sectorial sweep of
+        /// <paramref name="angles"/> ('first,last,step' degrees), then one of more laws than the instrument takes (refused:
+        /// the model puts the sweep back), a linear formation (elements 1 to 32, 8 by 8 every 2 at 55 degrees), a compound one
+        /// (40 to 70 degrees by 5), a custom one whose law file holds <paramref name="laws"/> ('angle first-element aperture'
+        /// each), the sectorial one again; then the conventional formation of a group on the conventional connector, at 45
+        /// degrees. Returns the lines printed: the formation types offered and the beams each formation gives.
+        /// </summary>
+        public static List<string> FocalLaws(string rootFolder, string angles, IEnumerable<string> laws)
+        {
+            var lines = new List<string>();
+            using (var start = ModelStart.Create(rootFolder))
+            {
+                string lawFile = System.IO.Path.Combine(start.RootFolder, "Custom.law");
+                System.IO.File.WriteAllLines(lawFile, laws);
+                double[] sweep = angles.Split(',').Select(a => double.Parse(a, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                start.Run(() =>
+                {
+                    IUltrasoundController controller = start.Controller;
+                    IGroup group = controller.Groups[0];
+                    UseProbe(group.SourceProbeAssembly.Value.Pulser, "5L64-0.6,LW-N55S");
+                    IFormationSettings formation = group.FormationSettings;
+                    lines.Add($"group {group.ID}: {Name(formation.Type.Value)}, {Beams(formation.Contexts.Value)}; offered: {string.Join(", ", formation.Type.AvailableValues.Select(Name))}");
+
+                    var sectorial = formation.Sectorial.Value;
+                    sectorial.FirstBeamAngle.Value = sweep[0];
+                    sectorial.LastBeamAngle.Value = sweep[1];
+                    sectorial.BeamAngleStep.Value = sweep[2];
+                    lines.Add($"sectorial {Sweep(sectorial.FirstBeamAngle, sectorial.LastBeamAngle, sectorial.BeamAngleStep)} on elements {sectorial.FirstElement.Value} +{sectorial.ElementAperture.Value}: {Beams(formation.Contexts.Value)}");
+                    sectorial.FirstBeamAngle.Value = -80;
+                    sectorial.LastBeamAngle.Value = 80;
+                    sectorial.BeamAngleStep.Value = 0.1;
+                    lines.Add($"sectorial -80..80 by 0.1 (1601 laws, the instrument takes 1024): refused, the model puts the previous step back: {Sweep(sectorial.FirstBeamAngle, sectorial.LastBeamAngle, sectorial.BeamAngleStep)}: {Beams(formation.Contexts.Value)}");
+
+                    formation.Type.Value = FormationType.Linear;
+                    var linear = formation.Linear.Value;
+                    lines.Add($"linear, elements {linear.FirstElement.Value}..{linear.LastElement.Value} +{linear.ElementAperture.Value} every {linear.ElementStep.Value} at {linear.BeamRefractedAngle.Value}: {Beams(formation.Contexts.Value)}");
+                    linear.LastElement.Value = 32;
+                    linear.ElementAperture.Value = 8;
+                    linear.ElementStep.Value = 2;
+                    linear.BeamRefractedAngle.Value = 55;
+                    lines.Add($"linear, elements 1..32 +8 every 2 at 55: {Beams(formation.Contexts.Value)}, laws aperture {linear.TotalLawsAperture.Value:0.#} mm");
+
+                    formation.Type.Value = FormationType.Compound;
+                    var compound = formation.Compound.Value;
+                    compound.FirstBeamAngle.Value = 40;
+                    compound.LastBeamAngle.Value = 70;
+                    compound.BeamAngleStep.Value = 5;
+                    lines.Add($"compound {Sweep(compound.FirstBeamAngle, compound.LastBeamAngle, compound.BeamAngleStep)} over elements {compound.FirstElement.Value}..{compound.LastElement.Value} +{compound.ElementAperture.Value}: {Beams(formation.Contexts.Value)}");
+
+                    formation.Type.Value = FormationType.Custom;
+                    var loaded = controller.FileController.LoadLawFile(lawFile, group.ID);
+                    lines.Add($"custom, law file {System.IO.Path.GetFileName(lawFile)}: {(loaded.AnyValidation ? "refused (" + string.Join("; ", loaded.Validation) + ")" : "loaded")}, " +
+                              $"law file '{formation.Custom.Value.LawFilename.Value}' (the setup keeps " +
+                              $"'{controller.ExtractSetup().GroupSetups.GroupSetupList.First(g => g.ID == group.ID).FormationSetup?.CustomFormationLawFileName}'): {Beams(formation.Contexts.Value)}");
+
+                    formation.Type.Value = FormationType.Sectorial;
+                    lines.Add($"sectorial again: {Beams(formation.Contexts.Value)}");
+
+                    IProbeAssembly probe = controller.ConventionalTechnology.Connector.AddProbeAssembly();
+                    IGroup conventional = controller.Groups.Last();
+                    conventional.FormationSettings.Conventional.Value.RefractedAngle.Value = 45;
+                    lines.Add($"group {conventional.ID} on {probe.UserName.Value}: {Name(conventional.FormationSettings.Type.Value)} (offered: " +
+                              $"{string.Join(", ", conventional.FormationSettings.Type.AvailableValues.Select(Name))}) at 45: {Beams(conventional.FormationSettings.Contexts.Value)}");
+                });
+            }
+
+            return lines;
+        }
+
         /// <summary>The name of a formation type (the enumeration has synonyms: its own name is not the one printed).</summary>
         public static string Name(FormationType type)
         {
@@ -89,6 +159,12 @@ namespace Minoza.Example
 
             IEnumerable<string> beams = contexts.Take(8).Select(c => $"{c.BeamPositioning.RefractedAngle.Value:0.#}/{c.BeamPositioning.IndexOffset.Value:0.##}");
             return $"{contexts.Count} beam(s) [{string.Join(" ", beams)}{(contexts.Count > 8 ? " ..." : string.Empty)}]";
+        }
+
+        private static string Sweep(BaseUtil.Net.Value.Presentation.INumericProperty<double> first, BaseUtil.Net.Value.Presentation.INumericProperty<double> last,
+                                    BaseUtil.Net.Value.Presentation.INumericProperty<double> step)
+        {
+            return $"{first.Value:0.#}..{last.Value:0.#} by {step.Value:0.#}";
         }
 
         /// <summary>Runs a step the model refuses and tells what it said.</summary>

@@ -34,7 +34,8 @@ namespace Minoza.Example
             "  M2 <root folder>                 setup, acquisition, pause/resume, analysis, acquisition, calibration, setup (refused), ...\n" +
             "  M5 <root folder> <cycles>        save and load a setup, record cycles through a new stream, save and load them, previews\n" +
             "  M6 <root folder> <cycles>        record cycles, export the C-scan and B-scan to text and the raw cycles\n" +
-            "  M13 <root folder> <PA transducer,wedge> <UT transducer,wedge>   create, clone, select and remove groups; the group limit";
+            "  M13 <root folder> <PA transducer,wedge> <UT transducer,wedge>   create, clone, select and remove groups; the group limit\n" +
+            "  M14 <root folder> <first,last,step> <law>...   focal laws: sectorial sweep, linear, compound, custom law file ('angle first-element aperture' a law), conventional";
 
         public static int Main(string[] args)
         {
@@ -61,6 +62,7 @@ namespace Minoza.Example
                 case "M5": return ModelFileJobs.SaveAndLoad(rest[0], int.Parse(rest[1]));
                 case "M6": return ModelFileJobs.Export(rest[0], int.Parse(rest[1]));
                 case "M13": return Print(ModelJobsGroups.CreateCloneSelectRemove(rest[0], rest[1], rest[2]));
+                case "M14": return Print(ModelJobsGroups.FocalLaws(rest[0], rest[1], rest.Skip(2)));
                 default:
                     Console.WriteLine(Usage);
                     return 1;

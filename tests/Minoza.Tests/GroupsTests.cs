@@ -33,7 +33,7 @@ namespace Minoza.Tests
                     var conventional = controller.ConventionalTechnology.Connector.AddProbeAssembly();
                     ModelJobsGroups.UseProbe(conventional.Pulser, "C5-12.7,CW-45S");
 
-                    Assert.Equal(new[] { 35.0, 40, 45, 50, 55, 60, 65, 70 }, clone.FormationSettings.Contexts.Value.Select(c => c.BeamPositioning.RefractedAngle.Value));
+                    Assert.Equal(new[] { 35.0, 40, 45, 50, 55, 60, 65, 70 }, Angles(clone.FormationSettings.Contexts.Value));
                     Assert.Equal(36, created.FormationSettings.Contexts.Value.Count);
                     Assert.NotEqual(first.AutoName.Value, clone.AutoName.Value);
                     Assert.False(phasedArray.CanCreateGroup(Technology.PhasedArray, probe));
@@ -50,6 +50,46 @@ namespace Minoza.Tests
                     Assert.Equal(controller.Groups.Select(g => g.ID), start.Engine.BusinessCore.ContextGroups.Select(g => g.ID));
                 });
             }
+        }
+
+        [Fact]
+        public void M14_EachFormationGivesTheBeamsOfItsFocalLawsAndTooManyLawsPutThePreviousSweepBack()
+        {
+            using (var start = Start())
+            {
+                string lawFile = Path.Combine(start.RootFolder, "Custom.law");
+                File.WriteAllLines(lawFile, new[] { "# angle first-element aperture", "30 1 16", "45.5 17 16" });
+                start.Run(() =>
+                {
+                    IGroup group = start.Controller.Groups[0];
+                    IFormationSettings formation = group.FormationSettings;
+                    Assert.Equal(36, formation.Contexts.Value.Count);
+                    var sectorial = formation.Sectorial.Value;
+                    sectorial.BeamAngleStep.Value = 5;
+                    sectorial.FirstBeamAngle.Value = -80;
+                    sectorial.LastBeamAngle.Value = 80;
+                    sectorial.BeamAngleStep.Value = 0.1;
+                    Assert.Equal(5, sectorial.BeamAngleStep.Value);
+                    Assert.Equal(Enumerable.Range(0, 33).Select(i => -80.0 + 5 * i), Angles(formation.Contexts.Value));
+
+                    formation.Type.Value = FormationType.Compound;
+                    Assert.Equal(new[] { 40.0, 45, 50, 55, 60, 65, 70 }, Angles(formation.Contexts.Value));
+                    Assert.Equal(7, formation.Contexts.Value.Select(c => c.BeamPositioning.IndexOffset.Value).Distinct().Count());
+
+                    formation.Type.Value = FormationType.Custom;
+                    Assert.False(start.Controller.FileController.LoadLawFile(lawFile, group.ID).AnyValidation);
+                    Assert.Equal(new[] { 30.0, 45.5 }, Angles(formation.Contexts.Value));
+                    Assert.Equal("Custom.law", formation.Custom.Value.LawFilename.Value);
+                    File.AppendAllText(lawFile, "60 33\n");
+                    Assert.Contains("line 4", start.Controller.FileController.LoadLawFile(lawFile, group.ID).Validation.Single());
+                    Assert.Equal(2, formation.Contexts.Value.Count);
+                });
+            }
+        }
+
+        private static double[] Angles(IContextCollection contexts)
+        {
+            return contexts.Select(c => Math.Round(c.BeamPositioning.RefractedAngle.Value, 1)).ToArray();
         }
     }
 }

@@ -5,7 +5,11 @@ using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
 using BaseUtil.Net.MemoryZone;
+using Minoza.BusinessCore;
+using Minoza.BusinessCore.Exceptions;
 using Minoza.BusinessCore.FiniteStateMachine;
+using Minoza.BusinessCore.FocalLaws;
+using Minoza.BusinessCore.PhasedArray;
 using Minoza.BusinessCore.Pipeline;
 using Minoza.BusinessCore.Setup;
 using Minoza.DataAbstraction.RAWCycleDataFile;
@@ -194,9 +198,33 @@ namespace Minoza.Model.File
         /// <inheritdoc />
         public OpenResult LoadLawFile(string lawFilePath, uint groupId)
         {
-            // Neither the TFM and formation code nor the engine take focal laws from a file: no format to read them in.
-            var result = new OpenResult { AnyValidation = true };
-            result.Validation.Add($"The focal law file {Path.GetFileName(lawFilePath)} was not loaded: no focal law file format is known.");
+            // The laws of a custom formation: the engine reads them from the file (one law a line: refracted angle, first
+            // element, number of elements) and the group keeps the file's name, as its setup does.
+            var result = new OpenResult();
+            if (!_controller.InternalGroups.TryGetById(groupId, out IInternalGroup group) || group.FormationSettings.Type.Value != FormationType.Custom
+                || !_engine.BusinessCore.ContextGroups.TryGetContextGroup(groupId, out IPhasedArrayConventionalContextGroup businessGroup))
+            {
+                result.AnyValidation = true;
+                result.Validation.Add($"Group {groupId} has no custom formation to take the focal laws of {Path.GetFileName(lawFilePath)}.");
+                return result;
+            }
+
+            IPhasedArrayTechnology technology = _engine.BusinessCore.PhasedArrayTechnology;
+            technology.GroupBeamParametersFactory.SetContextGroup(businessGroup);
+            ICommonBeamGenerationParameters parameters = technology.GroupBeamParametersFactory.CreateCustomBeamGenerationParameters(lawFilePath);
+            try
+            {
+                technology.BeamGenerator.Calculate(parameters, true);
+            }
+            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is FormatException || e is TooMuchLawsException)
+            {
+                result.AnyValidation = true;
+                result.Validation.Add(e.Message);
+                return result;
+            }
+
+            technology.BeamGenerator.Configure(parameters, businessGroup);
+            group.InternalFormationSettings.ApplySetup(new FormationSetup { CustomFormationLawFileName = Path.GetFileName(lawFilePath) });
             return result;
         }
 

@@ -20,6 +20,21 @@ namespace Minoza.Model.UltrasoundTechnology.MultiElement
         IContextCollection Contexts { get; }
 
         /// <summary>
+        /// Gets the first element of the first law.
+        /// </summary>
+        INumericProperty<int> FirstElement { get; }
+
+        /// <summary>
+        /// Gets the last element of the last law.
+        /// </summary>
+        INumericProperty<int> LastElement { get; }
+
+        /// <summary>
+        /// Gets the number of elements of a law.
+        /// </summary>
+        INumericProperty<int> ElementAperture { get; }
+
+        /// <summary>
         /// Gets the first beam angle.
         /// </summary>
         INumericProperty<double> FirstBeamAngle { get; }

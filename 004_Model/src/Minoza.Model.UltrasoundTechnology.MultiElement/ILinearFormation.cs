@@ -30,6 +30,26 @@ namespace Minoza.Model.UltrasoundTechnology.MultiElement
         INumericProperty<double> BeamRefractedAngle { get; }
 
         /// <summary>
+        /// Gets the first element of the first law.
+        /// </summary>
+        INumericProperty<int> FirstElement { get; }
+
+        /// <summary>
+        /// Gets the last element of the last law.
+        /// </summary>
+        INumericProperty<int> LastElement { get; }
+
+        /// <summary>
+        /// Gets the number of elements between two laws.
+        /// </summary>
+        INumericProperty<double> ElementStep { get; }
+
+        /// <summary>
+        /// Gets the number of elements of a law.
+        /// </summary>
+        INumericProperty<int> ElementAperture { get; }
+
+        /// <summary>
         /// Gets the c scan gate accessor.
         /// </summary>
         ICScanGateAccessor CScanGateAccessor { get; }

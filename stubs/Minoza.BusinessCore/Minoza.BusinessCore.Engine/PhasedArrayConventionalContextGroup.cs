@@ -257,8 +257,9 @@ namespace Minoza.BusinessCore.Engine
                 throw new TooMuchLawsException($"{laws.Count} focal laws, the instrument takes {BeamGenerator.MaximumLawQuantity}.");
             }
 
-            BeamGenerationParameters = parameters;
-            _parametersByFormation[parameters.BeamFormationType] = parameters;
+            // The engine keeps parameters of its own: the model edits copies, and puts the previous ones back when new ones are refused.
+            BeamGenerationParameters = CopyOf(parameters);
+            _parametersByFormation[parameters.BeamFormationType] = BeamGenerationParameters;
             if (!generateBeams || laws.Count == 0)
             {
                 return;
@@ -365,6 +366,21 @@ namespace Minoza.BusinessCore.Engine
             if (group.BeamGenerationParameters != null)
             {
                 ConfigureBeamParameters(group.BeamGenerationParameters, true);
+            }
+        }
+
+        private static ICommonBeamGenerationParameters CopyOf(ICommonBeamGenerationParameters parameters)
+        {
+            switch (parameters)
+            {
+                case ISectorialBeamGenerationParameters sectorial:
+                    return new SectorialBeamGenerationParameters(sectorial.Specimen, sectorial);
+                case ICompoundBeamGenerationParameters compound:
+                    return new CompoundBeamGenerationParameters(compound.Specimen, compound);
+                case ILinearBeamGenerationParameters linear:
+                    return new LinearBeamGenerationParameters(linear.BeamFormationType, linear.Specimen, linear);
+                default:
+                    return parameters;
             }
         }
 

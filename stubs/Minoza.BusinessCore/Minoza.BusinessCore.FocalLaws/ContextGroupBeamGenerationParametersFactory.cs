@@ -42,7 +42,7 @@ namespace Minoza.BusinessCore.FocalLaws
         /// </summary>
         public ISectorialBeamGenerationParameters CreateSectorialBeamGenerationParameters()
         {
-            return GroupParameters as ISectorialBeamGenerationParameters ?? new SectorialBeamGenerationParameters(_specimen);
+            return new SectorialBeamGenerationParameters(_specimen, GroupParameters as ISectorialBeamGenerationParameters);
         }
 
         /// <summary>
@@ -50,8 +50,7 @@ namespace Minoza.BusinessCore.FocalLaws
         /// </summary>
         public ILinearBeamGenerationParameters CreateLinearBeamGenerationParameters(FormationType formationType)
         {
-            var linear = GroupParameters as ILinearBeamGenerationParameters;
-            return linear != null && linear.BeamFormationType == formationType ? linear : new LinearBeamGenerationParameters(formationType, _specimen, linear);
+            return new LinearBeamGenerationParameters(formationType, _specimen, GroupParameters as ILinearBeamGenerationParameters);
         }
 
         /// <summary>
@@ -59,7 +58,7 @@ namespace Minoza.BusinessCore.FocalLaws
         /// </summary>
         public ICompoundBeamGenerationParameters CreateCompoundBeamGenerationParameters()
         {
-            return GroupParameters as ICompoundBeamGenerationParameters ?? new CompoundBeamGenerationParameters(_specimen);
+            return new CompoundBeamGenerationParameters(_specimen, GroupParameters as ICompoundBeamGenerationParameters);
         }
 
         /// <summary>
