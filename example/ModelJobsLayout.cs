@@ -133,6 +133,47 @@ namespace Minoza.Example
             return lines;
         }
 
+        /// <summary>
+        /// M31: the palettes of each kind; in acquisition on the ACS layout, the display options switched (gates, weld, legs,
+        /// centre line, echoes, A-scan grid) and the overlays the scans hold: the gates on the A-scan and the S-scan, the weld over
+        /// the S-scan for a weld of the specimen.
+        /// </summary>
+        public static List<string> Display(string rootFolder, string weldType)
+        {
+            var lines = new List<string>();
+            using (var start = ModelStart.Create(rootFolder))
+            {
+                start.Run(() =>
+                {
+                    var controller = start.Controller;
+                    var palettes = controller.Palettes;
+                    foreach (var kind in new[]
+                    {
+                        Tuple.Create("amplitude", palettes.AmplitudePalettes), Tuple.Create("position", palettes.PositionPalettes),
+                        Tuple.Create("TOFD", palettes.TofdPalettes), Tuple.Create("TFM zone of influence", palettes.TFMZoneOfInfluencePalettes),
+                        Tuple.Create("TFM amplitude", palettes.TFMAmplitudePalettes), Tuple.Create("coupling check", palettes.CouplingCheckPalettes)
+                    })
+                    {
+                        lines.Add($"{kind.Item1} palettes: {kind.Item2.Count}, the first of {kind.Item2.FirstOrDefault()?.MainColors.Count} colours");
+                    }
+                    var display = controller.DisplaySettings;
+                    var specimen = controller.Specimen;
+                    lines.Add($"specimen {specimen.PartType.Value}, weld {specimen.HasWeld}: {specimen.Weld?.Type.Value} types [{string.Join(", ", specimen.Weld?.Type.AvailableValues.ToList() ?? new List<Minoza.Model.Specimen.WeldType>())}]");
+                    start.StateMachine.StartAcquisition();
+                    ILayout layout = display.Layout.Selected.Value;
+                    layout.Show();
+                    var ascan = layout.GetScansOfType<IAscan>().Single();
+                    var sscan = layout.GetScansOfType<IFormationScan>().Single();
+                    lines.Add($"layout '{layout.Name}': S-scan gates {sscan.Gates.Count} visible {sscan.AreEnabledGatesVisible.Value}, weld shown {sscan.IsWeldOverlayVisible.Value} sections {sscan.WeldOverlay.Sections?.Count}, legs {sscan.Legs.Count}");
+                    display.ShowWeld.Value = true;
+                    display.ShowGates.Value = false;
+                    display.ShowLegs.Value = true;
+                    lines.Add($"weld, legs on, gates off: S-scan gates visible {sscan.AreEnabledGatesVisible.Value}, weld shown {sscan.IsWeldOverlayVisible.Value} sections {sscan.WeldOverlay.Sections?.Count}, legs {sscan.Legs.Count} visible {sscan.AreLegsVisible.Value}");
+                });
+            }
+            return lines;
+        }
+
         private static string Describe(IDisplayAxis axis)
         {
             var zoom = axis.Zoom;
@@ -207,8 +248,9 @@ namespace Minoza.Example
                 return () =>
                 {
                     var gpuLines = start.Gpu.CScanLines(0);
+                    var lastLine = gpuLines.LastOrDefault() ?? new byte[0];
                     return $"C-scan of data source {cscan.DataSourceIndex} (palette {cscan.PaletteType.Value}): {gpuLines.Count} line(s) on the GPU, " +
-                           $"last [{string.Join(", ", gpuLines.LastOrDefault() ?? new byte[0])}] (255ths)";
+                           $"last of {lastLine.Length} gate peaks from {(lastLine.Length == 0 ? 0 : lastLine.Min())} to {(lastLine.Length == 0 ? 0 : lastLine.Max())} (255 full screen)";
                 };
             }
             if (node.ScanType == ScanType.BScan)

@@ -49,14 +49,15 @@ namespace Minoza.Tests
                         Assert.True(layout.IsActivated);
                         Assert.Equal(new[] { layout.Name }, display.Layout.NameSelector.AvailableValues);
                         int aScanCycles = 0;
-                        int sScanBeams = 0;
+                        int sScanCycles = 0;
+                        int beams = start.Controller.Groups.CurrentSelection.Value.FormationSettings.Contexts.Value.Count;
                         foreach (var ascan in layout.GetScansOfType<IAscan>())
                         {
                             ascan.SubscribeCycleHandler(cycle => aScanCycles += cycle.DataSets.Values.Count(set => set.PointCount > 0));
                         }
                         foreach (var sscan in layout.GetScansOfType<IFormationScan>())
                         {
-                            sscan.SubscribeCycleHandler(cycle => sScanBeams += cycle.LineCollections.Values.Sum(collection => collection.Lines.Count));
+                            sscan.SubscribeCycleHandler(cycle => sScanCycles += cycle.LineCollections.Values.Sum(collection => collection.Lines.Count) == beams ? 1 : 0);
                         }
                         start.Gpu.Reset();
                         pipeline.PublishCycle();
@@ -64,8 +65,9 @@ namespace Minoza.Tests
 
                         var scans = layout.GetScanTypes().ToList();
                         Assert.Equal(scans.Contains(ScanType.AScan) ? 2 : 0, aScanCycles);
-                        Assert.Equal(scans.Contains(ScanType.SScan) ? 2 : 0, sScanBeams);
+                        Assert.Equal(scans.Contains(ScanType.SScan) ? 2 : 0, sScanCycles);
                         Assert.Equal(scans.Contains(ScanType.CScan) ? 2 : 0, start.Gpu.CScanLines(0).Count);
+                        Assert.All(start.Gpu.CScanLines(0), line => Assert.Equal(beams, line.Length));
                         Assert.Equal(scans.Contains(ScanType.BScan) ? 2 : 0, start.Gpu.BScanLines(0).Count);
                     }
                 });
