@@ -5,10 +5,12 @@ using Minoza.BusinessCore.Pipeline;
 using Minoza.Model;
 using Minoza.Model.Data;
 using Minoza.Model.Display;
+using Minoza.Model.Display.Palette;
 using Minoza.Model.Layout;
 using Minoza.Model.Layout.Axes;
 using Minoza.Model.Layout.Disposition;
 using Minoza.Model.Layout.Scans;
+using Minoza.Model.Setup;
 using ScanType = Minoza.Model.Layout.ScanType;
 
 namespace Minoza.Example
@@ -134,11 +136,12 @@ namespace Minoza.Example
         }
 
         /// <summary>
-        /// M31: the palettes of each kind; in acquisition on the ACS layout, the display options switched (gates, weld, legs,
-        /// centre line, echoes, A-scan grid) and the overlays the scans hold: the gates on the A-scan and the S-scan, the weld over
-        /// the S-scan for a weld of the specimen.
+        /// M31: the palettes of each kind; the amplitude palette replaced by <paramref name="colours"/> (a second one, which the
+        /// palettes do not hold, refused); the plate <paramref name="plateThickness"/> mm thick with a weld; in acquisition on
+        /// the ACS layout, the overlays the scans hold and what the display options switch: the gates on the A-scan and the
+        /// S-scan, the weld and the legs over the S-scan, the centre line, the number of echoes, the A-scan grid.
         /// </summary>
-        public static List<string> Display(string rootFolder, string weldType)
+        public static List<string> Display(string rootFolder, double plateThickness, IReadOnlyList<string> colours)
         {
             var lines = new List<string>();
             using (var start = ModelStart.Create(rootFolder))
@@ -146,7 +149,7 @@ namespace Minoza.Example
                 start.Run(() =>
                 {
                     var controller = start.Controller;
-                    var palettes = controller.Palettes;
+                    IPalettes palettes = controller.Palettes;
                     foreach (var kind in new[]
                     {
                         Tuple.Create("amplitude", palettes.AmplitudePalettes), Tuple.Create("position", palettes.PositionPalettes),
@@ -154,24 +157,60 @@ namespace Minoza.Example
                         Tuple.Create("TFM amplitude", palettes.TFMAmplitudePalettes), Tuple.Create("coupling check", palettes.CouplingCheckPalettes)
                     })
                     {
-                        lines.Add($"{kind.Item1} palettes: {kind.Item2.Count}, the first of {kind.Item2.FirstOrDefault()?.MainColors.Count} colours");
+                        lines.Add($"{kind.Item1} palettes: {kind.Item2.Count}, the first {Describe(kind.Item2.FirstOrDefault())}");
                     }
+                    var palette = new PaletteSetup { MainColors = colours.ToList() };
+                    palettes.ApplySetup(palette, PaletteType.Amplitude, 0);
+                    lines.Add($"amplitude palette 0 given {colours.Count} colours: {Describe(palettes.AmplitudePalettes[0])}");
+                    try
+                    {
+                        palettes.ApplySetup(palette, PaletteType.Amplitude, 1);
+                        lines.Add("amplitude palette 1 given");
+                    }
+                    catch (ArgumentException e)
+                    {
+                        lines.Add($"refused: amplitude palette 1: {e.Message}");
+                    }
+
                     var display = controller.DisplaySettings;
                     var specimen = controller.Specimen;
-                    lines.Add($"specimen {specimen.PartType.Value}, weld {specimen.HasWeld}: {specimen.Weld?.Type.Value} types [{string.Join(", ", specimen.Weld?.Type.AvailableValues.ToList() ?? new List<Minoza.Model.Specimen.WeldType>())}]");
+                    specimen.Plate.Thickness.Value = plateThickness;
+                    specimen.Plate.HasWeld.Value = true;
+                    lines.Add($"plate {specimen.Plate.Thickness.Value} mm with a weld ({specimen.Weld.Template.Value}); display: gates {display.ShowGates.Value}, " +
+                              $"weld {display.ShowWeld.Value}, legs {display.ShowLegs.Value}, several legs {display.ShowMultipleLegs.Value}, centre line {display.ShowCenterLine.Value}, " +
+                              $"echoes {display.EchoQuantity.Value}, A-scan grid {display.ShowAscanGrid.Value} ({display.AscanGridUltrasoundCellQuantity.Value} x {display.AscanGridAmplitudeCellQuantity.Value}, {display.AscanGridColor.Value})");
                     start.StateMachine.StartAcquisition();
                     ILayout layout = display.Layout.Selected.Value;
                     layout.Show();
                     var ascan = layout.GetScansOfType<IAscan>().Single();
                     var sscan = layout.GetScansOfType<IFormationScan>().Single();
-                    lines.Add($"layout '{layout.Name}': S-scan gates {sscan.Gates.Count} visible {sscan.AreEnabledGatesVisible.Value}, weld shown {sscan.IsWeldOverlayVisible.Value} sections {sscan.WeldOverlay.Sections?.Count}, legs {sscan.Legs.Count}");
-                    display.ShowWeld.Value = true;
+                    Func<string> overlays = () =>
+                        $"A-scan: gates shown {ascan.AreEnabledGatesVisible.Value} ({string.Join(", ", ascan.LayoutGateCollection.Gates.Keys)}), legs shown {ascan.AreLegsVisible.Value}, " +
+                        $"{ascan.Legs.Count} leg(s); S-scan: palette {Describe(sscan.Palette.Value)}, gates shown {sscan.AreEnabledGatesVisible.Value} " +
+                        $"({string.Join(", ", sscan.Gates.Select(gate => $"{gate.Id} of {gate.Segments.Count} segment(s)"))}), weld shown {sscan.IsWeldOverlayVisible.Value} " +
+                        $"({sscan.WeldOverlay.Sections?.Count ?? 0} section(s) of {sscan.WeldOverlay.Sections?.Sum(section => section.LeftSegments.Count + section.RightSegments.Count) ?? 0} segments), " +
+                        $"centre line {sscan.IsCenterLineVisible.Value}, legs shown {sscan.AreLegsVisible.Value}, {sscan.Legs.Count} leg(s)";
+                    lines.Add($"acquisition, layout '{layout.Name}': {overlays()}");
                     display.ShowGates.Value = false;
+                    display.ShowWeld.Value = false;
                     display.ShowLegs.Value = true;
-                    lines.Add($"weld, legs on, gates off: S-scan gates visible {sscan.AreEnabledGatesVisible.Value}, weld shown {sscan.IsWeldOverlayVisible.Value} sections {sscan.WeldOverlay.Sections?.Count}, legs {sscan.Legs.Count} visible {sscan.AreLegsVisible.Value}");
+                    display.ShowMultipleLegs.Value = true;
+                    display.ShowCenterLine.Value = false;
+                    lines.Add($"gates, weld and centre line hidden, several legs shown: {overlays()}");
+                    display.ShowWeld.Value = true;
+                    display.ShowGates.Value = true;
+                    display.EchoQuantity.Value = 3;
+                    display.ShowAscanGrid.Value = true;
+                    display.AscanGridUltrasoundCellQuantity.Value = 8;
+                    lines.Add($"weld and gates shown again, 3 echoes, A-scan grid of 8 ultrasound cells: echoes {display.EchoQuantity.Value}, A-scan grid shown {ascan.Grid.IsVisible.Value} ({ascan.Grid.HorizontalAxisDefinition?.CellQuantity?.Value} x {ascan.Grid.VerticalAxisDefinition?.CellQuantity?.Value} cells); {overlays()}");
                 });
             }
             return lines;
+        }
+
+        private static string Describe(IPalette palette)
+        {
+            return palette == null ? "none" : $"[{string.Join(" ", palette.MainColors.Select(c => $"{c.R:x2}{c.G:x2}{c.B:x2}"))}]";
         }
 
         private static string Describe(IDisplayAxis axis)

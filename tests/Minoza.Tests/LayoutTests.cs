@@ -6,8 +6,10 @@ using Minoza.BusinessCore.Pipeline;
 using Minoza.Example;
 using Minoza.Model.Data;
 using Minoza.Model.Display;
+using Minoza.Model.Display.Palette;
 using Minoza.Model.Layout;
 using Minoza.Model.Layout.Scans;
+using Minoza.Model.Setup;
 using Xunit;
 
 namespace Minoza.Tests
@@ -106,6 +108,43 @@ namespace Minoza.Tests
                     start.StateMachine.StartAcquisition();
                     Assert.False(ultrasound.Zoom.IsZoomable.Value);
                     Assert.Throws<InvalidOperationException>(() => ultrasound.Zoom.SetZoomPan(2, 0.25));
+                });
+            }
+        }
+        [Fact]
+        public void M31_PalettesOfEachKindTheScansTakeTheFirstAndTheOverlaysFollowTheDisplayOptions()
+        {
+            using (var start = ModelStart.Create(NewFolder()))
+            {
+                start.Run(() =>
+                {
+                    var controller = start.Controller;
+                    IPalettes palettes = controller.Palettes;
+                    Assert.All(new[] { palettes.AmplitudePalettes, palettes.PositionPalettes, palettes.TofdPalettes, palettes.TFMZoneOfInfluencePalettes,
+                                       palettes.TFMAmplitudePalettes, palettes.CouplingCheckPalettes },
+                               kind => Assert.NotEmpty(Assert.Single(kind).MainColors));
+                    var grey = new PaletteSetup { MainColors = { "000000", "808080", "ffffff" } };
+                    palettes.ApplySetup(grey, PaletteType.Amplitude, 0);
+                    Assert.Throws<ArgumentException>(() => palettes.ApplySetup(grey, PaletteType.Amplitude, 1));
+
+                    var display = controller.DisplaySettings;
+                    controller.Specimen.Plate.HasWeld.Value = true;
+                    display.ShowLegs.Value = true;
+                    start.StateMachine.StartAcquisition();
+                    ILayout layout = display.Layout.Selected.Value;
+                    var sscan = layout.GetScansOfType<IFormationScan>().Single();
+                    Assert.Same(palettes.AmplitudePalettes[0], sscan.Palette.Value);
+                    Assert.Equal(new byte[] { 0, 128, 255 }, sscan.Palette.Value.MainColors.Select(colour => colour.G).ToArray());
+
+                    display.ShowWeld.Value = true;
+                    Assert.True(sscan.IsWeldOverlayVisible.Value);
+                    Assert.NotEmpty(sscan.WeldOverlay.Sections);
+                    Assert.NotEmpty(sscan.Legs);
+                    display.ShowWeld.Value = false;
+                    display.ShowGates.Value = false;
+                    Assert.False(sscan.IsWeldOverlayVisible.Value);
+                    Assert.False(sscan.AreEnabledGatesVisible.Value);
+                    Assert.False(layout.GetScansOfType<IAscan>().Single().AreEnabledGatesVisible.Value);
                 });
             }
         }

@@ -1,4 +1,5 @@
 using BaseUtil.Net.Collections;
+using Minoza.Model.Setup;
 
 namespace Minoza.Model.Display.Palette
 {
@@ -36,5 +37,10 @@ namespace Minoza.Model.Display.Palette
         /// Gets the coupling check palettes.
         /// </summary>
         IObservableReadOnlyList<IPalette> CouplingCheckPalettes { get; }
+
+        /// <summary>
+        /// Replaces the palette of a kind at an index by the palette of a setup.
+        /// </summary>
+        void ApplySetup(PaletteSetup setup, PaletteType paletteType, int paletteIndex);
     }
 }

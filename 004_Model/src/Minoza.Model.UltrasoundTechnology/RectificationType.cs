@@ -36,6 +36,12 @@ namespace Minoza.Model.UltrasoundTechnology
         Radio = NoRectification,
 
         /// <summary>
+        /// Same as <see cref="NoRectification"/> (the complete, bipolar signal: the scans draw it with the TOFD palette, the
+        /// rectified signals with the amplitude palette).
+        /// </summary>
+        Complete = NoRectification,
+
+        /// <summary>
         /// The positive half wave.
         /// </summary>
         PositiveHalfWave,
@@ -63,11 +69,6 @@ namespace Minoza.Model.UltrasoundTechnology
         /// <summary>
         /// Same as <see cref="Absolute"/>.
         /// </summary>
-        FullSine = Absolute,
-
-        /// <summary>
-        /// Same as <see cref="Absolute"/>.
-        /// </summary>
-        Complete = Absolute
+        FullSine = Absolute
     }
 }
