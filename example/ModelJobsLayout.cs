@@ -6,11 +6,13 @@ using Minoza.Model;
 using Minoza.Model.Data;
 using Minoza.Model.Display;
 using Minoza.Model.Display.Palette;
+using Minoza.Model.Display.RayTracing;
 using Minoza.Model.Layout;
 using Minoza.Model.Layout.Axes;
 using Minoza.Model.Layout.Disposition;
 using Minoza.Model.Layout.Scans;
 using Minoza.Model.Setup;
+using Minoza.Model.UltrasoundTechnology;
 using ScanType = Minoza.Model.Layout.ScanType;
 
 namespace Minoza.Example
@@ -206,6 +208,78 @@ namespace Minoza.Example
                 });
             }
             return lines;
+        }
+
+        /// <summary>
+        /// M32: the sectorial sweep <paramref name="angles"/> ('first,last,step') of the group in a plate
+        /// <paramref name="plateThickness"/> mm thick: its beams and their ray tracing (legs, focal points, spread), with a leg
+        /// more; the scan plan layouts (focal laws, specimen and weld, probe and wedge) shown: the beams each draws, the probe
+        /// solids; a layout the focal laws' selector does not hold refused.
+        /// </summary>
+        public static List<string> Beams(string rootFolder, string angles, double plateThickness)
+        {
+            var lines = new List<string>();
+            double[] sweep = angles.Split(',').Select(a => double.Parse(a, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+            using (var start = ModelStart.Create(rootFolder))
+            {
+                start.Run(() =>
+                {
+                    var controller = start.Controller;
+                    controller.Specimen.Plate.Thickness.Value = plateThickness;
+                    controller.Specimen.Plate.HasWeld.Value = true;
+                    IGroup group = controller.Groups.CurrentSelection.Value;
+                    var sectorial = group.FormationSettings.Sectorial.Value;
+                    sectorial.FirstBeamAngle.Value = sweep[0];
+                    sectorial.LastBeamAngle.Value = sweep[1];
+                    sectorial.BeamAngleStep.Value = sweep[2];
+                    IRayTracingAccessor rays = sectorial.RayTracing;
+                    lines.Add($"sectorial {sectorial.FirstBeamAngle.Value}..{sectorial.LastBeamAngle.Value} by {sectorial.BeamAngleStep.Value} in a {controller.Specimen.Plate.Thickness.Value} mm plate: " +
+                              $"{group.FormationSettings.Contexts.Value.Count} beams; ray tracing: {Describe(rays)}");
+                    rays.LegQuantity.Value = rays.LegQuantity.Value + 1;
+                    lines.Add($"a leg more: {Describe(rays)}");
+
+                    var selectors = controller.LayoutSelectors;
+                    foreach (var selector in new[] { selectors.LayoutFocalLawSets, selectors.LayoutSpecimen, selectors.LayoutProbe })
+                    {
+                        ILayout layout = selector.Selected.Value;
+                        layout.Show();
+                        var plan = layout.GetScansOfType<IScanPlan>().Single();
+                        var visualizations = plan.FormationVisualization.Values.ToList();
+                        lines.Add($"scan plan '{layout.Name}' (its selector offers [{string.Join(", ", selector.NameSelector.AvailableValues)}]): perspective {plan.Perspective.Value}, " +
+                                  $"{plan.PartType} with {plan.WeldSolid?.LeftSideSegments.Count ?? 0} + {plan.WeldSolid?.RightSideSegments.Count ?? 0} weld segments, " +
+                                  $"probes {plan.ProbeSolidsSelector.AvailableValues.Count} (solids shown {plan.ProbeSolidsSelector.Value?.AreSolidsVisible.Value}), " +
+                                  $"formations drawn: {string.Join("; ", visualizations.Select(v => $"shown {v.IsVisible.Value}, {v.CurrentType.Value}, {v.PhasedArrayConventionalVisualization?.BeamsRayTracing.Count ?? 0} beam(s) of {v.PhasedArrayConventionalVisualization?.BeamsRayTracing.FirstOrDefault()?.Lines.Count ?? 0} leg(s)"))}");
+                    }
+                    try
+                    {
+                        selectors.LayoutFocalLawSets.NameSelector.Value = "ScanPlanProbeWedge";
+                        lines.Add("the focal laws' selector shows the probe layout");
+                    }
+                    catch (ArgumentException e)
+                    {
+                        lines.Add($"refused: the probe layout on the focal laws' selector: {e.Message.Split('\n')[0]}");
+                    }
+                });
+            }
+            return lines;
+        }
+
+        private static string Describe(IRayTracingAccessor rays)
+        {
+            var first = rays.Lines.FirstOrDefault();
+            var last = rays.Lines.LastOrDefault();
+            return $"{rays.Lines.Count} beam(s) of {rays.LegQuantity.Value} leg(s); first beam {Describe(first)}, last beam {Describe(last)}; " +
+                   $"{rays.FocalPoints.Count} focal point(s), the first at {(rays.FocalPoints.Count == 0 ? "none" : Describe(rays.FocalPoints[0]))}; spread of the first beam {rays.BeamSpread.Value?.Spreads.Count ?? 0} leg(s)";
+        }
+
+        private static string Describe(IReadOnlyList<IAScanLeg> legs)
+        {
+            return legs == null ? "none" : string.Join(" ", legs.Select(leg => $"{Describe(leg.Start)}->{Describe(leg.End)}"));
+        }
+
+        private static string Describe(VolumePosition position)
+        {
+            return $"({position.Index:0.###}, {position.Depth:0.###})";
         }
 
         private static string Describe(IPalette palette)

@@ -38,7 +38,8 @@ namespace Minoza.Example
             "  M14 <root folder> <first,last,step> <law>...   focal laws: sectorial sweep, linear, compound, custom law file ('angle first-element aperture' a law), conventional\n" +
             "  M29 <root folder> <cycles> [layouts...]   layouts offered (TFM end refused); each shown in acquisition: what its scans received\n" +
             "  M30 <root folder> <cycles> <zoom> <pan>   record, zoom and pan the ACS layout's axes in analysis, reset; refused in acquisition\n" +
-            "  M31 <root folder> <plate thickness> <colours...>   palettes (one replaced, one refused); gates, weld, legs, echoes, grid on the ACS layout";
+            "  M31 <root folder> <plate thickness> <colours...>   palettes (one replaced, one refused); gates, weld, legs, echoes, grid on the ACS layout\n" +
+            "  M32 <root folder> <first,last,step> <plate thickness>   a sectorial sweep's beams, their ray tracing, the scan plans";
 
         public static int Main(string[] args)
         {
@@ -69,6 +70,7 @@ namespace Minoza.Example
                 case "M29": return Print(ModelJobsLayout.Layouts(rest[0], int.Parse(rest[1]), rest.Skip(2)));
                 case "M30": return Print(ModelJobsLayout.Zoom(rest[0], int.Parse(rest[1]), double.Parse(rest[2]), double.Parse(rest[3])));
                 case "M31": return Print(ModelJobsLayout.Display(rest[0], double.Parse(rest[1]), rest.Skip(2).ToList()));
+                case "M32": return Print(ModelJobsLayout.Beams(rest[0], rest[1], double.Parse(rest[2])));
                 default:
                     Console.WriteLine(Usage);
                     return 1;

@@ -148,5 +148,38 @@ namespace Minoza.Tests
                 });
             }
         }
+        [Fact]
+        public void M32_TheBeamsOfTheFocalLawsAreRayTracedAndDrawnOnTheScanPlans()
+        {
+            using (var start = ModelStart.Create(NewFolder()))
+            {
+                start.Run(() =>
+                {
+                    var controller = start.Controller;
+                    controller.Specimen.Plate.Thickness.Value = 20;
+                    var sectorial = controller.Groups.CurrentSelection.Value.FormationSettings.Sectorial.Value;
+                    sectorial.FirstBeamAngle.Value = 45;
+                    sectorial.LastBeamAngle.Value = 60;
+                    sectorial.BeamAngleStep.Value = 5;
+                    var rays = sectorial.RayTracing;
+                    Assert.Equal(4, rays.Lines.Count);
+                    var firstLeg = rays.Lines[0][0];
+                    Assert.Equal(0, firstLeg.Start.Depth, 3);
+                    Assert.Equal(20, firstLeg.End.Depth, 3);
+                    Assert.Equal(20 * Math.Tan(Math.PI / 4), firstLeg.End.Index - firstLeg.Start.Index, 3);
+                    Assert.Equal(20 * Math.Tan(Math.PI / 3), rays.Lines[3][0].End.Index - rays.Lines[3][0].Start.Index, 3);
+                    rays.LegQuantity.Value = 3;
+                    Assert.All(rays.Lines, beam => Assert.Equal(3, beam.Count));
+
+                    var selector = controller.LayoutSelectors.LayoutFocalLawSets;
+                    ILayout layout = selector.Selected.Value;
+                    layout.Show();
+                    var drawn = layout.GetScansOfType<IScanPlan>().Single().FormationVisualization.Values.Single();
+                    Assert.True(drawn.IsVisible.Value);
+                    Assert.Equal(4, drawn.PhasedArrayConventionalVisualization.BeamsRayTracing.Count);
+                    Assert.Throws<ArgumentException>(() => selector.NameSelector.Value = "ScanPlanProbeWedge");
+                });
+            }
+        }
     }
 }

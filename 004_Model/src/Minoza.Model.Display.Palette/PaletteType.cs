@@ -81,19 +81,19 @@ namespace Minoza.Model.Display.Palette
         TopographyPosition,
 
         /// <summary>
-        /// The palette of the scan plan.
+        /// Same as <see cref="TFMZoneOfInfluence"/> (the palette of the scan plan, which draws the TFM zone of influence).
         /// </summary>
-        Visualization,
+        Visualization = TFMZoneOfInfluence,
+
+        /// <summary>
+        /// Same as <see cref="TFMZoneOfInfluence"/> (its palette axis, in decibels: the zone of influence's amplitudes).
+        /// </summary>
+        PaletteSpecific = TFMZoneOfInfluence,
 
         /// <summary>
         /// An uncertainty palette axis (percent).
         /// </summary>
         PaletteUncertainty,
-
-        /// <summary>
-        /// A specific palette axis (decibel).
-        /// </summary>
-        PaletteSpecific,
 
         /// <summary>
         /// A custom palette axis (percent).

@@ -50,6 +50,7 @@ namespace Minoza.BusinessCore.Engine
             Mechanical = new MechanicalSystem();
             SpecimenFactory = new SpecimenFactory();
             Specimen = ValueFactory.Observable(SpecimenFactory.CreateDefaultPlate());
+            _contextGroups.CurrentSpecimen = () => Specimen.Value;
             ConventionalTechnology = new ConventionalTechnology(new TimeCorrectedGain(), Specimen.Value);
             PhasedArrayTechnology = new PhasedArrayTechnology(new TimeCorrectedGain(), Specimen.Value);
             FullMatrixCaptureTechnology = new FullMatrixCaptureTechnology();

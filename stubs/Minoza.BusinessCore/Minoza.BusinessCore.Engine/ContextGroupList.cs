@@ -38,6 +38,11 @@ namespace Minoza.BusinessCore.Engine
             remove { _groups.CollectionChanged -= value; }
         }
 
+        /// <summary>
+        /// Gets or sets what gives the specimen the engine inspects now, which the groups' beams go through.
+        /// </summary>
+        internal Func<Specimen.ISpecimen> CurrentSpecimen { get; set; }
+
         /// <inheritdoc />
         public int Count => _groups.Count;
 
@@ -157,7 +162,7 @@ namespace Minoza.BusinessCore.Engine
                 return new TotalFocusingMethodContextGroup(id, connectorIdentifier, connectorTechnology, _dataArea);
             }
 
-            return new PhasedArrayConventionalContextGroup(id, connectorIdentifier, groupTechnology, connectorTechnology, _dataArea);
+            return new PhasedArrayConventionalContextGroup(id, connectorIdentifier, groupTechnology, connectorTechnology, _dataArea) { CurrentSpecimen = CurrentSpecimen };
         }
     }
 }

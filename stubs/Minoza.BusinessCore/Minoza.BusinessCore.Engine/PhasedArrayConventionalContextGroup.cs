@@ -30,6 +30,7 @@ namespace Minoza.BusinessCore.Engine
         private readonly List<IContext> _contexts = new List<IContext>();
         private readonly Dictionary<FormationType, ICommonBeamGenerationParameters> _parametersByFormation = new Dictionary<FormationType, ICommonBeamGenerationParameters>();
         private readonly AScanWindowSettings _ascanWindow;
+        private readonly RayTracingAccessor _rayTracing = new RayTracingAccessor();
         private readonly Dictionary<WaveType, IVelocity> _velocities;
         private readonly CalibrationState _calibrationState;
         private readonly DGSGroupInfo _dgsInfo;
@@ -86,13 +87,15 @@ namespace Minoza.BusinessCore.Engine
             TotalLawsAperture = ValueFactory.Bounded(0.0, 0.0, 1.0, 1e-5, UnitType.Meter);
             WedgeDelay = ValueFactory.Bounded(0.0, 0.0, 1e-4, 1e-9, UnitType.Second);
             TransceiverMode = ValueFactory.Choice(BusinessCore.TransceiverMode.PulseEcho, (TransceiverMode[])Enum.GetValues(typeof(TransceiverMode)));
-            RayTracing = new GroupRayTracing();
+            RayTracing = _rayTracing;
             _contexts.Add(new Context(0, isConventional ? 0.0 : 45.0, 0.0, _ascanWindow, Gates));
             var geometry = new BeamGeometry(() => _contexts, gateId => Gates[gateId]);
             _angleCorrectedProvider = new AngleCorrectedBeamFormationPositioningProvider(geometry);
             _volumeCorrectedProvider = new VolumeCorrectedBeamFormationPositioningProvider(geometry);
             _soundPathProvider = new SoundPathBeamFormationPositioningProvider(geometry, gateId => Gates[gateId]);
             LawFormationConfigurationChanged += (sender, e) => UpdateProviders();
+            LawFormationConfigurationChanged += (sender, e) => TraceBeams();
+            TraceBeams();
             _ascanWindow.RangeInDepth.ValueChanged += (sender, e) => UpdateProviders();
         }
 
@@ -140,6 +143,11 @@ namespace Minoza.BusinessCore.Engine
 
         /// <inheritdoc />
         public ICommonBeamGenerationParameters BeamGenerationParameters { get; private set; }
+
+        /// <summary>
+        /// Gets or sets what gives the specimen the engine inspects now (the one the model configured last), the beams' rays go through.
+        /// </summary>
+        internal Func<ISpecimen> CurrentSpecimen { get; set; }
 
         /// <inheritdoc />
         public IObservableValue<bool> AreDelaysAdjustedForInstrumentLimitations { get; }
@@ -382,6 +390,24 @@ namespace Minoza.BusinessCore.Engine
                 default:
                     return parameters;
             }
+        }
+
+        // The rays of the beams, traced at their refracted angles from their exit points through the specimen they were computed for
+        // (in millimetres, the unit of the positions the ray tracing gives).
+        private void TraceBeams()
+        {
+            ISpecimen specimen = CurrentSpecimen?.Invoke() ?? BeamGenerationParameters?.Specimen;
+            IBoundedValue<double> thickness = specimen == null ? null : specimen.PartType.Value == PartType.Pipe ? specimen.Pipe.Thickness : specimen.Plate.Thickness;
+            double thicknessInMillimetres = thickness == null ? 0.0 : ToMillimetres(thickness);
+            var focusDepth = (BeamGenerationParameters as IPhasedArrayBeamGenerationParameters)?.FocusDepth;
+            _rayTracing.Trace(_contexts.Select(context => context.BeamPositioning.RefractedAngle.Value),
+                _contexts.Select(context => ToMillimetres(context.BeamPositioning.IndexOffsetRelativeToUniverse)), thicknessInMillimetres,
+                focusDepth == null ? thicknessInMillimetres : ToMillimetres(focusDepth));
+        }
+
+        private static double ToMillimetres(IBoundedValue<double> distance)
+        {
+            return UnitUtils.Convert(distance.Value, distance.Unit, UnitType.Millimeter);
         }
 
         private void UpdateProviders()

@@ -14,7 +14,7 @@ namespace Minoza.BusinessCore.RayTracing
 {
     /// <summary>
     /// Traces straight beams at their refracted angles through a part of a given thickness, bouncing on its walls,
-    /// from an exit point at index 0 (metres, angles in degrees).
+    /// from their exit points on the index axis (millimetres, angles in degrees).
     /// </summary>
     public sealed class RayTracingAccessor : IRayTracingAccessor
     {
@@ -24,8 +24,9 @@ namespace Minoza.BusinessCore.RayTracing
         private readonly LocalObservableList<VolumePosition> _focalPoints = new LocalObservableList<VolumePosition>();
         private readonly ObservableValue<IBeamSpread> _beamSpread = EquipmentValues.Observable<IBeamSpread>(null, nameof(BeamSpread));
         private IReadOnlyList<double> _refractedAngles = new double[0];
-        private double _thickness = 0.025;
-        private double _focusDepth = 0.02;
+        private IReadOnlyList<double> _exitIndexes = new double[0];
+        private double _thickness = 25.0;
+        private double _focusDepth = 20.0;
 
         /// <summary>
         /// Creates an accessor with no beam traced.
@@ -56,11 +57,13 @@ namespace Minoza.BusinessCore.RayTracing
         public IObservableValue<IBeamSpread> BeamSpread => _beamSpread;
 
         /// <summary>
-        /// Traces beams of the given refracted angles through a part of the given thickness, focused at the given depth.
+        /// Traces beams of the given refracted angles, leaving the wedge at the given index positions, through a part of the
+        /// given thickness, focused at the given depth.
         /// </summary>
-        public void Trace(IEnumerable<double> refractedAngles, double thickness, double focusDepth)
+        public void Trace(IEnumerable<double> refractedAngles, IEnumerable<double> exitIndexes, double thickness, double focusDepth)
         {
             _refractedAngles = refractedAngles.ToList();
+            _exitIndexes = exitIndexes.ToList();
             _thickness = thickness > 0 ? thickness : _thickness;
             _focusDepth = focusDepth;
             Update();
@@ -68,27 +71,34 @@ namespace Minoza.BusinessCore.RayTracing
 
         private void Update()
         {
-            _lines.Swap(_refractedAngles.Select(angle => (IReadOnlyList<IAScanLeg>)TraceLegs(angle).Select(leg => (IAScanLeg)new AScanLegData(2, i => i == 0 ? leg.Item1 : leg.Item2)).ToList()).ToList());
-            _focalPoints.Swap(_refractedAngles.Select(angle => Position(Math.Tan(ToRadians(angle)) * _focusDepth, Math.Min(_focusDepth, _thickness))).ToList());
-            _beamSpread.SetValue(_refractedAngles.Count == 0 ? null : new TracedBeamSpread(TraceSpread(_refractedAngles[0])));
+            _lines.Swap(_refractedAngles.Select((angle, beam) => (IReadOnlyList<IAScanLeg>)TraceLegs(angle, ExitIndex(beam)).Select(leg => (IAScanLeg)new AScanLegData(2, i => i == 0 ? leg.Item1 : leg.Item2)).ToList()).ToList());
+            double focusDepth = Math.Min(_focusDepth, _thickness);
+            _focalPoints.Swap(_refractedAngles.Select((angle, beam) => Position(ExitIndex(beam) + Math.Tan(ToRadians(angle)) * focusDepth, focusDepth)).ToList());
+            _beamSpread.SetValue(_refractedAngles.Count == 0 ? null : new TracedBeamSpread(TraceSpread(_refractedAngles[0], ExitIndex(0))));
         }
 
-        private IReadOnlyList<ILegSpread> TraceSpread(double angle)
+        private double ExitIndex(int beam)
         {
-            var center = TraceLegs(angle);
-            var negative = TraceLegs(angle - SpreadHalfAngle);
-            var positive = TraceLegs(angle + SpreadHalfAngle);
+            return beam < _exitIndexes.Count ? _exitIndexes[beam] : 0.0;
+        }
+
+        private IReadOnlyList<ILegSpread> TraceSpread(double angle, double exitIndex)
+        {
+            var center = TraceLegs(angle, exitIndex);
+            var negative = TraceLegs(angle - SpreadHalfAngle, exitIndex);
+            var positive = TraceLegs(angle + SpreadHalfAngle, exitIndex);
             return center.Select((leg, i) => (ILegSpread)new TracedLegSpread(Segment(leg), Segment(negative[i]), Segment(positive[i]))).ToList();
         }
 
-        private List<Tuple<VolumePosition, VolumePosition>> TraceLegs(double angle)
+        private List<Tuple<VolumePosition, VolumePosition>> TraceLegs(double angle, double exitIndex)
         {
             var legs = new List<Tuple<VolumePosition, VolumePosition>>();
             double legIndexLength = Math.Tan(ToRadians(angle)) * _thickness;
             for (int leg = 0; leg < _legQuantity.Value; leg++)
             {
                 bool isGoingDown = leg % 2 == 0;
-                legs.Add(Tuple.Create(Position(leg * legIndexLength, isGoingDown ? 0 : _thickness), Position((leg + 1) * legIndexLength, isGoingDown ? _thickness : 0)));
+                legs.Add(Tuple.Create(Position(exitIndex + leg * legIndexLength, isGoingDown ? 0 : _thickness),
+                                      Position(exitIndex + (leg + 1) * legIndexLength, isGoingDown ? _thickness : 0)));
             }
 
             return legs;

@@ -39,8 +39,8 @@ namespace Minoza.Model.UltrasoundTechnology.Zoom
         private static Dictionary<AxisType, IZoomPan> CreateZoomPanDictionary(IZoomAvailabilityRules zoomAvailabilityRules)
         {
             var dictionary = new Dictionary<AxisType, IZoomPan>();
-            AxisType[] axisTypesToIgnore = { AxisType.Scan };
-            foreach (AxisType axisType in EnumUtils.GetAllValuesBut(axisTypesToIgnore))
+            // Scan too: the scan plan takes its scan axis' zoom from the group (the scans of data take the patch's, through ZoomPanProvider).
+            foreach (AxisType axisType in EnumUtils.GetAllValues<AxisType>())
             {
                 bool zoomable = zoomAvailabilityRules.IsAvailable(axisType);
                 dictionary.Add(axisType, new ZoomPan(isZoomable: zoomable));
