@@ -54,7 +54,11 @@ namespace Minoza.Example
             "  M9 <root folder> <probe model> <serial number> <frequency MHz>   probe database: browse, add, update, remove, export, import, refusals\n" +
             "  M10 <root folder> <probe model> <elements> <wedge angle>   probe assemblies: configure, add, refuse, remove, clone, receiver\n" +
             "  M11 <root folder> <plate thickness> <pipe diameter> <pipe thickness> <bar diameter> <material>   specimen: plate, pipe, bar, material\n" +
-            "  M12 <root folder> <plate thickness> <groove depth> <groove width>   weld templates, HAZ, fill; custom DXF weld overlay";
+            "  M12 <root folder> <plate thickness> <groove depth> <groove width>   weld templates, HAZ, fill; custom DXF weld overlay\n" +
+            "  M13 <root folder> <PA transducer,wedge> <UT transducer,wedge>   create, clone, select and remove groups; the group limit\n" +
+            "  M14 <root folder> <first,last,step> <law>...   focal laws: sectorial sweep, linear, compound, custom law file ('angle first-element aperture' a law), conventional\n" +
+            "  M31 <root folder> <plate thickness> <colours...>   palettes (one replaced, one refused); gates, weld, legs, echoes, grid on the ACS layout\n" +
+            "  M32 <root folder> <first,last,step> <plate thickness>   a sectorial sweep's beams, their ray tracing, the scan plans";
 
         public static int Main(string[] args)
         {
@@ -101,6 +105,10 @@ namespace Minoza.Example
                 case "M10": return Print(ModelJobsProbe.Assemblies(rest[0], rest[1], int.Parse(rest[2]), double.Parse(rest[3])));
                 case "M11": return Print(ModelJobsSpecimen.Specimen(rest[0], double.Parse(rest[1]), double.Parse(rest[2]), double.Parse(rest[3]), double.Parse(rest[4]), rest[5]));
                 case "M12": return Print(ModelJobsSpecimen.Weld(rest[0], double.Parse(rest[1]), double.Parse(rest[2]), double.Parse(rest[3])));
+                case "M13": return Print(ModelJobsGroups.CreateCloneSelectRemove(rest[0], rest[1], rest[2]));
+                case "M14": return Print(ModelJobsGroups.FocalLaws(rest[0], rest[1], rest.Skip(2)));
+                case "M31": return Print(ModelJobsLayout.Display(rest[0], double.Parse(rest[1]), rest.Skip(2).ToList()));
+                case "M32": return Print(ModelJobsLayout.Beams(rest[0], rest[1], double.Parse(rest[2])));
                 default:
                     Console.WriteLine(Usage);
                     return 1;

@@ -6,8 +6,10 @@ using Minoza.BusinessCore.Pipeline;
 using Minoza.Example;
 using Minoza.Model.Data;
 using Minoza.Model.Display;
+using Minoza.Model.Display.Palette;
 using Minoza.Model.Layout;
 using Minoza.Model.Layout.Scans;
+using Minoza.Model.Setup;
 using Xunit;
 
 namespace Minoza.Tests
@@ -49,14 +51,15 @@ namespace Minoza.Tests
                         Assert.True(layout.IsActivated);
                         Assert.Equal(new[] { layout.Name }, display.Layout.NameSelector.AvailableValues);
                         int aScanCycles = 0;
-                        int sScanBeams = 0;
+                        int sScanCycles = 0;
+                        int beams = start.Controller.Groups.CurrentSelection.Value.FormationSettings.Contexts.Value.Count;
                         foreach (var ascan in layout.GetScansOfType<IAscan>())
                         {
                             ascan.SubscribeCycleHandler(cycle => aScanCycles += cycle.DataSets.Values.Count(set => set.PointCount > 0));
                         }
                         foreach (var sscan in layout.GetScansOfType<IFormationScan>())
                         {
-                            sscan.SubscribeCycleHandler(cycle => sScanBeams += cycle.LineCollections.Values.Sum(collection => collection.Lines.Count));
+                            sscan.SubscribeCycleHandler(cycle => sScanCycles += cycle.LineCollections.Values.Sum(collection => collection.Lines.Count) == beams ? 1 : 0);
                         }
                         start.Gpu.Reset();
                         pipeline.PublishCycle();
@@ -64,8 +67,9 @@ namespace Minoza.Tests
 
                         var scans = layout.GetScanTypes().ToList();
                         Assert.Equal(scans.Contains(ScanType.AScan) ? 2 : 0, aScanCycles);
-                        Assert.Equal(scans.Contains(ScanType.SScan) ? 2 : 0, sScanBeams);
+                        Assert.Equal(scans.Contains(ScanType.SScan) ? 2 : 0, sScanCycles);
                         Assert.Equal(scans.Contains(ScanType.CScan) ? 2 : 0, start.Gpu.CScanLines(0).Count);
+                        Assert.All(start.Gpu.CScanLines(0), line => Assert.Equal(beams, line.Length));
                         Assert.Equal(scans.Contains(ScanType.BScan) ? 2 : 0, start.Gpu.BScanLines(0).Count);
                     }
                 });
@@ -104,6 +108,76 @@ namespace Minoza.Tests
                     start.StateMachine.StartAcquisition();
                     Assert.False(ultrasound.Zoom.IsZoomable.Value);
                     Assert.Throws<InvalidOperationException>(() => ultrasound.Zoom.SetZoomPan(2, 0.25));
+                });
+            }
+        }
+        [Fact]
+        public void M31_PalettesOfEachKindTheScansTakeTheFirstAndTheOverlaysFollowTheDisplayOptions()
+        {
+            using (var start = ModelStart.Create(NewFolder()))
+            {
+                start.Run(() =>
+                {
+                    var controller = start.Controller;
+                    IPalettes palettes = controller.Palettes;
+                    Assert.All(new[] { palettes.AmplitudePalettes, palettes.PositionPalettes, palettes.TofdPalettes, palettes.TFMZoneOfInfluencePalettes,
+                                       palettes.TFMAmplitudePalettes, palettes.CouplingCheckPalettes },
+                               kind => Assert.NotEmpty(Assert.Single(kind).MainColors));
+                    var grey = new PaletteSetup { MainColors = { "000000", "808080", "ffffff" } };
+                    palettes.ApplySetup(grey, PaletteType.Amplitude, 0);
+                    Assert.Throws<ArgumentException>(() => palettes.ApplySetup(grey, PaletteType.Amplitude, 1));
+
+                    var display = controller.DisplaySettings;
+                    controller.Specimen.Plate.HasWeld.Value = true;
+                    display.ShowLegs.Value = true;
+                    start.StateMachine.StartAcquisition();
+                    ILayout layout = display.Layout.Selected.Value;
+                    var sscan = layout.GetScansOfType<IFormationScan>().Single();
+                    Assert.Same(palettes.AmplitudePalettes[0], sscan.Palette.Value);
+                    Assert.Equal(new byte[] { 0, 128, 255 }, sscan.Palette.Value.MainColors.Select(colour => colour.G).ToArray());
+
+                    display.ShowWeld.Value = true;
+                    Assert.True(sscan.IsWeldOverlayVisible.Value);
+                    Assert.NotEmpty(sscan.WeldOverlay.Sections);
+                    Assert.NotEmpty(sscan.Legs);
+                    display.ShowWeld.Value = false;
+                    display.ShowGates.Value = false;
+                    Assert.False(sscan.IsWeldOverlayVisible.Value);
+                    Assert.False(sscan.AreEnabledGatesVisible.Value);
+                    Assert.False(layout.GetScansOfType<IAscan>().Single().AreEnabledGatesVisible.Value);
+                });
+            }
+        }
+        [Fact]
+        public void M32_TheBeamsOfTheFocalLawsAreRayTracedAndDrawnOnTheScanPlans()
+        {
+            using (var start = ModelStart.Create(NewFolder()))
+            {
+                start.Run(() =>
+                {
+                    var controller = start.Controller;
+                    controller.Specimen.Plate.Thickness.Value = 20;
+                    var sectorial = controller.Groups.CurrentSelection.Value.FormationSettings.Sectorial.Value;
+                    sectorial.FirstBeamAngle.Value = 45;
+                    sectorial.LastBeamAngle.Value = 60;
+                    sectorial.BeamAngleStep.Value = 5;
+                    var rays = sectorial.RayTracing;
+                    Assert.Equal(4, rays.Lines.Count);
+                    var firstLeg = rays.Lines[0][0];
+                    Assert.Equal(0, firstLeg.Start.Depth, 3);
+                    Assert.Equal(20, firstLeg.End.Depth, 3);
+                    Assert.Equal(20 * Math.Tan(Math.PI / 4), firstLeg.End.Index - firstLeg.Start.Index, 3);
+                    Assert.Equal(20 * Math.Tan(Math.PI / 3), rays.Lines[3][0].End.Index - rays.Lines[3][0].Start.Index, 3);
+                    rays.LegQuantity.Value = 3;
+                    Assert.All(rays.Lines, beam => Assert.Equal(3, beam.Count));
+
+                    var selector = controller.LayoutSelectors.LayoutFocalLawSets;
+                    ILayout layout = selector.Selected.Value;
+                    layout.Show();
+                    var drawn = layout.GetScansOfType<IScanPlan>().Single().FormationVisualization.Values.Single();
+                    Assert.True(drawn.IsVisible.Value);
+                    Assert.Equal(4, drawn.PhasedArrayConventionalVisualization.BeamsRayTracing.Count);
+                    Assert.Throws<ArgumentException>(() => selector.NameSelector.Value = "ScanPlanProbeWedge");
                 });
             }
         }

@@ -16,5 +16,15 @@ namespace Minoza.Model.UltrasoundTechnology.SingleElement
         /// Gets the identifiers of the conventional connectors.
         /// </summary>
         IReadOnlyList<ConnectorIdentifier> AvailableSingleElementConnectors { get; }
+
+        /// <summary>
+        /// Tells whether a group can be created on a conventional connector.
+        /// </summary>
+        bool CanCreateGroup();
+
+        /// <summary>
+        /// Creates a group on a probe assembly of the conventional connectors.
+        /// </summary>
+        IGroup CreateGroup(Minoza.Model.Probe.IProbeAssembly probeAssembly);
     }
 }

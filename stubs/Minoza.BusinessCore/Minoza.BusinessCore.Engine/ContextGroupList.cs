@@ -17,7 +17,9 @@ namespace Minoza.BusinessCore.Engine
     /// </summary>
     internal sealed class ContextGroupList : IContextGroupList
     {
-        private const int MaximumGroupQuantity = 8;
+        // The groups the instrument takes: the model's layouts that show each group side by side take four at most
+        // (LayoutDispositionDatabase.CreateMultiTFMEnd, the legacy four group A-scan layout).
+        private const int MaximumGroupQuantity = 4;
         private readonly ObservableList<IContextGroup> _groups = new ObservableList<IContextGroup>();
         private readonly IDataArea _dataArea;
 
@@ -36,6 +38,11 @@ namespace Minoza.BusinessCore.Engine
             remove { _groups.CollectionChanged -= value; }
         }
 
+        /// <summary>
+        /// Gets or sets what gives the specimen the engine inspects now, which the groups' beams go through.
+        /// </summary>
+        internal Func<Specimen.ISpecimen> CurrentSpecimen { get; set; }
+
         /// <inheritdoc />
         public int Count => _groups.Count;
 
@@ -45,6 +52,7 @@ namespace Minoza.BusinessCore.Engine
         /// <inheritdoc />
         public IContextGroup CreateContextGroup(uint id, ConnectorIdentifier connectorIdentifier, Technology groupTechnology)
         {
+            RefuseWhenFull();
             ContextGroupBase group = Create(id, connectorIdentifier, groupTechnology);
             Add(group);
             return group;
@@ -53,6 +61,7 @@ namespace Minoza.BusinessCore.Engine
         /// <inheritdoc />
         public IContextGroup CreateContextGroup(uint id, ConnectorIdentifier connectorIdentifier, IContextGroup source)
         {
+            RefuseWhenFull();
             ContextGroupBase group = Create(id, connectorIdentifier, source.GroupTechnology);
             group.CopyFrom(source);
             Add(group);
@@ -127,6 +136,14 @@ namespace Minoza.BusinessCore.Engine
             return GetEnumerator();
         }
 
+        private void RefuseWhenFull()
+        {
+            if (_groups.Count >= MaximumGroupQuantity)
+            {
+                throw new InvalidOperationException($"The instrument takes {MaximumGroupQuantity} groups.");
+            }
+        }
+
         private void Add(IContextGroup group)
         {
             if (_groups.Any(g => g.ID == group.ID))
@@ -145,7 +162,7 @@ namespace Minoza.BusinessCore.Engine
                 return new TotalFocusingMethodContextGroup(id, connectorIdentifier, connectorTechnology, _dataArea);
             }
 
-            return new PhasedArrayConventionalContextGroup(id, connectorIdentifier, groupTechnology, connectorTechnology, _dataArea);
+            return new PhasedArrayConventionalContextGroup(id, connectorIdentifier, groupTechnology, connectorTechnology, _dataArea) { CurrentSpecimen = CurrentSpecimen };
         }
     }
 }

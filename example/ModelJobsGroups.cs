@@ -1,0 +1,205 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Minoza.Model;
+using Minoza.Model.Probe;
+using Minoza.Model.UltrasoundTechnology;
+
+namespace Minoza.Example
+{
+    /// <summary>
+    /// The jobs of the groups, their formations and ultrasonic settings, gates and current beam (M13 to M18), driven as the
+    /// UI drives the model: through the public interfaces of the controller of a <see cref="ModelStart"/>, on its thread.
+    /// </summary>
+    public static class ModelJobsGroups
+    {
+        /// <summary>
+        /// M13: puts the transducer and wedge <paramref name="phasedArrayProbe"/> ('transducer,wedge') of the probe database
+        /// on the phased array probe assembly, creates a phased array group on it and clones the first group, adds a probe
+        /// assembly with <paramref name="conventionalProbe"/> on the conventional connector (it comes with a group), selects
+        /// the clone, removes the created group and clones it (refused: the model has no such group any more), creates a
+        /// second group on the conventional probe assembly, then one group more than the engine takes (refused). Returns
+        /// the lines printed.
+        /// </summary>
+        public static List<string> CreateCloneSelectRemove(string rootFolder, string phasedArrayProbe, string conventionalProbe)
+        {
+            var lines = new List<string>();
+            using (var start = ModelStart.Create(rootFolder))
+            {
+                start.Run(() =>
+                {
+                    IUltrasoundController controller = start.Controller;
+                    var phasedArray = controller.PhasedArrayTechnology;
+                    IProbeAssembly probe = phasedArray.MultiElementConnector.ProbeAssemblies.First();
+                    lines.Add($"{probe.UserName.Value}: transducers {string.Join(", ", probe.Pulser.CompatibleTransducers.Select(t => t.LongName))}; " +
+                              $"wedges {string.Join(", ", probe.Pulser.CompatibleWedges.Select(w => w.LongName))}");
+                    UseProbe(probe.Pulser, phasedArrayProbe);
+                    Describe(lines, "start", controller);
+
+                    IGroup created = phasedArray.CreateGroup(Technology.PhasedArray, probe);
+                    Describe(lines, $"create a phased array group on {probe.UserName.Value}", controller);
+                    IGroup first = controller.Groups[0];
+                    IGroup clone = phasedArray.CloneGroup(first, probe);
+                    Describe(lines, $"clone group {first.ID}", controller);
+
+                    IProbeAssembly conventional = controller.ConventionalTechnology.Connector.AddProbeAssembly();
+                    UseProbe(conventional.Pulser, conventionalProbe);
+                    Describe(lines, $"add the probe assembly {conventional.UserName.Value} on the conventional connector (it comes with a group)", controller);
+
+                    controller.Groups.CurrentSelection.Value = clone;
+                    controller.Groups.Remove(created);
+                    Describe(lines, $"select group {clone.ID}, remove group {created.ID}", controller);
+                    lines.Add(Refusal($"clone the removed group {created.ID}", () => phasedArray.CloneGroup(created, probe)));
+
+                    controller.ConventionalTechnology.CreateGroup(conventional);
+                    Describe(lines, $"create a second group on {conventional.UserName.Value}", controller);
+                    lines.Add($"can create a phased array group: {phasedArray.CanCreateGroup(Technology.PhasedArray, probe)}, a conventional one: " +
+                              $"{controller.ConventionalTechnology.CanCreateGroup()}");
+                    lines.Add(Refusal($"create one more", () => phasedArray.CreateGroup(Technology.PhasedArray, probe)));
+                });
+            }
+
+            return lines;
+        }
+
+        /// <summary>
+        /// M14: the focal laws of the first group on the phased array probe of the factory database: a sectorial sweep of
+        /// <paramref name="angles"/> ('first,last,step' degrees), then one of more laws than the instrument takes (refused:
+        /// the model puts the sweep back), a linear formation (elements 1 to 32, 8 by 8 every 2 at 55 degrees), a compound one
+        /// (40 to 70 degrees by 5), a custom one whose law file holds <paramref name="laws"/> ('angle first-element aperture'
+        /// each), the sectorial one again; then the conventional formation of a group on the conventional connector, at 45
+        /// degrees. Returns the lines printed: the formation types offered and the beams each formation gives.
+        /// </summary>
+        public static List<string> FocalLaws(string rootFolder, string angles, IEnumerable<string> laws)
+        {
+            var lines = new List<string>();
+            using (var start = ModelStart.Create(rootFolder))
+            {
+                string lawFile = System.IO.Path.Combine(start.RootFolder, "Custom.law");
+                System.IO.File.WriteAllLines(lawFile, laws);
+                double[] sweep = angles.Split(',').Select(a => double.Parse(a, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                start.Run(() =>
+                {
+                    IUltrasoundController controller = start.Controller;
+                    IGroup group = controller.Groups[0];
+                    UseProbe(group.SourceProbeAssembly.Value.Pulser, "5L64-0.6,LW-N55S");
+                    IFormationSettings formation = group.FormationSettings;
+                    lines.Add($"group {group.ID}: {Name(formation.Type.Value)}, {Beams(formation.Contexts.Value)}; offered: {string.Join(", ", formation.Type.AvailableValues.Select(Name))}");
+
+                    var sectorial = formation.Sectorial.Value;
+                    sectorial.FirstBeamAngle.Value = sweep[0];
+                    sectorial.LastBeamAngle.Value = sweep[1];
+                    sectorial.BeamAngleStep.Value = sweep[2];
+                    lines.Add($"sectorial {Sweep(sectorial.FirstBeamAngle, sectorial.LastBeamAngle, sectorial.BeamAngleStep)} on elements {sectorial.FirstElement.Value} +{sectorial.ElementAperture.Value}: {Beams(formation.Contexts.Value)}");
+                    sectorial.FirstBeamAngle.Value = -80;
+                    sectorial.LastBeamAngle.Value = 80;
+                    sectorial.BeamAngleStep.Value = 0.1;
+                    lines.Add($"sectorial -80..80 by 0.1 (1601 laws, the instrument takes 1024): refused, the model puts the previous step back: {Sweep(sectorial.FirstBeamAngle, sectorial.LastBeamAngle, sectorial.BeamAngleStep)}: {Beams(formation.Contexts.Value)}");
+
+                    formation.Type.Value = FormationType.Linear;
+                    var linear = formation.Linear.Value;
+                    lines.Add($"linear, elements {linear.FirstElement.Value}..{linear.LastElement.Value} +{linear.ElementAperture.Value} every {linear.ElementStep.Value} at {linear.BeamRefractedAngle.Value}: {Beams(formation.Contexts.Value)}");
+                    linear.LastElement.Value = 32;
+                    linear.ElementAperture.Value = 8;
+                    linear.ElementStep.Value = 2;
+                    linear.BeamRefractedAngle.Value = 55;
+                    lines.Add($"linear, elements 1..32 +8 every 2 at 55: {Beams(formation.Contexts.Value)}, laws aperture {linear.TotalLawsAperture.Value:0.#} mm");
+
+                    formation.Type.Value = FormationType.Compound;
+                    var compound = formation.Compound.Value;
+                    compound.FirstBeamAngle.Value = 40;
+                    compound.LastBeamAngle.Value = 70;
+                    compound.BeamAngleStep.Value = 5;
+                    lines.Add($"compound {Sweep(compound.FirstBeamAngle, compound.LastBeamAngle, compound.BeamAngleStep)} over elements {compound.FirstElement.Value}..{compound.LastElement.Value} +{compound.ElementAperture.Value}: {Beams(formation.Contexts.Value)}");
+
+                    formation.Type.Value = FormationType.Custom;
+                    var loaded = controller.FileController.LoadLawFile(lawFile, group.ID);
+                    lines.Add($"custom, law file {System.IO.Path.GetFileName(lawFile)}: {(loaded.AnyValidation ? "refused (" + string.Join("; ", loaded.Validation) + ")" : "loaded")}, " +
+                              $"law file '{formation.Custom.Value.LawFilename.Value}' (the setup keeps " +
+                              $"'{controller.ExtractSetup().GroupSetups.GroupSetupList.First(g => g.ID == group.ID).FormationSetup?.CustomFormationLawFileName}'): {Beams(formation.Contexts.Value)}");
+
+                    formation.Type.Value = FormationType.Sectorial;
+                    lines.Add($"sectorial again: {Beams(formation.Contexts.Value)}");
+
+                    IProbeAssembly probe = controller.ConventionalTechnology.Connector.AddProbeAssembly();
+                    IGroup conventional = controller.Groups.Last();
+                    conventional.FormationSettings.Conventional.Value.RefractedAngle.Value = 45;
+                    lines.Add($"group {conventional.ID} on {probe.UserName.Value}: {Name(conventional.FormationSettings.Type.Value)} (offered: " +
+                              $"{string.Join(", ", conventional.FormationSettings.Type.AvailableValues.Select(Name))}) at 45: {Beams(conventional.FormationSettings.Contexts.Value)}");
+                });
+            }
+
+            return lines;
+        }
+
+        /// <summary>The name of a formation type (the enumeration has synonyms: its own name is not the one printed).</summary>
+        public static string Name(FormationType type)
+        {
+            switch (type)
+            {
+                case FormationType.Conventional: return "conventional";
+                case FormationType.Linear: return "linear";
+                case FormationType.Sectorial: return "sectorial";
+                case FormationType.Compound: return "compound";
+                case FormationType.Custom: return "custom";
+                case FormationType.TotalFocusingMethod: return "TFM";
+                case FormationType.CouplingCheck: return "coupling check";
+                case FormationType.LinearScan: return "linear at 0 degree";
+                default: return ((int)type).ToString();
+            }
+        }
+
+        /// <summary>The beams of a context collection: their count, then refracted angle / index offset of the first ones.</summary>
+        public static string Beams(IContextCollection contexts)
+        {
+            if (contexts == null)
+            {
+                return "no beams";
+            }
+
+            IEnumerable<string> beams = contexts.Take(8).Select(c => $"{c.BeamPositioning.RefractedAngle.Value:0.#}/{c.BeamPositioning.IndexOffset.Value:0.##}");
+            return $"{contexts.Count} beam(s) [{string.Join(" ", beams)}{(contexts.Count > 8 ? " ..." : string.Empty)}]";
+        }
+
+        private static string Sweep(BaseUtil.Net.Value.Presentation.INumericProperty<double> first, BaseUtil.Net.Value.Presentation.INumericProperty<double> last,
+                                    BaseUtil.Net.Value.Presentation.INumericProperty<double> step)
+        {
+            return $"{first.Value:0.#}..{last.Value:0.#} by {step.Value:0.#}";
+        }
+
+        /// <summary>Runs a step the model refuses and tells what it said.</summary>
+        public static string Refusal(string step, Action action)
+        {
+            try
+            {
+                action();
+                return $"{step}: done";
+            }
+            catch (Exception e) when (e is InvalidOperationException || e is KeyNotFoundException || e is ArgumentException || e is NotSupportedException)
+            {
+                return $"{step}: refused ({e.Message})";
+            }
+        }
+
+        /// <summary>Puts a transducer and a wedge of the probe databases ('transducer,wedge' models) on a probe.</summary>
+        public static void UseProbe(IProbe probe, string models)
+        {
+            string[] names = models.Split(',');
+            probe.ConfiguredTransducer.Value = probe.CompatibleTransducers.First(t => t.LongName == names[0]);
+            probe.ConfiguredWedge.Value = probe.CompatibleWedges.First(w => w.LongName == names[1]);
+        }
+
+        private static void Describe(List<string> lines, string step, IUltrasoundController controller)
+        {
+            lines.Add(step + ":");
+            IGroup current = controller.Groups.CurrentSelection.Value;
+            foreach (IGroup group in controller.Groups)
+            {
+                IProbe pulser = group.SourceProbeAssembly.Value.Pulser;
+                lines.Add($"  group {group.ID} '{group.UserName.Value}' ({group.AutoName.Value}) {ModelJobs.Name(group.GroupTechnology.Value)} on " +
+                          $"{group.SourceProbeAssembly.Value.UserName.Value} ({pulser.ConfiguredTransducer.Value.LongName} on {pulser.ConfiguredWedge.Value.LongName}), " +
+                          $"{Name(group.FormationSettings.Type.Value)}: {Beams(group.FormationSettings.Contexts.Value)}{(group == current ? ", current" : string.Empty)}");
+            }
+        }
+    }
+}
