@@ -10,6 +10,7 @@ using Minoza.Model.Display.Palette;
 using Minoza.Model.Layout;
 using Minoza.Model.Layout.Scans;
 using Minoza.Model.Setup;
+using Minoza.Model.UltrasoundTechnology;
 using Xunit;
 
 namespace Minoza.Tests
@@ -72,6 +73,16 @@ namespace Minoza.Tests
                         Assert.All(start.Gpu.CScanLines(0), line => Assert.Equal(beams, line.Length));
                         Assert.Equal(scans.Contains(ScanType.BScan) ? 2 : 0, start.Gpu.BScanLines(0).Count);
                     }
+
+                    // A linear formation: the C-scan's vertical axis is the beams' virtual probe aperture, not their angle.
+                    start.StateMachine.GoToSetup();
+                    start.Controller.Groups.CurrentSelection.Value.FormationSettings.Type.Value = FormationType.Linear;
+                    start.StateMachine.StartAcquisition();
+                    display.LayoutId.Value = LayoutType.ACS;
+                    display.Layout.Selected.Value.Show();
+                    start.Gpu.Reset();
+                    pipeline.PublishCycle();
+                    Assert.Equal(start.Controller.Groups.CurrentSelection.Value.FormationSettings.Contexts.Value.Count, start.Gpu.CScanLines(0).Single().Length);
                 });
             }
         }

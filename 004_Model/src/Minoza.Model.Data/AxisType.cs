@@ -167,6 +167,11 @@ namespace Minoza.Model.Data
         Contexts = VirtualProbeAppertureAxisType,
 
         /// <summary>
+        /// Same as <see cref="VirtualProbeAppertureAxisType"/> (the virtual probe aperture, VPA: its ruler's colour).
+        /// </summary>
+        VelocityPathAngle = VirtualProbeAppertureAxisType,
+
+        /// <summary>
         /// The thickness axis.
         /// </summary>
         Thickness,
@@ -490,11 +495,6 @@ namespace Minoza.Model.Data
         /// Upper Limit Depth.
         /// </summary>
         UpperLimitDepth,
-
-        /// <summary>
-        /// Velocity Path Angle.
-        /// </summary>
-        VelocityPathAngle,
 
         /// <summary>
         /// Volumetric End.
