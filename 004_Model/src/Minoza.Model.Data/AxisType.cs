@@ -427,9 +427,14 @@ namespace Minoza.Model.Data
         RECEIVER_INDEX,
 
         /// <summary>
-        /// Scan Probe.
+        /// The S-scan's probe axis when the probe is scan-aligned, on the group's own zoom (its layout axis is YCoordinate).
         /// </summary>
         ScanProbe,
+
+        /// <summary>
+        /// Same as <see cref="ScanProbe"/> (the scan position in the part: its ruler's colour).
+        /// </summary>
+        VolumetricScanOffset = ScanProbe,
 
         /// <summary>
         /// Skew Angle.
@@ -510,11 +515,6 @@ namespace Minoza.Model.Data
         /// Volumetric Scan End.
         /// </summary>
         VolumetricScanEnd,
-
-        /// <summary>
-        /// Volumetric Scan Offset.
-        /// </summary>
-        VolumetricScanOffset,
 
         /// <summary>
         /// X1 Index.
