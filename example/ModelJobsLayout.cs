@@ -55,6 +55,11 @@ namespace Minoza.Example
                     var chosen = layoutNames.Any() ? layoutNames.ToList() : offered.Select(Name).ToList();
                     foreach (string name in chosen)
                     {
+                        if (!offered.Any(type => Name(type) == name))
+                        {
+                            lines.Add($"layout '{name}': not offered");
+                            continue;
+                        }
                         display.LayoutId.Value = offered.First(type => Name(type) == name);
                         ILayout layout = display.Layout.Selected.Value;
                         layout.Show();
