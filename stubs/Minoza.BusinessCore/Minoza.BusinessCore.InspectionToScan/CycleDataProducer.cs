@@ -20,6 +20,7 @@ namespace Minoza.BusinessCore.InspectionToScan
     /// </summary>
     public sealed class CycleDataProducer
     {
+        private const double MillimetersPerMeter = 1000.0;
         private readonly IReadOnlyAxis _amplitudeAxis = new DiscreteAxis(UnitType.Percent, 0.0, 100.0, 1.0);
         private readonly Action<uint> _trackedContextChanged;
         private readonly Dictionary<SourceContextConfiguration, int> _trackedContexts = new Dictionary<SourceContextConfiguration, int>();
@@ -368,7 +369,7 @@ namespace Minoza.BusinessCore.InspectionToScan
                 if (source is EncodingSystem system)
                 {
                     rawPosition = system.GetRawEncoderPosition(identifier);
-                    position = system.GetEncoderPosition(identifier);
+                    position = system.GetEncoderPosition(identifier) / MillimetersPerMeter;
                 }
                 else
                 {
@@ -376,8 +377,25 @@ namespace Minoza.BusinessCore.InspectionToScan
                     position = rawPosition;
                 }
 
-                data.EncoderReadingDictionary[identifier] = new EncoderReading(identifier, UnitType.Millimeter, position, rawPosition, true);
+                // An encoder calibration reads the counts; the inspection reads the positions in metres, as its data area, and whether
+                // they lie in it.
+                data.EncoderReadingDictionary[identifier] = configuration.IsCalibrationEncoder
+                    ? new EncoderReading(identifier, UnitType.Counts, rawPosition, rawPosition, true)
+                    : new EncoderReading(identifier, UnitType.Meter, position, rawPosition, IsInsideDataArea(configuration.DataArea, source, identifier, position));
             }
+        }
+
+        private static bool IsInsideDataArea(IDataArea dataArea, IEncoding encoding, EncoderIdentifier identifier, double position)
+        {
+            if (dataArea == null || encoding == null || !encoding.IsEncoderInCurrentInspection(identifier))
+            {
+                return true;
+            }
+
+            bool isIndex = encoding.GetAxisFromEncoderIdentifier(identifier) == EncoderAxis.Index;
+            double start = isIndex ? dataArea.IndexStart.Value : dataArea.ScanStart.Value;
+            double end = isIndex ? dataArea.IndexEnd.Value : dataArea.ScanEnd.Value;
+            return position >= Math.Min(start, end) && position <= Math.Max(start, end);
         }
 
         private CScanDatum Measure(CScanDataConfiguration configuration, float[] amplitudes, GroupLayout layout, IndexDepthZoneParameters zone,

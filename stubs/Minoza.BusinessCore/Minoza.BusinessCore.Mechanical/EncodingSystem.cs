@@ -160,10 +160,16 @@ namespace Minoza.BusinessCore.Mechanical
         }
 
         /// <summary>
-        /// The step count of an encoder.
+        /// The step count of an encoder: the count of the position the user defined while the encoders are simulated so.
         /// </summary>
         public int GetRawEncoderPosition(EncoderIdentifier encoderIdentifier)
         {
+            if (_encoderSimulation.SimulationType == EncoderSimulationType.UserDefined && _encoders.ContainsKey(encoderIdentifier)
+                && _encoderSimulation.Positions.TryGetValue(encoderIdentifier, out var simulated))
+            {
+                return ToSteps(encoderIdentifier, simulated);
+            }
+
             return _rawPositions.TryGetValue(encoderIdentifier, out var rawPosition) ? rawPosition : 0;
         }
 
