@@ -34,7 +34,8 @@ namespace Minoza.Example
             "  M2 <root folder>                 setup, acquisition, pause/resume, analysis, acquisition, calibration, setup (refused), ...\n" +
             "  M5 <root folder> <cycles>        save and load a setup, record cycles through a new stream, save and load them, previews\n" +
             "  M6 <root folder> <cycles>        record cycles, export the C-scan and B-scan to text and the raw cycles\n" +
-            "  M19 <root folder> <scan mm> <index mm> <resolution mm> <preset> <scan positions...>   raster patch, preset encoders, simulated positions";
+            "  M19 <root folder> <scan mm> <index mm> <resolution mm> <preset> <scan positions...>   raster patch, preset encoders, simulated positions\n" +
+            "  M20 <root folder> <distance mm> <steps>   calibrate the first encoder: the probe moved the distance while it counted the steps";
 
         public static int Main(string[] args)
         {
@@ -61,6 +62,7 @@ namespace Minoza.Example
                 case "M5": return ModelFileJobs.SaveAndLoad(rest[0], int.Parse(rest[1]));
                 case "M6": return ModelFileJobs.Export(rest[0], int.Parse(rest[1]));
                 case "M19": return Print(ModelJobsInspection.DefineScan(rest[0], double.Parse(rest[1]), double.Parse(rest[2]), double.Parse(rest[3]), rest[4], rest.Skip(5).Select(double.Parse)));
+                case "M20": return Print(ModelJobsCalibration.CalibrateEncoder(rest[0], double.Parse(rest[1]), int.Parse(rest[2])));
                 default:
                     Console.WriteLine(Usage);
                     return 1;
