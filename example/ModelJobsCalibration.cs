@@ -64,6 +64,44 @@ namespace Minoza.Example
             return lines;
         }
 
+        /// <summary>
+        /// M21: the velocity calibration on two reflectors of a block at <paramref name="firstEcho"/> and <paramref name="secondEcho"/> mm
+        /// (sound path) whose velocity is <paramref name="blockVelocity"/> m/s.
+        /// </summary>
+        public static List<string> CalibrateVelocityAndWedgeDelay(string rootFolder, double firstEcho, double secondEcho, double blockVelocity)
+        {
+            var lines = new List<string>();
+            try { 
+            using (var start = ModelStart.Create(rootFolder))
+            {
+                IVelocityCalibration velocity = null;
+                start.Run(() =>
+                {
+                    ICalibrationModel calibration = EnterCalibration(start, lines);
+                    velocity = calibration.StartVelocity();
+                    lines.Add($"velocity calibration: echo type {velocity.EchoType.Value}, echoes {velocity.FirstEcho.Value} and {velocity.SecondEcho.Value} {velocity.FirstEcho.Unit}, " +
+                              $"velocity {velocity.CurrentVelocity.Value} {velocity.CurrentVelocity.Unit} (calibrated {velocity.IsCalibrated.Value})");
+                    velocity.FirstEcho.Value = firstEcho;
+                    velocity.SecondEcho.Value = secondEcho;
+                    lines.Add($"  echoes {velocity.FirstEcho.Value} {velocity.SecondEcho.Value} gate A {velocity.GateA.Start.Value}+{velocity.GateA.Width.Value} {velocity.GateA.Start.Unit}, gate B {velocity.GateB.Start.Value}+{velocity.GateB.Width.Value} thr {velocity.GateA.Threshold.Value}");
+                    var g = start.Controller.Groups.CurrentSelection.Value; lines.Add($"  group ascan {g.AScanStart.Value} {g.AScanRange.Value} {g.AScanRange.Unit} cal {velocity.CalibratedVelocity.Unit}");
+                });
+                Acquire(start, () => { });
+                start.Run(() =>
+                {
+                    var a = velocity.GateA.GrabPosition();
+                    var b = velocity.GateB.GrabPosition();
+                    lines.Add($"  grabbed A {a.Type} {velocity.GateA.PositionGrabbed.Value}, B {b.Type} {velocity.GateB.PositionGrabbed.Value}");
+                    lines.Add($"  calibrated {velocity.CalibratedVelocity.Value}, current {velocity.CurrentVelocity.Value}");
+                    velocity.AcceptCalibration();
+                    lines.Add($"  accepted: calibrated {velocity.IsCalibrated.Value}");
+                    LeaveCalibration(start, lines);
+                });
+            }
+            } catch { lines.ForEach(Console.WriteLine); throw; } //DEBUG
+            return lines;
+        }
+
         /// <summary>Goes to the calibration state (through acquisition) and returns the calibrations of the model.</summary>
         private static ICalibrationModel EnterCalibration(ModelStart start, List<string> lines)
         {

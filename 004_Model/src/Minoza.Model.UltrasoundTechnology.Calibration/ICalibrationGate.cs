@@ -21,5 +21,16 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
         /// Gets the width.
         /// </summary>
         INumericProperty<double> Width { get; }
+
+        /// <summary>
+        /// Gets whether a valid position was grabbed in the gate.
+        /// </summary>
+        IValueProperty<bool> PositionGrabbed { get; }
+
+        /// <summary>
+        /// Grabs the position the gate measures, and calibrates once the calibration has what it needs.
+        /// </summary>
+        /// <returns>The outcome.</returns>
+        CalibrationResults GrabPosition();
     }
 }

@@ -13,11 +13,6 @@ namespace Minoza.Model.UltrasoundTechnology.Gate
         /// <summary>
         /// Same as <see cref="GateI"/>.
         /// </summary>
-        I = GateI,
-
-        /// <summary>
-        /// Same as <see cref="GateI"/>.
-        /// </summary>
         GateIDI = GateI,
 
         /// <summary>
@@ -76,9 +71,10 @@ namespace Minoza.Model.UltrasoundTechnology.Gate
         AGate = GateA,
 
         /// <summary>
-        /// Same as <see cref="GateA"/>.
+        /// Same as <see cref="GateA"/>: the calibration model names its first measuring gate so (the gate I, of identifier 0, is
+        /// not among the gates it enables; its calibrations measure in the gate A).
         /// </summary>
-        A = GateA,
+        I = GateA,
 
         /// <summary>
         /// Same as <see cref="GateA"/>.
@@ -109,6 +105,12 @@ namespace Minoza.Model.UltrasoundTechnology.Gate
         /// The gate B.
         /// </summary>
         GateB,
+
+        /// <summary>
+        /// Same as <see cref="GateB"/>: the calibration model names its second measuring gate so (the velocity calibration it enables
+        /// "I" and "A" for measures in the gates of identifiers 1 and 2).
+        /// </summary>
+        A = GateB,
 
         /// <summary>
         /// Same as <see cref="GateB"/>.

@@ -16,6 +16,12 @@ namespace Minoza.Model.UltrasoundTechnology
         None = TrueDepth,
 
         /// <summary>
+        /// Same as <see cref="TrueDepth"/> (<see cref="None"/>): the calibration gates grab the time of their echo, uncorrected
+        /// (the calibrations take it as the measured echo time).
+        /// </summary>
+        CentralPoint = TrueDepth,
+
+        /// <summary>
         /// Same as <see cref="TrueDepth"/>.
         /// </summary>
         True = TrueDepth,
@@ -145,10 +151,6 @@ namespace Minoza.Model.UltrasoundTechnology
         /// </summary>
         Isonified = HalfPath,
 
-        /// <summary>
-        /// Same as <see cref="HalfPath"/>.
-        /// </summary>
-        CentralPoint = HalfPath,
 
         /// <summary>
         /// Same as <see cref="HalfPath"/>.

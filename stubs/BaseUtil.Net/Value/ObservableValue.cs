@@ -264,6 +264,12 @@ namespace BaseUtil.Net.Value
                 ValueAdjusted?.Invoke(this, new ValueAdjustedEventArgs<T>(value, adjusted));
             }
 
+            if (!_forceNotifyChanges && comparer.Equals(previous, adjusted))
+            {
+                // The value it holds already: nothing is written (an unzoomable axis set to its own zoom asks no zoom).
+                return;
+            }
+
             _valueAccessor.Value = adjusted;
             if (_forceNotifyChanges || !comparer.Equals(previous, _valueAccessor.Value))
             {

@@ -46,12 +46,12 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
 {
     internal class VelocityCalibration : IVelocityCalibration, ILeavable
     {
-        private static readonly double[] TimeIncrements;
-        private static readonly double[] MetricIncrements;
-        private static readonly double[] ImperialIncrements;
+        private static readonly double[] TimeIncrements = AScanWindow.TimeIncrements;
+        private static readonly double[] MetricIncrements = AScanWindow.MetricIncrements;
+        private static readonly double[] ImperialIncrements = AScanWindow.ImperialIncrements;
 
-        private static readonly ReadingType[] SoundPathReadingTypes;
-        private static readonly ReadingType[] TrueDepthReadingTypes;
+        private static readonly ReadingType[] SoundPathReadingTypes = { ReadingType.Gate1S, ReadingType.Gate2S };
+        private static readonly ReadingType[] TrueDepthReadingTypes = { ReadingType.TimeAmplitude1A, ReadingType.TimeAmplitude2A };
 
         private const double DefaultFirstTargetDepth = 10.0;
         private const double DefaultSecondTargetDepth = 20.0;
