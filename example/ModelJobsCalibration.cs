@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using BaseUtil.Net.Unit;
 using EncoderIdentifier = Minoza.BusinessCore.Mechanical.EncoderIdentifier;
 using EncodingSystem = Minoza.BusinessCore.Mechanical.EncodingSystem;
+using Minoza.BusinessCore.Engine;
 using Minoza.BusinessCore.Pipeline;
 using Minoza.Model;
 using Minoza.Model.Inspection.Encoder.Calibration;
+using Minoza.Model.UltrasoundTechnology;
 using Minoza.Model.UltrasoundTechnology.Calibration;
 
 namespace Minoza.Example
@@ -65,41 +68,112 @@ namespace Minoza.Example
         }
 
         /// <summary>
-        /// M21: the velocity calibration on two reflectors of a block at <paramref name="firstEcho"/> and <paramref name="secondEcho"/> mm
-        /// (sound path) whose velocity is <paramref name="blockVelocity"/> m/s.
+        /// M21: on a block of <paramref name="blockVelocity"/> m/s seen through a wedge of <paramref name="wedgeDelay"/> µs, with radius
+        /// reflectors at <paramref name="firstEcho"/> and <paramref name="secondEcho"/> mm: the combined calibration (velocity and wedge
+        /// delay from the echoes grabbed in the gates A and I, accepted, accepted again: refused), then the velocity calibration alone
+        /// (gates A and B) and the wedge delay calibration alone (over the beams), each after a reset.
         /// </summary>
-        public static List<string> CalibrateVelocityAndWedgeDelay(string rootFolder, double firstEcho, double secondEcho, double blockVelocity)
+        public static List<string> CalibrateVelocityAndWedgeDelay(string rootFolder, double blockVelocity, double wedgeDelay, double firstEcho, double secondEcho)
         {
             var lines = new List<string>();
-            try { 
             using (var start = ModelStart.Create(rootFolder))
             {
+                ICalibrationModel calibration = start.Controller.CalibrationModel;
                 IVelocityCalibration velocity = null;
+                IWedgeDelayCalibration wedge = null;
+                IWedgeDelayCalibrationSection section = null;
+                ICombinableCalibration combined = null;
+                double middle = (firstEcho + secondEcho) / 2;
                 start.Run(() =>
                 {
-                    ICalibrationModel calibration = EnterCalibration(start, lines);
-                    velocity = calibration.StartVelocity();
-                    lines.Add($"velocity calibration: echo type {velocity.EchoType.Value}, echoes {velocity.FirstEcho.Value} and {velocity.SecondEcho.Value} {velocity.FirstEcho.Unit}, " +
-                              $"velocity {velocity.CurrentVelocity.Value} {velocity.CurrentVelocity.Unit} (calibrated {velocity.IsCalibrated.Value})");
-                    velocity.FirstEcho.Value = firstEcho;
-                    velocity.SecondEcho.Value = secondEcho;
-                    lines.Add($"  echoes {velocity.FirstEcho.Value} {velocity.SecondEcho.Value} gate A {velocity.GateA.Start.Value}+{velocity.GateA.Width.Value} {velocity.GateA.Start.Unit}, gate B {velocity.GateB.Start.Value}+{velocity.GateB.Width.Value} thr {velocity.GateA.Threshold.Value}");
-                    var g = start.Controller.Groups.CurrentSelection.Value; lines.Add($"  group ascan {g.AScanStart.Value} {g.AScanRange.Value} {g.AScanRange.Unit} cal {velocity.CalibratedVelocity.Unit}");
+                    // The probe sits on the block: the engine's A-scans show the echoes of its reflectors.
+                    Engine(start).Block = new CalibrationBlock(blockVelocity, wedgeDelay * 1e-6,
+                        new[] { new Reflector(firstEcho * 1e-3, false, 8.0), new Reflector(secondEcho * 1e-3, false, 6.0) });
+                    EnterCalibration(start, lines);
+                    lines.Add("group: " + DescribeVelocityAndDelay(start));
+                    combined = calibration.StartCombinable();
+                    combined.FirstEcho.Value = firstEcho;
+                    combined.SecondEcho.Value = secondEcho;
+                    // The echoes show later than the reflectors (wedge delay not taken off yet): the gates cover them, each up to the middle.
+                    combined.GateA.Start.Value = firstEcho / 2;
+                    combined.GateA.Width.Value = middle - firstEcho / 2;
+                    combined.GateB.Start.Value = middle;
+                    combined.GateB.Width.Value = secondEcho;
+                    lines.Add($"combined calibration: echoes at {combined.FirstEcho.Value} and {combined.SecondEcho.Value} mm, gate A {Describe(combined.GateA)}, " +
+                              $"gate I {Describe(combined.GateB)}");
                 });
                 Acquire(start, () => { });
                 start.Run(() =>
                 {
-                    var a = velocity.GateA.GrabPosition();
-                    var b = velocity.GateB.GrabPosition();
-                    lines.Add($"  grabbed A {a.Type} {velocity.GateA.PositionGrabbed.Value}, B {b.Type} {velocity.GateB.PositionGrabbed.Value}");
-                    lines.Add($"  calibrated {velocity.CalibratedVelocity.Value}, current {velocity.CurrentVelocity.Value}");
-                    velocity.AcceptCalibration();
-                    lines.Add($"  accepted: calibrated {velocity.IsCalibrated.Value}");
+                    lines.Add($"  grabbed: gate A {combined.GateA.GrabPosition().Type}, gate I {combined.GateB.GrabPosition().Type}; " +
+                              $"velocity found {combined.CalibratedVelocity.Value:0.#} m/s; " + DescribeVelocityAndDelay(start));
+                    combined.AcceptCalibration();
+                    lines.Add($"  accepted: velocity calibrated {combined.IsVelocityCalibrated.Value}, wedge delay calibrated {combined.IsWedgeDelayCalibrated.Value}");
+                    try
+                    {
+                        combined.AcceptCalibration();
+                    }
+                    catch (InvalidOperationException e)
+                    {
+                        lines.Add("  accepted again: refused, " + e.Message);
+                    }
+
                     LeaveCalibration(start, lines);
+                    EnterCalibration(start, lines);
+                    velocity = calibration.StartVelocity();
+                    velocity.Reset();
+                    velocity.FirstEcho.Value = firstEcho;
+                    velocity.SecondEcho.Value = secondEcho;
+                    lines.Add($"velocity calibration ({Name(velocity.EchoType.Value)}, reset: calibrated {velocity.IsCalibrated.Value}): " +
+                              $"echoes at {velocity.FirstEcho.Value} and {velocity.SecondEcho.Value} mm, gate A {Describe(velocity.GateA)}, gate B {Describe(velocity.GateB)}");
+                });
+                Acquire(start, () => { });
+                start.Run(() =>
+                {
+                    lines.Add($"  grabbed: gate A {velocity.GateA.GrabPosition().Type}, gate B {velocity.GateB.GrabPosition().Type}; " +
+                              $"velocity found {velocity.CalibratedVelocity.Value:0.#} m/s");
+                    velocity.AcceptCalibration();
+                    lines.Add($"  accepted: calibrated {velocity.IsCalibrated.Value}; " + DescribeVelocityAndDelay(start));
+                    LeaveCalibration(start, lines);
+                    EnterCalibration(start, lines);
+                    wedge = calibration.StartWedgeDelay();
+                    wedge.Reset();
+                    wedge.EchoType.Value = EchoType.SoundPath;
+                    wedge.RadiusEcho.Value = firstEcho;
+                    section = wedge.GetFirstSection();
+                    section.GateAStart.Value = firstEcho / 2;
+                    section.GateAWidth.Value = middle - firstEcho / 2;
+                    lines.Add($"wedge delay calibration ({Name(wedge.EchoType.Value)}, reset: calibrated {wedge.IsCalibrated.Value}): reflector at " +
+                              $"{wedge.RadiusEcho.Value} mm, gate A {section.GateAStart.Value:0.##} mm + {section.GateAWidth.Value:0.##} mm");
+                });
+                Acquire(start, () => { });
+                start.Run(() =>
+                {
+                    lines.Add($"  calibrated over the beams: {section.Calibrate().Type}; " + DescribeVelocityAndDelay(start));
+                    wedge.AcceptCalibration();
+                    lines.Add($"  accepted: calibrated {wedge.IsCalibrated.Value}");
+                    LeaveCalibration(start, lines);
+                    lines.Add("group: " + DescribeVelocityAndDelay(start));
                 });
             }
-            } catch { lines.ForEach(Console.WriteLine); throw; } //DEBUG
             return lines;
+        }
+
+        private static string Describe(ICalibrationGate gate)
+        {
+            return $"{gate.Start.Value:0.##} mm + {gate.Width.Value:0.##} mm";
+        }
+
+        private static string DescribeVelocityAndDelay(ModelStart start)
+        {
+            IGroup group = start.Controller.Groups.CurrentSelection.Value;
+            var delay = group.FormationSettings.Sectorial.Value.AScanWindow.Delay;
+            return $"velocity {group.Velocity.TotalVelocity.Value:0.#} m/s, wedge delay {UnitUtils.Convert(delay.Value, delay.Unit, UnitType.Microsecond):0.###} us";
+        }
+
+        private static BusinessCoreEngine Engine(ModelStart start)
+        {
+            return (BusinessCoreEngine)start.Engine.BusinessCore;
         }
 
         /// <summary>Goes to the calibration state (through acquisition) and returns the calibrations of the model.</summary>
@@ -128,6 +202,12 @@ namespace Minoza.Example
                 action();
                 ((DataPipeline)start.Engine.BusinessCore.DataPipeline).PublishCycle();
             });
+        }
+
+        /// <summary>The name of an echo type (the enumeration has synonyms).</summary>
+        private static string Name(EchoType type)
+        {
+            return type == EchoType.Depth ? "depth" : "sound path";
         }
 
         /// <summary>The name of a calibration (the enumeration has synonyms).</summary>

@@ -16,5 +16,11 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
         /// Gets the gate a width.
         /// </summary>
         INumericProperty<double> GateAWidth { get; }
+
+        /// <summary>
+        /// Computes the delay from the echo envelope grabbed over the beams of the section, and tries it out.
+        /// </summary>
+        /// <returns>The outcome.</returns>
+        WedgeDelayCalibrationResult Calibrate();
     }
 }

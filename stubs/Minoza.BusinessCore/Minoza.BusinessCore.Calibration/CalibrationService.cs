@@ -113,10 +113,11 @@ namespace Minoza.BusinessCore.Calibration
             _recordedInputs.Add(inputs);
             var group = inputs?.TargetContextGroup;
             var velocity = group == null ? 0.0 : InMetersPerSecond(group.Velocity.TotalVelocity);
-            var measuredTime = inputs?.MeasuredEchoTime ?? AverageDetected(inputs?.PositionEnvelope);
-            var isValid = group != null && measuredTime.HasValue && velocity > 0.0 && inputs.TargetHalfPathInMillimeters > 0.0;
-            var expectedTime = isValid ? 2.0 * inputs.TargetHalfPathInMillimeters / MillimetersPerMeter / velocity : 0.0;
-            var correction = isValid ? measuredTime.Value - expectedTime : 0.0;
+            var timeError = inputs?.MeasuredEchoTime.HasValue == true
+                ? inputs.MeasuredEchoTime.Value - 2.0 * inputs.TargetHalfPathInMillimeters / MillimetersPerMeter / velocity
+                : AverageTimeError(inputs, group, velocity);
+            var isValid = group != null && timeError.HasValue && velocity > 0.0 && inputs.TargetHalfPathInMillimeters > 0.0;
+            var correction = isValid ? timeError.Value : 0.0;
             double? originalDelay = null;
             return new ComputedWedgeDelayResult(inputs, isValid, correction,
                 (contextIds, applyToEverything) =>
@@ -124,7 +125,7 @@ namespace Minoza.BusinessCore.Calibration
                     var wedgeDelay = group.WedgeDelay;
                     originalDelay = originalDelay ?? wedgeDelay.Value;
                     SetValue(wedgeDelay, originalDelay.Value + UnitUtils.Convert(correction, UnitType.Second, wedgeDelay.Unit));
-                    GetState(group)?.SetCalibrated(CalibrationType.Wedge, true);
+                    SetCalibratedWhenAccepted(group, CalibrationType.Wedge, applyToEverything);
                 },
                 () =>
                 {
@@ -144,13 +145,13 @@ namespace Minoza.BusinessCore.Calibration
                 : (inputs.SecondTargetEchoFullpathDistance - inputs.FirstTargetEchoFullpathDistance) / (inputs.SecondMeasuredEchoTime - inputs.FirstMeasuredEchoTime);
             var isValid = group != null && !double.IsNaN(velocity) && !double.IsInfinity(velocity) && velocity > 0.0;
             double? originalVelocity = null;
-            return new ComputedVelocityResult(inputs, isValid, isValid ? velocity : 0.0,
+            return new ComputedVelocityResult(inputs, isValid, isValid ? velocity / MillimetersPerMeter : 0.0,
                 (contextIds, applyToEverything) =>
                 {
                     var totalVelocity = group.Velocity.TotalVelocity;
                     originalVelocity = originalVelocity ?? totalVelocity.Value;
                     SetValue(totalVelocity, UnitUtils.Convert(velocity, UnitType.MeterPerSecond, totalVelocity.Unit));
-                    GetState(group)?.SetCalibrated(CalibrationType.VelocityCalibration, true);
+                    SetCalibratedWhenAccepted(group, CalibrationType.VelocityCalibration, applyToEverything);
                 },
                 () =>
                 {
@@ -271,7 +272,7 @@ namespace Minoza.BusinessCore.Calibration
                         SetValue(context.GainOffset, originalGains[context] + GetCorrection(corrections, id));
                     }
 
-                    GetState(group)?.SetCalibrated(CalibrationType.SENSITIVITY_CALIBRATION, true);
+                    SetCalibratedWhenAccepted(group, CalibrationType.SENSITIVITY_CALIBRATION, applyToEverything);
                 },
                 () =>
                 {
@@ -326,15 +327,41 @@ namespace Minoza.BusinessCore.Calibration
                 .ToList();
         }
 
-        private static double? AverageDetected(ICScanDataCollectionByContext envelope)
+        // The time by which the echoes of the envelope come later than the target on the beams of the contexts, on average: the
+        // envelope holds the distances of the target's kind (metres; true depths for a target depth, sound paths otherwise), their
+        // difference to the target taken along the beam of its context, there and back at the velocity.
+        private static double? AverageTimeError(WedgeDelayCalibrationInputs inputs, IPhasedArrayConventionalContextGroup group, double velocity)
         {
-            var detected = envelope?.Values.Where(datum => datum.IsDetected).Select(datum => (double)datum.Value).ToList();
-            return detected == null || detected.Count == 0 ? (double?)null : detected.Average();
+            var envelope = inputs?.PositionEnvelope;
+            if (envelope == null || group == null || velocity <= 0.0)
+            {
+                return null;
+            }
+
+            var errors = new List<double>();
+            foreach (var key in envelope.Keys.Where(key => envelope[key].IsDetected))
+            {
+                var context = group.Contexts.FirstOrDefault(candidate => candidate.ID == key.ToUint());
+                var cosine = Math.Max(0.05, Math.Cos((context?.BeamPositioning.RefractedAngle.Value ?? 0.0) * Math.PI / 180.0));
+                var error = envelope[key].Value - inputs.TargetHalfPathInMillimeters / MillimetersPerMeter;
+                errors.Add(2.0 * error / (inputs.IsTargetTrueDepth ? cosine : 1.0) / velocity);
+            }
+
+            return errors.Count == 0 ? (double?)null : errors.Average();
         }
 
         private static double InMetersPerSecond(IObservableValue<double> velocity)
         {
             return UnitUtils.Convert(velocity.Value, velocity.Unit, UnitType.MeterPerSecond);
+        }
+
+        // A result applied to its contexts is tried out; applied to everything, it is accepted: the group is calibrated then.
+        private static void SetCalibratedWhenAccepted(IPhasedArrayConventionalContextGroup group, CalibrationType calibrationType, bool applyToEverything)
+        {
+            if (applyToEverything)
+            {
+                GetState(group)?.SetCalibrated(calibrationType, true);
+            }
         }
 
         private static CalibrationState GetState(IPhasedArrayConventionalContextGroup group)

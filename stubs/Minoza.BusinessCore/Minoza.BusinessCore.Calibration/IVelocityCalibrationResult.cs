@@ -7,7 +7,7 @@ namespace Minoza.BusinessCore.Calibration
     public interface IVelocityCalibrationResult : ICalibrationResult
     {
         /// <summary>
-        /// The velocity found, in metres per second.
+        /// The velocity found, in millimetres per microsecond.
         /// </summary>
         double Velocity { get; }
     }

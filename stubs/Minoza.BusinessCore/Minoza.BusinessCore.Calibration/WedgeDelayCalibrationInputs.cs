@@ -10,6 +10,8 @@ namespace Minoza.BusinessCore.Calibration
     /// </summary>
     public class WedgeDelayCalibrationInputs
     {
+        private const double MillimetersPerMeter = 1000.0;
+
         /// <summary>
         /// Gets or sets the group calibrated.
         /// </summary>
@@ -21,7 +23,7 @@ namespace Minoza.BusinessCore.Calibration
         public IEnumerable<uint> ContextIds { get; set; }
 
         /// <summary>
-        /// Gets or sets the echo position envelope, one datum per context, in seconds.
+        /// Gets or sets the echo position envelope, one datum per context: the true depth of its echo, in metres.
         /// </summary>
         public ICScanDataCollectionByContext PositionEnvelope { get; set; }
 
@@ -59,12 +61,12 @@ namespace Minoza.BusinessCore.Calibration
         }
 
         /// <summary>
-        /// Sets the echo time measured, in seconds, and the half sound path it should be at, in millimetres.
+        /// Sets the echo time measured, in seconds, and the full sound path it should be at, in metres (there and back).
         /// </summary>
         public void SetTarget(double measuredEchoTime, double targetEcho)
         {
             MeasuredEchoTime = measuredEchoTime;
-            TargetHalfPathInMillimeters = targetEcho;
+            TargetHalfPathInMillimeters = targetEcho / 2.0 * MillimetersPerMeter;
             IsTargetTrueDepth = false;
         }
     }

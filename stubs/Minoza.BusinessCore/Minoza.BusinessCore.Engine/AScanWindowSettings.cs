@@ -6,8 +6,8 @@ using BaseUtil.Net.Value;
 namespace Minoza.BusinessCore.Engine
 {
     /// <summary>
-    /// An A-scan window kept in time (tenths of nanoseconds) and shown in depth (metres, half path at the velocity of
-    /// the group).
+    /// An A-scan window kept in time (tenths of nanoseconds) and shown in depth (millimetres, as the model reads the
+    /// window's depths where it takes no unit from them; half path at the velocity of the group).
     /// </summary>
     internal sealed class AScanWindowSettings : IAScanWindowSettings
     {
@@ -32,10 +32,10 @@ namespace Minoza.BusinessCore.Engine
             _startInTime = ValueFactory.Bounded(start, 0L, MaximumTime, 1L);
             _rangeInTime = ValueFactory.Bounded(range, 1L, MaximumTime, 1L);
             _pointsQuantity = ValueFactory.Bounded(pointQuantity, 16, 16384, 1);
-            _startInDepth = ValueFactory.Bounded(0.0, 0.0, 10.0, 1e-6, UnitType.Meter);
-            _rangeInDepth = ValueFactory.Bounded(0.0, 1e-6, 10.0, 1e-6, UnitType.Meter);
-            _programmedStartInDepth = ValueFactory.Bounded(0.0, 0.0, 10.0, 1e-6, UnitType.Meter);
-            _programmedRangeInDepth = ValueFactory.Bounded(0.0, 1e-6, 10.0, 1e-6, UnitType.Meter);
+            _startInDepth = ValueFactory.Bounded(0.0, 0.0, 10000.0, 1e-3, UnitType.Millimeter);
+            _rangeInDepth = ValueFactory.Bounded(0.0, 1e-3, 10000.0, 1e-3, UnitType.Millimeter);
+            _programmedStartInDepth = ValueFactory.Bounded(0.0, 0.0, 10000.0, 1e-3, UnitType.Millimeter);
+            _programmedRangeInDepth = ValueFactory.Bounded(0.0, 1e-3, 10000.0, 1e-3, UnitType.Millimeter);
             ScaleFactor = new IntegerValue(1, 1, 1000);
             CanBeSet = ValueFactory.Observable(true);
             AscanWindowProgrammingStrategy = ValueFactory.Observable(BusinessCore.AscanWindowProgrammingStrategy.FixedPointQuantity);
@@ -111,9 +111,9 @@ namespace Minoza.BusinessCore.Engine
         internal void UpdateDepth()
         {
             _updating = true;
-            double metresPerTime = _velocityGetter() * TenthOfNanosecond / 2;
-            _startInDepth.Value = _startInTime.Value * metresPerTime;
-            _rangeInDepth.Value = _rangeInTime.Value * metresPerTime;
+            double millimetresPerTime = _velocityGetter() * TenthOfNanosecond / 2 * 1e3;
+            _startInDepth.Value = _startInTime.Value * millimetresPerTime;
+            _rangeInDepth.Value = _rangeInTime.Value * millimetresPerTime;
             _programmedStartInDepth.Value = _startInDepth.Value;
             _programmedRangeInDepth.Value = _rangeInDepth.Value;
             _updating = false;
@@ -132,8 +132,8 @@ namespace Minoza.BusinessCore.Engine
                 return;
             }
 
-            double metresPerTime = _velocityGetter() * TenthOfNanosecond / 2;
-            SetInTime((long)Math.Round(_startInDepth.Value / metresPerTime), (long)Math.Round(_rangeInDepth.Value / metresPerTime), _pointsQuantity.Value);
+            double millimetresPerTime = _velocityGetter() * TenthOfNanosecond / 2 * 1e3;
+            SetInTime((long)Math.Round(_startInDepth.Value / millimetresPerTime), (long)Math.Round(_rangeInDepth.Value / millimetresPerTime), _pointsQuantity.Value);
         }
     }
 }

@@ -31,8 +31,8 @@ namespace Minoza.BusinessCore.Engine
         internal void GetBeam(int contextId, int? gateId, out double surfaceStart, out double depthStart, out double surfaceEnd, out double depthEnd)
         {
             IContext context = _contexts()[Math.Max(0, Math.Min(contextId, _contexts().Count - 1))];
-            double start = context.AscanWindow.StartInDepth.Value;
-            double end = start + context.AscanWindow.RangeInDepth.Value;
+            double start = context.AscanWindow.StartInDepth.Value * 1e-3;
+            double end = start + context.AscanWindow.RangeInDepth.Value * 1e-3;
             if (gateId.HasValue)
             {
                 IGate gate = _gates((uint)gateId.Value);

@@ -47,6 +47,7 @@ namespace Minoza.BusinessCore.Engine
             AcquisitionSettings = new AcquisitionSettings();
             Encoding = new EncodingSystem();
             _dataPipeline.Encoding = Encoding;
+            _dataPipeline.LayoutsUpdater = UpdateGroupLayouts;
             Mechanical = new MechanicalSystem();
             SpecimenFactory = new SpecimenFactory();
             Specimen = ValueFactory.Observable(SpecimenFactory.CreateDefaultPlate());
@@ -145,19 +146,30 @@ namespace Minoza.BusinessCore.Engine
             return new TofdCalibrator(group, reporter);
         }
 
+        /// <summary>
+        /// Gets or sets what the probe sits on (the host's side): while set, the phased array and conventional groups acquire the
+        /// echoes of its reflectors.
+        /// </summary>
+        public CalibrationBlock Block { get; set; }
+
         /// <summary>Gives the data pipeline the layout of every group, and tells whether data can be played back.</summary>
         internal void UpdateAcquisition(bool canPlayback)
+        {
+            UpdateGroupLayouts();
+            _dataArea.SetCanPlayback(canPlayback);
+        }
+
+        // The cycles are acquired with the settings the groups have when they are (gates, window, gains, delays).
+        private void UpdateGroupLayouts()
         {
             _dataPipeline.GroupLayouts.Clear();
             foreach (IContextGroup group in _contextGroups)
             {
                 _dataPipeline.GroupLayouts[group.ID] = CreateLayout(group);
             }
-
-            _dataArea.SetCanPlayback(canPlayback);
         }
 
-        private static GroupLayout CreateLayout(IContextGroup group)
+        private GroupLayout CreateLayout(IContextGroup group)
         {
             var layout = new GroupLayout();
             if (group is IPhasedArrayConventionalContextGroup paGroup)
@@ -168,18 +180,23 @@ namespace Minoza.BusinessCore.Engine
                 layout.AScanStart = paGroup.AScanWindow.StartInTime.Value * TenthOfNanosecond;
                 layout.AScanRange = paGroup.AScanWindow.RangeInTime.Value * TenthOfNanosecond;
                 layout.Velocity = velocity;
-                layout.RefractedAngle = paGroup.Contexts.Count > 0 ? paGroup.Contexts[0].BeamPositioning.RefractedAngle.Value : 0.0;
+                layout.RefractedAngle = paGroup.Contexts.Count > 0 ? paGroup.Contexts[0].BeamPositioning.RefractedAngle.Value * Math.PI / 180.0 : 0.0;
+                layout.ContextRefractedAngles.AddRange(paGroup.Contexts.Select(context => context.BeamPositioning.RefractedAngle.Value * Math.PI / 180.0));
+                double depthToTime = 2.0 / (velocity * Math.Max(0.05, Math.Cos(layout.RefractedAngle)));
                 layout.Gates.Clear();
                 foreach (IGate gate in paGroup.Gates.Values.Where(g => g.IsEnabled.Value))
                 {
+                    // The gates are programmed in true depth (their C-scan window).
                     layout.Gates.Add(new GateLayout
                     {
                         Id = (ushort)gate.ID,
-                        Start = 2.0 * gate.Start.Value / velocity,
-                        Range = 2.0 * gate.Width.Value / velocity,
+                        Start = gate.CscanWindow.StartInDepth.Value * depthToTime,
+                        Range = gate.CscanWindow.RangeInDepth.Value * depthToTime,
                         Threshold = gate.Threshold.Value
                     });
                 }
+
+                AddBlockEchoes(layout, paGroup);
             }
             else if (group is ITotalFocusingMethodContextGroup tfmGroup)
             {
@@ -188,6 +205,28 @@ namespace Minoza.BusinessCore.Engine
             }
 
             return layout;
+        }
+
+        // The echoes of the reflectors of the block: at their sound path from each beam, through the velocity of the block, after the
+        // wedge delay of the block less the one the group takes off; as high as the gain of the group and of the context makes them.
+        private void AddBlockEchoes(GroupLayout layout, IPhasedArrayConventionalContextGroup group)
+        {
+            CalibrationBlock block = Block;
+            if (block == null)
+            {
+                return;
+            }
+
+            foreach (IContext context in group.Contexts)
+            {
+                double angle = context.BeamPositioning.RefractedAngle.Value * Math.PI / 180.0;
+                double gain = Math.Pow(10.0, (group.GroupGain.TotalGain.Value + context.GainOffset.Value) / 20.0);
+                layout.ContextEchoes.Add(block.Reflectors.Select(reflector => new EchoLayout
+                {
+                    Time = block.WedgeDelay + 2.0 * reflector.GetSoundPath(angle) / block.Velocity - group.WedgeDelay.Value,
+                    Amplitude = reflector.Amplitude * gain
+                }).ToList());
+            }
         }
 
         private void OnContextGroupsChanged(object sender, NotifyCollectionChangedEventArgs e)

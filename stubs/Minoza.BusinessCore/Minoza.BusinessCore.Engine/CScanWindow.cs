@@ -1,23 +1,26 @@
 // Stand-in for Minoza.BusinessCore, the business and acquisition engine under the model, which can't be had.
-using BaseUtil.Net.Unit;
+using System;
 using BaseUtil.Net.Value;
 
 namespace Minoza.BusinessCore.Engine
 {
     /// <summary>
-    /// The C-scan window of a gate, in depth (metres).
+    /// The C-scan window of a gate, in true depth (metres): the start and width of its gate. The model programs it in true depth
+    /// in millimetres, or in the time of the full path in microseconds.
     /// </summary>
     internal sealed class CScanWindow : ICScanWindow
     {
-        private const double MetresPerTenthOfNanosecond = 5920.0 * 1e-10 / 2;
+        private readonly Func<double> _depthPerMicrosecond;
 
         /// <summary>
-        /// Creates the window.
+        /// Creates the window of a gate's start and width, <paramref name="depthPerMicrosecond"/> giving the true depth (metres)
+        /// of a microsecond of full path.
         /// </summary>
-        internal CScanWindow(double start, double range)
+        internal CScanWindow(IBoundedValue<double> start, IBoundedValue<double> range, Func<double> depthPerMicrosecond)
         {
-            StartInDepth = ValueFactory.Bounded(start, 0.0, 10.0, 1e-6, UnitType.Meter);
-            RangeInDepth = ValueFactory.Bounded(range, 1e-6, 10.0, 1e-6, UnitType.Meter);
+            StartInDepth = start;
+            RangeInDepth = range;
+            _depthPerMicrosecond = depthPerMicrosecond;
         }
 
         /// <inheritdoc />
@@ -29,14 +32,16 @@ namespace Minoza.BusinessCore.Engine
         /// <inheritdoc />
         public void SetInDepth(double start, double range)
         {
-            StartInDepth.Value = start;
-            RangeInDepth.Value = range;
+            StartInDepth.Value = start * 1e-3;
+            RangeInDepth.Value = range * 1e-3;
         }
 
         /// <inheritdoc />
         public void SetInTime(long start, long range)
         {
-            SetInDepth(start * MetresPerTenthOfNanosecond, range * MetresPerTenthOfNanosecond);
+            double depthPerMicrosecond = _depthPerMicrosecond();
+            StartInDepth.Value = start * depthPerMicrosecond;
+            RangeInDepth.Value = range * depthPerMicrosecond;
         }
     }
 }

@@ -13,9 +13,10 @@ namespace Minoza.BusinessCore.Engine
     internal sealed class Gate : IGate
     {
         /// <summary>
-        /// Creates a gate, synchronized on the main bang or on one of the gates before it.
+        /// Creates a gate, synchronized on the main bang or on one of the gates before it; its C-scan window is its start and
+        /// width, <paramref name="depthPerMicrosecond"/> giving the true depth of a microsecond of full path.
         /// </summary>
-        internal Gate(uint id, double start, double width, double threshold)
+        internal Gate(uint id, double start, double width, double threshold, Func<double> depthPerMicrosecond)
         {
             ID = id;
             IsEnabled = ValueFactory.Observable(id == 1);
@@ -34,7 +35,7 @@ namespace Minoza.BusinessCore.Engine
             }
 
             SynchronizationSource = ValueFactory.Choice(sources[0], sources);
-            CscanWindow = new CScanWindow(start, width);
+            CscanWindow = new CScanWindow(Start, Width, depthPerMicrosecond);
         }
 
         /// <inheritdoc />

@@ -55,7 +55,9 @@ namespace Minoza.BusinessCore.Engine
             WaveType = ValueFactory.Choice(BusinessCore.WaveType.Shear, _velocities.Keys);
             _ascanWindow = new AScanWindowSettings(() => Velocity.TotalVelocity.Value, 0L, 500000L, 512);
             WaveType.ValueChanged += (sender, e) => _ascanWindow.UpdateDepth();
-            Gates = new GateCollection(_ascanWindow.RangeInDepth.Value);
+            // A microsecond of full path is half the distance the sound travels in it, along the beam of the first context.
+            Gates = new GateCollection(_ascanWindow.RangeInDepth.Value * 1e-3,
+                () => Velocity.TotalVelocity.Value * 0.5e-6 * Math.Cos((_contexts.Count > 0 ? _contexts[0].BeamPositioning.RefractedAngle.Value : 0.0) * Math.PI / 180.0));
             foreach (IGate gate in Gates.Values)
             {
                 IGate enabledGate = gate;
@@ -193,7 +195,8 @@ namespace Minoza.BusinessCore.Engine
         public IVelocity Velocity => _velocities[WaveType.Value];
 
         /// <inheritdoc />
-        public IReadOnlyDictionary<WaveType, IVelocity> Velocities => _velocities;
+        /// <remarks>The velocity of the wave type of the group: the model takes the first as the group's velocity.</remarks>
+        public IReadOnlyDictionary<WaveType, IVelocity> Velocities => new Dictionary<WaveType, IVelocity> { { WaveType.Value, Velocity } };
 
         /// <inheritdoc />
         public IRayTracingAccessor RayTracing { get; }
@@ -278,14 +281,14 @@ namespace Minoza.BusinessCore.Engine
         /// <inheritdoc />
         public Limits GetCompatibleRange(AscanExtraRangeType type)
         {
-            double extension = type == AscanExtraRangeType.RangeAdd10mm ? 0.010 : type == AscanExtraRangeType.StartMinus5mmRangeAdd5mm ? 0.005 : 0.0;
+            double extension = type == AscanExtraRangeType.RangeAdd10mm ? 10.0 : type == AscanExtraRangeType.StartMinus5mmRangeAdd5mm ? 5.0 : 0.0;
             return new Limits { Minimum = _ascanWindow.RangeInDepth.Minimum + extension, Maximum = _ascanWindow.RangeInDepth.Maximum };
         }
 
         /// <inheritdoc />
         public Limits GetCompatibleStart(AscanExtraRangeType type)
         {
-            double extension = type == AscanExtraRangeType.StartMinus5mmRangeAdd5mm ? 0.005 : 0.0;
+            double extension = type == AscanExtraRangeType.StartMinus5mmRangeAdd5mm ? 5.0 : 0.0;
             return new Limits { Minimum = _ascanWindow.StartInDepth.Minimum + extension, Maximum = _ascanWindow.StartInDepth.Maximum };
         }
 

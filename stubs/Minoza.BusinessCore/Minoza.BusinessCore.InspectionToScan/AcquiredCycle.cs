@@ -204,9 +204,16 @@ namespace Minoza.BusinessCore.InspectionToScan
         }
 
         // One echo per gate: its time moves across the gate and its height peaks at the middle context; it breathes a little from cycle to cycle.
+        // The echoes of the context instead when they are known (what the probe sits on).
         private double GetEchoAmplitude(GroupLayout layout, int contextIndex, int sampleIndex)
         {
             double time = layout.AScanStart + sampleIndex * layout.GetSamplePeriod();
+            if (contextIndex < layout.ContextEchoes.Count)
+            {
+                double echoWidth = Math.Max(2.0 * layout.GetSamplePeriod(), 5e-8);
+                return layout.ContextEchoes[contextIndex].Sum(echo => echo.Amplitude * Math.Exp(-0.5 * Math.Pow((time - echo.Time) / echoWidth, 2)));
+            }
+
             double contextRatio = (contextIndex + 0.5) / layout.ContextCount;
             double height = 80.0 * (1.0 - 0.5 * Math.Abs(2.0 * contextRatio - 1.0)) * (0.9 + 0.1 * Math.Cos(CycleId * 0.1));
             double amplitude = 0.0;

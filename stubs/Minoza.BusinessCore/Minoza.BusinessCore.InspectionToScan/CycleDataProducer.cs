@@ -312,7 +312,7 @@ namespace Minoza.BusinessCore.InspectionToScan
                 detected[index] = measure.IsDetected;
                 values[index] = configuration.Kind == CScanDataKind.GateAmplitude
                     ? measure.Peak
-                    : (float)(configuration.IsHalfPath ? measure.HalfPath : measure.HalfPath * Math.Cos(layout.RefractedAngle));
+                    : (float)(configuration.IsHalfPath ? measure.HalfPath : measure.HalfPath * Math.Cos(layout.GetRefractedAngle(contexts[index])));
             }
 
             float[] envelopeValues = values;
@@ -481,6 +481,13 @@ namespace Minoza.BusinessCore.InspectionToScan
             {
                 case CScanDataKind.GateAmplitude:
                     datum = new CScanDatum(cycle, measure.Peak, CreateStatus(gate != null, measure.IsDetected, measure.Peak, true), _amplitudeAxis);
+                    break;
+
+                case CScanDataKind.GatePosition when configuration.CorrectionType == UltrasoundPositionCorrectionType.Time:
+                    // Uncorrected: the time of the echo, from the pulse.
+                    datum = new CScanDatum(cycle, measure.IsDetected ? (float)(2.0 * measure.HalfPath / layout.Velocity) : 0f,
+                        CreateStatus(gate != null, measure.IsDetected, measure.Peak, false),
+                        new DiscreteAxis(UnitType.Second, layout.AScanStart, layout.AScanRange, Math.Max(layout.GetSamplePeriod(), double.Epsilon)));
                     break;
 
                 case CScanDataKind.GatePosition:

@@ -29,6 +29,9 @@ namespace Minoza.BusinessCore.InspectionToScan
         /// <summary>Gets or sets the refracted angle of the beams, in radians.</summary>
         public double RefractedAngle { get; set; }
 
+        /// <summary>Gets the refracted angle of the beam of each context, by context index, in radians, when they are known.</summary>
+        public List<double> ContextRefractedAngles { get; } = new List<double>();
+
         /// <summary>Gets or sets the distance between the beams of two successive contexts on the index axis, in metres.</summary>
         public double IndexStep { get; set; } = 1e-3;
 
@@ -41,6 +44,10 @@ namespace Minoza.BusinessCore.InspectionToScan
         /// <summary>Gets the gates.</summary>
         public List<GateLayout> Gates { get; } = new List<GateLayout> { new GateLayout() };
 
+        /// <summary>Gets the echoes of each context, by context index, when what the probe sits on is known; none otherwise (one
+        /// echo per gate then).</summary>
+        public List<List<EchoLayout>> ContextEchoes { get; } = new List<List<EchoLayout>>();
+
         /// <summary>
         /// Gets the time between two samples of an A-scan.
         /// </summary>
@@ -48,6 +55,16 @@ namespace Minoza.BusinessCore.InspectionToScan
         public double GetSamplePeriod()
         {
             return PointCount > 1 ? AScanRange / (PointCount - 1) : AScanRange;
+        }
+
+        /// <summary>
+        /// Gets the refracted angle of the beam of a context.
+        /// </summary>
+        /// <param name="contextIndex">The context.</param>
+        /// <returns>The angle, in radians.</returns>
+        public double GetRefractedAngle(int contextIndex)
+        {
+            return contextIndex < ContextRefractedAngles.Count ? ContextRefractedAngles[contextIndex] : RefractedAngle;
         }
 
         /// <summary>

@@ -66,6 +66,9 @@ namespace Minoza.BusinessCore.Pipeline
         /// </summary>
         public IDictionary<uint, GroupLayout> GroupLayouts { get; } = new Dictionary<uint, GroupLayout>();
 
+        /// <summary>Gets or sets what brings the layouts of the groups up to date before a cycle is acquired (the engine's groups).</summary>
+        public Action LayoutsUpdater { get; set; }
+
         /// <summary>Gets or sets the encoding whose encoders are read when a data configuration names none.</summary>
         public IEncoding Encoding { get; set; }
 
@@ -283,6 +286,7 @@ namespace Minoza.BusinessCore.Pipeline
 
         private IReadOnlyDictionary<uint, GroupLayout> GetLayouts()
         {
+            LayoutsUpdater?.Invoke();
             var layouts = new Dictionary<uint, GroupLayout>(GroupLayouts);
             foreach (uint groupId in GetGroupIds())
             {

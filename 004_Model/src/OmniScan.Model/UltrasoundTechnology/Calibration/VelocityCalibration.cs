@@ -979,7 +979,7 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
         private void UpdateSecondEchoVisibility()
         {
             IAscan ascan = _layoutDisplayed?.GetScansOfType<IAscan>().Single();
-            ILineIndicator indicator = ascan?.PositionIndicators[1];
+            ILineIndicator indicator = ascan?.PositionIndicators.ElementAtOrDefault(1);
             if (indicator == null)
                 return;
             if (ascan.PositionIndicators.Count < 2)

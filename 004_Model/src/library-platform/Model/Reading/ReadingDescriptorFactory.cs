@@ -75,6 +75,24 @@ namespace Minoza.Model.Reading
                 case ReadingType.Velocity:
                 case ReadingType.Velocity_2:
                 case ReadingType.Time_Of_Flight:
+                case ReadingType.WedgeDelayReference:
+                case ReadingType.WedgeDelayError:
+                case ReadingType.AmplitudeLevel:
+                case ReadingType.AmplitudeError:
+                case ReadingType.GateA_PeakAmplitude:
+                case ReadingType.Envelope:
+                case ReadingType.UT_TCG_CUR_A_AVG:
+                case ReadingType.UT_TCG_CUR_A_MIN:
+                case ReadingType.UT_TCG_CUR_A_MAX:
+                case ReadingType.Gate:
+                case ReadingType.BeamDelay:
+                case ReadingType.VelocityWedge:
+                case ReadingType.RefractedAngle:
+                case ReadingType.RefractionPoint:
+                case ReadingType.TrueDepth:
+                case ReadingType.Projection:
+                case ReadingType.TrueDepthCorrectedSoundPath:
+                case ReadingType.ProjectionCorrectedSoundPath:
                     return CreateGate(type, GateID.GateIDA, UltrasoundPositionCorrectionType.Standard);
                 case ReadingType.LEGACY_EVENT_Echo_To_Echo_2:
                 case ReadingType.Echo_To_Echo_2:

@@ -25,7 +25,7 @@ using UltrasoundCorrectionType = Minoza.Model.UltrasoundTechnology.UltrasoundCor
 
 namespace Minoza.Model.Layout.Scans
 {
-    internal class CalibrationScanConfigurationWithPartialContextSelector : IAScanConfiguration, IPolylineScanConfiguration
+    internal class CalibrationScanConfigurationWithPartialContextSelector : IAScanConfiguration, IPolylineScanConfiguration, ISectorialScanConfiguration, IEnvelopeScanConfiguration
     {
         private readonly ICalibrationContextSelection _partialContextSelector;
         private readonly IContextSelector _calibrationContextSelector;
