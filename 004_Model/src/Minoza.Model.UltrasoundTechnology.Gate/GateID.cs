@@ -66,15 +66,15 @@ namespace Minoza.Model.UltrasoundTechnology.Gate
         Gate_A = GateA,
 
         /// <summary>
-        /// Same as <see cref="GateA"/>.
-        /// </summary>
-        AGate = GateA,
-
-        /// <summary>
         /// Same as <see cref="GateA"/>: the calibration model names its first measuring gate so (the gate I, of identifier 0, is
         /// not among the gates it enables; its calibrations measure in the gate A).
         /// </summary>
         I = GateA,
+
+        /// <summary>
+        /// Same as <see cref="GateA"/>.
+        /// </summary>
+        AGate = GateA,
 
         /// <summary>
         /// Same as <see cref="GateA"/>.
@@ -105,12 +105,6 @@ namespace Minoza.Model.UltrasoundTechnology.Gate
         /// The gate B.
         /// </summary>
         GateB,
-
-        /// <summary>
-        /// Same as <see cref="GateB"/>: the calibration model names its second measuring gate so (the velocity calibration it enables
-        /// "I" and "A" for measures in the gates of identifiers 1 and 2).
-        /// </summary>
-        A = GateB,
 
         /// <summary>
         /// Same as <see cref="GateB"/>.
@@ -145,6 +139,12 @@ namespace Minoza.Model.UltrasoundTechnology.Gate
         /// <summary>
         /// Same as <see cref="GateB"/>.
         /// </summary>
-        ThirdEchoGate = GateB
+        ThirdEchoGate = GateB,
+
+        /// <summary>
+        /// Same as <see cref="GateB"/>: the calibration model names its second measuring gate so (the velocity calibration it enables
+        /// "I" and "A" for measures in the gates of identifiers 1 and 2).
+        /// </summary>
+        A = GateB
     }
 }
