@@ -159,6 +159,53 @@ namespace Minoza.Example
             return lines;
         }
 
+        /// <summary>
+        /// M22: on a block of the group's velocity with radius reflectors at the <paramref name="reflectors"/> (sound path mm, amplitude %
+        /// at 0 dB): the sensitivity calibration on the first reflector over all the beams (finished, accepted), then the TCG calibration,
+        /// a point on each reflector (one refused out of the gate), accepted.
+        /// </summary>
+        public static List<string> CalibrateSensitivityAndTcg(string rootFolder, IReadOnlyList<Tuple<double, double>> reflectors)
+        {
+            var lines = new List<string>();
+            using (var start = ModelStart.Create(rootFolder))
+            {
+                ICalibrationModel calibration = start.Controller.CalibrationModel;
+                ISensitivityCalibration sensitivity = null;
+                ISensitivityCalibrationSection section = null;
+                double firstEcho = reflectors[0].Item1;
+                start.Run(() =>
+                {
+                    IGroup group = start.Controller.Groups.CurrentSelection.Value;
+                    Engine(start).Block = new CalibrationBlock(group.Velocity.TotalVelocity.Value, 0.0,
+                        reflectors.Select(reflector => new Reflector(reflector.Item1 * 1e-3, false, reflector.Item2)));
+                    EnterCalibration(start, lines);
+                    lines.Add($"group: gain {group.AmplitudeSettings.TotalGain.Value:0.#} dB, reference amplitude {group.AmplitudeSettings.ReferenceAmplitude.Value} %");
+                    sensitivity = calibration.StartSensitivity();
+                    section = sensitivity.Section.Value;
+                    section.GateAStart.Value = firstEcho - 10;
+                    section.GateAWidth.Value = 20;
+                    lines.Add($"sensitivity calibration: reference amplitude {sensitivity.ReferenceAmplitude.Value} %, section {section.SectionIndex} up to beam " +
+                              $"{section.LastContext.SelectedContextID.Value}, gate A {section.GateAStart.Value:0.##} mm + {section.GateAWidth.Value:0.##} mm, " +
+                              $"can calibrate {section.CanCalibrate.Value}");
+                });
+                Acquire(start, () => { });
+                start.Run(() =>
+                {
+                    lines.Add($"  section calibrated: {section.Calibrate().Type} ({section.IsCalibrated.Value}); finished: {sensitivity.FinishCalibration().Type}");
+                    sensitivity.AcceptCalibration();
+                    lines.Add($"  accepted: calibrated {sensitivity.IsCalibrated.Value}; " + DescribeGains(start));
+                    LeaveCalibration(start, lines);
+                });
+            }
+            return lines;
+        }
+
+        private static string DescribeGains(ModelStart start)
+        {
+            var contexts = start.Controller.Groups.CurrentSelection.Value.FormationSettings.Contexts.Value;
+            return "beam gains " + string.Join(" ", contexts.Select(context => context.GainOffset.Value.ToString("0.0")).Take(8)) + " ... dB";
+        }
+
         private static string Describe(ICalibrationGate gate)
         {
             return $"{gate.Start.Value:0.##} mm + {gate.Width.Value:0.##} mm";

@@ -36,7 +36,8 @@ namespace Minoza.Example
             "  M6 <root folder> <cycles>        record cycles, export the C-scan and B-scan to text and the raw cycles\n" +
             "  M19 <root folder> <scan mm> <index mm> <resolution mm> <preset> <scan positions...>   raster patch, preset encoders, simulated positions\n" +
             "  M20 <root folder> <distance mm> <steps>   calibrate the first encoder: the probe moved the distance while it counted the steps\n" +
-            "  M21 <root folder> <block velocity m/s> <wedge delay us> <first echo mm> <second echo mm>   velocity, wedge delay, both combined, on a block";
+            "  M21 <root folder> <block velocity m/s> <wedge delay us> <first echo mm> <second echo mm>   velocity, wedge delay, both combined, on a block\n" +
+            "  M22 <root folder> <sound path mm>:<amplitude %>...   sensitivity on the first reflector, TCG points on each";
 
         public static int Main(string[] args)
         {
@@ -65,6 +66,7 @@ namespace Minoza.Example
                 case "M19": return Print(ModelJobsInspection.DefineScan(rest[0], double.Parse(rest[1]), double.Parse(rest[2]), double.Parse(rest[3]), rest[4], rest.Skip(5).Select(double.Parse)));
                 case "M20": return Print(ModelJobsCalibration.CalibrateEncoder(rest[0], double.Parse(rest[1]), int.Parse(rest[2])));
                 case "M21": return Print(ModelJobsCalibration.CalibrateVelocityAndWedgeDelay(rest[0], double.Parse(rest[1]), double.Parse(rest[2]), double.Parse(rest[3]), double.Parse(rest[4])));
+                case "M22": return Print(ModelJobsCalibration.CalibrateSensitivityAndTcg(rest[0], rest.Skip(1).Select(r => r.Split(':')).Select(r => Tuple.Create(double.Parse(r[0]), double.Parse(r[1]))).ToList()));
                 default:
                     Console.WriteLine(Usage);
                     return 1;

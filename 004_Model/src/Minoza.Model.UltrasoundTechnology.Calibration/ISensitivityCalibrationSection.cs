@@ -21,5 +21,26 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
         /// Gets the section index.
         /// </summary>
         int SectionIndex { get; }
+
+        /// <summary>
+        /// Gets the start of the gate A.
+        /// </summary>
+        INumericProperty<double> GateAStart { get; }
+
+        /// <summary>
+        /// Gets the width of the gate A.
+        /// </summary>
+        INumericProperty<double> GateAWidth { get; }
+
+        /// <summary>
+        /// Gets whether the section is calibrated.
+        /// </summary>
+        IValueProperty<bool> IsCalibrated { get; }
+
+        /// <summary>
+        /// Computes the gains of the beams of the section from the echo envelope grabbed, and tries them out.
+        /// </summary>
+        /// <returns>The outcome.</returns>
+        SensitivityCalibrationResult Calibrate();
     }
 }

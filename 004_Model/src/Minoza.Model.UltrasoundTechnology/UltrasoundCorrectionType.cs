@@ -54,11 +54,6 @@ namespace Minoza.Model.UltrasoundTechnology
         /// <summary>
         /// Same as <see cref="TrueDepth"/>.
         /// </summary>
-        WaveTravelDistanceCorrectionApplied = TrueDepth,
-
-        /// <summary>
-        /// Same as <see cref="TrueDepth"/>.
-        /// </summary>
         CorrectedPathBeamInColumnSpecimenModel313232 = TrueDepth,
 
         /// <summary>
@@ -205,6 +200,12 @@ namespace Minoza.Model.UltrasoundTechnology
         /// <summary>
         /// Same as <see cref="FullPath"/>.
         /// </summary>
-        TransducerDelay = FullPath
+        TransducerDelay = FullPath,
+
+        /// <summary>
+        /// Same as <see cref="FullPath"/>: the distance the wave travels, there and back (the gates then program their windows
+        /// from a full path).
+        /// </summary>
+        WaveTravelDistanceCorrectionApplied = FullPath
     }
 }

@@ -208,7 +208,8 @@ namespace Minoza.BusinessCore.Engine
         }
 
         // The echoes of the reflectors of the block: at their sound path from each beam, through the velocity of the block, after the
-        // wedge delay of the block less the one the group takes off; as high as the gain of the group and of the context makes them.
+        // wedge delay of the block less the one the group takes off; as high as the gain of the group and of the context makes them,
+        // weaker as the sound path grows longer than the reflector's distance (a hole seen by a steeper beam).
         private void AddBlockEchoes(GroupLayout layout, IPhasedArrayConventionalContextGroup group)
         {
             CalibrationBlock block = Block;
@@ -224,7 +225,7 @@ namespace Minoza.BusinessCore.Engine
                 layout.ContextEchoes.Add(block.Reflectors.Select(reflector => new EchoLayout
                 {
                     Time = block.WedgeDelay + 2.0 * reflector.GetSoundPath(angle) / block.Velocity - group.WedgeDelay.Value,
-                    Amplitude = reflector.Amplitude * gain
+                    Amplitude = reflector.Amplitude * reflector.Distance / reflector.GetSoundPath(angle) * gain
                 }).ToList());
             }
         }

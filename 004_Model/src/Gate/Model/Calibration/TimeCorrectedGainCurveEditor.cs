@@ -397,7 +397,7 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
             if (isNeedUpdateGate)
             {
                 IObservableReadOnlyList<IGate> gates = _targetGroup.FormationSettings.UltrasoundFormation.Value.CScanGateAccessor.GetCurrentGateSelector().AvailableValues;
-                _gateA = gates.First(gate => gate.ID == (uint)GateID.GateI);
+                _gateA = gates.First(gate => gate.ID == (uint)GateID.I);
                 CalibrationUtils.SetThresholdToDefaultValue(_gateA.Threshold);
                 _configurationGatePositionsAccessor = new ConfigurationGatePositionsAccessor(_calibrationAcquisitionController.DataLock);
                 _configurationGatePositionsAccessor.AddGate(_gateA);
@@ -460,11 +460,11 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
             }
 
             IReadOnlyList<uint> contextIds = GetContextIds();
-            PipelineConfigurationKey pipelineConfigurationKeySecond = PipelineConfigurationKey.Create(DataType.TRIE_MCSURFACE, _targetGroup.ID, (uint)GateID.GateI);
+            PipelineConfigurationKey pipelineConfigurationKeySecond = PipelineConfigurationKey.Create(DataType.TRIE_MCSURFACE, _targetGroup.ID, (uint)GateID.I);
 
             IMultiContextCScanEnvelopeConfigurator contextCScanEnvelopeConfiguratorSecond = _businessPipelineConfigurator.MultiContextEnvelopeCScanData[pipelineConfigurationKeySecond];
-            contextCScanEnvelopeConfiguratorSecond.SetDataType(Model.Data.DataType.Pulse, EchoType.Rf);
-            contextCScanEnvelopeConfiguratorSecond.SetSourceGate(GateID.GateI);
+            contextCScanEnvelopeConfiguratorSecond.SetDataType(Model.Data.DataType.AmplitudeVsDistance, EchoType.Rf);
+            contextCScanEnvelopeConfiguratorSecond.SetSourceGate(GateID.I);
             contextCScanEnvelopeConfiguratorSecond.SetGateEventType(Gate.GateEventType.Maximum);
             contextCScanEnvelopeConfiguratorSecond.SetContexts(contextIds);
             contextCScanEnvelopeConfiguratorSecond.SetAScanSynchronization(_targetGroup.AScanSynchronization.Value);
@@ -482,11 +482,11 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
             }
             else
             {
-                cScanDataConfigurator.SetAmplitudeContextTracking(GateID.GateI, SourceContextConfiguration.SourceCondition.Maximum);
+                cScanDataConfigurator.SetAmplitudeContextTracking(GateID.I, SourceContextConfiguration.SourceCondition.Maximum);
                 PipelineConfigurationKey pipelineConfigurationKeyFirst = PipelineConfigurationKey.Create(DataType.TRIE_MCSURFACE, _targetGroup.ID);
                 IMultiContextCScanEnvelopeConfigurator contextCScanEnvelopeConfiguratorFirst = _businessPipelineConfigurator.MultiContextEnvelopeCScanData[pipelineConfigurationKeyFirst];
-                contextCScanEnvelopeConfiguratorFirst.SetDataType(Model.Data.DataType.Pulse);
-                contextCScanEnvelopeConfiguratorFirst.SetSourceGate(GateID.GateI);
+                contextCScanEnvelopeConfiguratorFirst.SetDataType(Model.Data.DataType.AttenuationCorrection);
+                contextCScanEnvelopeConfiguratorFirst.SetSourceGate(GateID.I);
                 contextCScanEnvelopeConfiguratorFirst.SetGateEventType(Gate.GateEventType.Maximum);
                 contextCScanEnvelopeConfiguratorFirst.SetContexts(contextIds);
                 contextCScanEnvelopeConfiguratorFirst.SetAScanSynchronization(_targetGroup.AScanSynchronization.Value);
@@ -512,7 +512,7 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
             }
 
             IGateWindowConfigurator configurator = _businessPipelineConfigurator.GateWindows[DataType.TRANSMISSIONREFLEXION_TRACKING, _targetGroup.ID];
-            configurator.SwapGateIds(new ushort[] { (ushort)GateID.GateI });
+            configurator.SwapGateIds(new ushort[] { (ushort)GateID.I });
             configurator.SetUltrasoundCorrectionType(UltrasoundPositionCorrectionType.BeamPathRefracted);
 
             IGroupDataAccessor accessor = configurator.RegisterCycleDataHandler(_calibrationAcquisitionController.WriteData);
@@ -1029,7 +1029,7 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
             
             IScanConfigurationFactory configurationProvider = _isManual || isUltrasound
                 ? new CalibrationScanConfigurationFactory(_contextSelector, _groupSelector, _displaySesttings, _palettes, _emptyCyclePublisher, FirstContext.CurrentContextAngle, LastContext.CurrentContextAngle, true, _isPositionGateSynchroOnGateI)
-                : new CalibrationScanConfigurationFactory(_partialContextSelector, _groupSelector, new List<INumericProperty<double>>(), null, AmplitudeTolerance, _displaySesttings, _businessPipelineConfigurator, GateID.GateI, _palettes, _emptyCyclePublisher, 0, FirstContext.CurrentContextAngle, LastContext.CurrentContextAngle, true, _isPositionGateSynchroOnGateI);
+                : new CalibrationScanConfigurationFactory(_partialContextSelector, _groupSelector, new List<INumericProperty<double>>(), null, AmplitudeTolerance, _displaySesttings, _businessPipelineConfigurator, GateID.I, _palettes, _emptyCyclePublisher, 0, FirstContext.CurrentContextAngle, LastContext.CurrentContextAngle, true, _isPositionGateSynchroOnGateI);
             LayoutBuilder builder = new LayoutBuilder(configurationProvider, _mergedAxisUpdater, _businessPipelineConfigurator, null, null, new NullZoomCommand{ThrowOnSet = true}, () => false);
             return builder.Build(utRoots);
         }
