@@ -37,7 +37,12 @@ namespace Minoza.Example
             "  M19 <root folder> <scan mm> <index mm> <resolution mm> <preset> <scan positions...>   raster patch, preset encoders, simulated positions\n" +
             "  M20 <root folder> <distance mm> <steps>   calibrate the first encoder: the probe moved the distance while it counted the steps\n" +
             "  M21 <root folder> <block velocity m/s> <wedge delay us> <first echo mm> <second echo mm>   velocity, wedge delay, both combined, on a block\n" +
-            "  M22 <root folder> <sound path mm>:<amplitude %>...   sensitivity on the first reflector, TCG points on each";
+            "  M22 <root folder> <sound path mm>:<amplitude %>...   sensitivity on the first reflector, TCG points on each\n" +
+            "  M25 <root folder> <cycles> DAC|DGS|TCG <µs:value...>   the sizing type, the engine's curve: the A-scan's curve, the sizing reading\n" +
+            "  M26 <root folder> <cycles> <scan reference> <scan measure> <list> <readings...>   the reading catalogue; readings set into a list, their values\n" +
+            "  M27 <root folder> <cycles> <scan> <reference> <measure>   data cursor, cursor pairs of each axis, moving modes, C-scan clicks\n" +
+            "  M28 <root folder> <cycles> <scan> <comment> <defect type>   indications: add, edit, remove (twice), capacity, cleared by setup\n" +
+            "  M29 <root folder> <cycles> [layouts...]   layouts offered (TFM end refused); each shown in acquisition: what its scans received";
 
         public static int Main(string[] args)
         {
@@ -67,6 +72,12 @@ namespace Minoza.Example
                 case "M20": return Print(ModelJobsCalibration.CalibrateEncoder(rest[0], double.Parse(rest[1]), int.Parse(rest[2])));
                 case "M21": return Print(ModelJobsCalibration.CalibrateVelocityAndWedgeDelay(rest[0], double.Parse(rest[1]), double.Parse(rest[2]), double.Parse(rest[3]), double.Parse(rest[4])));
                 case "M22": return Print(ModelJobsCalibration.CalibrateSensitivityAndTcg(rest[0], rest.Skip(1).Select(r => r.Split(':')).Select(r => Tuple.Create(double.Parse(r[0]), double.Parse(r[1]))).ToList()));
+                case "M25": return Print(ModelJobsReadings.Sizing(rest[0], int.Parse(rest[1]), rest[2], rest.Skip(3).ToList()));
+                case "M26": return Print(ModelJobsReadings.Readings(rest[0], int.Parse(rest[1]), double.Parse(rest[2]), double.Parse(rest[3]), int.Parse(rest[4]),
+                                                                    rest.Skip(5).Select(name => (Minoza.Model.Reading.ReadingType)Enum.Parse(typeof(Minoza.Model.Reading.ReadingType), name)).ToList()));
+                case "M27": return Print(ModelJobsReadings.Cursors(rest[0], int.Parse(rest[1]), double.Parse(rest[2]), double.Parse(rest[3]), double.Parse(rest[4])));
+                case "M28": return Print(ModelJobsReadings.Indications(rest[0], int.Parse(rest[1]), double.Parse(rest[2]), rest[3], rest[4]));
+                case "M29": return Print(ModelJobsLayout.Layouts(rest[0], int.Parse(rest[1]), rest.Skip(2)));
                 default:
                     Console.WriteLine(Usage);
                     return 1;
