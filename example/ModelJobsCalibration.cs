@@ -10,6 +10,7 @@ using Minoza.Model;
 using Minoza.Model.Inspection.Encoder.Calibration;
 using Minoza.Model.UltrasoundTechnology;
 using Minoza.Model.UltrasoundTechnology.Calibration;
+using Minoza.Model.UltrasoundTechnology.Sizing;
 
 namespace Minoza.Example
 {
@@ -172,6 +173,7 @@ namespace Minoza.Example
                 ICalibrationModel calibration = start.Controller.CalibrationModel;
                 ISensitivityCalibration sensitivity = null;
                 ISensitivityCalibrationSection section = null;
+                ISignalCorrectionByPositionCurveEditor tcg = null;
                 double firstEcho = reflectors[0].Item1;
                 start.Run(() =>
                 {
@@ -195,9 +197,39 @@ namespace Minoza.Example
                     sensitivity.AcceptCalibration();
                     lines.Add($"  accepted: calibrated {sensitivity.IsCalibrated.Value}; " + DescribeGains(start));
                     LeaveCalibration(start, lines);
+                    EnterCalibration(start, lines);
+                    tcg = calibration.StartTimeCorrectedGainCalibration();
+                    lines.Add($"TCG calibration: calibrated {tcg.IsCalibrated.Value}, curve of the beam selected {DescribeCurve(tcg.CurveData)}");
+                });
+                // A point on each reflector: the gate A on its echo, a cycle, the point from the envelope; once the gate where no echo is.
+                foreach (double echo in reflectors.Select(reflector => reflector.Item1).Concat(new[] { reflectors.Max(reflector => reflector.Item1) * 2 }))
+                {
+                    Acquire(start, () =>
+                    {
+                        tcg.GateAStart.Value = echo - 5;
+                        tcg.GateAWidth.Value = 10;
+                        tcg.ClearEnvelope();
+                    });
+                    start.Run(() =>
+                    {
+                        SignalCorrectionByPositionAddPointResult result = tcg.TryAddPointUsingEnvelope(out bool added);
+                        lines.Add($"  gate A {tcg.GateAStart.Value:0.##} mm + {tcg.GateAWidth.Value:0.##} mm: {result.Type}, point added {added}, curve {DescribeCurve(tcg.CurveData)}");
+                    });
+                }
+
+                start.Run(() =>
+                {
+                    tcg.AcceptCalibration();
+                    lines.Add($"  accepted: calibrated {tcg.IsCalibrated.Value}");
+                    LeaveCalibration(start, lines);
                 });
             }
             return lines;
+        }
+
+        private static string DescribeCurve(ISignalCorrectionByPositionCurve curve)
+        {
+            return string.Join(" ", curve.Select(point => $"{point.Position.Value:0.##}:{point.Value.Value:0.#}"));
         }
 
         private static string DescribeGains(ModelStart start)

@@ -6,6 +6,7 @@ using BaseUtil.Net.Unit;
 using BaseUtil.Net.Value;
 using BaseUtil.Net.Value.Builder;
 using Minoza.BusinessCore.Data;
+using UltrasoundFoundation;
 using IReadOnlySizingCurve = Minoza.Model.UltrasoundTechnology.Sizing.IReadOnlySizingCurve;
 
 namespace Minoza.BusinessCore.Calibration
@@ -79,26 +80,32 @@ namespace Minoza.BusinessCore.Calibration
         public TimeCorrectedGainAddPointStatus AddPoint(ICScanDataCollectionByContext firstEnvelope, ICScanDataCollectionByContext secondEnvelope,
             out int closestPointIndex, IReadOnlyList<uint> contextIds, double synchronizedPositionOffset)
         {
+            // The first envelope holds where the echo of each context is (its sound path, metres), the second how high it is: a point at the
+            // time of the echo, of the gain that brings it to the reference amplitude over the gain the curve already gives there.
             closestPointIndex = -1;
-            var echoes = (firstEnvelope ?? secondEnvelope)?.Values.ToList();
+            var positions = firstEnvelope?.Values.ToList();
+            var amplitudes = secondEnvelope?.Values.ToList();
             var referenceAmplitude = _group?.ReferenceAmplitude.Value ?? 0.0;
-            if (echoes == null || referenceAmplitude <= 0.0)
+            var velocity = _group == null ? 0.0 : UnitUtils.Convert(_group.Velocity.TotalVelocity.Value, _group.Velocity.TotalVelocity.Unit, UnitType.MeterPerSecond);
+            if (positions == null || amplitudes == null || referenceAmplitude <= 0.0 || velocity <= 0.0)
             {
                 return TimeCorrectedGainAddPointStatus.EchoNotDetected;
             }
 
             var targets = (contextIds ?? ContextIds).ToList();
             var added = false;
-            for (var index = 0; index < targets.Count && index < echoes.Count; index++)
+            for (var index = 0; index < targets.Count && index < positions.Count && index < amplitudes.Count; index++)
             {
-                var echo = echoes[index];
-                if (!echo.IsDetected || echo.Value <= 0.0f || !_curves.TryGetValue(targets[index], out var curve))
+                var position = positions[index];
+                var amplitude = amplitudes[index];
+                if (!position.IsDetected || !amplitude.IsDetected || amplitude.Value <= 0.0f || !_curves.TryGetValue(targets[index], out var curve))
                 {
                     continue;
                 }
 
-                var gain = 20.0 * Math.Log10(referenceAmplitude / echo.Value);
-                var pointIndex = curve.AddPoint(echo.Value - synchronizedPositionOffset, gain);
+                var time = 2.0 * position.Value / velocity - synchronizedPositionOffset;
+                var gain = GetGain(curve, time) + 20.0 * Math.Log10(referenceAmplitude / amplitude.Value);
+                var pointIndex = curve.AddPoint(time, gain);
                 closestPointIndex = closestPointIndex < 0 ? pointIndex : closestPointIndex;
                 added = true;
             }
@@ -112,7 +119,24 @@ namespace Minoza.BusinessCore.Calibration
             return TimeCorrectedGainAddPointStatus.Success;
         }
 
-        /// <inheritdoc/>
+        /// <summary>
+        /// Gets the gain of a curve at a time: interpolated between its points, the gain of its nearest end beyond them.
+        /// </summary>
+        public static double GetGain(IReadOnlySizingCurve curve, double time)
+        {
+            if (curve == null || curve.Points.Count == 0)
+            {
+                return 0.0;
+            }
+
+            if (curve.Interpolate(time, default(CurveType), out var gain) == SizingCurveInterpolationResult.Success)
+            {
+                return gain;
+            }
+
+            return time < curve.Points[0].Position ? curve.Points[0].Value : curve.Points[curve.Points.Count - 1].Value;
+        }
+
         public void SetCurves(Dictionary<uint, IReadOnlySizingCurve> curves)
         {
             foreach (var contextAndCurve in curves ?? new Dictionary<uint, IReadOnlySizingCurve>())
@@ -138,7 +162,17 @@ namespace Minoza.BusinessCore.Calibration
             var curves = _curves.ToDictionary(pair => pair.Key, pair => (ITimeCorrectedGainCurve)pair.Value.Clone());
             var state = _group?.CalibrationState as CalibrationState;
             return new TcgCalibrationResult(curves, _group != null,
-                (contextIds, applyToEverything) => state?.SetCalibrated(CalibrationType.TimeCorrectedGain, true),
+                (contextIds, applyToEverything) =>
+                {
+                    // The contexts take the curves: the engine applies their gains from then on.
+                    foreach (var contextAndCurve in curves.Where(pair => contextIds == null || contextIds.Contains(pair.Key)))
+                    {
+                        var context = _group.Contexts.FirstOrDefault(candidate => candidate.ID == contextAndCurve.Key);
+                        (context?.TimeCorrectedGainCurve.Value as SizingCurve)?.SetPoints(contextAndCurve.Value.Points);
+                    }
+
+                    state?.SetCalibrated(CalibrationType.TimeCorrectedGain, true);
+                },
                 () => state?.SetCalibrated(CalibrationType.TimeCorrectedGain, false));
         }
 

@@ -209,7 +209,8 @@ namespace Minoza.BusinessCore.Engine
 
         // The echoes of the reflectors of the block: at their sound path from each beam, through the velocity of the block, after the
         // wedge delay of the block less the one the group takes off; as high as the gain of the group and of the context makes them,
-        // weaker as the sound path grows longer than the reflector's distance (a hole seen by a steeper beam).
+        // weaker as the sound path grows longer than the reflector's distance (a hole seen by a steeper beam), and with the gain of the time
+        // corrected gain curve of the context at their time.
         private void AddBlockEchoes(GroupLayout layout, IPhasedArrayConventionalContextGroup group)
         {
             CalibrationBlock block = Block;
@@ -221,11 +222,16 @@ namespace Minoza.BusinessCore.Engine
             foreach (IContext context in group.Contexts)
             {
                 double angle = context.BeamPositioning.RefractedAngle.Value * Math.PI / 180.0;
-                double gain = Math.Pow(10.0, (group.GroupGain.TotalGain.Value + context.GainOffset.Value) / 20.0);
-                layout.ContextEchoes.Add(block.Reflectors.Select(reflector => new EchoLayout
+                double gain = group.GroupGain.TotalGain.Value + context.GainOffset.Value;
+                layout.ContextEchoes.Add(block.Reflectors.Select(reflector =>
                 {
-                    Time = block.WedgeDelay + 2.0 * reflector.GetSoundPath(angle) / block.Velocity - group.WedgeDelay.Value,
-                    Amplitude = reflector.Amplitude * reflector.Distance / reflector.GetSoundPath(angle) * gain
+                    double time = block.WedgeDelay + 2.0 * reflector.GetSoundPath(angle) / block.Velocity - group.WedgeDelay.Value;
+                    double timeCorrectedGain = TcgCalibrationSubprocess.GetGain(context.TimeCorrectedGainCurve.Value, time);
+                    return new EchoLayout
+                    {
+                        Time = time,
+                        Amplitude = reflector.Amplitude * reflector.Distance / reflector.GetSoundPath(angle) * Math.Pow(10.0, (gain + timeCorrectedGain) / 20.0)
+                    };
                 }).ToList());
             }
         }
