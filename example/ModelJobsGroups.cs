@@ -77,7 +77,7 @@ namespace Minoza.Example
             {
                 string lawFile = System.IO.Path.Combine(start.RootFolder, "Custom.law");
                 System.IO.File.WriteAllLines(lawFile, laws);
-                double[] sweep = angles.Split(',').Select(a => double.Parse(a, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                double[] sweep = Numbers(angles);
                 start.Run(() =>
                 {
                     IUltrasoundController controller = start.Controller;
@@ -132,6 +132,57 @@ namespace Minoza.Example
             return lines;
         }
 
+        /// <summary>
+        /// M15: turns the first group into a TFM group (the model replaces its engine group by a full matrix capture one),
+        /// sets its computation zone to <paramref name="index"/> ('minimum,maximum,step' mm) and <paramref name="depth"/>
+        /// ('minimum,maximum' mm), then to a zone larger than the instrument computes (its status says so, and the zone is
+        /// brought to the part it computes), and turns it back into a sectorial group. Returns the lines printed: the zone,
+        /// its columns and zone of influence after each step.
+        /// </summary>
+        public static List<string> TotalFocusingMethod(string rootFolder, string index, string depth)
+        {
+            var lines = new List<string>();
+            double[] indexes = Numbers(index);
+            double[] depths = Numbers(depth);
+            using (var start = ModelStart.Create(rootFolder))
+            {
+                start.Run(() =>
+                {
+                    IGroup group = start.Controller.Groups[0];
+                    UseProbe(group.SourceProbeAssembly.Value.Pulser, "5L64-0.6,LW-N55S");
+                    IFormationSettings formation = group.FormationSettings;
+                    lines.Add($"group {group.ID}: {ModelJobs.Name(group.GroupTechnology.Value)}, {Name(formation.Type.Value)}; offered: {string.Join(", ", formation.Type.AvailableValues.Select(Name))}");
+                    formation.Type.Value = FormationType.TotalFocusingMethod;
+                    var tfm = formation.TotalFocusingMethod.Value;
+                    lines.Add($"TFM: group {group.ID} {ModelJobs.Name(group.GroupTechnology.Value)} (engine group {start.Engine.BusinessCore.ContextGroups.Single().GroupTechnology}); " +
+                              $"offered: {string.Join(", ", formation.Type.AvailableValues.Select(Name))}");
+                    Zone(lines, "default zone", tfm);
+
+                    var zone = tfm.ComputationZone;
+                    zone.IndexMinimum.Value = indexes[0];
+                    zone.IndexMaximum.Value = indexes[1];
+                    zone.IndexStep.Value = indexes[2];
+                    zone.DepthMinimum.Value = depths[0];
+                    zone.DepthMaximum.Value = depths[1];
+                    Zone(lines, $"index {index}, depth {depth}", tfm);
+
+                    zone.Step.Value = 0.05;
+                    zone.IndexMinimum.Value = -50;
+                    zone.IndexMaximum.Value = 50;
+                    zone.DepthMaximum.Value = 100;
+                    Zone(lines, "index -50..50, depth to 100 by 0.05", tfm);
+                    var status = zone.GetStatus();
+                    zone.Adjust(status.PartialZoneMinIndex, status.PartialZoneMaxIndex);
+                    Zone(lines, $"brought to the part computed", tfm);
+
+                    formation.Type.Value = FormationType.Sectorial;
+                    lines.Add($"sectorial again: group {group.ID} {ModelJobs.Name(group.GroupTechnology.Value)} (engine group {start.Engine.BusinessCore.ContextGroups.Single().GroupTechnology}), {Beams(formation.Contexts.Value)}");
+                });
+            }
+
+            return lines;
+        }
+
         /// <summary>The name of a formation type (the enumeration has synonyms: its own name is not the one printed).</summary>
         public static string Name(FormationType type)
         {
@@ -159,6 +210,26 @@ namespace Minoza.Example
 
             IEnumerable<string> beams = contexts.Take(8).Select(c => $"{c.BeamPositioning.RefractedAngle.Value:0.#}/{c.BeamPositioning.IndexOffset.Value:0.##}");
             return $"{contexts.Count} beam(s) [{string.Join(" ", beams)}{(contexts.Count > 8 ? " ..." : string.Empty)}]";
+        }
+
+        private static double[] Numbers(string text)
+        {
+            return text.Split(',').Select(n => double.Parse(n, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+        }
+
+        private static void Zone(List<string> lines, string step, Minoza.Model.UltrasoundTechnology.TotalFocusingMethod.ITotalFocusingMethodFormation tfm)
+        {
+            var zone = tfm.ComputationZone;
+            var status = zone.GetStatus();
+            var influence = tfm.ZoneOfInfluence;
+            int row = influence.RowCount / 2;
+            int column = influence.ColumnCount / 2;
+            lines.Add($"{step}: index {zone.IndexMinimum.Value:0.##}..{zone.IndexMaximum.Value:0.##} by {zone.IndexStep.Value:0.##} ({zone.IndexCount.Value}), " +
+                      $"depth {zone.DepthMinimum.Value:0.##}..{zone.DepthMaximum.Value:0.##} by {zone.DepthStep.Value:0.##} ({zone.DepthCount.Value}); status {status.Type}" +
+                      $"{(string.IsNullOrEmpty(status.ErrorMessage) ? string.Empty : ": " + status.ErrorMessage)}");
+            lines.Add($"  {tfm.Columns.Count} columns at index {tfm.Columns.First().IndexOffset.Value:0.##}..{tfm.Columns.Last().IndexOffset.Value:0.##}; zone of influence " +
+                      $"{influence.RowCount} x {influence.ColumnCount}, sensitivity index {influence.SensitivityIndex:0.###}, amplitude {influence.GetAmplitude(row, column):0.###} " +
+                      $"at index {influence.GetPositionX(row, column):0.##}, depth {-influence.GetPositionY(row, column):0.##}");
         }
 
         private static string Sweep(BaseUtil.Net.Value.Presentation.INumericProperty<double> first, BaseUtil.Net.Value.Presentation.INumericProperty<double> last,

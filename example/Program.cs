@@ -35,7 +35,8 @@ namespace Minoza.Example
             "  M5 <root folder> <cycles>        save and load a setup, record cycles through a new stream, save and load them, previews\n" +
             "  M6 <root folder> <cycles>        record cycles, export the C-scan and B-scan to text and the raw cycles\n" +
             "  M13 <root folder> <PA transducer,wedge> <UT transducer,wedge>   create, clone, select and remove groups; the group limit\n" +
-            "  M14 <root folder> <first,last,step> <law>...   focal laws: sectorial sweep, linear, compound, custom law file ('angle first-element aperture' a law), conventional";
+            "  M14 <root folder> <first,last,step> <law>...   focal laws: sectorial sweep, linear, compound, custom law file ('angle first-element aperture' a law), conventional\n" +
+            "  M15 <root folder> <index min,max,step> <depth min,max>   TFM group: computation zone, columns, zone of influence, a zone too large";
 
         public static int Main(string[] args)
         {
@@ -63,6 +64,7 @@ namespace Minoza.Example
                 case "M6": return ModelFileJobs.Export(rest[0], int.Parse(rest[1]));
                 case "M13": return Print(ModelJobsGroups.CreateCloneSelectRemove(rest[0], rest[1], rest[2]));
                 case "M14": return Print(ModelJobsGroups.FocalLaws(rest[0], rest[1], rest.Skip(2)));
+                case "M15": return Print(ModelJobsGroups.TotalFocusingMethod(rest[0], rest[1], rest[2]));
                 default:
                     Console.WriteLine(Usage);
                     return 1;

@@ -87,6 +87,43 @@ namespace Minoza.Tests
             }
         }
 
+        [Fact]
+        public void M15_TheTotalFocusingMethodMakesAFullMatrixCaptureGroupWithAColumnPerIndexPositionOfItsZone()
+        {
+            using (var start = Start())
+            {
+                start.Run(() =>
+                {
+                    IGroup group = start.Controller.Groups[0];
+                    IFormationSettings formation = group.FormationSettings;
+                    formation.Type.Value = FormationType.TotalFocusingMethod;
+                    Assert.Equal(Technology.TotalFocusingMethod, group.GroupTechnology.Value);
+                    Assert.Equal(Minoza.BusinessCore.Technology.FMCTFM, start.Engine.BusinessCore.ContextGroups.Single().GroupTechnology);
+                    var tfm = formation.TotalFocusingMethod.Value;
+                    var zone = tfm.ComputationZone;
+                    zone.IndexMinimum.Value = -5;
+                    zone.IndexMaximum.Value = 5;
+                    zone.IndexStep.Value = 0.5;
+                    Assert.Equal(21, zone.IndexCount.Value);
+                    Assert.Equal(Enumerable.Range(0, 21).Select(i => -5 + 0.5 * i), tfm.Columns.Select(c => Math.Round(c.IndexOffset.Value, 3)));
+
+                    zone.Step.Value = 0.05;
+                    zone.IndexMinimum.Value = -50;
+                    zone.IndexMaximum.Value = 50;
+                    var status = zone.GetStatus();
+                    Assert.Equal(Minoza.Model.UltrasoundTechnology.TotalFocusingMethod.ZoneStatusType.Warning, status.Type);
+                    zone.Adjust(status.PartialZoneMinIndex, status.PartialZoneMaxIndex);
+                    Assert.Equal(Minoza.Model.UltrasoundTechnology.TotalFocusingMethod.ZoneStatusType.Ok, zone.GetStatus().Type);
+                    Assert.True(zone.IndexCount.Value * zone.DepthCount.Value <= Minoza.BusinessCore.FullMatrixCapture.TotalFocusingMethodComputationZone.MaximumPointQuantity);
+                    Assert.Equal(zone.IndexCount.Value, tfm.Columns.Count);
+
+                    formation.Type.Value = FormationType.Sectorial;
+                    Assert.Equal(Technology.PhasedArray, group.GroupTechnology.Value);
+                    Assert.Equal(36, formation.Contexts.Value.Count);
+                });
+            }
+        }
+
         private static double[] Angles(IContextCollection contexts)
         {
             return contexts.Select(c => Math.Round(c.BeamPositioning.RefractedAngle.Value, 1)).ToArray();

@@ -1,3 +1,5 @@
+using BaseUtil.Net.Value.Presentation;
+
 namespace Minoza.Model.UltrasoundTechnology.TotalFocusingMethod
 {
     /// <summary>
@@ -9,5 +11,10 @@ namespace Minoza.Model.UltrasoundTechnology.TotalFocusingMethod
         /// Gets the id.
         /// </summary>
         uint ID { get; }
+
+        /// <summary>
+        /// Gets the index offset of the column.
+        /// </summary>
+        INumericProperty<double> IndexOffset { get; }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using BaseUtil.Net.Value.Data;
 using BaseUtil.Net.Value.Presentation;
 
 namespace Minoza.Model.UltrasoundTechnology.TotalFocusingMethod
@@ -37,6 +38,36 @@ namespace Minoza.Model.UltrasoundTechnology.TotalFocusingMethod
         /// Gets the index step.
         /// </summary>
         INumericProperty<double> IndexStep { get; }
+
+        /// <summary>
+        /// Gets the number of index positions (columns).
+        /// </summary>
+        INumericProperty<int> IndexCount { get; }
+
+        /// <summary>
+        /// Gets the depth step.
+        /// </summary>
+        INumericProperty<double> DepthStep { get; }
+
+        /// <summary>
+        /// Gets the number of depth positions.
+        /// </summary>
+        INumericProperty<int> DepthCount { get; }
+
+        /// <summary>
+        /// Gets the step of both the index and the depth.
+        /// </summary>
+        INumericProperty<double> Step { get; }
+
+        /// <summary>
+        /// Tells whether the instrument computes the whole zone, and the part of it that it computes.
+        /// </summary>
+        IComputationZoneStatus GetStatus();
+
+        /// <summary>
+        /// Brings the zone to the index limits given (those of a partial zone).
+        /// </summary>
+        void Adjust(NumericValueData<double> partialZoneMinIndex, NumericValueData<double> partialZoneMaxIndex);
 
         /// <summary>
         /// Gets the scan offset.

@@ -94,13 +94,14 @@ namespace BaseUtil.Net.Value.Presentation.Builder
         }
 
         /// <inheritdoc />
+        /// <remarks>
+        /// The units the builder presents in and their parameters stay: the model sets them once and builds several
+        /// properties after a reset each (the TFM columns); the properties that need others set their own.
+        /// </remarks>
         protected override void ResetSettings()
         {
-            _unitParameters.Clear();
             _predefinedStrategy = null;
             _decimalDigits = null;
-            PresentedUnit = null;
-            PresentedUnitSource = null;
         }
 
         /// <summary>

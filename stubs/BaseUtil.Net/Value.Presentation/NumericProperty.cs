@@ -502,8 +502,10 @@ namespace BaseUtil.Net.Value.Presentation
             }
             else
             {
+                // By one, and by the resolution of the source when it has another (TfmFormation picks its pulse width's).
                 defaultIncrement = NumericOperations<T>.FromDouble(1d);
-                increments = new[] { defaultIncrement };
+                double resolution = _boundedValue == null ? 0d : NumericOperations<T>.ToDouble(_boundedValue.Resolution);
+                increments = resolution > 0d && resolution != 1d ? new[] { defaultIncrement, _boundedValue.Resolution } : new[] { defaultIncrement };
             }
 
             var comparer = EqualityComparer<T>.Default;

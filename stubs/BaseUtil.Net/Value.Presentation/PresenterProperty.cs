@@ -135,8 +135,9 @@ namespace BaseUtil.Net.Value.Presentation
                 return;
             }
 
-            Dispose(true);
+            // A property being disposed tells no one of changes any more (its source and converter are let go of).
             _disposed = true;
+            Dispose(true);
             GC.SuppressFinalize(this);
         }
 

@@ -57,11 +57,8 @@ namespace Minoza.BusinessCore.Engine
             LateralWave = new LateralWave();
             CurrentState = State.Setup;
 
-            // Like an instrument out of the box: one phased array group on the phased array connector, with the beams of its
-            // default formation.
-            IContextGroup group = _contextGroups.CreateContextGroup(DefaultGroupId, PhasedArrayTechnology.Connectors.Keys.First(), Technology.PhasedArray);
-            PhasedArrayTechnology.GroupBeamParametersFactory.SetContextGroup(group);
-            PhasedArrayTechnology.BeamGenerator.Configure(PhasedArrayTechnology.GroupBeamParametersFactory.RecreateBeamGenerationParameters(), (IPhasedArrayConventionalContextGroup)group);
+            // Like an instrument out of the box: one phased array group on the phased array connector.
+            _contextGroups.CreateContextGroup(DefaultGroupId, PhasedArrayTechnology.Connectors.Keys.First(), Technology.PhasedArray);
         }
 
         /// <summary>
@@ -184,7 +181,7 @@ namespace Minoza.BusinessCore.Engine
             else if (group is ITotalFocusingMethodContextGroup tfmGroup)
             {
                 layout.TfmColumnCount = tfmGroup.ContextCollection.Count;
-                layout.TfmPointCountPerColumn = 64;
+                layout.TfmPointCountPerColumn = tfmGroup.ComputationZone.DepthOffsetCount.Value;
             }
 
             return layout;
@@ -192,6 +189,14 @@ namespace Minoza.BusinessCore.Engine
 
         private void OnContextGroupsChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
+            // A new phased array group on the phased array connector gets the beams of its default formation.
+            foreach (IPhasedArrayConventionalContextGroup group in (e.NewItems ?? new object[0]).OfType<IPhasedArrayConventionalContextGroup>()
+                         .Where(g => g.GroupTechnology == Technology.PhasedArray && g.ConnectorTechnology == Technology.PhasedArray && g.BeamGenerationParameters == null))
+            {
+                PhasedArrayTechnology.GroupBeamParametersFactory.SetContextGroup(group);
+                PhasedArrayTechnology.BeamGenerator.Configure(PhasedArrayTechnology.GroupBeamParametersFactory.RecreateBeamGenerationParameters(), group);
+            }
+
             _setupChangedWatcher.NotifySetupChanged(nameof(ContextGroups));
             UpdateAcquisition(_dataArea.CanPlayback.Value);
         }

@@ -34,7 +34,8 @@ namespace Minoza.BusinessCore.Engine
         {
             _computationZone = new TotalFocusingMethodComputationZone();
             ZoneOfInfluence = new TotalFocusingMethodZoneOfInfluence(_computationZone);
-            _contexts.Add(0, new TotalFocusingMethodContext(0, 0.0, 0.0, 0.05));
+            UpdateColumns();
+            _computationZone.ComputationZoneChanged += UpdateColumns;
             _velocities.Add(BusinessCore.WaveType.Longitudinal, new GroupVelocity(ValueFactory.Observable(5920.0)));
             FullMatrixCaptureSettings = ValueFactory.Observable<IFullMatrixCaptureSettings>(new FullMatrixCaptureSettings(5e6));
             Pulsers = new ObservableList<uint>(Enumerable.Range(1, ElementQuantity).Select(element => (uint)element));
@@ -104,7 +105,20 @@ namespace Minoza.BusinessCore.Engine
         /// <inheritdoc />
         public override bool CanChangeFormationTypeTo(FormationType formationType)
         {
-            return formationType == FormationType.TotalFocusingMethod;
+            // On the phased array connector it can become a phased array group of a generated formation again.
+            return formationType == FormationType.TotalFocusingMethod
+                   || (ConnectorTechnology == Technology.PhasedArray && (formationType == FormationType.Sectorial || formationType == FormationType.Linear
+                                                                         || formationType == FormationType.Compound || formationType == FormationType.Custom));
+        }
+
+        /// <summary>
+        /// One column (context) per index position of the computation zone, over its depths.
+        /// </summary>
+        private void UpdateColumns()
+        {
+            _contexts.Swap(Enumerable.Range(0, _computationZone.IndexOffsetCount.Value).Select(column => new KeyValuePair<uint, ITotalFocusingMethodContext>((uint)column,
+                new TotalFocusingMethodContext((uint)column, _computationZone.IndexOffsetMinimum.Value + column * _computationZone.IndexOffsetStep.Value,
+                                               _computationZone.DepthOffsetMinimum.Value, _computationZone.DepthOffsetMaximum.Value))));
         }
 
         /// <inheritdoc />
