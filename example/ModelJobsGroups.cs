@@ -4,6 +4,7 @@ using System.Linq;
 using Minoza.Model;
 using Minoza.Model.Probe;
 using Minoza.Model.UltrasoundTechnology;
+using Minoza.Model.UltrasoundTechnology.Gate;
 
 namespace Minoza.Example
 {
@@ -183,6 +184,136 @@ namespace Minoza.Example
             return lines;
         }
 
+        /// <summary>
+        /// M16: the ultrasonic parameters of the first group as the UI sets them: the total gain <paramref name="gain"/>
+        /// (dB) with 2 dB of soft gain, the A-scan window <paramref name="window"/> ('start,range' mm of true depth), the
+        /// pulser frequency <paramref name="frequency"/> (MHz), a band-pass filter around it, rejection, averaging (an
+        /// averaging of 3, refused: not among the factors offered), video filter, the longitudinal wave at
+        /// <paramref name="velocity"/> (m/s) and a wedge delay; then the A-scan window in each ultrasound correction and in
+        /// the English unit system. Returns the lines printed: what the model shows and what the engine group took.
+        /// </summary>
+        public static List<string> UltrasonicParameters(string rootFolder, double gain, string window, double frequency, double velocity)
+        {
+            var lines = new List<string>();
+            double[] startRange = Numbers(window);
+            using (var start = ModelStart.Create(rootFolder))
+            {
+                start.Run(() =>
+                {
+                    IUltrasoundController controller = start.Controller;
+                    IGroup group = controller.Groups[0];
+                    var engine = (Minoza.BusinessCore.IPhasedArrayConventionalContextGroup)start.Engine.BusinessCore.ContextGroups.Single();
+                    IAmplitudeSettings amplitude = group.AmplitudeSettings;
+                    IDataFilteringConfiguration filtering = group.FormationSettings.UltrasoundFormation.Value.DataFiltering;
+
+                    lines.Add($"gain: {Gains(amplitude, engine)}");
+                    amplitude.SoftGain.Value = 2;
+                    amplitude.TotalGain.Value = gain;
+                    lines.Add($"gain {gain} dB, 2 dB soft: {Gains(amplitude, engine)}");
+
+                    lines.Add($"A-scan: {Window(group, engine)}");
+                    group.AScanStart.Value = startRange[0];
+                    group.AScanRange.Value = startRange[1];
+                    lines.Add($"A-scan {window} mm true depth: {Window(group, engine)}");
+
+                    lines.Add($"pulser and filters: {Filtering(filtering, engine)}");
+                    filtering.PulserFrequency.Value = frequency * 1e6;
+                    filtering.Filters.Value = filtering.Filters.AvailableValues.Where(f => f.Name.Contains(" - "))
+                                                       .First(f => double.Parse(f.Name.Split(' ')[2], System.Globalization.CultureInfo.InvariantCulture) > frequency);
+                    filtering.RejectionLevel.Value = 10;
+                    filtering.AveragingFactors.Value = 4;
+                    filtering.IsVideoFilterEnabled.Value = true;
+                    lines.Add($"pulser {frequency} MHz, rejection 10 %, averaging 4, video filter: {Filtering(filtering, engine)}");
+                    lines.Add((filtering.AveragingFactors.AvailableValues.Contains(3u) ? "averaging 3: offered" : Refusal("averaging 3", () => filtering.AveragingFactors.Value = 3).Split('(')[0] +
+                               $"(not among {string.Join(", ", filtering.AveragingFactors.AvailableValues)})") + $", averaging {filtering.AveragingFactors.Value}");
+
+                    IVelocity groupVelocity = group.Velocity;
+                    lines.Add($"{Name(groupVelocity.WaveType.Value)} wave at {groupVelocity.TotalVelocity.Value:0} m/s (engine {engine.WaveType.Value} at {engine.Velocity.TotalVelocity.Value:0})");
+                    groupVelocity.WaveType.Value = WaveType.Longitudinal;
+                    groupVelocity.TotalVelocity.Value = velocity;
+                    lines.Add($"longitudinal wave at {velocity} m/s: {groupVelocity.TotalVelocity.Value:0} m/s (engine {engine.WaveType.Value} at {engine.Velocity.TotalVelocity.Value:0}); " +
+                              $"A-scan {Window(group, engine)}");
+
+                    group.WedgeDelay.Value = BaseUtil.Net.Unit.UnitUtils.Convert(5.0, BaseUtil.Net.Unit.UnitType.Microsecond, group.WedgeDelay.Unit);
+                    lines.Add($"wedge delay 5 us: {BaseUtil.Net.Unit.UnitUtils.Convert(group.WedgeDelay.Value, group.WedgeDelay.Unit, BaseUtil.Net.Unit.UnitType.Microsecond):0.###} us " +
+                              $"(engine {engine.WedgeDelay.Value * 1e6:0.###} us); A-scan {Window(group, engine)}");
+
+                    foreach (UltrasoundCorrectionType correction in group.UltrasoundCorrectionType.AvailableValues.ToList())
+                    {
+                        group.UltrasoundCorrectionType.Value = correction;
+                        lines.Add($"A-scan in {Name(correction)} ({group.UltrasoundUnitType.Value}): {group.AScanStart.Value:0.##} + {group.AScanRange.Value:0.##} {Unit(group.AScanRange.Unit)}");
+                    }
+
+                    group.UltrasoundCorrectionType.Value = UltrasoundCorrectionType.TrueDepth;
+                    controller.DisplaySettings.ApplicationDisplaySettings.CurrentUnitSystem.Value = Minoza.Model.Display.UnitSystem.English;
+                    lines.Add($"A-scan in true depth, English units: {group.AScanStart.Value:0.###} + {group.AScanRange.Value:0.###} {Unit(group.AScanRange.Unit)}");
+                });
+            }
+
+            return lines;
+        }
+
+        /// <summary>
+        /// M17: the gates of the first group (I, A, B): gate A in true depth at <paramref name="gateA"/> ('start,width,threshold'
+        /// mm and %), gate B enabled at <paramref name="gateB"/> ('start,width' mm), with what the engine gates took; the
+        /// thickness sources the gates give (B - A chosen) and the thickness range <paramref name="thickness"/> ('minimum,maximum'
+        /// mm), then a minimum above the maximum (the model keeps it below); the C-scan sources offered and chosen; gate B
+        /// disabled. Returns the lines printed.
+        /// </summary>
+        public static List<string> GatesThicknessCScanSources(string rootFolder, string gateA, string gateB, string thickness)
+        {
+            var lines = new List<string>();
+            double[] a = Numbers(gateA);
+            double[] b = Numbers(gateB);
+            double[] range = Numbers(thickness);
+            using (var start = ModelStart.Create(rootFolder))
+            {
+                start.Run(() =>
+                {
+                    IGroup group = start.Controller.Groups[0];
+                    var engine = (Minoza.BusinessCore.IPhasedArrayConventionalContextGroup)start.Engine.BusinessCore.ContextGroups.Single();
+                    ICScanGateAccessor gates = group.FormationSettings.UltrasoundFormation.Value.CScanGateAccessor;
+                    Gates(lines, "gates", gates, engine);
+
+                    IGate first = gates.GetGate((uint)GateID.GateA);
+                    first.ConfigurationType.Value = GateConfigurationType.TrueDepth;
+                    first.Start.Value = a[0];
+                    first.Width.Value = a[1];
+                    first.Threshold.Value = a[2];
+                    IGate second = gates.GetGate((uint)GateID.GateB);
+                    second.IsEnabled.Value = true;
+                    second.ConfigurationType.Value = GateConfigurationType.TrueDepth;
+                    second.Start.Value = b[0];
+                    second.Width.Value = b[1];
+                    Gates(lines, $"gate A at {gateA}, gate B enabled at {gateB}", gates, engine);
+
+                    lines.Add($"thickness sources: {string.Join(", ", group.ThicknessSource.AvailableValues.Select(Thickness))} (chosen {Thickness(group.ThicknessSource.Value)})");
+                    group.ThicknessSource.Value = group.ThicknessSource.AvailableValues.First(source => source.Measure2 != null);
+                    IThicknessSettings settings = group.ThicknessSettings;
+                    settings.ThicknessMaximum.Value = range[1];
+                    settings.ThicknessMinimum.Value = range[0];
+                    lines.Add($"thickness source {Thickness(group.ThicknessSource.Value)}, thickness {thickness}: {settings.ThicknessMinimum.Value:0.##}..{settings.ThicknessMaximum.Value:0.##}");
+                    settings.ThicknessMinimum.Value = range[1] + 10;
+                    lines.Add($"thickness minimum {range[1] + 10} above the maximum: refused, kept below it: {settings.ThicknessMinimum.Value:0.##}..{settings.ThicknessMaximum.Value:0.##}");
+
+                    for (int i = 0; i < group.CScanDataSources.Count; i++)
+                    {
+                        lines.Add($"C-scan source {i + 1}: {Source(group.CScanDataSources[i].Value)}, offered: {string.Join(", ", group.CScanDataSources[i].AvailableValues.Select(Source))}");
+                    }
+
+                    group.CScanDataSources[0].Value = CScanDataSource.CreateAmplitudeDataSource(GateID.GateB);
+                    group.CScanDataSources[1].Value = CScanDataSource.CreateThicknessDataSource();
+                    lines.Add($"C-scan sources chosen: {string.Join(", ", group.CScanDataSources.Select(source => Source(source.Value)))}");
+
+                    second.IsEnabled.Value = false;
+                    lines.Add($"gate B disabled: thickness sources {string.Join(", ", group.ThicknessSource.AvailableValues.Select(Thickness))} (chosen {Thickness(group.ThicknessSource.Value)}); " +
+                              $"C-scan sources {string.Join(", ", group.CScanDataSources.Select(source => Source(source.Value)))}");
+                });
+            }
+
+            return lines;
+        }
+
         /// <summary>The name of a formation type (the enumeration has synonyms: its own name is not the one printed).</summary>
         public static string Name(FormationType type)
         {
@@ -210,6 +341,79 @@ namespace Minoza.Example
 
             IEnumerable<string> beams = contexts.Take(8).Select(c => $"{c.BeamPositioning.RefractedAngle.Value:0.#}/{c.BeamPositioning.IndexOffset.Value:0.##}");
             return $"{contexts.Count} beam(s) [{string.Join(" ", beams)}{(contexts.Count > 8 ? " ..." : string.Empty)}]";
+        }
+
+        private static string Gains(IAmplitudeSettings amplitude, Minoza.BusinessCore.IPhasedArrayConventionalContextGroup engine)
+        {
+            return $"total {amplitude.TotalGain.Value:0.#} dB, adjustment {amplitude.AdjustmentGain.Value:0.#}, soft {amplitude.SoftGain.Value:0.#} " +
+                   $"(engine: acquisition {engine.GroupGain.AcquisitionGain.Value:0.#}, total {engine.GroupGain.TotalGain.Value:0.#})";
+        }
+
+        private static string Window(IGroup group, Minoza.BusinessCore.IPhasedArrayConventionalContextGroup engine)
+        {
+            return $"{group.AScanStart.Value:0.##} + {group.AScanRange.Value:0.##} {Unit(group.AScanRange.Unit)} (engine: {engine.AScanWindow.StartInTime.Value / 1e4:0.###} + " +
+                   $"{engine.AScanWindow.RangeInTime.Value / 1e4:0.###} us round trip, {engine.AScanWindow.PointsQuantity.Value} points)";
+        }
+
+        private static string Filtering(IDataFilteringConfiguration filtering, Minoza.BusinessCore.IPhasedArrayConventionalContextGroup engine)
+        {
+            return $"{filtering.PulserFrequency.Value / 1e6:0.##} MHz, pulse width {filtering.PulseWidth.Value:0.#} ns, filter {filtering.Filters.Value}, rejection " +
+                   $"{filtering.RejectionLevel.Value:0.#} %, averaging {filtering.AveragingFactors.Value}, video filter {filtering.IsVideoFilterEnabled.Value} (engine: " +
+                   $"{engine.PulserFrequency.Value / 1e6:0.##} MHz, {engine.PulseWidth.Value:0.#} ns, {engine.Filter.Value}, {engine.RejectionLevel.Value:0.#} %, " +
+                   $"{engine.AveragingFactor.Value}, video filter {engine.IsVideoFilterEnabled.Value})";
+        }
+
+        private static void Gates(List<string> lines, string step, ICScanGateAccessor gates, Minoza.BusinessCore.IPhasedArrayConventionalContextGroup engine)
+        {
+            lines.Add(step + ":");
+            foreach (IGate gate in gates.GetCurrentGateSelector().AvailableValues)
+            {
+                var engineGate = engine.Gates[gate.ID];
+                lines.Add($"  gate {Gate((GateID)gate.ID)}: enabled {gate.IsEnabled.Value}, {(gate.ConfigurationType.Value == GateConfigurationType.TrueDepth ? "true depth" : "sound path")}, " +
+                          $"{gate.Start.Value:0.##} + {gate.Width.Value:0.##} {Unit(gate.Start.Unit)}, threshold {gate.Threshold.Value:0.#} % (engine: enabled {engineGate.IsEnabled.Value}, " +
+                          $"{engineGate.Start.Value * 1e3:0.##} + {engineGate.Width.Value * 1e3:0.##} mm, threshold {engineGate.Threshold.Value:0.#} %)");
+            }
+        }
+
+        private static string Gate(GateID gate)
+        {
+            return "IAB"[(int)gate].ToString();
+        }
+
+        private static string Thickness(IThicknessSource source)
+        {
+            return source == null ? "none" : source.Measure2 == null ? Gate(source.Measure1.Gate) : $"{Gate(source.Measure1.Gate)} to {Gate(source.Measure2.Gate)}";
+        }
+
+        private static string Source(CScanDataSource source)
+        {
+            return source.IsThickness ? "thickness" : $"{Gate(source.Gate.Value)} {(source.IsAmplitude ? "amplitude" : "position")}";
+        }
+
+        private static string Name(WaveType waveType)
+        {
+            return waveType == WaveType.Longitudinal ? "longitudinal" : "shear";
+        }
+
+        private static string Unit(BaseUtil.Net.Unit.UnitType unit)
+        {
+            switch (unit)
+            {
+                case BaseUtil.Net.Unit.UnitType.Millimeter: return "mm";
+                case BaseUtil.Net.Unit.UnitType.Inch: return "in";
+                case BaseUtil.Net.Unit.UnitType.Microsecond: return "us";
+                default: return unit.ToString();
+            }
+        }
+
+        private static string Name(UltrasoundCorrectionType correction)
+        {
+            switch (correction)
+            {
+                case UltrasoundCorrectionType.TrueDepth: return "true depth";
+                case UltrasoundCorrectionType.HalfPath: return "half path";
+                default: return "full path";
+            }
         }
 
         private static double[] Numbers(string text)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Minoza.DataComponent;
@@ -36,7 +37,9 @@ namespace Minoza.Example
             "  M6 <root folder> <cycles>        record cycles, export the C-scan and B-scan to text and the raw cycles\n" +
             "  M13 <root folder> <PA transducer,wedge> <UT transducer,wedge>   create, clone, select and remove groups; the group limit\n" +
             "  M14 <root folder> <first,last,step> <law>...   focal laws: sectorial sweep, linear, compound, custom law file ('angle first-element aperture' a law), conventional\n" +
-            "  M15 <root folder> <index min,max,step> <depth min,max>   TFM group: computation zone, columns, zone of influence, a zone too large";
+            "  M15 <root folder> <index min,max,step> <depth min,max>   TFM group: computation zone, columns, zone of influence, a zone too large\n" +
+            "  M16 <root folder> <gain dB> <start,range mm> <frequency MHz> <velocity m/s>   gain, A-scan window, pulser and filters, velocity, wedge delay, units\n" +
+            "  M17 <root folder> <gate A start,width,threshold> <gate B start,width> <thickness min,max>   gates, thickness, C-scan sources";
 
         public static int Main(string[] args)
         {
@@ -65,6 +68,9 @@ namespace Minoza.Example
                 case "M13": return Print(ModelJobsGroups.CreateCloneSelectRemove(rest[0], rest[1], rest[2]));
                 case "M14": return Print(ModelJobsGroups.FocalLaws(rest[0], rest[1], rest.Skip(2)));
                 case "M15": return Print(ModelJobsGroups.TotalFocusingMethod(rest[0], rest[1], rest[2]));
+                case "M17": return Print(ModelJobsGroups.GatesThicknessCScanSources(rest[0], rest[1], rest[2], rest[3]));
+                case "M16": return Print(ModelJobsGroups.UltrasonicParameters(rest[0], double.Parse(rest[1], CultureInfo.InvariantCulture), rest[2],
+                                                                              double.Parse(rest[3], CultureInfo.InvariantCulture), double.Parse(rest[4], CultureInfo.InvariantCulture)));
                 default:
                     Console.WriteLine(Usage);
                     return 1;

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using Minoza.Example;
 using Minoza.Model.UltrasoundTechnology;
+using Minoza.Model.UltrasoundTechnology.Gate;
 using Xunit;
 
 namespace Minoza.Tests
@@ -120,6 +121,66 @@ namespace Minoza.Tests
                     formation.Type.Value = FormationType.Sectorial;
                     Assert.Equal(Technology.PhasedArray, group.GroupTechnology.Value);
                     Assert.Equal(36, formation.Contexts.Value.Count);
+                });
+            }
+        }
+
+        [Fact]
+        public void M16_TheAScanWindowIsProgrammedThroughTheVelocityAndTheAngleAndShownInEachCorrection()
+        {
+            using (var start = Start())
+            {
+                start.Run(() =>
+                {
+                    IGroup group = start.Controller.Groups[0];
+                    var engine = (Minoza.BusinessCore.IPhasedArrayConventionalContextGroup)start.Engine.BusinessCore.ContextGroups.Single();
+                    double angle = group.FormationSettings.Contexts.Value[0].BeamPositioning.RefractedAngle.Value * Math.PI / 180;
+                    group.Velocity.WaveType.Value = WaveType.Longitudinal;
+                    group.Velocity.TotalVelocity.Value = 5900;
+                    group.AScanStart.Value = 5;
+                    group.AScanRange.Value = 60;
+
+                    Assert.Equal(5900, engine.Velocity.TotalVelocity.Value);
+                    Assert.Equal(2 * 0.060 / Math.Cos(angle) / 5900 * 1e10, engine.AScanWindow.RangeInTime.Value, 0);
+                    Assert.Equal(60, group.AScanRange.Value, 6);
+                    group.UltrasoundCorrectionType.Value = UltrasoundCorrectionType.HalfPath;
+                    Assert.Equal(60 / Math.Cos(angle), group.AScanRange.Value, 2);
+                    group.UltrasoundCorrectionType.Value = UltrasoundCorrectionType.FullPath;
+                    Assert.Equal(UltrasoundUnitType.Ultrasound, group.UltrasoundUnitType.Value);
+                    Assert.Equal(10 / Math.Cos(angle), group.AScanStart.Value, 2);
+                });
+            }
+        }
+
+        [Fact]
+        public void M17_GatesAreProgrammedInTrueDepthAndGiveTheThicknessAndCScanSources()
+        {
+            using (var start = Start())
+            {
+                start.Run(() =>
+                {
+                    IGroup group = start.Controller.Groups[0];
+                    var engine = (Minoza.BusinessCore.IPhasedArrayConventionalContextGroup)start.Engine.BusinessCore.ContextGroups.Single();
+                    var gates = group.FormationSettings.UltrasoundFormation.Value.CScanGateAccessor;
+                    var gateA = gates.GetGate((uint)GateID.GateA);
+                    var gateB = gates.GetGate((uint)GateID.GateB);
+                    gateA.ConfigurationType.Value = GateConfigurationType.TrueDepth;
+                    gateA.Start.Value = 10;
+                    gateA.Width.Value = 20;
+                    gateB.IsEnabled.Value = true;
+                    Assert.Equal(0.010, engine.Gates[(uint)GateID.GateA].Start.Value, 6);
+                    Assert.Equal(0.020, engine.Gates[(uint)GateID.GateA].Width.Value, 6);
+                    Assert.Equal(10, gateA.Start.Value, 6);
+
+                    group.ThicknessSource.Value = group.ThicknessSource.AvailableValues.Single(source => source.Measure2 != null);
+                    group.ThicknessSettings.ThicknessMaximum.Value = 30;
+                    group.ThicknessSettings.ThicknessMinimum.Value = 40;
+                    Assert.True(group.ThicknessSettings.ThicknessMinimum.Value < 30);
+                    group.CScanDataSources[0].Value = CScanDataSource.CreateAmplitudeDataSource(GateID.GateB);
+
+                    gateB.IsEnabled.Value = false;
+                    Assert.DoesNotContain(group.ThicknessSource.AvailableValues, source => source.Measure2 != null);
+                    Assert.DoesNotContain(group.CScanDataSources, source => !source.Value.IsThickness && source.Value.Gate.Value == GateID.GateB);
                 });
             }
         }

@@ -155,5 +155,15 @@ namespace Minoza.Model.UltrasoundTechnology
         /// Gets the velocity.
         /// </summary>
         IVelocity Velocity { get; }
+
+        /// <summary>
+        /// Gets the wedge delay.
+        /// </summary>
+        INumericProperty<double> WedgeDelay { get; }
+
+        /// <summary>
+        /// Gets the ultrasound unit type (distance or time) the A-scan is in.
+        /// </summary>
+        IValueProperty<UltrasoundUnitType> UltrasoundUnitType { get; }
     }
 }

@@ -45,10 +45,6 @@ namespace Minoza.Model.UltrasoundTechnology
         /// </summary>
         FixedTrueDepth = TrueDepth,
 
-        /// <summary>
-        /// Same as <see cref="TrueDepth"/>.
-        /// </summary>
-        WaveTravelDistanceCorrectionApplied = TrueDepth,
 
         /// <summary>
         /// Same as <see cref="TrueDepth"/>.
@@ -203,6 +199,11 @@ namespace Minoza.Model.UltrasoundTechnology
         /// <summary>
         /// Same as <see cref="FullPath"/>.
         /// </summary>
-        TransducerDelay = FullPath
+        TransducerDelay = FullPath,
+
+        /// <summary>
+        /// Same as <see cref="FullPath"/> (the correction a gate shows the full path of the wave in).
+        /// </summary>
+        WaveTravelDistanceCorrectionApplied = FullPath
     }
 }

@@ -107,8 +107,6 @@ namespace BaseUtil.Net.Unit
         MetricSmall = Millimeter,
         /// <summary>Millimetre (focus depth).</summary>
         Focus = Millimeter,
-        /// <summary>Millimetre (sound path).</summary>
-        Full = Millimeter,
         /// <summary>Millimetre (true depth).</summary>
         Depth = Millimeter,
         /// <summary>Millimetre.</summary>
@@ -209,6 +207,9 @@ namespace BaseUtil.Net.Unit
         Nanoseconds = Nanosecond,
         /// <summary>Nanosecond.</summary>
         TimeNs = Nanosecond,
+
+        /// <summary>Tenth of a nanosecond, the instrument's time unit (AScanWindow programs a full sound path in it).</summary>
+        Full = 204,
 
         /// <summary>Metre per second.</summary>
         MeterPerSecond = 300,

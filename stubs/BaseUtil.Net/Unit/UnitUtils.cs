@@ -120,6 +120,7 @@ namespace BaseUtil.Net.Unit
                 case UnitType.Millisecond: category = UnitCategory.Time; factor = 1e9; return;
                 case UnitType.Microsecond: category = UnitCategory.Time; factor = 1e6; return;
                 case UnitType.Nanosecond: category = UnitCategory.Time; factor = 1e3; return;
+                case UnitType.Full: category = UnitCategory.Time; factor = 1e2; return;
 
                 case UnitType.MeterPerSecond: category = UnitCategory.Velocity; factor = 1e6; return;
                 case UnitType.MillimeterPerSecond: category = UnitCategory.Velocity; factor = 1e3; return;

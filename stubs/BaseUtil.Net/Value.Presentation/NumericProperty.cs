@@ -336,7 +336,7 @@ namespace BaseUtil.Net.Value.Presentation
         }
 
         /// <summary>
-        /// Hands the writes (in source unit) to <paramref name="setter"/>; the property is read-only while
+        /// Hands the writes (in the unit presented) to <paramref name="setter"/>; the property is read-only while
         /// <paramref name="readOnly"/> (when given) is true, and tells its value changed after each write when
         /// <paramref name="notifyAfterSet"/>.
         /// </summary>
@@ -370,10 +370,11 @@ namespace BaseUtil.Net.Value.Presentation
                 return;
             }
 
-            var sourceValue = ToSource(value);
             if (_delegatedSetter != null)
             {
-                _delegatedSetter(sourceValue);
+                // The setter gets the value as presented (its callers convert it themselves: Gate.SetCscanWindow,
+                // AScanWindow.SetWindow, MechanicalSettings.InternalSetIndexOffset).
+                _delegatedSetter(value);
                 if (_notifyAfterDelegatedSet)
                 {
                     NotifyValuePropertyChanged();
@@ -382,6 +383,7 @@ namespace BaseUtil.Net.Value.Presentation
                 return;
             }
 
+            var sourceValue = ToSource(value);
             if (_boundedValue is ObservableValue<T> observableValue)
             {
                 observableValue.SetValue(sourceValue);

@@ -264,6 +264,13 @@ namespace BaseUtil.Net.Value
                 ValueAdjusted?.Invoke(this, new ValueAdjustedEventArgs<T>(value, adjusted));
             }
 
+            // A value that stays the same is not written again (UltrasoundUnitTypeSettings' correction and unit type setters
+            // set each other).
+            if (!_forceNotifyChanges && comparer.Equals(previous, adjusted))
+            {
+                return;
+            }
+
             _valueAccessor.Value = adjusted;
             if (_forceNotifyChanges || !comparer.Equals(previous, _valueAccessor.Value))
             {

@@ -2,6 +2,7 @@
 using System;
 using BaseUtil.Net.Unit;
 using BaseUtil.Net.Value;
+using UltrasoundFoundation;
 
 namespace Minoza.BusinessCore.Engine
 {
@@ -22,6 +23,7 @@ namespace Minoza.BusinessCore.Engine
         private readonly BoundedValue<long> _rangeInTime;
         private readonly BoundedValue<int> _pointsQuantity;
         private bool _updating;
+        private double _referenceAngle;
 
         /// <summary>
         /// Creates the window, <paramref name="velocityGetter"/> giving the velocity in metres per second.
@@ -89,8 +91,9 @@ namespace Minoza.BusinessCore.Engine
         /// <inheritdoc />
         public void SetInTime(double start, double range, double referenceAngle, int pointQuantity)
         {
-            double cosine = PathFactor(referenceAngle);
-            SetInTime((long)Math.Round(start / cosine), (long)Math.Round(range / cosine), pointQuantity);
+            // The model programs a true depth window, in millimetres along the reference angle.
+            _referenceAngle = referenceAngle;
+            SetInTime(DepthToTime(start), DepthToTime(range), pointQuantity);
         }
 
         /// <inheritdoc />
@@ -103,26 +106,32 @@ namespace Minoza.BusinessCore.Engine
         /// <inheritdoc />
         public void SetInTimeWithAutoPointQuantity(double start, double range, double referenceAngle)
         {
-            double cosine = PathFactor(referenceAngle);
-            SetInTimeWithAutoPointQuantity((long)Math.Round(start / cosine), (long)Math.Round(range / cosine));
+            _referenceAngle = referenceAngle;
+            SetInTimeWithAutoPointQuantity(DepthToTime(start), DepthToTime(range));
         }
 
-        /// <summary>Updates the depths after the velocity changed.</summary>
+        /// <summary>Updates the depths (true depths along the reference angle) after the time window or the velocity changed.</summary>
         internal void UpdateDepth()
         {
             _updating = true;
-            double metresPerTime = _velocityGetter() * TenthOfNanosecond / 2;
-            _startInDepth.Value = _startInTime.Value * metresPerTime;
-            _rangeInDepth.Value = _rangeInTime.Value * metresPerTime;
+            _startInDepth.Value = TimeToDepth(_startInTime.Value);
+            _rangeInDepth.Value = TimeToDepth(_rangeInTime.Value);
             _programmedStartInDepth.Value = _startInDepth.Value;
             _programmedRangeInDepth.Value = _rangeInDepth.Value;
             _updating = false;
         }
 
-        /// <summary>The ratio of true depth to sound path at a refracted angle (degrees).</summary>
-        private static double PathFactor(double referenceAngle)
+        // A true depth in millimetres along the reference angle into the round trip time of its sound path, and back.
+        private long DepthToTime(double depthInMillimeters)
         {
-            return Math.Max(0.05, Math.Cos(referenceAngle * Math.PI / 180.0));
+            return (long)Math.Round(depthInMillimeters.Convert(UnitType.Millimeter, PathCorrectionType.None, AngleCorrectionType.RefractedAngle, UnitType.Full,
+                PathCorrectionType.FullPath, AngleCorrectionType.None, _velocityGetter(), UnitType.MeterPerSecond, _referenceAngle, UnitType.Degree));
+        }
+
+        private double TimeToDepth(long time)
+        {
+            return ((double)time).Convert(UnitType.Full, PathCorrectionType.FullPath, AngleCorrectionType.None, UnitType.Meter, PathCorrectionType.None,
+                AngleCorrectionType.RefractedAngle, _velocityGetter(), UnitType.MeterPerSecond, _referenceAngle, UnitType.Degree);
         }
 
         private void OnDepthChanged(object sender, EventArgs e)
@@ -132,8 +141,7 @@ namespace Minoza.BusinessCore.Engine
                 return;
             }
 
-            double metresPerTime = _velocityGetter() * TenthOfNanosecond / 2;
-            SetInTime((long)Math.Round(_startInDepth.Value / metresPerTime), (long)Math.Round(_rangeInDepth.Value / metresPerTime), _pointsQuantity.Value);
+            SetInTime(DepthToTime(_startInDepth.Value * 1e3), DepthToTime(_rangeInDepth.Value * 1e3), _pointsQuantity.Value);
         }
     }
 }

@@ -1,23 +1,22 @@
 // Stand-in for Minoza.BusinessCore, the business and acquisition engine under the model, which can't be had.
-using BaseUtil.Net.Unit;
 using BaseUtil.Net.Value;
 
 namespace Minoza.BusinessCore.Engine
 {
     /// <summary>
-    /// The C-scan window of a gate, in depth (metres).
+    /// The C-scan window of a gate, in depth (metres): the gate's own start and width.
     /// </summary>
     internal sealed class CScanWindow : ICScanWindow
     {
         private const double MetresPerTenthOfNanosecond = 5920.0 * 1e-10 / 2;
 
         /// <summary>
-        /// Creates the window.
+        /// Creates the window of a gate's start and width.
         /// </summary>
-        internal CScanWindow(double start, double range)
+        internal CScanWindow(IBoundedValue<double> start, IBoundedValue<double> range)
         {
-            StartInDepth = ValueFactory.Bounded(start, 0.0, 10.0, 1e-6, UnitType.Meter);
-            RangeInDepth = ValueFactory.Bounded(range, 1e-6, 10.0, 1e-6, UnitType.Meter);
+            StartInDepth = start;
+            RangeInDepth = range;
         }
 
         /// <inheritdoc />
@@ -29,14 +28,16 @@ namespace Minoza.BusinessCore.Engine
         /// <inheritdoc />
         public void SetInDepth(double start, double range)
         {
-            StartInDepth.Value = start;
-            RangeInDepth.Value = range;
+            // The model programs a depth window in millimetres (Gate.GetBusinessProgrammationInfos).
+            StartInDepth.Value = start * 1e-3;
+            RangeInDepth.Value = range * 1e-3;
         }
 
         /// <inheritdoc />
         public void SetInTime(long start, long range)
         {
-            SetInDepth(start * MetresPerTenthOfNanosecond, range * MetresPerTenthOfNanosecond);
+            StartInDepth.Value = start * MetresPerTenthOfNanosecond;
+            RangeInDepth.Value = range * MetresPerTenthOfNanosecond;
         }
     }
 }

@@ -34,7 +34,7 @@ namespace Minoza.BusinessCore.Engine
             }
 
             SynchronizationSource = ValueFactory.Choice(sources[0], sources);
-            CscanWindow = new CScanWindow(start, width);
+            CscanWindow = new CScanWindow(Start, Width);
         }
 
         /// <inheritdoc />

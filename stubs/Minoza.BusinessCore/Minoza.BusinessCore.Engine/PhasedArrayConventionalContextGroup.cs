@@ -192,8 +192,9 @@ namespace Minoza.BusinessCore.Engine
         /// <inheritdoc />
         public IVelocity Velocity => _velocities[WaveType.Value];
 
+        // The velocity of the wave the group uses (the model takes the first one as the group's).
         /// <inheritdoc />
-        public IReadOnlyDictionary<WaveType, IVelocity> Velocities => _velocities;
+        public IReadOnlyDictionary<WaveType, IVelocity> Velocities => new Dictionary<WaveType, IVelocity> { { WaveType.Value, Velocity } };
 
         /// <inheritdoc />
         public IRayTracingAccessor RayTracing { get; }

@@ -113,7 +113,7 @@ namespace Minoza.BusinessCore
         /// <summary>Gets the velocity of the current wave type.</summary>
         IVelocity Velocity { get; }
 
-        /// <summary>Gets the velocities by wave type.</summary>
+        /// <summary>Gets the velocity of the wave type the group uses, by its wave type.</summary>
         IReadOnlyDictionary<WaveType, IVelocity> Velocities { get; }
 
         /// <summary>Gets the ray tracing of the beams.</summary>
