@@ -51,6 +51,7 @@ namespace Minoza.Model.UltrasoundTechnology
         /// </summary>
         FixedTrueDepth = TrueDepth,
 
+
         /// <summary>
         /// Same as <see cref="TrueDepth"/>.
         /// </summary>
@@ -203,8 +204,7 @@ namespace Minoza.Model.UltrasoundTechnology
         TransducerDelay = FullPath,
 
         /// <summary>
-        /// Same as <see cref="FullPath"/>: the distance the wave travels, there and back (the gates then program their windows
-        /// from a full path).
+        /// Same as <see cref="FullPath"/> (the correction a gate shows the full path of the wave in).
         /// </summary>
         WaveTravelDistanceCorrectionApplied = FullPath
     }

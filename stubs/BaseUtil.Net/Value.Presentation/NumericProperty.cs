@@ -336,7 +336,7 @@ namespace BaseUtil.Net.Value.Presentation
         }
 
         /// <summary>
-        /// Hands the writes (in the presented unit) to <paramref name="setter"/>; the property is read-only while
+        /// Hands the writes (in the unit presented) to <paramref name="setter"/>; the property is read-only while
         /// <paramref name="readOnly"/> (when given) is true, and tells its value changed after each write when
         /// <paramref name="notifyAfterSet"/>.
         /// </summary>
@@ -372,8 +372,8 @@ namespace BaseUtil.Net.Value.Presentation
 
             if (_delegatedSetter != null)
             {
-                // The setter takes the value as presented (in the property's unit) and converts it itself (a gate's start, an
-                // A-scan window's start and range).
+                // The setter gets the value as presented (its callers convert it themselves: Gate.SetCscanWindow,
+                // AScanWindow.SetWindow, MechanicalSettings.InternalSetIndexOffset).
                 _delegatedSetter(value);
                 if (_notifyAfterDelegatedSet)
                 {
@@ -504,8 +504,10 @@ namespace BaseUtil.Net.Value.Presentation
             }
             else
             {
+                // By one, and by the resolution of the source when it has another (TfmFormation picks its pulse width's).
                 defaultIncrement = NumericOperations<T>.FromDouble(1d);
-                increments = new[] { defaultIncrement };
+                double resolution = _boundedValue == null ? 0d : NumericOperations<T>.ToDouble(_boundedValue.Resolution);
+                increments = resolution > 0d && resolution != 1d ? new[] { defaultIncrement, _boundedValue.Resolution } : new[] { defaultIncrement };
             }
 
             var comparer = EqualityComparer<T>.Default;

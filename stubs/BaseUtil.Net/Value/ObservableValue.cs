@@ -264,9 +264,10 @@ namespace BaseUtil.Net.Value
                 ValueAdjusted?.Invoke(this, new ValueAdjustedEventArgs<T>(value, adjusted));
             }
 
+            // A value that stays the same is not written again (UltrasoundUnitTypeSettings' correction and unit type setters
+            // set each other).
             if (!_forceNotifyChanges && comparer.Equals(previous, adjusted))
             {
-                // The value it holds already: nothing is written (an unzoomable axis set to its own zoom asks no zoom).
                 return;
             }
 
