@@ -4,12 +4,17 @@ using System.Linq;
 using BaseUtil.Net.Unit;
 using EncoderIdentifier = Minoza.BusinessCore.Mechanical.EncoderIdentifier;
 using EncodingSystem = Minoza.BusinessCore.Mechanical.EncodingSystem;
+using IDacCalibration = Minoza.BusinessCore.Calibration.IDacCalibration;
 using Minoza.BusinessCore.Engine;
 using Minoza.BusinessCore.Pipeline;
 using Minoza.Model;
 using Minoza.Model.Inspection.Encoder.Calibration;
+using Minoza.Model.Probe;
+using Minoza.Model.UltrasoundTechnology.Gate;
 using Minoza.Model.UltrasoundTechnology;
 using Minoza.Model.UltrasoundTechnology.Calibration;
+using Minoza.Model.UltrasoundTechnology.Calibration.DGS;
+using Minoza.Model.Layout.Scans;
 using Minoza.Model.UltrasoundTechnology.Sizing;
 
 namespace Minoza.Example
@@ -225,6 +230,114 @@ namespace Minoza.Example
                 });
             }
             return lines;
+        }
+
+        /// <summary>
+        /// M23: a conventional probe assembly (<paramref name="conventionalProbe"/>: transducer,wedge of the factory database) and its
+        /// group, on a block of the group's velocity and wedge delay with flat bottom holes at the <paramref name="reflectors"/> (sound
+        /// path mm, amplitude % at 0 dB): the DAC calibration, a point on each reflector's echo in gate A (one refused beyond the last
+        /// reflector: no echo), accepted into the group's DAC curve; the DGS calibration on the first reflector (<paramref name="diameter"/>
+        /// mm, the curve of <paramref name="registrationLevel"/> mm): refused before the gain brings the echo to the reference amplitude,
+        /// then computed and accepted; back in acquisition, the A-scan's DAC and DGS curves.
+        /// </summary>
+        public static List<string> CalibrateDacAndDgs(string rootFolder, string conventionalProbe, double diameter, double registrationLevel,
+            IReadOnlyList<Tuple<double, double>> reflectors)
+        {
+            var lines = new List<string>();
+            using (var start = ModelStart.Create(rootFolder))
+            {
+                ICalibrationModel calibration = start.Controller.CalibrationModel;
+                IDacCalibration dac = null;
+                IDgsCalibration dgs = null;
+                IGroup group = null;
+                IGate gateA = null;
+                start.Run(() =>
+                {
+                    IProbeAssembly assembly = start.Controller.ConventionalTechnology.Connector.AddProbeAssembly();
+                    ModelJobsGroups.UseProbe(assembly.Pulser, conventionalProbe);
+                    group = start.Controller.Groups.Last();
+                    start.Controller.Groups.CurrentSelection.Value = group;
+                    group.AmplitudeSettings.TotalGain.Value = 0;
+                    double wedgeDelay = UnitUtils.Convert(group.WedgeDelay.Value, group.WedgeDelay.Unit, UnitType.Second);
+                    Engine(start).Block = new CalibrationBlock(group.Velocity.TotalVelocity.Value, wedgeDelay,
+                        reflectors.Select(reflector => new Reflector(reflector.Item1 * 1e-3, false, reflector.Item2)));
+                    lines.Add($"group {group.UserName.Value} ({ModelJobs.Name(group.GroupTechnology.Value)}) on {conventionalProbe}: velocity " +
+                              $"{group.Velocity.TotalVelocity.Value:0} m/s, gain {group.AmplitudeSettings.TotalGain.Value:0.#} dB, reference amplitude " +
+                              $"{group.AmplitudeSettings.ReferenceAmplitude.Value:0.#} %");
+                    EnterCalibration(start, lines);
+                    lines.Add($"sizing calibrations: {string.Join(", ", calibration.AvailableSizingCalibrations)}");
+                    dac = calibration.StartDacCalibration();
+                    gateA = group.FormationSettings.UltrasoundFormation.Value.CScanGateAccessor.GetCurrentGateSelector().AvailableValues.First(gate => gate.ID == 1);
+                    lines.Add("DAC calibration: points " + DescribePoints(dac.Points));
+                });
+                foreach (double echo in reflectors.Select(reflector => reflector.Item1).Concat(new[] { reflectors.Max(reflector => reflector.Item1) * 2 }))
+                {
+                    Acquire(start, () =>
+                    {
+                        gateA.Start.Value = echo - 5;
+                        gateA.Width.Value = 10;
+                        calibration.ClearEnvelope();
+                    });
+                    start.Run(() => lines.Add($"  gate A {gateA.Start.Value:0.##} mm + {gateA.Width.Value:0.##} mm: point added {dac.AddPoint()}, points " + DescribePoints(dac.Points)));
+                }
+
+                start.Run(() =>
+                {
+                    dac.Accept();
+                    lines.Add($"  accepted: DAC calibrated {group.CalibrationStates.DistanceAttenuationCorrectionCalibrated.Value}");
+                    group.Sizing.SizingType.Value = SizingType.Dac;
+                    LeaveCalibration(start, lines);
+                    lines.Add(DescribeSizingCurve(start));
+                    EnterCalibration(start, lines);
+                    dgs = calibration.StartDistanceGainSizingCalibration();
+                    dgs.InvalidSignalTolerance += () => lines.Add($"  refused: the echo is not within {dgs.AmplitudeTolerance.Value:0.#} % of the reference amplitude");
+                    dgs.ReflectorType.Value = Minoza.BusinessCore.Calibration.DistanceGainSizingReflectorType.FlatBottomHole;
+                    dgs.ReflectorDiameter.Value = diameter;
+                    dgs.RegistrationLevel.Value = registrationLevel;
+                    dgs.GateAStart.Value = reflectors[0].Item1 - 5;
+                    dgs.GateAWidth.Value = 10;
+                    lines.Add($"DGS calibration: {dgs.ReflectorType.Value} of {dgs.ReflectorDiameter.Value:0.##} mm, registration level {dgs.RegistrationLevel.Value:0.##} mm, " +
+                              $"gate A {dgs.GateAStart.Value:0.##} mm + {dgs.GateAWidth.Value:0.##} mm, reference amplitude {dgs.ReferenceAmplitude.Value:0.#} %");
+                });
+                Acquire(start, () => { });
+                start.Run(() =>
+                {
+                    dgs.CalculateDgs();
+                    lines.Add($"  computed at {group.AmplitudeSettings.TotalGain.Value:0.#} dB: can accept {dgs.IsAcceptCalibrationAvailable.Value}");
+                    dgs.AutoSetToReference();
+                });
+                Acquire(start, () => { });
+                start.Run(() =>
+                {
+                    dgs.CalculateDgs();
+                    lines.Add($"  set to reference, {group.AmplitudeSettings.TotalGain.Value:0.#} dB: can accept {dgs.IsAcceptCalibrationAvailable.Value}");
+                    dgs.AcceptCalibration();
+                    lines.Add($"  accepted: DGS calibrated {dgs.IsCalibrated.Value}, reference gain {group.AmplitudeSettings.ReferenceGain.Value:0.#} dB");
+                    group.Sizing.SizingType.Value = SizingType.Dgs;
+                    LeaveCalibration(start, lines);
+                    lines.Add(DescribeSizingCurve(start));
+                });
+            }
+            return lines;
+        }
+
+        // The sizing curve of the A-scan of another layout offered (built for the group's sizing type as it is chosen), its points
+        // as ratios of the ultrasound and amplitude axes.
+        private static string DescribeSizingCurve(ModelStart start)
+        {
+            var layoutId = start.Controller.DisplaySettings.LayoutId;
+            layoutId.Value = layoutId.AvailableValues.First(type => !Equals(type, layoutId.Value));
+            var layout = start.Controller.DisplaySettings.Layout.Selected.Value;
+            ISizingCurve curve = layout.GetScansOfType<IAscan>().First().SizingCurve;
+            return curve.RatioOfXAxisValues == null
+                ? $"  the A-scan of layout {layout.Name} shows no sizing curve"
+                : $"  the A-scan of layout {layout.Name} shows the {curve.SizingType} curve, {curve.RatioOfXAxisValues.Count} points (ultrasound, amplitude axis ratios) " +
+                  string.Join(" ", curve.RatioOfXAxisValues.Zip(curve.RatioOfYAxisValues, (x, y) => $"({x:0.###}, {y:0.###})"));
+        }
+
+        private static string DescribePoints(IEnumerable<IReadOnlySizingPoint> points)
+        {
+            return points.Any() ? string.Join(" ", points.Select(point => $"{point.Position * 1e3:0.##} us:{point.Value:0.###}")) : "none";
         }
 
         private static string DescribeCurve(ISignalCorrectionByPositionCurve curve)

@@ -6,8 +6,8 @@ namespace Minoza.Model.UltrasoundTechnology.Gate
     internal static class GateIds
     {
         /// <summary>
-        /// The identifier of gate I.
+        /// The identifier of the calibrations' gate I (<see cref="GateID.I"/>): gate A, the gate they measure the echo in.
         /// </summary>
-        public const uint GateI = (uint)GateID.GateI;
+        public const uint GateI = (uint)GateID.I;
     }
 }

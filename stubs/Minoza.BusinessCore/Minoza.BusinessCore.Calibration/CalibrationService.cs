@@ -7,6 +7,7 @@ using BaseUtil.Net.Value;
 using Minoza.BusinessCore.Calibration.Dgs;
 using Minoza.BusinessCore.Data;
 using IReadOnlySizingCurve = Minoza.Model.UltrasoundTechnology.Sizing.IReadOnlySizingCurve;
+using IReadOnlySizingPoint = Minoza.Model.UltrasoundTechnology.Sizing.IReadOnlySizingPoint;
 
 namespace Minoza.BusinessCore.Calibration
 {
@@ -231,7 +232,8 @@ namespace Minoza.BusinessCore.Calibration
                 return new DistanceGainSizingOutput(input, DistanceGainSizingStatus.InvalidInput, 0.0, gainUpdate, null);
             }
 
-            var referenceGain = (20.0 * Math.Log10(group.ReferenceAmplitude.Value / input.EchoAmplitudeInPercent)) + input.DeltaVIndB;
+            // The echo's amplitude is given as the model shows it: against the reference amplitude as the model shows it.
+            var referenceGain = (20.0 * Math.Log10(ShownReferenceAmplitude(group) / input.EchoAmplitudeInPercent)) + input.DeltaVIndB;
             var totalGain = group.GroupGain.TotalGain;
             var status = totalGain.Value + referenceGain > totalGain.Maximum
                 ? DistanceGainSizingStatus.GainMaximumExceeded
@@ -239,13 +241,60 @@ namespace Minoza.BusinessCore.Calibration
             return new DistanceGainSizingOutput(input, status, referenceGain, gainUpdate, () =>
             {
                 SetValue(group.GroupGain.ReferenceGain, referenceGain);
+                List<IReadOnlySizingPoint> curve = CreateDistanceGainSizingCurve(input, group);
                 foreach (var context in group.Contexts)
                 {
                     (context.DgsInfo as DgsContextInfo)?.Record(input);
+                    (context.DistanceGainSizing as SizingCurve)?.SetPoints(curve);
                 }
 
                 GetState(group)?.SetDistanceGainSizingCalibrated(true);
             });
+        }
+
+        // The curve of the registration level: the echo (percent) a reflector of its diameter gives at each sound path, from the
+        // reference echo brought to the reference amplitude at its sound path z0: far field laws, a disc (flat bottom hole) as
+        // (d/d0)^2 (z0/z)^2, a cylinder (side drilled hole) as (d/d0)^0.5 (z0/z)^1.5, a plane (back wall, notch) as z0/z; the specimen
+        // attenuates both ways. Positions in milliseconds of full path, from half z0 to three times z0; amplitudes as the model shows
+        // them.
+        private static List<IReadOnlySizingPoint> CreateDistanceGainSizingCurve(DistanceGainSizingInput input, IPhasedArrayConventionalContextGroup group)
+        {
+            double velocity = UnitUtils.Convert(group.Velocity.TotalVelocity.Value, group.Velocity.TotalVelocity.Unit, UnitType.MeterPerSecond);
+            double referencePath = input.EchoFullPathPositionInSecond * velocity / 2.0;
+            var curve = new List<IReadOnlySizingPoint>();
+            if (referencePath <= 0.0 || input.ReflectorDiameterInMeter <= 0.0)
+            {
+                return curve;
+            }
+
+            double sizeRatio = input.RegistrationLevelInMeter / input.ReflectorDiameterInMeter;
+            for (int step = 1; step <= 6; step++)
+            {
+                double path = referencePath * step / 2.0;
+                double law;
+                switch (input.ReflectorType)
+                {
+                    case DistanceGainSizingReflectorType.FlatBottomHole:
+                        law = sizeRatio * sizeRatio * Math.Pow(referencePath / path, 2.0);
+                        break;
+                    case DistanceGainSizingReflectorType.SideDrilledHole:
+                        law = Math.Sqrt(sizeRatio) * Math.Pow(referencePath / path, 1.5);
+                        break;
+                    default:
+                        law = referencePath / path;
+                        break;
+                }
+
+                double attenuation = Math.Pow(10.0, -2.0 * input.SpecimenAttenuationIndBPerMeter * (path - referencePath) / 20.0);
+                curve.Add(new TcgPoint(2.0 * path / velocity * 1e3, ShownReferenceAmplitude(group) * law * attenuation));
+            }
+
+            return curve;
+        }
+
+        private static double ShownReferenceAmplitude(IPhasedArrayConventionalContextGroup group)
+        {
+            return group.ReferenceAmplitude.Value * ((group as Engine.PhasedArrayConventionalContextGroup)?.ReferenceAmplitudeFactor ?? 1.0);
         }
 
         private static ComputedSensitivityResult CreateSensitivityResult(object inputs, IPhasedArrayConventionalContextGroup group,

@@ -12,5 +12,10 @@ namespace Minoza.BusinessCore.Calibration
         /// A copy of the last envelope, one C-scan datum per context.
         /// </summary>
         ICScanDataCollectionByContext GrabEnvelope();
+
+        /// <summary>
+        /// A copy of the last second envelope (the distances of the echoes), one C-scan datum per context.
+        /// </summary>
+        ICScanDataCollectionByContext GrabSecondEnvelope();
     }
 }

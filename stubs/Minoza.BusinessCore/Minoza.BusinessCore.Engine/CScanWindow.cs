@@ -6,7 +6,7 @@ namespace Minoza.BusinessCore.Engine
 {
     /// <summary>
     /// The C-scan window of a gate, in true depth (metres): the start and width of its gate. The model programs it in true depth
-    /// in millimetres, or in the time of the full path in microseconds.
+    /// in millimetres, or in the time of the full path in tenths of nanoseconds (as the A-scan window).
     /// </summary>
     internal sealed class CScanWindow : ICScanWindow
     {
@@ -39,9 +39,9 @@ namespace Minoza.BusinessCore.Engine
         /// <inheritdoc />
         public void SetInTime(long start, long range)
         {
-            double depthPerMicrosecond = _depthPerMicrosecond();
-            StartInDepth.Value = start * depthPerMicrosecond;
-            RangeInDepth.Value = range * depthPerMicrosecond;
+            double depthPerTenthOfNanosecond = _depthPerMicrosecond() * 1e-4;
+            StartInDepth.Value = start * depthPerTenthOfNanosecond;
+            RangeInDepth.Value = range * depthPerTenthOfNanosecond;
         }
     }
 }

@@ -38,7 +38,6 @@ namespace Minoza.BusinessCore.Engine
         private readonly AngleCorrectedBeamFormationPositioningProvider _angleCorrectedProvider;
         private readonly VolumeCorrectedBeamFormationPositioningProvider _volumeCorrectedProvider;
         private readonly SoundPathBeamFormationPositioningProvider _soundPathProvider;
-        private double _referenceAmplitudeFactor = 1.0;
 
         /// <summary>
         /// Creates a group of a technology on a connector, with one beam.
@@ -314,8 +313,14 @@ namespace Minoza.BusinessCore.Engine
         /// <inheritdoc />
         public void SetReferenceAmplitudeFactor(double factor)
         {
-            _referenceAmplitudeFactor = factor;
+            ReferenceAmplitudeFactor = factor;
         }
+
+        /// <summary>
+        /// Gets the factor the model shows the amplitudes with (its percentage mode over 100): the C-scan amplitudes and the
+        /// reference amplitude alike.
+        /// </summary>
+        public double ReferenceAmplitudeFactor { get; private set; } = 1.0;
 
         /// <inheritdoc />
         public void SetToReferenceAmplitude(double amplitude)
@@ -351,7 +356,7 @@ namespace Minoza.BusinessCore.Engine
         /// <inheritdoc />
         public IDacCalibration CreateDacCalibration(ICalibrationEnvelopeGrabber envelopeGrabber, IUnitConverter<double> converter, IUnitConverter<double> dacConverter, double percentageMode)
         {
-            return new DacCalibration(envelopeGrabber, converter, dacConverter, percentageMode);
+            return new DacCalibration(this, envelopeGrabber, converter, dacConverter, percentageMode);
         }
 
         /// <inheritdoc />
@@ -396,7 +401,8 @@ namespace Minoza.BusinessCore.Engine
 
         private double GainTo(double amplitude)
         {
-            double reference = ReferenceAmplitude.Value * _referenceAmplitudeFactor;
+            // The C-scan amplitude and the reference amplitude are in the same scale (the model shows both times the factor).
+            double reference = ReferenceAmplitude.Value;
             return amplitude <= 0.0 ? 0.0 : 20.0 * Math.Log10(reference / amplitude);
         }
 

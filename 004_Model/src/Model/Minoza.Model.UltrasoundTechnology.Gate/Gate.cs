@@ -736,7 +736,7 @@ namespace Minoza.Model.UltrasoundTechnology.Gate
             }
             else
             {
-                unit = UnitType.Microsecond;
+                unit = UnitType.Full;
                 pathCorrection = PathCorrectionType.EntryPointCorrection;
                 angleCorrection = AngleCorrectionType.Helical;
             }

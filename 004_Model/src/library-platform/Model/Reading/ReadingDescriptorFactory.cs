@@ -93,6 +93,16 @@ namespace Minoza.Model.Reading
                 case ReadingType.Projection:
                 case ReadingType.TrueDepthCorrectedSoundPath:
                 case ReadingType.ProjectionCorrectedSoundPath:
+                case ReadingType.E_SP_1:
+                case ReadingType.E_SP_2:
+                case ReadingType.E_SP_3:
+                case ReadingType.E_SP_4:
+                case ReadingType.E_SP_5:
+                case ReadingType.DGS_Reflector:
+                case ReadingType.DGS_Material:
+                case ReadingType.DGS_Defect:
+                case ReadingType.DGS_TCG:
+                case ReadingType.DGS_Probe:
                     return CreateGate(type, GateID.GateIDA, UltrasoundPositionCorrectionType.Standard);
                 case ReadingType.LEGACY_EVENT_Echo_To_Echo_2:
                 case ReadingType.Echo_To_Echo_2:
@@ -167,6 +177,7 @@ namespace Minoza.Model.Reading
                 case ReadingType.Thickness_Difference:
                 case ReadingType.Reduction_Rate:
                 case ReadingType.Velocity_Status:
+                case ReadingType.None:
                 case ReadingType.Echo_Count:
                 case ReadingType.Noise_Level:
                 case ReadingType.Frequency_Value:

@@ -13,6 +13,8 @@ namespace Minoza.Model.Tool
             {
                 case UnitType.Decibel:
                 case UnitType.Percentage:
+                case UnitType.AttenuationDecibelPerMeter:
+                case UnitType.AttenuationDecibelPerInch:
                     return new List<double> { 0.1, 1, 10 };
                 case UnitType.Milliseconds:
                 case UnitType.Microseconds:
@@ -57,6 +59,8 @@ namespace Minoza.Model.Tool
             {
                 case UnitType.Decibel:
                 case UnitType.Percentage:
+                case UnitType.AttenuationDecibelPerMeter:
+                case UnitType.AttenuationDecibelPerInch:
                     return 0.1;
                 case UnitType.Milliseconds:
                 case UnitType.Microseconds:
@@ -94,6 +98,8 @@ namespace Minoza.Model.Tool
             {
                 case UnitType.Decibel:
                 case UnitType.Percentage:
+                case UnitType.AttenuationDecibelPerMeter:
+                case UnitType.AttenuationDecibelPerInch:
                     return 1;
                 case UnitType.Milliseconds:
                 case UnitType.Microseconds:

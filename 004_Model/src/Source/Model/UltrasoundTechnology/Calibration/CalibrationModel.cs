@@ -725,6 +725,9 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
 
 				ConfigureEnvelopesForDacCalibration();
 
+				// The layout's scans and the envelopes reach the pipeline when it is activated (as the other calibrations' layouts).
+				_layout.Activate(false, true, true);
+
 				var dacCalibration = _groups.GetAsInternalGroupCollection().Single(g => g.ID == _groupSelection.Value.ID).CreateDacCalibration(_calibrationAcquisitionController);
 
 				SetLeavableCalibration(dacCalibration as ILeavable);
