@@ -10,6 +10,7 @@ using Minoza.BusinessCore.Pipeline;
 using Minoza.Model;
 using Minoza.Model.Inspection.Encoder.Calibration;
 using Minoza.Model.Probe;
+using Minoza.Model.UltrasoundTechnology.SingleElement;
 using Minoza.Model.UltrasoundTechnology.Gate;
 using Minoza.Model.UltrasoundTechnology;
 using Minoza.Model.UltrasoundTechnology.Calibration;
@@ -333,6 +334,159 @@ namespace Minoza.Example
                 ? $"  the A-scan of layout {layout.Name} shows no sizing curve"
                 : $"  the A-scan of layout {layout.Name} shows the {curve.SizingType} curve, {curve.RatioOfXAxisValues.Count} points (ultrasound, amplitude axis ratios) " +
                   string.Join(" ", curve.RatioOfXAxisValues.Zip(curve.RatioOfYAxisValues, (x, y) => $"({x:0.###}, {y:0.###})"));
+        }
+
+        /// <summary>
+        /// M24: a conventional probe assembly (<paramref name="conventionalProbe"/>) and its group on a block of two reflectors
+        /// (<paramref name="first"/>, <paramref name="second"/>: sound path mm, amplitude % at 0 dB): what a calibration changes and
+        /// puts back (the group's state before, during a DAC calibration, after it); a second calibration started meanwhile
+        /// (refused); set to reference on the first echo; the second echo's point taken with the envelope of the first kept, then
+        /// cleared. Then the group in TOFD, a receiver of the same probe <paramref name="separation"/> mm from the pulser, its targets
+        /// the entry point and the back wall of a <paramref name="thickness"/> mm part: the ultrasound cursors on the lateral wave and
+        /// the back wall (<paramref name="lateralWave"/>, <paramref name="backWall"/>, in the cursors' unit): the wedge delay
+        /// calibration, the wedge delay and velocity calibration, and one with both cursors on the lateral wave (refused).
+        /// </summary>
+        public static List<string> CalibrationStateAndTofd(string rootFolder, string conventionalProbe, Tuple<double, double> first, Tuple<double, double> second,
+            double separation, double thickness, double lateralWave, double backWall)
+        {
+            var lines = new List<string>();
+            using (var start = ModelStart.Create(rootFolder))
+            {
+                ICalibrationModel calibration = start.Controller.CalibrationModel;
+                IDacCalibration dac = null;
+                IGroup group = null;
+                IGate gateA = null;
+                start.Run(() =>
+                {
+                    IProbeAssembly assembly = start.Controller.ConventionalTechnology.Connector.AddProbeAssembly();
+                    ModelJobsGroups.UseProbe(assembly.Pulser, conventionalProbe);
+                    group = start.Controller.Groups.Last();
+                    start.Controller.Groups.CurrentSelection.Value = group;
+                    group.AmplitudeSettings.TotalGain.Value = 0;
+                    double wedgeDelay = UnitUtils.Convert(group.WedgeDelay.Value, group.WedgeDelay.Unit, UnitType.Second);
+                    Engine(start).Block = new CalibrationBlock(group.Velocity.TotalVelocity.Value, wedgeDelay,
+                        new[] { first, second }.Select(reflector => new Reflector(reflector.Item1 * 1e-3, false, reflector.Item2)));
+                    gateA = group.FormationSettings.UltrasoundFormation.Value.CScanGateAccessor.GetCurrentGateSelector().AvailableValues.First(gate => gate.ID == 1);
+                    start.StateMachine.StartAcquisition();
+                    lines.Add($"group {group.UserName.Value} ({ModelJobs.Name(group.GroupTechnology.Value)}), before: " + DescribeState(group));
+                    EnterCalibration(start, lines);
+                    dac = calibration.StartDacCalibration();
+                    lines.Add("DAC calibration started, during: " + DescribeState(group));
+                    try
+                    {
+                        calibration.StartDistanceGainSizingCalibration();
+                        lines.Add("DGS calibration started meanwhile");
+                    }
+                    catch (InvalidOperationException e)
+                    {
+                        lines.Add($"DGS calibration started meanwhile: refused, {e.Message}");
+                    }
+                });
+                Acquire(start, () =>
+                {
+                    gateA.Start.Value = first.Item1 - 5;
+                    gateA.Width.Value = 10;
+                });
+                start.Run(() =>
+                {
+                    calibration.AutoSetToReference();
+                    lines.Add($"set to reference on the echo at {first.Item1} mm: gain {group.AmplitudeSettings.TotalGain.Value:0.#} dB");
+                });
+                Acquire(start, () => calibration.ClearEnvelope());
+                start.Run(() => lines.Add($"  point added {dac.AddPoint()}: " + DescribePoints(dac.Points)));
+                Acquire(start, () =>
+                {
+                    gateA.Start.Value = second.Item1 - 5;
+                    gateA.Width.Value = 10;
+                });
+                start.Run(() => lines.Add($"gate A on the echo at {second.Item1} mm, envelope kept: point added {dac.AddPoint()}: " + DescribePoints(dac.Points)));
+                Acquire(start, () => calibration.ClearEnvelope());
+                start.Run(() =>
+                {
+                    lines.Add($"  envelope cleared: point added {dac.AddPoint()}: " + DescribePoints(dac.Points));
+                    LeaveCalibration(start, lines);
+                    lines.Add("after: " + DescribeState(group));
+                });
+
+                var reporter = new TofdReporter(lines);
+                start.Run(() =>
+                {
+                    IProbeAssembly assembly = group.SourceProbeAssembly.Value;
+                    assembly.HasReceiver.Value = true;
+                    ModelJobsGroups.UseProbe(assembly.Receiver.Value, conventionalProbe);
+                    assembly.IsCentered.Value = true;
+                    assembly.ProbeSeparation.Value = separation;
+                    var conventional = group.FormationSettings.Conventional.Value;
+                    conventional.InspectionTechnique.Value = InspectionTechnique.Tofd;
+                    conventional.TofdTargetEntryPointDistance.Value = 0;
+                    conventional.TofdTargetBackwallDistance.Value = thickness;
+                    lines.Add($"group {group.UserName.Value} in {conventional.InspectionTechnique.Value} ({ModelJobs.Name(group.GroupTechnology.Value)}), probe separation " +
+                              $"{assembly.ProbeSeparation.Value:0.##} mm, targets {conventional.TofdTargetEntryPointDistance.Value:0.##} and {conventional.TofdTargetBackwallDistance.Value:0.##} mm: " + DescribeTofd(start, group));
+                    ITofdCalibrations tofd = calibration.CreateTofdCalibrations(group, reporter);
+                    SetUltrasoundCursors(start, lateralWave, backWall);
+                    lines.Add($"cursors on the lateral wave and the back wall: " + DescribeTofd(start, group));
+                    tofd.CalibrateWedgeDelay();
+                    lines.Add("  " + DescribeTofd(start, group));
+                    SetUltrasoundCursors(start, lateralWave, backWall);
+                    tofd.CalibrateWedgeDelayAndCalculateVelocity();
+                    lines.Add("  " + DescribeTofd(start, group));
+                    SetUltrasoundCursors(start, lateralWave, lateralWave);
+                    lines.Add($"both cursors on the lateral wave:");
+                    tofd.CalibrateWedgeDelayAndCalculateVelocity();
+                });
+            }
+            return lines;
+        }
+
+        private static void SetUltrasoundCursors(ModelStart start, double reference, double measure)
+        {
+            var cursors = ((IUltrasoundController)start.Controller).CursorPositions.GetAccessorPairForCurrentGroup(Minoza.Model.Data.AxisType.Ultrasound);
+            cursors.Reference.Value = reference;
+            cursors.Measure.Value = measure;
+        }
+
+        private static string DescribeTofd(ModelStart start, IGroup group)
+        {
+            var cursors = ((IUltrasoundController)start.Controller).CursorPositions.GetAccessorPairForCurrentGroup(Minoza.Model.Data.AxisType.Ultrasound);
+            return $"wedge delay {UnitUtils.Convert(group.WedgeDelay.Value, group.WedgeDelay.Unit, UnitType.Microsecond):0.###} us, velocity " +
+                   $"{group.Velocity.TotalVelocity.Value:0} m/s, ultrasound cursors {cursors.Reference.Value:0.##} and {cursors.Measure.Value:0.##} {cursors.Measure.Unit}";
+        }
+
+        // What the calibrations change: the group's gain, correction, gates.
+        private static string DescribeState(IGroup group)
+        {
+            var gates = group.FormationSettings.UltrasoundFormation.Value.CScanGateAccessor.GetCurrentGateSelector().AvailableValues;
+            return $"gain {group.AmplitudeSettings.TotalGain.Value:0.#} dB, correction {group.UltrasoundCorrectionType.Value}, gates " +
+                   string.Join(", ", gates.Select(gate => $"{gate.ID} {(gate.IsEnabled.Value ? "on" : "off")} {gate.Start.Value:0.##}+{gate.Width.Value:0.##} mm"));
+        }
+
+        /// <summary>Writes what the TOFD calibrations report.</summary>
+        private sealed class TofdReporter : ITofdCalibrationReporter
+        {
+            private readonly List<string> _lines;
+
+            public TofdReporter(List<string> lines)
+            {
+                _lines = lines;
+            }
+
+            public void ReportWedgeDelayCalibrationSuccess(double delayDifference) => _lines.Add($"  wedge delay calibrated: delay moved by {delayDifference:0.###}");
+
+            public void ReportWedgeDelayCalibrationFailure() => _lines.Add("  wedge delay calibration failed");
+
+            public void ReportWedgeDelayAndPcsCalibrationSuccess(double delayDifference) => _lines.Add($"  wedge delay and PCS calibrated: delay moved by {delayDifference:0.###}");
+
+            public void ReportWedgeDelayAndPcsCalibrationFailure() => _lines.Add("  wedge delay and PCS calibration failed");
+
+            public void ReportWedgeDelayAndVelocityCalibrationSuccess(double delayDifference, double calculatedVelocity) =>
+                _lines.Add($"  wedge delay and velocity calibrated: delay moved by {delayDifference:0.###}, velocity {calculatedVelocity:0.#}");
+
+            public void ReportWedgeDelayAndVelocityCalibrationFailure() => _lines.Add("  wedge delay and velocity calibration failed");
+
+            public void ReportLateralWaveProcessingSuccess() => _lines.Add("  lateral wave processed");
+
+            public void ReportLateralWaveProcessingFailure(LateralWaveProcessingFailureType failureType, Exception exception = null) =>
+                _lines.Add($"  lateral wave processing failed: {failureType}");
         }
 
         private static string DescribePoints(IEnumerable<IReadOnlySizingPoint> points)

@@ -45,6 +45,7 @@ namespace Minoza.Example
             "  M21 <root folder> <block velocity m/s> <wedge delay us> <first echo mm> <second echo mm>   velocity, wedge delay, both combined, on a block\n" +
             "  M22 <root folder> <sound path mm>:<amplitude %>...   sensitivity on the first reflector, TCG points on each\n" +
             "  M23 <root folder> <UT transducer,wedge> <hole mm> <registration level mm> <sound path mm>:<amplitude %>...   conventional group: DAC on flat bottom holes, DGS on the first\n" +
+            "  M24 <root folder> <UT transducer,wedge> <sound path mm>:<amplitude %> <sound path mm>:<amplitude %> <probe separation mm> <thickness mm> <lateral wave> <back wall>   state a calibration changes and puts back, set to reference, envelope; TOFD calibrations\n" +
             "  M25 <root folder> <cycles> DAC|DGS|TCG <µs:value...>   the sizing type, the engine's curve: the A-scan's curve, the sizing reading\n" +
             "  M26 <root folder> <cycles> <scan reference> <scan measure> <list> <readings...>   the reading catalogue; readings set into a list, their values\n" +
             "  M27 <root folder> <cycles> <scan> <reference> <measure>   data cursor, cursor pairs of each axis, moving modes, C-scan clicks\n" +
@@ -84,8 +85,9 @@ namespace Minoza.Example
                 case "M19": return Print(ModelJobsInspection.DefineScan(rest[0], double.Parse(rest[1]), double.Parse(rest[2]), double.Parse(rest[3]), rest[4], rest.Skip(5).Select(double.Parse)));
                 case "M20": return Print(ModelJobsCalibration.CalibrateEncoder(rest[0], double.Parse(rest[1]), int.Parse(rest[2])));
                 case "M21": return Print(ModelJobsCalibration.CalibrateVelocityAndWedgeDelay(rest[0], double.Parse(rest[1]), double.Parse(rest[2]), double.Parse(rest[3]), double.Parse(rest[4])));
-                case "M22": return Print(ModelJobsCalibration.CalibrateSensitivityAndTcg(rest[0], rest.Skip(1).Select(r => r.Split(':')).Select(r => Tuple.Create(double.Parse(r[0]), double.Parse(r[1]))).ToList()));
-                case "M23": return Print(ModelJobsCalibration.CalibrateDacAndDgs(rest[0], rest[1], double.Parse(rest[2]), double.Parse(rest[3]), rest.Skip(4).Select(r => r.Split(':')).Select(r => Tuple.Create(double.Parse(r[0]), double.Parse(r[1]))).ToList()));
+                case "M22": return Print(ModelJobsCalibration.CalibrateSensitivityAndTcg(rest[0], rest.Skip(1).Select(Pair).ToList()));
+                case "M23": return Print(ModelJobsCalibration.CalibrateDacAndDgs(rest[0], rest[1], double.Parse(rest[2]), double.Parse(rest[3]), rest.Skip(4).Select(Pair).ToList()));
+                case "M24": return Print(ModelJobsCalibration.CalibrationStateAndTofd(rest[0], rest[1], Pair(rest[2]), Pair(rest[3]), double.Parse(rest[4]), double.Parse(rest[5]), double.Parse(rest[6]), double.Parse(rest[7])));
                 case "M25": return Print(ModelJobsReadings.Sizing(rest[0], int.Parse(rest[1]), rest[2], rest.Skip(3).ToList()));
                 case "M26": return Print(ModelJobsReadings.Readings(rest[0], int.Parse(rest[1]), double.Parse(rest[2]), double.Parse(rest[3]), int.Parse(rest[4]),
                                                                     rest.Skip(5).Select(name => (Minoza.Model.Reading.ReadingType)Enum.Parse(typeof(Minoza.Model.Reading.ReadingType), name)).ToList()));
@@ -105,6 +107,13 @@ namespace Minoza.Example
                 Console.WriteLine(line);
             }
             return 0;
+        }
+
+        /// <summary>Reads 'a:b' (a reflector: sound path mm, amplitude %).</summary>
+        private static Tuple<double, double> Pair(string text)
+        {
+            string[] parts = text.Split(':');
+            return Tuple.Create(double.Parse(parts[0]), double.Parse(parts[1]));
         }
 
         /// <summary>Reads a layout: one group per argument, 'ascans,points,cscansPerAscan,tfmColumns,tfmPoints'.</summary>

@@ -189,9 +189,7 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration.Tofd
 
 		private double GetTargetBackwallPosition()
 		{
-			var property = _targetGroup.FormationSettings.Conventional.Value.TofdTargetBackwallDistance;
-			return property.Value.Convert(property.Unit,
-				Unit.UnitType.Time);
+			return GetTargetPositionInMicrosecond(_targetGroup.FormationSettings.Conventional.Value.TofdTargetBackwallDistance);
 		}
 
 		private double GetActualBackwallPosition()
@@ -203,9 +201,7 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration.Tofd
 
 		private double GetTargetEntryPointPosition()
 		{
-			var property = _targetGroup.FormationSettings.Conventional.Value.TofdTargetEntryPointDistance;
-			return property.Value.Convert(property.Unit,
-				Unit.UnitType.Time);
+			return GetTargetPositionInMicrosecond(_targetGroup.FormationSettings.Conventional.Value.TofdTargetEntryPointDistance);
 		}
 
 		private double GetActualEntryPointPosition()
@@ -213,6 +209,22 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration.Tofd
 			double reference = GetUltrasoundPositionInMicrosecond(Position.PositionType.Reference);
 			double measure = GetUltrasoundPositionInMicrosecond(Position.PositionType.Measure);
 			return Math.Min(reference, measure);
+		}
+
+		// A target is a time (microseconds, as the cursors' positions) or a depth: the time of the TOFD path from that depth, from
+		// probe to probe (their separation) at the group's velocity.
+		private double GetTargetPositionInMicrosecond(BaseUtil.Net.Value.Presentation.INumericProperty<double> target)
+		{
+			if (UnitUtils.IsConversionPossible(target.Unit, Unit.UnitType.Microsecond))
+			{
+				return target.Value.Convert(target.Unit, Unit.UnitType.Microsecond);
+			}
+
+			double depth = target.Value.Convert(target.Unit, Unit.UnitType.Meter);
+			var separation = _targetGroup.SourceProbeAssembly.Value.ProbeSeparation;
+			double halfSeparation = (separation?.Value.Convert(separation.Unit, Unit.UnitType.Meter) ?? 0) / 2;
+			var velocity = _targetGroup.Velocity.TotalVelocity;
+			return 2 * Math.Sqrt(halfSeparation * halfSeparation + depth * depth) / velocity.Value.Convert(velocity.Unit, Unit.UnitType.MeterPerSecond) * 1e6;
 		}
 
 		private double GetReferencePosition()

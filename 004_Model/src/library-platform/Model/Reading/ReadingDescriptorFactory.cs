@@ -103,6 +103,14 @@ namespace Minoza.Model.Reading
                 case ReadingType.DGS_Defect:
                 case ReadingType.DGS_TCG:
                 case ReadingType.DGS_Probe:
+                case ReadingType.SPosition:
+                case ReadingType.MinDepth:
+                case ReadingType.MaxDepth:
+                case ReadingType.LateralAmplitude:
+                case ReadingType.LateralWaveDepth:
+                case ReadingType.MaxHeight:
+                case ReadingType.DiffractionAmplitude:
+                case ReadingType.SAFTAmplitude:
                     return CreateGate(type, GateID.GateIDA, UltrasoundPositionCorrectionType.Standard);
                 case ReadingType.LEGACY_EVENT_Echo_To_Echo_2:
                 case ReadingType.Echo_To_Echo_2:

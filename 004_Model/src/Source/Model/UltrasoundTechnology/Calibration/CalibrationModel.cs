@@ -75,6 +75,7 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
 		private PropertyChangeActionTrigger _groupChangedActionTrigger;
 		private StateRestorerComposite _stateRestorer;
 		private ILeavable _lastStartedLeavable;
+		private CScanDataIdentifier _referencePeakDataId;
 		private ReadingDescriptorFactory _readingDescriptorFactory;
 		private readonly LocalObservableList<IGroup> _groupsAvailableForCalibration;
 		private bool _isPositionGateSynchroOnGateI;
@@ -790,6 +791,12 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
 			var dacDistanceCycleDataHandler = dacDistanceEnvelopeCurveConfigurator.RegisterCycleDataHandler(new BusinessCycleDataHandler(_calibrationAcquisitionController.WriteData));
 
 			_calibrationAcquisitionController.SetSecondEnvelopeGroupDataAccessor(dacDistanceCycleDataHandler);
+
+			// The peak of gate I on the beam of the highest echo, which set to reference brings to the reference amplitude.
+			var peakConfigurator = _calibrationBusinessPipelineConfigurator.SingleContextCScanData[PipelineConfigurationKey.Create(PipelineId.TRANSMISSIONREFLEXION_TRACKING, groupId)];
+			peakConfigurator.SetAmplitudeContextTracking(GateID.I, SourceContextConfiguration.SourceCondition.Maximum);
+			_referencePeakDataId = peakConfigurator.RegisterAmplitudeGate(GateID.I, GetGates(_groupSelection.Value).First(gate => gate.ID == (uint)GateID.I).SignalPolarity.Value);
+			_calibrationAcquisitionController.SetCScanGroupDataAccessor(peakConfigurator.RegisterCycleDataHandler(new BusinessCycleDataHandler(_calibrationAcquisitionController.WriteData)));
 		}
 
 		private static IInternalLayout CreateDacLayout(
@@ -936,7 +943,7 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
 
 			_calibrationAcquisitionController.SetContextGroup(group);
 
-			_calibrationAcquisitionController.SetToReference(new CScanDataIdentifier(38, ""));
+			_calibrationAcquisitionController.SetToReference(_referencePeakDataId);
 		}
 
 		private void EnsureNotCalibrating()
