@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace Minoza.Model.UltrasoundTechnology.SingleElement
 {
     /// <summary>
@@ -6,7 +8,7 @@ namespace Minoza.Model.UltrasoundTechnology.SingleElement
     public interface IConventionalTechnology
     {
         /// <summary>
-        /// Gets the conventional connectors.
+        /// Gets the conventional (UT-UT) connectors.
         /// </summary>
         ISingleElementConnector Connector { get; }
 
@@ -19,5 +21,10 @@ namespace Minoza.Model.UltrasoundTechnology.SingleElement
         /// Creates a group on a probe assembly of the conventional connectors.
         /// </summary>
         IGroup CreateGroup(Minoza.Model.Probe.IProbeAssembly probeAssembly);
+
+        /// <summary>
+        /// Gets the identifiers of the conventional connectors.
+        /// </summary>
+        IReadOnlyList<ConnectorIdentifier> AvailableSingleElementConnectors { get; }
     }
 }

@@ -45,7 +45,7 @@ namespace Minoza.BusinessCore.Conventional
         public IObservableValue<ProbeConfigurationType> Type => _type;
 
         /// <summary>
-        /// Puts the default probe back: an "Unknown" 5 MHz transducer with a 6 mm round element on the default wedge.
+        /// Puts the default probe back: an "Unknown" 5 MHz pulse-echo transducer with a 6 mm round element on the default wedge.
         /// </summary>
         public void Reset()
         {
