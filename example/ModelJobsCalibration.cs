@@ -449,14 +449,17 @@ namespace Minoza.Example
         {
             var cursors = ((IUltrasoundController)start.Controller).CursorPositions.GetAccessorPairForCurrentGroup(Minoza.Model.Data.AxisType.Ultrasound);
             return $"wedge delay {UnitUtils.Convert(group.WedgeDelay.Value, group.WedgeDelay.Unit, UnitType.Microsecond):0.###} us, velocity " +
-                   $"{group.Velocity.TotalVelocity.Value:0} m/s, ultrasound cursors {cursors.Reference.Value:0.##} and {cursors.Measure.Value:0.##} {cursors.Measure.Unit}";
+                   $"{group.Velocity.TotalVelocity.Value:0} m/s, ultrasound cursors {UnitUtils.Convert(cursors.Reference.Value, cursors.Reference.Unit, UnitType.Millimeter):0.##} and " +
+                   $"{UnitUtils.Convert(cursors.Measure.Value, cursors.Measure.Unit, UnitType.Millimeter):0.##} mm";
         }
 
         // What the calibrations change: the group's gain, correction, gates.
         private static string DescribeState(IGroup group)
         {
             var gates = group.FormationSettings.UltrasoundFormation.Value.CScanGateAccessor.GetCurrentGateSelector().AvailableValues;
-            return $"gain {group.AmplitudeSettings.TotalGain.Value:0.#} dB, correction {group.UltrasoundCorrectionType.Value}, gates " +
+            string correction = group.UltrasoundCorrectionType.Value == UltrasoundCorrectionType.TrueDepth ? "true depth"
+                : group.UltrasoundCorrectionType.Value == UltrasoundCorrectionType.HalfPath ? "half path" : "full path";
+            return $"gain {group.AmplitudeSettings.TotalGain.Value:0.#} dB, correction {correction}, gates " +
                    string.Join(", ", gates.Select(gate => $"{gate.ID} {(gate.IsEnabled.Value ? "on" : "off")} {gate.Start.Value:0.##}+{gate.Width.Value:0.##} mm"));
         }
 
@@ -470,16 +473,16 @@ namespace Minoza.Example
                 _lines = lines;
             }
 
-            public void ReportWedgeDelayCalibrationSuccess(double delayDifference) => _lines.Add($"  wedge delay calibrated: delay moved by {delayDifference:0.###}");
+            public void ReportWedgeDelayCalibrationSuccess(double delayDifference) => _lines.Add($"  wedge delay calibrated: delay moved by {delayDifference:G4} (the model's time unit)");
 
             public void ReportWedgeDelayCalibrationFailure() => _lines.Add("  wedge delay calibration failed");
 
-            public void ReportWedgeDelayAndPcsCalibrationSuccess(double delayDifference) => _lines.Add($"  wedge delay and PCS calibrated: delay moved by {delayDifference:0.###}");
+            public void ReportWedgeDelayAndPcsCalibrationSuccess(double delayDifference) => _lines.Add($"  wedge delay and PCS calibrated: delay moved by {delayDifference:G4} (the model's time unit)");
 
             public void ReportWedgeDelayAndPcsCalibrationFailure() => _lines.Add("  wedge delay and PCS calibration failed");
 
             public void ReportWedgeDelayAndVelocityCalibrationSuccess(double delayDifference, double calculatedVelocity) =>
-                _lines.Add($"  wedge delay and velocity calibrated: delay moved by {delayDifference:0.###}, velocity {calculatedVelocity:0.#}");
+                _lines.Add($"  wedge delay and velocity calibrated: delay moved by {delayDifference:G4} (the model's time unit), velocity {calculatedVelocity:0.#}");
 
             public void ReportWedgeDelayAndVelocityCalibrationFailure() => _lines.Add("  wedge delay and velocity calibration failed");
 

@@ -179,6 +179,13 @@ namespace Minoza.Model.Data
                 .FromPositionType(positionType)
                 .FromCurrentGroup();
 
+            // The ultrasound positions are shown as the group's A-scan corrects them (the cache keeps a pair per correction).
+            var correctionType = GetUltrasoundCorrectionType(_groups.GetCurrentGroup());
+            if (correctionType.HasValue)
+            {
+                _positionAccessorBuilder.WithUltrasoundCorrectionType(correctionType.Value);
+            }
+
             if (axisType == AxisType.Depth)
             {
                 _positionAccessorBuilder.WithUnitConverterAccessor(GetCurrentGroupUltrasoundUnitConverter);
@@ -211,6 +218,12 @@ namespace Minoza.Model.Data
                 .FromAxisType(axisType)
                 .FromPositionType(positionType)
                 .FromGroup(groupId);
+
+            var correctionType = GetUltrasoundCorrectionType(group);
+            if (correctionType.HasValue)
+            {
+                _positionAccessorBuilder.WithUltrasoundCorrectionType(correctionType.Value);
+            }
 
             if (axisType == AxisType.Depth)
             {
