@@ -3,10 +3,16 @@ using System.Collections.Generic;
 using System.Linq;
 using Minoza.BusinessCore.Pipeline;
 using Minoza.Model;
+using Minoza.Model.Data;
 using Minoza.Model.Display;
+using Minoza.Model.Display.Palette;
+using Minoza.Model.Display.RayTracing;
 using Minoza.Model.Layout;
+using Minoza.Model.Layout.Axes;
 using Minoza.Model.Layout.Disposition;
 using Minoza.Model.Layout.Scans;
+using Minoza.Model.Setup;
+using Minoza.Model.UltrasoundTechnology;
 using ScanType = Minoza.Model.Layout.ScanType;
 
 namespace Minoza.Example
@@ -49,6 +55,11 @@ namespace Minoza.Example
                     var chosen = layoutNames.Any() ? layoutNames.ToList() : offered.Select(Name).ToList();
                     foreach (string name in chosen)
                     {
+                        if (!offered.Any(type => Name(type) == name))
+                        {
+                            lines.Add($"layout '{name}': not offered");
+                            continue;
+                        }
                         display.LayoutId.Value = offered.First(type => Name(type) == name);
                         ILayout layout = display.Layout.Selected.Value;
                         layout.Show();
@@ -66,6 +77,243 @@ namespace Minoza.Example
                 });
             }
             return lines;
+        }
+
+        /// <summary>
+        /// M30: records <paramref name="cycleCount"/> cycles, then in analysis on the ACS layout: zooms the A-scan's ultrasound axis
+        /// (the S-scan's, on the same group zoom, follows) and pans it by its zoom centre, zooms both axes of the S-scan at once,
+        /// zooms the C-scan's scan axis on a position by the default scan zoom, resets an axis and all of the layout; in
+        /// acquisition the axes are not zoomable and a zoom is refused.
+        /// </summary>
+        public static List<string> Zoom(string rootFolder, int cycleCount, double zoomFactor, double panFactor)
+        {
+            var lines = new List<string>();
+            using (var start = ModelStart.Create(rootFolder))
+            {
+                ModelFileJobs.Record(start, cycleCount);
+                start.Run(() =>
+                {
+                    var display = start.Controller.DisplaySettings;
+                    ILayout layout = display.Layout.Selected.Value;
+                    layout.Show();
+                    var ascan = layout.GetScansOfType<IAscan>().Single();
+                    var sscan = layout.GetScansOfType<IFormationScan>().Single();
+                    var cscan = layout.GetScansOfType<ICScan>().Single();
+                    IDisplayAxis ultrasound = ascan.DisplayAxes.DataAxes[AxisType.Ultrasound];
+                    IDisplayAxis depth = sscan.DisplayAxes.DataAxes[AxisType.ScanIndex];
+                    lines.Add($"analysis, layout '{layout.Name}': zoomable scans {layout.ContainZoomableScan}");
+                    lines.Add($"  A-scan ultrasound axis {Describe(ultrasound)}");
+                    ultrasound.Zoom.SetZoomPan(zoomFactor, panFactor);
+                    lines.Add($"zoom {zoomFactor}, pan {panFactor}: A-scan ultrasound {Describe(ultrasound)}");
+                    lines.Add($"  S-scan ultrasound {Describe(depth)}");
+                    ultrasound.Zoom.ZoomCenter.Value = ultrasound.Zoom.ZoomCenter.Value + ultrasound.ReferenceAxis.Range.Value / 10;
+                    lines.Add($"centre moved by a tenth of the axis: {Describe(ultrasound)}");
+                    sscan.Zoom.SetAll(zoomFactor, panFactor, zoomFactor * 2, panFactor);
+                    lines.Add($"S-scan zoomed on both axes ({zoomFactor}, {panFactor}) and ({zoomFactor * 2}, {panFactor}): horizontal zoom {sscan.Zoom.HorizontalZoomFactor.Value:0.###} pan {sscan.Zoom.HorizontalPanFactor.Value:0.###}, vertical zoom {sscan.Zoom.VerticalZoomFactor.Value:0.###} pan {sscan.Zoom.VerticalPanFactor.Value:0.###}");
+                    foreach (var axis in sscan.DisplayAxes.DataAxes)
+                    {
+                        lines.Add($"  S-scan {Name(axis.Key)} axis: {Describe(axis.Value)}");
+                    }
+                    IDisplayAxis scan = cscan.DisplayAxes.DataAxes[AxisType.Scan];
+                    layout.DefaultScanAxisZoom(cycleCount / 2.0, display.ScanDefaultZoom.Value);
+                    lines.Add($"scan axis zoomed on {cycleCount / 2.0} by the default scan zoom ({display.ScanDefaultZoom.Value}): C-scan scan axis {Describe(scan)}");
+                    ultrasound.Zoom.Reset();
+                    lines.Add($"A-scan ultrasound axis reset: {Describe(ultrasound)}");
+                    layout.ResetZoom();
+                    lines.Add($"layout zooms reset: S-scan {string.Join(", ", sscan.DisplayAxes.DataAxes.Select(a => Describe(a.Value)))}; C-scan scan axis {Describe(scan)}");
+                });
+                start.Run(() =>
+                {
+                    start.StateMachine.StartAcquisition();
+                    ILayout layout = start.Controller.DisplaySettings.Layout.Selected.Value;
+                    IDisplayAxis ultrasound = layout.GetScansOfType<IAscan>().Single().DisplayAxes.DataAxes[AxisType.Ultrasound];
+                    lines.Add($"acquisition, layout '{layout.Name}': A-scan ultrasound {Describe(ultrasound)}");
+                    try
+                    {
+                        ultrasound.Zoom.SetZoomPan(zoomFactor, panFactor);
+                        lines.Add("zoom accepted");
+                    }
+                    catch (InvalidOperationException e)
+                    {
+                        lines.Add($"zoom refused: {e.Message}");
+                    }
+                });
+            }
+            return lines;
+        }
+
+        /// <summary>
+        /// M31: the palettes of each kind; the amplitude palette replaced by <paramref name="colours"/> (a second one, which the
+        /// palettes do not hold, refused); the plate <paramref name="plateThickness"/> mm thick with a weld; in acquisition on
+        /// the ACS layout, the overlays the scans hold and what the display options switch: the gates on the A-scan and the
+        /// S-scan, the weld and the legs over the S-scan, the centre line, the number of echoes, the A-scan grid.
+        /// </summary>
+        public static List<string> Display(string rootFolder, double plateThickness, IReadOnlyList<string> colours)
+        {
+            var lines = new List<string>();
+            using (var start = ModelStart.Create(rootFolder))
+            {
+                start.Run(() =>
+                {
+                    var controller = start.Controller;
+                    IPalettes palettes = controller.Palettes;
+                    foreach (var kind in new[]
+                    {
+                        Tuple.Create("amplitude", palettes.AmplitudePalettes), Tuple.Create("position", palettes.PositionPalettes),
+                        Tuple.Create("TOFD", palettes.TofdPalettes), Tuple.Create("TFM zone of influence", palettes.TFMZoneOfInfluencePalettes),
+                        Tuple.Create("TFM amplitude", palettes.TFMAmplitudePalettes), Tuple.Create("coupling check", palettes.CouplingCheckPalettes)
+                    })
+                    {
+                        lines.Add($"{kind.Item1} palettes: {kind.Item2.Count}, the first {Describe(kind.Item2.FirstOrDefault())}");
+                    }
+                    var palette = new PaletteSetup { MainColors = colours.ToList() };
+                    palettes.ApplySetup(palette, PaletteType.Amplitude, 0);
+                    lines.Add($"amplitude palette 0 given {colours.Count} colours: {Describe(palettes.AmplitudePalettes[0])}");
+                    try
+                    {
+                        palettes.ApplySetup(palette, PaletteType.Amplitude, 1);
+                        lines.Add("amplitude palette 1 given");
+                    }
+                    catch (ArgumentException e)
+                    {
+                        lines.Add($"refused: amplitude palette 1: {e.Message}");
+                    }
+
+                    var display = controller.DisplaySettings;
+                    var specimen = controller.Specimen;
+                    specimen.Plate.Thickness.Value = plateThickness;
+                    specimen.Plate.HasWeld.Value = true;
+                    lines.Add($"plate {specimen.Plate.Thickness.Value} mm with a weld ({specimen.Weld.Template.Value}); display: gates {display.ShowGates.Value}, " +
+                              $"weld {display.ShowWeld.Value}, legs {display.ShowLegs.Value}, several legs {display.ShowMultipleLegs.Value}, centre line {display.ShowCenterLine.Value}, " +
+                              $"echoes {display.EchoQuantity.Value}, A-scan grid {display.ShowAscanGrid.Value} ({display.AscanGridUltrasoundCellQuantity.Value} x {display.AscanGridAmplitudeCellQuantity.Value}, {display.AscanGridColor.Value})");
+                    start.StateMachine.StartAcquisition();
+                    ILayout layout = display.Layout.Selected.Value;
+                    layout.Show();
+                    var ascan = layout.GetScansOfType<IAscan>().Single();
+                    var sscan = layout.GetScansOfType<IFormationScan>().Single();
+                    Func<string> overlays = () =>
+                        $"A-scan: gates shown {ascan.AreEnabledGatesVisible.Value} ({string.Join(", ", ascan.LayoutGateCollection.Gates.Keys)}), legs shown {ascan.AreLegsVisible.Value}, " +
+                        $"{ascan.Legs.Count} leg(s); S-scan: palette {Describe(sscan.Palette.Value)}, gates shown {sscan.AreEnabledGatesVisible.Value} " +
+                        $"({string.Join(", ", sscan.Gates.Select(gate => $"{gate.Id} of {gate.Segments.Count} segment(s)"))}), weld shown {sscan.IsWeldOverlayVisible.Value} " +
+                        $"({sscan.WeldOverlay.Sections?.Count ?? 0} section(s) of {sscan.WeldOverlay.Sections?.Sum(section => section.LeftSegments.Count + section.RightSegments.Count) ?? 0} segments), " +
+                        $"centre line {sscan.IsCenterLineVisible.Value}, legs shown {sscan.AreLegsVisible.Value}, {sscan.Legs.Count} leg(s)";
+                    lines.Add($"acquisition, layout '{layout.Name}': {overlays()}");
+                    display.ShowGates.Value = false;
+                    display.ShowWeld.Value = false;
+                    display.ShowLegs.Value = true;
+                    display.ShowMultipleLegs.Value = true;
+                    display.ShowCenterLine.Value = false;
+                    lines.Add($"gates, weld and centre line hidden, several legs shown: {overlays()}");
+                    display.ShowWeld.Value = true;
+                    display.ShowGates.Value = true;
+                    display.EchoQuantity.Value = 3;
+                    display.ShowAscanGrid.Value = true;
+                    display.AscanGridUltrasoundCellQuantity.Value = 8;
+                    lines.Add($"weld and gates shown again, 3 echoes, A-scan grid of 8 ultrasound cells: echoes {display.EchoQuantity.Value}, A-scan grid shown {ascan.Grid.IsVisible.Value} ({ascan.Grid.HorizontalAxisDefinition?.CellQuantity?.Value} x {ascan.Grid.VerticalAxisDefinition?.CellQuantity?.Value} cells); {overlays()}");
+                });
+            }
+            return lines;
+        }
+
+        /// <summary>
+        /// M32: the sectorial sweep <paramref name="angles"/> ('first,last,step') of the group in a plate
+        /// <paramref name="plateThickness"/> mm thick: its beams and their ray tracing (legs, focal points, spread), with a leg
+        /// more; the scan plan layouts (focal laws, specimen and weld, probe and wedge) shown: the beams each draws, the probe
+        /// solids; a layout the focal laws' selector does not hold refused.
+        /// </summary>
+        public static List<string> Beams(string rootFolder, string angles, double plateThickness)
+        {
+            var lines = new List<string>();
+            double[] sweep = angles.Split(',').Select(a => double.Parse(a, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+            using (var start = ModelStart.Create(rootFolder))
+            {
+                start.Run(() =>
+                {
+                    var controller = start.Controller;
+                    controller.Specimen.Plate.Thickness.Value = plateThickness;
+                    controller.Specimen.Plate.HasWeld.Value = true;
+                    IGroup group = controller.Groups.CurrentSelection.Value;
+                    var sectorial = group.FormationSettings.Sectorial.Value;
+                    sectorial.FirstBeamAngle.Value = sweep[0];
+                    sectorial.LastBeamAngle.Value = sweep[1];
+                    sectorial.BeamAngleStep.Value = sweep[2];
+                    IRayTracingAccessor rays = sectorial.RayTracing;
+                    lines.Add($"sectorial {sectorial.FirstBeamAngle.Value}..{sectorial.LastBeamAngle.Value} by {sectorial.BeamAngleStep.Value} in a {controller.Specimen.Plate.Thickness.Value} mm plate: " +
+                              $"{group.FormationSettings.Contexts.Value.Count} beams; ray tracing: {Describe(rays)}");
+                    rays.LegQuantity.Value = rays.LegQuantity.Value + 1;
+                    lines.Add($"a leg more: {Describe(rays)}");
+
+                    var selectors = controller.LayoutSelectors;
+                    foreach (var selector in new[] { selectors.LayoutFocalLawSets, selectors.LayoutSpecimen, selectors.LayoutProbe })
+                    {
+                        ILayout layout = selector.Selected.Value;
+                        layout.Show();
+                        var plan = layout.GetScansOfType<IScanPlan>().Single();
+                        var visualizations = plan.FormationVisualization.Values.ToList();
+                        lines.Add($"scan plan '{layout.Name}' (its selector offers [{string.Join(", ", selector.NameSelector.AvailableValues)}]): perspective {plan.Perspective.Value}, " +
+                                  $"{plan.PartType} with {plan.WeldSolid?.LeftSideSegments.Count ?? 0} + {plan.WeldSolid?.RightSideSegments.Count ?? 0} weld segments, " +
+                                  $"probes {plan.ProbeSolidsSelector.AvailableValues.Count} (solids shown {plan.ProbeSolidsSelector.Value?.AreSolidsVisible.Value}), " +
+                                  $"formations drawn: {string.Join("; ", visualizations.Select(v => $"shown {v.IsVisible.Value}, {v.CurrentType.Value}, {v.PhasedArrayConventionalVisualization?.BeamsRayTracing.Count ?? 0} beam(s) of {v.PhasedArrayConventionalVisualization?.BeamsRayTracing.FirstOrDefault()?.Lines.Count ?? 0} leg(s)"))}");
+                    }
+                    try
+                    {
+                        selectors.LayoutFocalLawSets.NameSelector.Value = "ScanPlanProbeWedge";
+                        lines.Add("the focal laws' selector shows the probe layout");
+                    }
+                    catch (ArgumentException e)
+                    {
+                        lines.Add($"refused: the probe layout on the focal laws' selector: {e.Message.Split('\n')[0]}");
+                    }
+                });
+            }
+            return lines;
+        }
+
+        private static string Describe(IRayTracingAccessor rays)
+        {
+            var first = rays.Lines.FirstOrDefault();
+            var last = rays.Lines.LastOrDefault();
+            return $"{rays.Lines.Count} beam(s) of {rays.LegQuantity.Value} leg(s); first beam {Describe(first)}, last beam {Describe(last)}; " +
+                   $"{rays.FocalPoints.Count} focal point(s), the first at {(rays.FocalPoints.Count == 0 ? "none" : Describe(rays.FocalPoints[0]))}; spread of the first beam {rays.BeamSpread.Value?.Spreads.Count ?? 0} leg(s)";
+        }
+
+        private static string Describe(IReadOnlyList<IAScanLeg> legs)
+        {
+            return legs == null ? "none" : string.Join(" ", legs.Select(leg => $"{Describe(leg.Start)}->{Describe(leg.End)}"));
+        }
+
+        private static string Describe(VolumePosition position)
+        {
+            return $"({position.Index:0.###}, {position.Depth:0.###})";
+        }
+
+        private static string Describe(IPalette palette)
+        {
+            return palette == null ? "none" : $"[{string.Join(" ", palette.MainColors.Select(c => $"{c.R:x2}{c.G:x2}{c.B:x2}"))}]";
+        }
+
+        private static string Describe(IDisplayAxis axis)
+        {
+            var zoom = axis.Zoom;
+            return $"[{axis.ReferenceAxis.Start.Value:0.######}, {axis.ReferenceAxis.End.Value:0.######}] zoomable {zoom.IsZoomable.Value}, zoom {zoom.ZoomFactor.Value:0.###}, " +
+                   $"pan {zoom.PanFactor.Value:0.###}, shown [{zoom.ZoomStart.Value:0.######}, {zoom.ZoomEnd.Value:0.######}]";
+        }
+
+        /// <summary>The name of an axis type (the enumeration has synonyms).</summary>
+        public static string Name(AxisType type)
+        {
+            switch (type)
+            {
+                case AxisType.Ultrasound: return "ultrasound";
+                case AxisType.Amplitude: return "amplitude";
+                case AxisType.Scan: return "scan";
+                case AxisType.Index: return "index";
+                case AxisType.IndexProbe: return "probe index";
+                case AxisType.ScanProbe: return "probe scan";
+                case AxisType.Depth: return "depth";
+                case AxisType.Angle: return "angle";
+                default: return type.ToString();
+            }
         }
 
         /// <summary>The name of a layout: its disposition's (the enumeration has synonyms).</summary>
@@ -118,8 +366,9 @@ namespace Minoza.Example
                 return () =>
                 {
                     var gpuLines = start.Gpu.CScanLines(0);
+                    var lastLine = gpuLines.LastOrDefault() ?? new byte[0];
                     return $"C-scan of data source {cscan.DataSourceIndex} (palette {cscan.PaletteType.Value}): {gpuLines.Count} line(s) on the GPU, " +
-                           $"last [{string.Join(", ", gpuLines.LastOrDefault() ?? new byte[0])}] (255ths)";
+                           $"last of {lastLine.Length} gate peaks from {(lastLine.Length == 0 ? 0 : lastLine.Min())} to {(lastLine.Length == 0 ? 0 : lastLine.Max())} (255 full screen)";
                 };
             }
             if (node.ScanType == ScanType.BScan)

@@ -117,24 +117,9 @@ namespace Minoza.Model.Data
         Index,
 
         /// <summary>
-        /// Same as <see cref="Index"/> (the S-scan's probe axis when the probe is index-aligned: its layout axis is ScanDepth, as the index axis of the end views).
-        /// </summary>
-        IndexProbe = Index,
-
-        /// <summary>
         /// Same as <see cref="Index"/> (the positions of the S-scan's cursors on its probe axis when the probe is index-aligned).
         /// </summary>
         IndexSurfaceDelay = Index,
-
-        /// <summary>
-        /// Same as <see cref="Index"/> (the end scan's index axis, with its cursors: its layout axis is ScanDepth).
-        /// </summary>
-        VolumetricIndex = Index,
-
-        /// <summary>
-        /// Same as <see cref="Index"/> (the TFM end scan's index axis, with its cursors: its layout axis is ScanDepth).
-        /// </summary>
-        Horizontal3D = Index,
 
         /// <summary>
         /// Same as <see cref="Index"/> (the index bounds of the cursors zone).
@@ -180,6 +165,11 @@ namespace Minoza.Model.Data
         /// Same as <see cref="VirtualProbeAppertureAxisType"/>.
         /// </summary>
         Contexts = VirtualProbeAppertureAxisType,
+
+        /// <summary>
+        /// Same as <see cref="VirtualProbeAppertureAxisType"/> (the virtual probe aperture, VPA: its ruler's colour).
+        /// </summary>
+        VelocityPathAngle = VirtualProbeAppertureAxisType,
 
         /// <summary>
         /// The thickness axis.
@@ -317,6 +307,26 @@ namespace Minoza.Model.Data
         Gate3Axis,
 
         /// <summary>
+        /// Same as <see cref="Gate3Axis"/> (the S-scan's probe axis when the probe is index-aligned, on the group's own zoom: its layout axis is ScanDepth, the end views' index axis).
+        /// </summary>
+        IndexProbe = Gate3Axis,
+
+        /// <summary>
+        /// Same as <see cref="Gate3Axis"/> (the end scan's index axis in the part, with its cursors: its layout axis is ScanDepth).
+        /// </summary>
+        VolumetricIndex = Gate3Axis,
+
+        /// <summary>
+        /// Same as <see cref="Gate3Axis"/> (the TFM end scan's index axis in the part, with its cursors: its layout axis is ScanDepth).
+        /// </summary>
+        Horizontal3D = Gate3Axis,
+
+        /// <summary>
+        /// Same as <see cref="Gate3Axis"/> (the index in the part: its ruler's colour).
+        /// </summary>
+        VolumetricIndexOffset = Gate3Axis,
+
+        /// <summary>
         /// Same as <see cref="Gate3Axis"/> (its positions, in millimetres).
         /// </summary>
         XCustom = Gate3Axis,
@@ -417,9 +427,14 @@ namespace Minoza.Model.Data
         RECEIVER_INDEX,
 
         /// <summary>
-        /// Scan Probe.
+        /// The S-scan's probe axis when the probe is scan-aligned, on the group's own zoom (its layout axis is YCoordinate).
         /// </summary>
         ScanProbe,
+
+        /// <summary>
+        /// Same as <see cref="ScanProbe"/> (the scan position in the part: its ruler's colour).
+        /// </summary>
+        VolumetricScanOffset = ScanProbe,
 
         /// <summary>
         /// Skew Angle.
@@ -487,11 +502,6 @@ namespace Minoza.Model.Data
         UpperLimitDepth,
 
         /// <summary>
-        /// Velocity Path Angle.
-        /// </summary>
-        VelocityPathAngle,
-
-        /// <summary>
         /// Volumetric End.
         /// </summary>
         VolumetricEnd,
@@ -502,19 +512,9 @@ namespace Minoza.Model.Data
         VolumetricIndexEnd,
 
         /// <summary>
-        /// Volumetric Index Offset.
-        /// </summary>
-        VolumetricIndexOffset,
-
-        /// <summary>
         /// Volumetric Scan End.
         /// </summary>
         VolumetricScanEnd,
-
-        /// <summary>
-        /// Volumetric Scan Offset.
-        /// </summary>
-        VolumetricScanOffset,
 
         /// <summary>
         /// X1 Index.
