@@ -111,6 +111,24 @@ namespace Minoza.Model.Reading
                 case ReadingType.MaxHeight:
                 case ReadingType.DiffractionAmplitude:
                 case ReadingType.SAFTAmplitude:
+                case ReadingType.TfmMinDepth:
+                case ReadingType.TfmMaxDepth:
+                case ReadingType.MinFlankLength:
+                case ReadingType.MaxFlankLength:
+                case ReadingType.DistanceAmplitudeCorrectedSAFTAmplitude:
+                case ReadingType.SAFTAmplitudeDepthPosition:
+                case ReadingType.MaxAmplitudeDepth:
+                case ReadingType.DefectLength:
+                case ReadingType.MinDefectLength:
+                case ReadingType.BestDepthValue:
+                case ReadingType.BestVelocityValue:
+                case ReadingType.WedgeDelayValue:
+                case ReadingType.PaintDepthValue:
+                case ReadingType.MinAmplitudePosition:
+                case ReadingType.CorrectedAmplitude:
+                case ReadingType.Depth:
+                case ReadingType.Amplitude:
+                case ReadingType.MaxAmplitude:
                     return CreateGate(type, GateID.GateIDA, UltrasoundPositionCorrectionType.Standard);
                 case ReadingType.LEGACY_EVENT_Echo_To_Echo_2:
                 case ReadingType.Echo_To_Echo_2:
