@@ -42,6 +42,21 @@ namespace Minoza.Example
             "  M8 <root folder> <latitude> <longitude>   the GPS receiver's fix geo-tags the setup while the service is enabled\n" +
             "  M5 <root folder> <cycles>        save and load a setup, record cycles through a new stream, save and load them, previews\n" +
             "  M6 <root folder> <cycles>        record cycles, export the C-scan and B-scan to text and the raw cycles\n" +
+            "  M9 <root folder> <probe model> <serial number> <frequency MHz>   probe database: browse, add, update, remove, export, import, refusals\n" +
+            "  M10 <root folder> <probe model> <elements> <wedge angle>   probe assemblies: configure, add, refuse, remove, clone, receiver\n" +
+            "  M11 <root folder> <plate thickness> <pipe diameter> <pipe thickness> <bar diameter> <material>   specimen: plate, pipe, bar, material\n" +
+            "  M12 <root folder> <plate thickness> <groove depth> <groove width>   weld templates, HAZ, fill; custom DXF weld overlay\n" +
+            "  M13 <root folder> <PA transducer,wedge> <UT transducer,wedge>   create, clone, select and remove groups; the group limit\n" +
+            "  M14 <root folder> <first,last,step> <law>...   focal laws: sectorial sweep, linear, compound, custom law file ('angle first-element aperture' a law), conventional\n" +
+            "  M15 <root folder> <index min,max,step> <depth min,max>   TFM group: computation zone, columns, zone of influence, a zone too large\n" +
+            "  M16 <root folder> <gain dB> <start,range mm> <frequency MHz> <velocity m/s>   gain, A-scan window, pulser and filters, velocity, wedge delay, units\n" +
+            "  M17 <root folder> <gate A start,width,threshold> <gate B start,width> <thickness min,max>   gates, thickness, C-scan sources\n" +
+            "  M19 <root folder> <scan mm> <index mm> <resolution mm> <preset> <scan positions...>   raster patch, preset encoders, simulated positions\n" +
+            "  M20 <root folder> <distance mm> <steps>   calibrate the first encoder: the probe moved the distance while it counted the steps\n" +
+            "  M21 <root folder> <block velocity m/s> <wedge delay us> <first echo mm> <second echo mm>   velocity, wedge delay, both combined, on a block\n" +
+            "  M22 <root folder> <sound path mm>:<amplitude %>...   sensitivity on the first reflector, TCG points on each\n" +
+            "  M23 <root folder> <UT transducer,wedge> <hole mm> <registration level mm> <sound path mm>:<amplitude %>...   conventional group: DAC on flat bottom holes, DGS on the first\n" +
+            "  M24 <root folder> <UT transducer,wedge> <sound path mm>:<amplitude %> <sound path mm>:<amplitude %> <probe separation mm> <thickness mm> <lateral wave> <back wall>   state a calibration changes and puts back, set to reference, envelope; TOFD calibrations\n" +
             "  M25 <root folder> <cycles> DAC|DGS|TCG <µs:value...>   the sizing type, the engine's curve: the A-scan's curve, the sizing reading\n" +
             "  M26 <root folder> <cycles> <scan reference> <scan measure> <list> <readings...>   the reading catalogue; readings set into a list, their values\n" +
             "  M27 <root folder> <cycles> <scan> <reference> <measure>   data cursor, cursor pairs of each axis, moving modes, C-scan clicks\n" +
@@ -51,12 +66,6 @@ namespace Minoza.Example
             "  M33 <root folder> <cycles>       record; in analysis the data cursor plays each cycle, play all, not on layout A (refused), a loaded file\n" +
             "  M34 <root folder> <alarm> And|Or <count>   alarm with no group (refused), on the current group's gate A and thickness, enabled\n" +
             "  M35 <root folder> <input>=<command>...     digital inputs: the host's actions, enabled in setup (refused), in acquisition, triggered\n" +
-            "  M9 <root folder> <probe model> <serial number> <frequency MHz>   probe database: browse, add, update, remove, export, import, refusals\n" +
-            "  M10 <root folder> <probe model> <elements> <wedge angle>   probe assemblies: configure, add, refuse, remove, clone, receiver\n" +
-            "  M11 <root folder> <plate thickness> <pipe diameter> <pipe thickness> <bar diameter> <material>   specimen: plate, pipe, bar, material\n" +
-            "  M12 <root folder> <plate thickness> <groove depth> <groove width>   weld templates, HAZ, fill; custom DXF weld overlay\n" +
-            "  M13 <root folder> <PA transducer,wedge> <UT transducer,wedge>   create, clone, select and remove groups; the group limit\n" +
-            "  M14 <root folder> <first,last,step> <law>...   focal laws: sectorial sweep, linear, compound, custom law file ('angle first-element aperture' a law), conventional\n" +
             "  M31 <root folder> <plate thickness> <colours...>   palettes (one replaced, one refused); gates, weld, legs, echoes, grid on the ACS layout\n" +
             "  M32 <root folder> <first,last,step> <plate thickness>   a sectorial sweep's beams, their ray tracing, the scan plans";
 
@@ -91,6 +100,22 @@ namespace Minoza.Example
                 case "F6": return FileJobs.Validate(ParseLayout(rest));
                 case "M5": return ModelFileJobs.SaveAndLoad(rest[0], int.Parse(rest[1]));
                 case "M6": return ModelFileJobs.Export(rest[0], int.Parse(rest[1]));
+                case "M9": return Print(ModelJobsProbe.Database(rest[0], rest[1], rest[2], double.Parse(rest[3])));
+                case "M10": return Print(ModelJobsProbe.Assemblies(rest[0], rest[1], int.Parse(rest[2]), double.Parse(rest[3])));
+                case "M11": return Print(ModelJobsSpecimen.Specimen(rest[0], double.Parse(rest[1]), double.Parse(rest[2]), double.Parse(rest[3]), double.Parse(rest[4]), rest[5]));
+                case "M12": return Print(ModelJobsSpecimen.Weld(rest[0], double.Parse(rest[1]), double.Parse(rest[2]), double.Parse(rest[3])));
+                case "M13": return Print(ModelJobsGroups.CreateCloneSelectRemove(rest[0], rest[1], rest[2]));
+                case "M14": return Print(ModelJobsGroups.FocalLaws(rest[0], rest[1], rest.Skip(2)));
+                case "M15": return Print(ModelJobsGroups.TotalFocusingMethod(rest[0], rest[1], rest[2]));
+                case "M17": return Print(ModelJobsGroups.GatesThicknessCScanSources(rest[0], rest[1], rest[2], rest[3]));
+                case "M16": return Print(ModelJobsGroups.UltrasonicParameters(rest[0], double.Parse(rest[1], CultureInfo.InvariantCulture), rest[2],
+                                                                              double.Parse(rest[3], CultureInfo.InvariantCulture), double.Parse(rest[4], CultureInfo.InvariantCulture)));
+                case "M19": return Print(ModelJobsInspection.DefineScan(rest[0], double.Parse(rest[1]), double.Parse(rest[2]), double.Parse(rest[3]), rest[4], rest.Skip(5).Select(double.Parse)));
+                case "M20": return Print(ModelJobsCalibration.CalibrateEncoder(rest[0], double.Parse(rest[1]), int.Parse(rest[2])));
+                case "M21": return Print(ModelJobsCalibration.CalibrateVelocityAndWedgeDelay(rest[0], double.Parse(rest[1]), double.Parse(rest[2]), double.Parse(rest[3]), double.Parse(rest[4])));
+                case "M22": return Print(ModelJobsCalibration.CalibrateSensitivityAndTcg(rest[0], rest.Skip(1).Select(Pair).ToList()));
+                case "M23": return Print(ModelJobsCalibration.CalibrateDacAndDgs(rest[0], rest[1], double.Parse(rest[2]), double.Parse(rest[3]), rest.Skip(4).Select(Pair).ToList()));
+                case "M24": return Print(ModelJobsCalibration.CalibrationStateAndTofd(rest[0], rest[1], Pair(rest[2]), Pair(rest[3]), double.Parse(rest[4]), double.Parse(rest[5]), double.Parse(rest[6]), double.Parse(rest[7])));
                 case "M25": return Print(ModelJobsReadings.Sizing(rest[0], int.Parse(rest[1]), rest[2], rest.Skip(3).ToList()));
                 case "M26": return Print(ModelJobsReadings.Readings(rest[0], int.Parse(rest[1]), double.Parse(rest[2]), double.Parse(rest[3]), int.Parse(rest[4]),
                                                                     rest.Skip(5).Select(name => (Minoza.Model.Reading.ReadingType)Enum.Parse(typeof(Minoza.Model.Reading.ReadingType), name)).ToList()));
@@ -101,12 +126,6 @@ namespace Minoza.Example
                 case "M33": return ModelJobsAlarms.Playback(rest[0], int.Parse(rest[1]));
                 case "M34": return ModelJobsAlarms.Alarms(rest[0], uint.Parse(rest[1]), (Minoza.Model.Tool.BooleanOperator)Enum.Parse(typeof(Minoza.Model.Tool.BooleanOperator), rest[2]), int.Parse(rest[3]));
                 case "M35": return ModelJobsAlarms.DigitalInputs(rest[0], rest.Skip(1).Select(p => p.Split('=')).ToDictionary(p => uint.Parse(p[0]), p => (Minoza.Model.DigitalInput.DigitalInputCommand)Enum.Parse(typeof(Minoza.Model.DigitalInput.DigitalInputCommand), p[1])));
-                case "M9": return Print(ModelJobsProbe.Database(rest[0], rest[1], rest[2], double.Parse(rest[3])));
-                case "M10": return Print(ModelJobsProbe.Assemblies(rest[0], rest[1], int.Parse(rest[2]), double.Parse(rest[3])));
-                case "M11": return Print(ModelJobsSpecimen.Specimen(rest[0], double.Parse(rest[1]), double.Parse(rest[2]), double.Parse(rest[3]), double.Parse(rest[4]), rest[5]));
-                case "M12": return Print(ModelJobsSpecimen.Weld(rest[0], double.Parse(rest[1]), double.Parse(rest[2]), double.Parse(rest[3])));
-                case "M13": return Print(ModelJobsGroups.CreateCloneSelectRemove(rest[0], rest[1], rest[2]));
-                case "M14": return Print(ModelJobsGroups.FocalLaws(rest[0], rest[1], rest.Skip(2)));
                 case "M31": return Print(ModelJobsLayout.Display(rest[0], double.Parse(rest[1]), rest.Skip(2).ToList()));
                 case "M32": return Print(ModelJobsLayout.Beams(rest[0], rest[1], double.Parse(rest[2])));
                 default:
@@ -122,6 +141,13 @@ namespace Minoza.Example
                 Console.WriteLine(line);
             }
             return 0;
+        }
+
+        /// <summary>Reads 'a:b' (a reflector: sound path mm, amplitude %).</summary>
+        private static Tuple<double, double> Pair(string text)
+        {
+            string[] parts = text.Split(':');
+            return Tuple.Create(double.Parse(parts[0]), double.Parse(parts[1]));
         }
 
         /// <summary>Reads a layout: one group per argument, 'ascans,points,cscansPerAscan,tfmColumns,tfmPoints'.</summary>

@@ -16,6 +16,12 @@ namespace Minoza.Model.UltrasoundTechnology
         None = TrueDepth,
 
         /// <summary>
+        /// Same as <see cref="TrueDepth"/> (<see cref="None"/>): the calibration gates grab the time of their echo, uncorrected
+        /// (the calibrations take it as the measured echo time).
+        /// </summary>
+        CentralPoint = TrueDepth,
+
+        /// <summary>
         /// Same as <see cref="TrueDepth"/>.
         /// </summary>
         True = TrueDepth,
@@ -45,10 +51,6 @@ namespace Minoza.Model.UltrasoundTechnology
         /// </summary>
         FixedTrueDepth = TrueDepth,
 
-        /// <summary>
-        /// Same as <see cref="TrueDepth"/>.
-        /// </summary>
-        WaveTravelDistanceCorrectionApplied = TrueDepth,
 
         /// <summary>
         /// Same as <see cref="TrueDepth"/>.
@@ -145,10 +147,6 @@ namespace Minoza.Model.UltrasoundTechnology
         /// </summary>
         Isonified = HalfPath,
 
-        /// <summary>
-        /// Same as <see cref="HalfPath"/>.
-        /// </summary>
-        CentralPoint = HalfPath,
 
         /// <summary>
         /// Same as <see cref="HalfPath"/>.
@@ -203,6 +201,11 @@ namespace Minoza.Model.UltrasoundTechnology
         /// <summary>
         /// Same as <see cref="FullPath"/>.
         /// </summary>
-        TransducerDelay = FullPath
+        TransducerDelay = FullPath,
+
+        /// <summary>
+        /// Same as <see cref="FullPath"/> (the correction a gate shows the full path of the wave in).
+        /// </summary>
+        WaveTravelDistanceCorrectionApplied = FullPath
     }
 }

@@ -7,6 +7,7 @@ using BaseUtil.Net.Value;
 using Minoza.BusinessCore.Calibration.Dgs;
 using Minoza.BusinessCore.Data;
 using IReadOnlySizingCurve = Minoza.Model.UltrasoundTechnology.Sizing.IReadOnlySizingCurve;
+using IReadOnlySizingPoint = Minoza.Model.UltrasoundTechnology.Sizing.IReadOnlySizingPoint;
 
 namespace Minoza.BusinessCore.Calibration
 {
@@ -113,10 +114,11 @@ namespace Minoza.BusinessCore.Calibration
             _recordedInputs.Add(inputs);
             var group = inputs?.TargetContextGroup;
             var velocity = group == null ? 0.0 : InMetersPerSecond(group.Velocity.TotalVelocity);
-            var measuredTime = inputs?.MeasuredEchoTime ?? AverageDetected(inputs?.PositionEnvelope);
-            var isValid = group != null && measuredTime.HasValue && velocity > 0.0 && inputs.TargetHalfPathInMillimeters > 0.0;
-            var expectedTime = isValid ? 2.0 * inputs.TargetHalfPathInMillimeters / MillimetersPerMeter / velocity : 0.0;
-            var correction = isValid ? measuredTime.Value - expectedTime : 0.0;
+            var timeError = inputs?.MeasuredEchoTime.HasValue == true
+                ? inputs.MeasuredEchoTime.Value - 2.0 * inputs.TargetHalfPathInMillimeters / MillimetersPerMeter / velocity
+                : AverageTimeError(inputs, group, velocity);
+            var isValid = group != null && timeError.HasValue && velocity > 0.0 && inputs.TargetHalfPathInMillimeters > 0.0;
+            var correction = isValid ? timeError.Value : 0.0;
             double? originalDelay = null;
             return new ComputedWedgeDelayResult(inputs, isValid, correction,
                 (contextIds, applyToEverything) =>
@@ -124,7 +126,7 @@ namespace Minoza.BusinessCore.Calibration
                     var wedgeDelay = group.WedgeDelay;
                     originalDelay = originalDelay ?? wedgeDelay.Value;
                     SetValue(wedgeDelay, originalDelay.Value + UnitUtils.Convert(correction, UnitType.Second, wedgeDelay.Unit));
-                    GetState(group)?.SetCalibrated(CalibrationType.Wedge, true);
+                    SetCalibratedWhenAccepted(group, CalibrationType.Wedge, applyToEverything);
                 },
                 () =>
                 {
@@ -144,13 +146,13 @@ namespace Minoza.BusinessCore.Calibration
                 : (inputs.SecondTargetEchoFullpathDistance - inputs.FirstTargetEchoFullpathDistance) / (inputs.SecondMeasuredEchoTime - inputs.FirstMeasuredEchoTime);
             var isValid = group != null && !double.IsNaN(velocity) && !double.IsInfinity(velocity) && velocity > 0.0;
             double? originalVelocity = null;
-            return new ComputedVelocityResult(inputs, isValid, isValid ? velocity : 0.0,
+            return new ComputedVelocityResult(inputs, isValid, isValid ? velocity / MillimetersPerMeter : 0.0,
                 (contextIds, applyToEverything) =>
                 {
                     var totalVelocity = group.Velocity.TotalVelocity;
                     originalVelocity = originalVelocity ?? totalVelocity.Value;
                     SetValue(totalVelocity, UnitUtils.Convert(velocity, UnitType.MeterPerSecond, totalVelocity.Unit));
-                    GetState(group)?.SetCalibrated(CalibrationType.VelocityCalibration, true);
+                    SetCalibratedWhenAccepted(group, CalibrationType.VelocityCalibration, applyToEverything);
                 },
                 () =>
                 {
@@ -230,7 +232,8 @@ namespace Minoza.BusinessCore.Calibration
                 return new DistanceGainSizingOutput(input, DistanceGainSizingStatus.InvalidInput, 0.0, gainUpdate, null);
             }
 
-            var referenceGain = (20.0 * Math.Log10(group.ReferenceAmplitude.Value / input.EchoAmplitudeInPercent)) + input.DeltaVIndB;
+            // The echo's amplitude is given as the model shows it: against the reference amplitude as the model shows it.
+            var referenceGain = (20.0 * Math.Log10(ShownReferenceAmplitude(group) / input.EchoAmplitudeInPercent)) + input.DeltaVIndB;
             var totalGain = group.GroupGain.TotalGain;
             var status = totalGain.Value + referenceGain > totalGain.Maximum
                 ? DistanceGainSizingStatus.GainMaximumExceeded
@@ -238,13 +241,60 @@ namespace Minoza.BusinessCore.Calibration
             return new DistanceGainSizingOutput(input, status, referenceGain, gainUpdate, () =>
             {
                 SetValue(group.GroupGain.ReferenceGain, referenceGain);
+                List<IReadOnlySizingPoint> curve = CreateDistanceGainSizingCurve(input, group);
                 foreach (var context in group.Contexts)
                 {
                     (context.DgsInfo as DgsContextInfo)?.Record(input);
+                    (context.DistanceGainSizing as SizingCurve)?.SetPoints(curve);
                 }
 
                 GetState(group)?.SetDistanceGainSizingCalibrated(true);
             });
+        }
+
+        // The curve of the registration level: the echo (percent) a reflector of its diameter gives at each sound path, from the
+        // reference echo brought to the reference amplitude at its sound path z0: far field laws, a disc (flat bottom hole) as
+        // (d/d0)^2 (z0/z)^2, a cylinder (side drilled hole) as (d/d0)^0.5 (z0/z)^1.5, a plane (back wall, notch) as z0/z; the specimen
+        // attenuates both ways. Positions in milliseconds of full path, from half z0 to three times z0; amplitudes as the model shows
+        // them.
+        private static List<IReadOnlySizingPoint> CreateDistanceGainSizingCurve(DistanceGainSizingInput input, IPhasedArrayConventionalContextGroup group)
+        {
+            double velocity = UnitUtils.Convert(group.Velocity.TotalVelocity.Value, group.Velocity.TotalVelocity.Unit, UnitType.MeterPerSecond);
+            double referencePath = input.EchoFullPathPositionInSecond * velocity / 2.0;
+            var curve = new List<IReadOnlySizingPoint>();
+            if (referencePath <= 0.0 || input.ReflectorDiameterInMeter <= 0.0)
+            {
+                return curve;
+            }
+
+            double sizeRatio = input.RegistrationLevelInMeter / input.ReflectorDiameterInMeter;
+            for (int step = 1; step <= 6; step++)
+            {
+                double path = referencePath * step / 2.0;
+                double law;
+                switch (input.ReflectorType)
+                {
+                    case DistanceGainSizingReflectorType.FlatBottomHole:
+                        law = sizeRatio * sizeRatio * Math.Pow(referencePath / path, 2.0);
+                        break;
+                    case DistanceGainSizingReflectorType.SideDrilledHole:
+                        law = Math.Sqrt(sizeRatio) * Math.Pow(referencePath / path, 1.5);
+                        break;
+                    default:
+                        law = referencePath / path;
+                        break;
+                }
+
+                double attenuation = Math.Pow(10.0, -2.0 * input.SpecimenAttenuationIndBPerMeter * (path - referencePath) / 20.0);
+                curve.Add(new TcgPoint(2.0 * path / velocity * 1e3, ShownReferenceAmplitude(group) * law * attenuation));
+            }
+
+            return curve;
+        }
+
+        private static double ShownReferenceAmplitude(IPhasedArrayConventionalContextGroup group)
+        {
+            return group.ReferenceAmplitude.Value * ((group as Engine.PhasedArrayConventionalContextGroup)?.ReferenceAmplitudeFactor ?? 1.0);
         }
 
         private static ComputedSensitivityResult CreateSensitivityResult(object inputs, IPhasedArrayConventionalContextGroup group,
@@ -271,7 +321,7 @@ namespace Minoza.BusinessCore.Calibration
                         SetValue(context.GainOffset, originalGains[context] + GetCorrection(corrections, id));
                     }
 
-                    GetState(group)?.SetCalibrated(CalibrationType.SENSITIVITY_CALIBRATION, true);
+                    SetCalibratedWhenAccepted(group, CalibrationType.SENSITIVITY_CALIBRATION, applyToEverything);
                 },
                 () =>
                 {
@@ -326,15 +376,41 @@ namespace Minoza.BusinessCore.Calibration
                 .ToList();
         }
 
-        private static double? AverageDetected(ICScanDataCollectionByContext envelope)
+        // The time by which the echoes of the envelope come later than the target on the beams of the contexts, on average: the
+        // envelope holds the distances of the target's kind (metres; true depths for a target depth, sound paths otherwise), their
+        // difference to the target taken along the beam of its context, there and back at the velocity.
+        private static double? AverageTimeError(WedgeDelayCalibrationInputs inputs, IPhasedArrayConventionalContextGroup group, double velocity)
         {
-            var detected = envelope?.Values.Where(datum => datum.IsDetected).Select(datum => (double)datum.Value).ToList();
-            return detected == null || detected.Count == 0 ? (double?)null : detected.Average();
+            var envelope = inputs?.PositionEnvelope;
+            if (envelope == null || group == null || velocity <= 0.0)
+            {
+                return null;
+            }
+
+            var errors = new List<double>();
+            foreach (var key in envelope.Keys.Where(key => envelope[key].IsDetected))
+            {
+                var context = group.Contexts.FirstOrDefault(candidate => candidate.ID == key.ToUint());
+                var cosine = Math.Max(0.05, Math.Cos((context?.BeamPositioning.RefractedAngle.Value ?? 0.0) * Math.PI / 180.0));
+                var error = envelope[key].Value - inputs.TargetHalfPathInMillimeters / MillimetersPerMeter;
+                errors.Add(2.0 * error / (inputs.IsTargetTrueDepth ? cosine : 1.0) / velocity);
+            }
+
+            return errors.Count == 0 ? (double?)null : errors.Average();
         }
 
         private static double InMetersPerSecond(IObservableValue<double> velocity)
         {
             return UnitUtils.Convert(velocity.Value, velocity.Unit, UnitType.MeterPerSecond);
+        }
+
+        // A result applied to its contexts is tried out; applied to everything, it is accepted: the group is calibrated then.
+        private static void SetCalibratedWhenAccepted(IPhasedArrayConventionalContextGroup group, CalibrationType calibrationType, bool applyToEverything)
+        {
+            if (applyToEverything)
+            {
+                GetState(group)?.SetCalibrated(calibrationType, true);
+            }
         }
 
         private static CalibrationState GetState(IPhasedArrayConventionalContextGroup group)

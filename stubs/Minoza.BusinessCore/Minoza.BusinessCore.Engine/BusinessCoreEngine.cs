@@ -49,6 +49,7 @@ namespace Minoza.BusinessCore.Engine
             Encoding = new EncodingSystem();
             _dataPipeline.Encoding = Encoding;
             _dataPipeline.HardDiskSpaceStatusChanged = _dataArea.RaiseHardDiskSpaceStatusChanged;
+            _dataPipeline.LayoutsUpdater = UpdateGroupLayouts;
             Mechanical = new MechanicalSystem();
             SpecimenFactory = new SpecimenFactory();
             Specimen = ValueFactory.Observable(SpecimenFactory.CreateDefaultPlate());
@@ -60,11 +61,8 @@ namespace Minoza.BusinessCore.Engine
             LateralWave = new LateralWave();
             CurrentState = State.Setup;
 
-            // Like an instrument out of the box: one phased array group on the phased array connector, with the beams of its
-            // default formation.
-            IContextGroup group = _contextGroups.CreateContextGroup(DefaultGroupId, PhasedArrayTechnology.Connectors.Keys.First(), Technology.PhasedArray);
-            PhasedArrayTechnology.GroupBeamParametersFactory.SetContextGroup(group);
-            PhasedArrayTechnology.BeamGenerator.Configure(PhasedArrayTechnology.GroupBeamParametersFactory.RecreateBeamGenerationParameters(), (IPhasedArrayConventionalContextGroup)group);
+            // Like an instrument out of the box: one phased array group on the phased array connector.
+            _contextGroups.CreateContextGroup(DefaultGroupId, PhasedArrayTechnology.Connectors.Keys.First(), Technology.PhasedArray);
         }
 
         /// <summary>
@@ -148,8 +146,21 @@ namespace Minoza.BusinessCore.Engine
             return new TofdCalibrator(group, reporter);
         }
 
+        /// <summary>
+        /// Gets or sets what the probe sits on (the host's side): while set, the phased array and conventional groups acquire the
+        /// echoes of its reflectors.
+        /// </summary>
+        public CalibrationBlock Block { get; set; }
+
         /// <summary>Gives the data pipeline the layout of every group, and tells whether data can be played back.</summary>
         internal void UpdateAcquisition(bool canPlayback)
+        {
+            UpdateGroupLayouts();
+            _dataArea.SetCanPlayback(canPlayback);
+        }
+
+        // The cycles are acquired with the settings the groups have when they are (gates, window, gains, delays).
+        private void UpdateGroupLayouts()
         {
             _dataPipeline.GroupLayouts.Clear();
             foreach (IContextGroup group in _contextGroups)
@@ -158,10 +169,9 @@ namespace Minoza.BusinessCore.Engine
             }
 
             _acquisitionSettings.Update();
-            _dataArea.SetCanPlayback(canPlayback);
         }
 
-        private static GroupLayout CreateLayout(IContextGroup group)
+        private GroupLayout CreateLayout(IContextGroup group)
         {
             var layout = new GroupLayout();
             if (group is IPhasedArrayConventionalContextGroup paGroup)
@@ -172,30 +182,72 @@ namespace Minoza.BusinessCore.Engine
                 layout.AScanStart = paGroup.AScanWindow.StartInTime.Value * TenthOfNanosecond;
                 layout.AScanRange = paGroup.AScanWindow.RangeInTime.Value * TenthOfNanosecond;
                 layout.Velocity = velocity;
-                layout.RefractedAngle = paGroup.Contexts.Count > 0 ? paGroup.Contexts[0].BeamPositioning.RefractedAngle.Value : 0.0;
+                layout.RefractedAngle = paGroup.Contexts.Count > 0 ? paGroup.Contexts[0].BeamPositioning.RefractedAngle.Value * Math.PI / 180.0 : 0.0;
+                layout.ContextRefractedAngles.AddRange(paGroup.Contexts.Select(context => context.BeamPositioning.RefractedAngle.Value * Math.PI / 180.0));
+                double depthToTime = 2.0 / (velocity * Math.Max(0.05, Math.Cos(layout.RefractedAngle)));
                 layout.Gates.Clear();
                 foreach (IGate gate in paGroup.Gates.Values.Where(g => g.IsEnabled.Value))
                 {
+                    // The gates are programmed in true depth (their C-scan window).
                     layout.Gates.Add(new GateLayout
                     {
                         Id = (ushort)gate.ID,
-                        Start = 2.0 * gate.Start.Value / velocity,
-                        Range = 2.0 * gate.Width.Value / velocity,
+                        Start = gate.CscanWindow.StartInDepth.Value * depthToTime,
+                        Range = gate.CscanWindow.RangeInDepth.Value * depthToTime,
                         Threshold = gate.Threshold.Value
                     });
                 }
+
+                AddBlockEchoes(layout, paGroup);
             }
             else if (group is ITotalFocusingMethodContextGroup tfmGroup)
             {
                 layout.TfmColumnCount = tfmGroup.ContextCollection.Count;
-                layout.TfmPointCountPerColumn = 64;
+                layout.TfmPointCountPerColumn = tfmGroup.ComputationZone.DepthOffsetCount.Value;
             }
 
             return layout;
         }
 
+        // The echoes of the reflectors of the block: at their sound path from each beam, through the velocity of the block, after the
+        // wedge delay of the block less the one the group takes off; as high as the gain of the group and of the context makes them,
+        // weaker as the sound path grows longer than the reflector's distance (a hole seen by a steeper beam), and with the gain of the time
+        // corrected gain curve of the context at their time.
+        private void AddBlockEchoes(GroupLayout layout, IPhasedArrayConventionalContextGroup group)
+        {
+            CalibrationBlock block = Block;
+            if (block == null)
+            {
+                return;
+            }
+
+            foreach (IContext context in group.Contexts)
+            {
+                double angle = context.BeamPositioning.RefractedAngle.Value * Math.PI / 180.0;
+                double gain = group.GroupGain.TotalGain.Value + context.GainOffset.Value;
+                layout.ContextEchoes.Add(block.Reflectors.Select(reflector =>
+                {
+                    double time = block.WedgeDelay + 2.0 * reflector.GetSoundPath(angle) / block.Velocity - group.WedgeDelay.Value;
+                    double timeCorrectedGain = TcgCalibrationSubprocess.GetGain(context.TimeCorrectedGainCurve.Value, time);
+                    return new EchoLayout
+                    {
+                        Time = time,
+                        Amplitude = reflector.Amplitude * reflector.Distance / reflector.GetSoundPath(angle) * Math.Pow(10.0, (gain + timeCorrectedGain) / 20.0)
+                    };
+                }).ToList());
+            }
+        }
+
         private void OnContextGroupsChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
+            // A new phased array group on the phased array connector gets the beams of its default formation.
+            foreach (IPhasedArrayConventionalContextGroup group in (e.NewItems ?? new object[0]).OfType<IPhasedArrayConventionalContextGroup>()
+                         .Where(g => g.GroupTechnology == Technology.PhasedArray && g.ConnectorTechnology == Technology.PhasedArray && g.BeamGenerationParameters == null))
+            {
+                PhasedArrayTechnology.GroupBeamParametersFactory.SetContextGroup(group);
+                PhasedArrayTechnology.BeamGenerator.Configure(PhasedArrayTechnology.GroupBeamParametersFactory.RecreateBeamGenerationParameters(), group);
+            }
+
             _setupChangedWatcher.NotifySetupChanged(nameof(ContextGroups));
             UpdateAcquisition(_dataArea.CanPlayback.Value);
         }

@@ -39,7 +39,6 @@ namespace Minoza.BusinessCore.Engine
         private readonly AngleCorrectedBeamFormationPositioningProvider _angleCorrectedProvider;
         private readonly VolumeCorrectedBeamFormationPositioningProvider _volumeCorrectedProvider;
         private readonly SoundPathBeamFormationPositioningProvider _soundPathProvider;
-        private double _referenceAmplitudeFactor = 1.0;
 
         /// <summary>
         /// Creates a group of a technology on a connector, with one beam.
@@ -56,7 +55,9 @@ namespace Minoza.BusinessCore.Engine
             WaveType = ValueFactory.Choice(BusinessCore.WaveType.Shear, _velocities.Keys);
             _ascanWindow = new AScanWindowSettings(() => Velocity.TotalVelocity.Value, 0L, 500000L, 512);
             WaveType.ValueChanged += (sender, e) => _ascanWindow.UpdateDepth();
-            Gates = new GateCollection(_ascanWindow.RangeInDepth.Value);
+            // A microsecond of full path is half the distance the sound travels in it, along the beam of the first context.
+            Gates = new GateCollection(_ascanWindow.RangeInDepth.Value * 1e-3,
+                () => Velocity.TotalVelocity.Value * 0.5e-6 * Math.Cos((_contexts.Count > 0 ? _contexts[0].BeamPositioning.RefractedAngle.Value : 0.0) * Math.PI / 180.0));
             foreach (IGate gate in Gates.Values)
             {
                 IGate enabledGate = gate;
@@ -200,8 +201,9 @@ namespace Minoza.BusinessCore.Engine
         /// <inheritdoc />
         public IVelocity Velocity => _velocities[WaveType.Value];
 
+        // The velocity of the wave the group uses (the model takes the first one as the group's).
         /// <inheritdoc />
-        public IReadOnlyDictionary<WaveType, IVelocity> Velocities => _velocities;
+        public IReadOnlyDictionary<WaveType, IVelocity> Velocities => new Dictionary<WaveType, IVelocity> { { WaveType.Value, Velocity } };
 
         /// <inheritdoc />
         public IRayTracingAccessor RayTracing { get; }
@@ -287,14 +289,14 @@ namespace Minoza.BusinessCore.Engine
         /// <inheritdoc />
         public Limits GetCompatibleRange(AscanExtraRangeType type)
         {
-            double extension = type == AscanExtraRangeType.RangeAdd10mm ? 0.010 : type == AscanExtraRangeType.StartMinus5mmRangeAdd5mm ? 0.005 : 0.0;
+            double extension = type == AscanExtraRangeType.RangeAdd10mm ? 10.0 : type == AscanExtraRangeType.StartMinus5mmRangeAdd5mm ? 5.0 : 0.0;
             return new Limits { Minimum = _ascanWindow.RangeInDepth.Minimum + extension, Maximum = _ascanWindow.RangeInDepth.Maximum };
         }
 
         /// <inheritdoc />
         public Limits GetCompatibleStart(AscanExtraRangeType type)
         {
-            double extension = type == AscanExtraRangeType.StartMinus5mmRangeAdd5mm ? 0.005 : 0.0;
+            double extension = type == AscanExtraRangeType.StartMinus5mmRangeAdd5mm ? 5.0 : 0.0;
             return new Limits { Minimum = _ascanWindow.StartInDepth.Minimum + extension, Maximum = _ascanWindow.StartInDepth.Maximum };
         }
 
@@ -319,8 +321,14 @@ namespace Minoza.BusinessCore.Engine
         /// <inheritdoc />
         public void SetReferenceAmplitudeFactor(double factor)
         {
-            _referenceAmplitudeFactor = factor;
+            ReferenceAmplitudeFactor = factor;
         }
+
+        /// <summary>
+        /// Gets the factor the model shows the amplitudes with (its percentage mode over 100): the C-scan amplitudes and the
+        /// reference amplitude alike.
+        /// </summary>
+        public double ReferenceAmplitudeFactor { get; private set; } = 1.0;
 
         /// <inheritdoc />
         public void SetToReferenceAmplitude(double amplitude)
@@ -356,7 +364,7 @@ namespace Minoza.BusinessCore.Engine
         /// <inheritdoc />
         public IDacCalibration CreateDacCalibration(ICalibrationEnvelopeGrabber envelopeGrabber, IUnitConverter<double> converter, IUnitConverter<double> dacConverter, double percentageMode)
         {
-            return new DacCalibration(envelopeGrabber, converter, dacConverter, percentageMode);
+            return new DacCalibration(this, envelopeGrabber, converter, dacConverter, percentageMode);
         }
 
         /// <inheritdoc />
@@ -419,7 +427,8 @@ namespace Minoza.BusinessCore.Engine
 
         private double GainTo(double amplitude)
         {
-            double reference = ReferenceAmplitude.Value * _referenceAmplitudeFactor;
+            // The C-scan amplitude and the reference amplitude are in the same scale (the model shows both times the factor).
+            double reference = ReferenceAmplitude.Value;
             return amplitude <= 0.0 ? 0.0 : 20.0 * Math.Log10(reference / amplitude);
         }
 

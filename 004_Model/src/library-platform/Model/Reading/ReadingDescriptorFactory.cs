@@ -75,6 +75,60 @@ namespace Minoza.Model.Reading
                 case ReadingType.Velocity:
                 case ReadingType.Velocity_2:
                 case ReadingType.Time_Of_Flight:
+                case ReadingType.WedgeDelayReference:
+                case ReadingType.WedgeDelayError:
+                case ReadingType.AmplitudeLevel:
+                case ReadingType.AmplitudeError:
+                case ReadingType.GateA_PeakAmplitude:
+                case ReadingType.Envelope:
+                case ReadingType.UT_TCG_CUR_A_AVG:
+                case ReadingType.UT_TCG_CUR_A_MIN:
+                case ReadingType.UT_TCG_CUR_A_MAX:
+                case ReadingType.Gate:
+                case ReadingType.BeamDelay:
+                case ReadingType.VelocityWedge:
+                case ReadingType.RefractedAngle:
+                case ReadingType.RefractionPoint:
+                case ReadingType.TrueDepth:
+                case ReadingType.Projection:
+                case ReadingType.TrueDepthCorrectedSoundPath:
+                case ReadingType.ProjectionCorrectedSoundPath:
+                case ReadingType.E_SP_1:
+                case ReadingType.E_SP_2:
+                case ReadingType.E_SP_3:
+                case ReadingType.E_SP_4:
+                case ReadingType.E_SP_5:
+                case ReadingType.DGS_Reflector:
+                case ReadingType.DGS_Material:
+                case ReadingType.DGS_Defect:
+                case ReadingType.DGS_TCG:
+                case ReadingType.DGS_Probe:
+                case ReadingType.SPosition:
+                case ReadingType.MinDepth:
+                case ReadingType.MaxDepth:
+                case ReadingType.LateralAmplitude:
+                case ReadingType.LateralWaveDepth:
+                case ReadingType.MaxHeight:
+                case ReadingType.DiffractionAmplitude:
+                case ReadingType.SAFTAmplitude:
+                case ReadingType.TfmMinDepth:
+                case ReadingType.TfmMaxDepth:
+                case ReadingType.MinFlankLength:
+                case ReadingType.MaxFlankLength:
+                case ReadingType.DistanceAmplitudeCorrectedSAFTAmplitude:
+                case ReadingType.SAFTAmplitudeDepthPosition:
+                case ReadingType.MaxAmplitudeDepth:
+                case ReadingType.DefectLength:
+                case ReadingType.MinDefectLength:
+                case ReadingType.BestDepthValue:
+                case ReadingType.BestVelocityValue:
+                case ReadingType.WedgeDelayValue:
+                case ReadingType.PaintDepthValue:
+                case ReadingType.MinAmplitudePosition:
+                case ReadingType.CorrectedAmplitude:
+                case ReadingType.Depth:
+                case ReadingType.Amplitude:
+                case ReadingType.MaxAmplitude:
                     return CreateGate(type, GateID.GateIDA, UltrasoundPositionCorrectionType.Standard);
                 case ReadingType.LEGACY_EVENT_Echo_To_Echo_2:
                 case ReadingType.Echo_To_Echo_2:
@@ -149,6 +203,7 @@ namespace Minoza.Model.Reading
                 case ReadingType.Thickness_Difference:
                 case ReadingType.Reduction_Rate:
                 case ReadingType.Velocity_Status:
+                case ReadingType.None:
                 case ReadingType.Echo_Count:
                 case ReadingType.Noise_Level:
                 case ReadingType.Frequency_Value:
