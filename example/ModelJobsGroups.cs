@@ -314,6 +314,52 @@ namespace Minoza.Example
             return lines;
         }
 
+        /// <summary>
+        /// M18: the current beam of the first group: selected by index (<paramref name="index"/>) and by angle
+        /// (<paramref name="angle"/> degrees, the nearest beam); then its A-scan follows gate A (tracking): in acquisition the
+        /// engine takes, in each of <paramref name="cycles"/> cycles, the beam of the highest amplitude in the gate and the
+        /// model selects it; a beam chosen by angle meanwhile is refused (the selector is read-only while tracking); in
+        /// analysis the beams are free again. Returns the lines printed.
+        /// </summary>
+        public static List<string> CurrentBeamAndTracking(string rootFolder, int index, double angle, int cycles)
+        {
+            var lines = new List<string>();
+            using (var start = ModelStart.Create(rootFolder))
+            {
+                start.Run(() =>
+                {
+                    IGroup group = start.Controller.Groups[0];
+                    IContextSelector selector = group.FormationSettings.Contexts.Value.ContextSelector;
+                    lines.Add($"group {group.ID}, {Beams(group.FormationSettings.Contexts.Value)}: {Beam(selector)}");
+                    selector.SelectedContextID.Value = index;
+                    lines.Add($"beam {index}: {Beam(selector)}");
+                    selector.CurrentContextAngle.Value = angle;
+                    lines.Add($"angle {angle}: {Beam(selector)}");
+
+                    lines.Add($"A-scan data sources: {string.Join(", ", group.DataSource.AvailableValues)}");
+                    group.DataSource.Value = Minoza.Model.Data.DataSourceType.Gate;
+                    start.StateMachine.StartAcquisition();
+                    lines.Add($"tracking gate A, acquisition: {Beam(selector)}");
+                    var pipeline = (Minoza.BusinessCore.Pipeline.DataPipeline)start.Engine.BusinessCore.DataPipeline;
+                    for (int cycle = 0; cycle < cycles; cycle++)
+                    {
+                        pipeline.PublishCycle();
+                        lines.Add($"  cycle {cycle + 1}: {Beam(selector)}");
+                    }
+
+                    int tracked = selector.SelectedContextID.Value;
+                    selector.CurrentContextAngle.Value = angle;
+                    lines.Add($"angle {angle} while tracking: {(selector.SelectedContextID.Value == tracked ? "refused, the beam selector is read-only" : "taken")}: {Beam(selector)}");
+
+                    start.StateMachine.GoToAnalysis();
+                    selector.CurrentContextAngle.Value = angle;
+                    lines.Add($"analysis, angle {angle}: {Beam(selector)}; A-scan data source {group.DataSource.Value} (read-only {group.DataSource.IsReadOnly})");
+                });
+            }
+
+            return lines;
+        }
+
         /// <summary>The name of a formation type (the enumeration has synonyms: its own name is not the one printed).</summary>
         public static string Name(FormationType type)
         {
@@ -388,6 +434,11 @@ namespace Minoza.Example
         private static string Source(CScanDataSource source)
         {
             return source.IsThickness ? "thickness" : $"{Gate(source.Gate.Value)} {(source.IsAmplitude ? "amplitude" : "position")}";
+        }
+
+        private static string Beam(IContextSelector selector)
+        {
+            return $"current beam {selector.SelectedContextID.Value} at {selector.CurrentContextAngle.Value:0.#} degrees, virtual probe aperture {selector.CurrentContextVPA.Value:0}";
         }
 
         private static string Name(WaveType waveType)

@@ -39,7 +39,8 @@ namespace Minoza.Example
             "  M14 <root folder> <first,last,step> <law>...   focal laws: sectorial sweep, linear, compound, custom law file ('angle first-element aperture' a law), conventional\n" +
             "  M15 <root folder> <index min,max,step> <depth min,max>   TFM group: computation zone, columns, zone of influence, a zone too large\n" +
             "  M16 <root folder> <gain dB> <start,range mm> <frequency MHz> <velocity m/s>   gain, A-scan window, pulser and filters, velocity, wedge delay, units\n" +
-            "  M17 <root folder> <gate A start,width,threshold> <gate B start,width> <thickness min,max>   gates, thickness, C-scan sources";
+            "  M17 <root folder> <gate A start,width,threshold> <gate B start,width> <thickness min,max>   gates, thickness, C-scan sources\n" +
+            "  M18 <root folder> <beam index> <angle> <cycles>   current beam by index and angle, tracking of gate A in acquisition";
 
         public static int Main(string[] args)
         {
@@ -69,6 +70,7 @@ namespace Minoza.Example
                 case "M14": return Print(ModelJobsGroups.FocalLaws(rest[0], rest[1], rest.Skip(2)));
                 case "M15": return Print(ModelJobsGroups.TotalFocusingMethod(rest[0], rest[1], rest[2]));
                 case "M17": return Print(ModelJobsGroups.GatesThicknessCScanSources(rest[0], rest[1], rest[2], rest[3]));
+                case "M18": return Print(ModelJobsGroups.CurrentBeamAndTracking(rest[0], int.Parse(rest[1]), double.Parse(rest[2], CultureInfo.InvariantCulture), int.Parse(rest[3])));
                 case "M16": return Print(ModelJobsGroups.UltrasonicParameters(rest[0], double.Parse(rest[1], CultureInfo.InvariantCulture), rest[2],
                                                                               double.Parse(rest[3], CultureInfo.InvariantCulture), double.Parse(rest[4], CultureInfo.InvariantCulture)));
                 default:

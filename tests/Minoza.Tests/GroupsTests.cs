@@ -185,6 +185,31 @@ namespace Minoza.Tests
             }
         }
 
+        [Fact]
+        public void M18_TrackingOnGateAFollowsTheStrongestBeamInAcquisitionAndRefusesAnotherMeanwhile()
+        {
+            using (var start = Start())
+            {
+                start.Run(() =>
+                {
+                    IGroup group = start.Controller.Groups[0];
+                    IContextSelector selector = group.FormationSettings.Contexts.Value.ContextSelector;
+                    selector.CurrentContextAngle.Value = 50;
+                    Assert.Equal(15, selector.SelectedContextID.Value);
+                    group.DataSource.Value = Minoza.Model.Data.DataSourceType.Gate;
+                    start.StateMachine.StartAcquisition();
+                    ((Minoza.BusinessCore.Pipeline.DataPipeline)start.Engine.BusinessCore.DataPipeline).PublishCycle();
+
+                    Assert.Equal(17, selector.SelectedContextID.Value);
+                    selector.CurrentContextAngle.Value = 40;
+                    Assert.Equal(17, selector.SelectedContextID.Value);
+                    start.StateMachine.GoToAnalysis();
+                    selector.CurrentContextAngle.Value = 40;
+                    Assert.Equal(5, selector.SelectedContextID.Value);
+                });
+            }
+        }
+
         private static double[] Angles(IContextCollection contexts)
         {
             return contexts.Select(c => Math.Round(c.BeamPositioning.RefractedAngle.Value, 1)).ToArray();

@@ -20,10 +20,6 @@ namespace Minoza.Model
         /// </summary>
         CONFIG = Setup,
 
-        /// <summary>
-        /// Same as <see cref="Setup"/>.
-        /// </summary>
-        OpenForSetup = Setup,
 
         /// <summary>
         /// The calibration state: a calibration is under way.
@@ -59,6 +55,11 @@ namespace Minoza.Model
         /// The analysis state: acquired or loaded data is reviewed.
         /// </summary>
         Analysis,
+
+        /// <summary>
+        /// Same as <see cref="Analysis"/> (the state the A-scan data source is kept in, any beam chosen).
+        /// </summary>
+        Modifying = Analysis,
 
         /// <summary>
         /// Same as <see cref="Analysis"/>.
@@ -116,6 +117,11 @@ namespace Minoza.Model
         Acquisition,
 
         /// <summary>
+        /// Same as <see cref="Acquisition"/> (the state a group's A-scan data source, gate tracking, applies in).
+        /// </summary>
+        OpenForSetup = Acquisition,
+
+        /// <summary>
         /// Same as <see cref="Acquisition"/>.
         /// </summary>
         STATE_ACQUISITION = Acquisition,
@@ -135,10 +141,6 @@ namespace Minoza.Model
         /// </summary>
         Standby = Acquisition,
 
-        /// <summary>
-        /// Same as <see cref="Acquisition"/>.
-        /// </summary>
-        Modifying = Acquisition,
 
         /// <summary>
         /// Same as <see cref="Acquisition"/>.

@@ -2,17 +2,18 @@
 namespace Minoza.BusinessCore.Interfaces
 {
     /// <summary>
-    /// The indexes of the pipeline configurations the engine launches by itself.
+    /// The indexes (pipeline frequencies) of the pipeline configurations of a group the engine launches by itself: those the
+    /// model's views and readings configure (Minoza.Model.Layout.Configuration.PipelineFrequency: A-scan 60, readings 5).
     /// </summary>
     public enum ConfigIndex : uint
     {
-        /// <summary>The C-scan data the engine launches for each group.</summary>
-        LaunchedSingleContextCScanData = 1,
+        /// <summary>The C-scan data the engine launches for each group (the readings').</summary>
+        LaunchedSingleContextCScanData = 5,
 
-        /// <summary>The A-scan the engine launches for each group.</summary>
-        LaunchedSingleContextAScan = 2,
+        /// <summary>The A-scan the engine launches for each group (the A-scan view's).</summary>
+        LaunchedSingleContextAScan = 60,
 
-        /// <summary>The final A-scan of the merged GPS processing.</summary>
-        MergedGpsFinalSingleContextAScan = 3
+        /// <summary>The final A-scan of the merged GPS processing (the reference rate's).</summary>
+        MergedGpsFinalSingleContextAScan = 5
     }
 }
