@@ -17,6 +17,12 @@ namespace Minoza.Tests
             return ModelStart.Create(Path.Combine(Path.GetTempPath(), "minoza-tests", Guid.NewGuid().ToString("N")));
         }
 
+        private static readonly Minoza.Model.Reading.ReadingType[] DefaultReadings =
+        {
+            Minoza.Model.Reading.ReadingType.BestDepthValue, Minoza.Model.Reading.ReadingType.BestVelocityValue, Minoza.Model.Reading.ReadingType.WedgeDelayValue,
+            Minoza.Model.Reading.ReadingType.PaintDepthValue, Minoza.Model.Reading.ReadingType.MinAmplitudePosition
+        };
+
         [Fact]
         public void M13_GroupsAreCreatedClonedAndRemovedWithTheirEngineGroupsUpToTheInstrumentsLimit()
         {
@@ -49,6 +55,10 @@ namespace Minoza.Tests
                     Assert.Equal(Technology.Conventional, onConventional.GroupTechnology.Value);
                     Assert.Equal(45, onConventional.FormationSettings.Contexts.Value.Single().BeamPositioning.RefractedAngle.Value);
                     Assert.Equal(controller.Groups.Select(g => g.ID), start.Engine.BusinessCore.ContextGroups.Select(g => g.ID));
+
+                    controller.Groups.CurrentSelection.Value = onConventional;
+                    start.StateMachine.StartAcquisition();
+                    Assert.Equal(DefaultReadings, ((Minoza.Model.IUltrasoundController)controller).ReadingsSettings.SelectedReadings.Value.Select(r => r.Type).ToArray());
                 });
             }
         }
@@ -121,6 +131,8 @@ namespace Minoza.Tests
                     formation.Type.Value = FormationType.Sectorial;
                     Assert.Equal(Technology.PhasedArray, group.GroupTechnology.Value);
                     Assert.Equal(36, formation.Contexts.Value.Count);
+                    start.StateMachine.StartAcquisition();
+                    Assert.Equal(DefaultReadings, ((Minoza.Model.IUltrasoundController)start.Controller).ReadingsSettings.SelectedReadings.Value.Select(r => r.Type).ToArray());
                 });
             }
         }

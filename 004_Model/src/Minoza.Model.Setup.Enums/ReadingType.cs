@@ -314,9 +314,6 @@ namespace Minoza.Model.Setup.Enums
         /// <summary>Best Depth Value.</summary>
         BestDepthValue,
 
-        /// <summary>Best Velocity Value.</summary>
-        BestVelocityValue,
-
         /// <summary>Wedge Delay Value.</summary>
         WedgeDelayValue,
 
@@ -389,14 +386,8 @@ namespace Minoza.Model.Setup.Enums
         /// <summary>SAFTAmplitude.</summary>
         SAFTAmplitude,
 
-        /// <summary>The peak amplitude in gate A (A%), of the C-scan data.</summary>
-        AmplitudeC,
-
         /// <summary>The thickness between the events of the thickness source, of the C-scan data.</summary>
         ThicknessC,
-
-        /// <summary>The sizing reading at the peak of gate A, against the group's sizing curve.</summary>
-        SizingDacAmplitudeC,
 
         /// <summary>The reference cursor on the scan axis.</summary>
         ScanReference,
@@ -405,6 +396,9 @@ namespace Minoza.Model.Setup.Enums
         ScanMeasurement,
 
         /// <summary>The distance between the scan cursors.</summary>
-        ScanMeasurementReferenceDelta
+        ScanMeasurementReferenceDelta,
+
+        /// <summary>Best Velocity Value: the velocity reading (same as Velocity).</summary>
+        BestVelocityValue = Velocity
     }
 }
