@@ -151,6 +151,7 @@ namespace Minoza.Tests
                     Assert.True(sscan.IsWeldOverlayVisible.Value);
                     Assert.NotEmpty(sscan.WeldOverlay.Sections);
                     Assert.NotEmpty(sscan.Legs);
+                    Assert.Equal(controller.Groups.CurrentSelection.Value.FormationSettings.Contexts.Value.Count, Assert.Single(sscan.Gates).Segments.Count);
                     display.ShowWeld.Value = false;
                     display.ShowGates.Value = false;
                     Assert.False(sscan.IsWeldOverlayVisible.Value);

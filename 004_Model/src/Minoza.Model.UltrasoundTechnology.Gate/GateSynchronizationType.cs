@@ -26,6 +26,11 @@ namespace Minoza.Model.UltrasoundTechnology.Gate
         Pulse = None,
 
         /// <summary>
+        /// Same as <see cref="None"/>: what the source converters read the main bang back as, and turn into the main bang.
+        /// </summary>
+        HeightOfGateA = None,
+
+        /// <summary>
         /// On the crossing of the gate I.
         /// </summary>
         OnGateICrossing,
@@ -56,19 +61,14 @@ namespace Minoza.Model.UltrasoundTechnology.Gate
         SecondEchoSynchronized = EndOfGateA,
 
         /// <summary>
-        /// On the peak (height) of the gate A.
+        /// On the peak of the gate A.
         /// </summary>
-        HeightOfGateA,
+        Gate2Peak,
 
         /// <summary>
-        /// Same as <see cref="HeightOfGateA"/>.
+        /// Same as <see cref="Gate2Peak"/>.
         /// </summary>
-        Gate2Peak = HeightOfGateA,
-
-        /// <summary>
-        /// Same as <see cref="HeightOfGateA"/>.
-        /// </summary>
-        ToAlarmGateSynchronized = HeightOfGateA,
+        ToAlarmGateSynchronized = Gate2Peak,
 
         /// <summary>
         /// On the crossing (end) of the gate B.
