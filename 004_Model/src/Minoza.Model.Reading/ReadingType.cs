@@ -2788,9 +2788,19 @@ namespace Minoza.Model.Reading
         YieldTensileWelds,
 
         /// <summary>
+        /// Best Depth Value (a reading of the setup's reading lists).
+        /// </summary>
+        BestDepthValue,
+
+        /// <summary>
         /// Defect Length (a reading of the setup's reading lists).
         /// </summary>
         DefectLength,
+
+        /// <summary>
+        /// Depth (a reading of the setup's reading lists).
+        /// </summary>
+        Depth,
 
         /// <summary>
         /// Diffraction Amplitude (a reading of the setup's reading lists).
@@ -2813,6 +2823,16 @@ namespace Minoza.Model.Reading
         LateralWaveDepth,
 
         /// <summary>
+        /// Max Amplitude (a reading of the setup's reading lists).
+        /// </summary>
+        MaxAmplitude,
+
+        /// <summary>
+        /// Max Amplitude Depth (a reading of the setup's reading lists).
+        /// </summary>
+        MaxAmplitudeDepth,
+
+        /// <summary>
         /// Max Depth (a reading of the setup's reading lists).
         /// </summary>
         MaxDepth,
@@ -2828,6 +2848,11 @@ namespace Minoza.Model.Reading
         MaxHeight,
 
         /// <summary>
+        /// Min Amplitude Position (a reading of the setup's reading lists).
+        /// </summary>
+        MinAmplitudePosition,
+
+        /// <summary>
         /// Min Defect Length (a reading of the setup's reading lists).
         /// </summary>
         MinDefectLength,
@@ -2841,6 +2866,11 @@ namespace Minoza.Model.Reading
         /// Min Flank Length (a reading of the setup's reading lists).
         /// </summary>
         MinFlankLength,
+
+        /// <summary>
+        /// Paint Depth Value (a reading of the setup's reading lists).
+        /// </summary>
+        PaintDepthValue,
 
         /// <summary>
         /// SAFT Amplitude (a reading of the setup's reading lists).
@@ -2866,6 +2896,11 @@ namespace Minoza.Model.Reading
         /// Tfm Min Depth (a reading of the setup's reading lists).
         /// </summary>
         TfmMinDepth,
+
+        /// <summary>
+        /// Wedge Delay Value (a reading of the setup's reading lists).
+        /// </summary>
+        WedgeDelayValue,
 
         /// <summary>
         /// The peak amplitude in gate A, as the C-scan reading accessor reads it (same as <see cref="GateAmplitude"/>, the data the pipeline configuration asks for).
@@ -2943,43 +2978,8 @@ namespace Minoza.Model.Reading
         CorrectedAmplitude = SizingDacAmplitudeC,
 
         /// <summary>
-        /// The velocity of the gate A echo, as the default reading lists name it (same as <see cref="Velocity"/>).
+        /// The velocity, as the default reading lists name it (same as <see cref="Velocity"/>).
         /// </summary>
-        BestVelocityValue = Velocity,
-
-        /// <summary>
-        /// The depth of the gate A echo along the angled beam, as the default reading lists name it (same as <see cref="Oblique_Thickness"/>: gate A, standard position correction).
-        /// </summary>
-        BestDepthValue = Oblique_Thickness,
-
-        /// <summary>
-        /// The wedge delay, a time value, as the default reading lists name it (same as <see cref="IEMethodToF"/>: a time value, no gate).
-        /// </summary>
-        WedgeDelayValue = IEMethodToF,
-
-        /// <summary>
-        /// The paint (coating) thickness, as the default reading lists name it (same as <see cref="Coating_Thickness"/>).
-        /// </summary>
-        PaintDepthValue = Coating_Thickness,
-
-        /// <summary>
-        /// The surface position of the gate A echo, as the default reading lists name it (same as <see cref="Gate1S"/>: gate A, beam skew correction).
-        /// </summary>
-        MinAmplitudePosition = Gate1S,
-
-        /// <summary>
-        /// The depth of the gate A peak, as the default reading lists name it (same as <see cref="TimeAmplitude1A"/>: gate A, depth correction).
-        /// </summary>
-        MaxAmplitudeDepth = TimeAmplitude1A,
-
-        /// <summary>
-        /// The depth of the gate A echo, as the default reading lists name it (same as <see cref="Surface_Echo_Amplitude_1"/>: gate A, depth correction).
-        /// </summary>
-        Depth = Surface_Echo_Amplitude_1,
-
-        /// <summary>
-        /// The maximum of gate A on its synchronization, as the default reading lists name it (same as <see cref="Gate1A"/>).
-        /// </summary>
-        MaxAmplitude = Gate1A
+        BestVelocityValue = Velocity
     }
 }

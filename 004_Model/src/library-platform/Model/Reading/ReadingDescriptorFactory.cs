@@ -75,6 +75,29 @@ namespace Minoza.Model.Reading
                 case ReadingType.Velocity:
                 case ReadingType.Velocity_2:
                 case ReadingType.Time_Of_Flight:
+                case ReadingType.SPosition:
+                case ReadingType.MinDepth:
+                case ReadingType.MaxDepth:
+                case ReadingType.LateralAmplitude:
+                case ReadingType.LateralWaveDepth:
+                case ReadingType.MaxHeight:
+                case ReadingType.DiffractionAmplitude:
+                case ReadingType.SAFTAmplitude:
+                case ReadingType.TfmMinDepth:
+                case ReadingType.TfmMaxDepth:
+                case ReadingType.MinFlankLength:
+                case ReadingType.MaxFlankLength:
+                case ReadingType.DistanceAmplitudeCorrectedSAFTAmplitude:
+                case ReadingType.SAFTAmplitudeDepthPosition:
+                case ReadingType.MaxAmplitudeDepth:
+                case ReadingType.DefectLength:
+                case ReadingType.MinDefectLength:
+                case ReadingType.BestDepthValue:
+                case ReadingType.WedgeDelayValue:
+                case ReadingType.PaintDepthValue:
+                case ReadingType.MinAmplitudePosition:
+                case ReadingType.Depth:
+                case ReadingType.MaxAmplitude:
                     return CreateGate(type, GateID.GateIDA, UltrasoundPositionCorrectionType.Standard);
                 case ReadingType.LEGACY_EVENT_Echo_To_Echo_2:
                 case ReadingType.Echo_To_Echo_2:
