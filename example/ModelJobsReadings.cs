@@ -305,7 +305,7 @@ namespace Minoza.Example
         {
             return $"indication {indication.Identifier.ToUint()} of group {indication.Group.AutoName} '{indication.Comment.Value}' " +
                    $"{indication.DefectType.Value?.Name.Value} {indication.EvaluationStatus.Value}: " +
-                   string.Join(", ", indication.Entries.Select(e => $"{(e.IsKeyInformation ? e.Type.PositionType.ToString() : e.Caption.Value)} {Number(e.Value)}"));
+                   string.Join(", ", indication.Entries.Select(e => $"{(e.IsKeyInformation ? e.Type.PositionType.ToString() : e.Caption.Value)} {Number(e.Value)}{(e.IsKeyInformation || e.Status == ReadingStatus.Ok ? "" : $" ({e.Status})")}"));
         }
 
         /// <summary>The readings of the list shown, once the model's thread took the values of the cycles published.</summary>

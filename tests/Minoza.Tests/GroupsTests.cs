@@ -132,7 +132,9 @@ namespace Minoza.Tests
                     Assert.Equal(Technology.PhasedArray, group.GroupTechnology.Value);
                     Assert.Equal(36, formation.Contexts.Value.Count);
                     start.StateMachine.StartAcquisition();
-                    Assert.Equal(DefaultReadings, ((Minoza.Model.IUltrasoundController)start.Controller).ReadingsSettings.SelectedReadings.Value.Select(r => r.Type).ToArray());
+                    var readings = ((Minoza.Model.IUltrasoundController)start.Controller).ReadingsSettings.SelectedReadings.Value;
+                    Assert.Equal(DefaultReadings, readings.Select(r => r.Type).ToArray());
+                    Assert.Equal(group.Velocity.TotalVelocity.Value, readings[1].Value, 3);
                 });
             }
         }

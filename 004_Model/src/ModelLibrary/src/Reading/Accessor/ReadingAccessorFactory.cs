@@ -223,6 +223,9 @@ namespace Minoza.Model.Reading.Accessor
                 case ReadingType.NumberOfPointPerTransverseWave:
                     return new NumericReadingAccessor(this._group.FormationSettings?.TotalFocusingMethod.Value?.NumberOfPointsPerTransverseWavelength);
 
+                case ReadingType.Velocity:
+                    return new BasicNumericReadingAccessor(() => this.GetGroupTotalVelocity().Value);
+
                 case ReadingType.AmplitudeFidelity:
                     return new NumericReadingAccessor(this._group.FormationSettings?.TotalFocusingMethod.Value?.AmplitudeFidelity);
 
