@@ -67,7 +67,8 @@ namespace Minoza.Example
             "  M34 <root folder> <alarm> And|Or <count>   alarm with no group (refused), on the current group's gate A and thickness, enabled\n" +
             "  M35 <root folder> <input>=<command>...     digital inputs: the host's actions, enabled in setup (refused), in acquisition, triggered\n" +
             "  M31 <root folder> <plate thickness> <colours...>   palettes (one replaced, one refused); gates, weld, legs, echoes, grid on the ACS layout\n" +
-            "  M32 <root folder> <first,last,step> <plate thickness>   a sectorial sweep's beams, their ray tracing, the scan plans";
+            "  M32 <root folder> <first,last,step> <plate thickness>   a sectorial sweep's beams, their ray tracing, the scan plans\n" +
+            "  M18 <root folder> <beam index> <angle> <cycles>   current beam by index and angle, tracking of gate A in acquisition";
 
         public static int Main(string[] args)
         {
@@ -128,6 +129,7 @@ namespace Minoza.Example
                 case "M35": return ModelJobsAlarms.DigitalInputs(rest[0], rest.Skip(1).Select(p => p.Split('=')).ToDictionary(p => uint.Parse(p[0]), p => (Minoza.Model.DigitalInput.DigitalInputCommand)Enum.Parse(typeof(Minoza.Model.DigitalInput.DigitalInputCommand), p[1])));
                 case "M31": return Print(ModelJobsLayout.Display(rest[0], double.Parse(rest[1]), rest.Skip(2).ToList()));
                 case "M32": return Print(ModelJobsLayout.Beams(rest[0], rest[1], double.Parse(rest[2])));
+                case "M18": return Print(ModelJobsGroups.CurrentBeamAndTracking(rest[0], int.Parse(rest[1]), double.Parse(rest[2], CultureInfo.InvariantCulture), int.Parse(rest[3])));
                 default:
                     Console.WriteLine(Usage);
                     return 1;

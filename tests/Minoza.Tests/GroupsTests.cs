@@ -17,6 +17,12 @@ namespace Minoza.Tests
             return ModelStart.Create(Path.Combine(Path.GetTempPath(), "minoza-tests", Guid.NewGuid().ToString("N")));
         }
 
+        private static readonly Minoza.Model.Reading.ReadingType[] DefaultReadings =
+        {
+            Minoza.Model.Reading.ReadingType.BestDepthValue, Minoza.Model.Reading.ReadingType.BestVelocityValue, Minoza.Model.Reading.ReadingType.WedgeDelayValue,
+            Minoza.Model.Reading.ReadingType.PaintDepthValue, Minoza.Model.Reading.ReadingType.MinAmplitudePosition
+        };
+
         [Fact]
         public void M13_GroupsAreCreatedClonedAndRemovedWithTheirEngineGroupsUpToTheInstrumentsLimit()
         {
@@ -49,6 +55,10 @@ namespace Minoza.Tests
                     Assert.Equal(Technology.Conventional, onConventional.GroupTechnology.Value);
                     Assert.Equal(45, onConventional.FormationSettings.Contexts.Value.Single().BeamPositioning.RefractedAngle.Value);
                     Assert.Equal(controller.Groups.Select(g => g.ID), start.Engine.BusinessCore.ContextGroups.Select(g => g.ID));
+
+                    controller.Groups.CurrentSelection.Value = onConventional;
+                    start.StateMachine.StartAcquisition();
+                    Assert.Equal(DefaultReadings, ((Minoza.Model.IUltrasoundController)controller).ReadingsSettings.SelectedReadings.Value.Select(r => r.Type).ToArray());
                 });
             }
         }
@@ -121,6 +131,10 @@ namespace Minoza.Tests
                     formation.Type.Value = FormationType.Sectorial;
                     Assert.Equal(Technology.PhasedArray, group.GroupTechnology.Value);
                     Assert.Equal(36, formation.Contexts.Value.Count);
+                    start.StateMachine.StartAcquisition();
+                    var readings = ((Minoza.Model.IUltrasoundController)start.Controller).ReadingsSettings.SelectedReadings.Value;
+                    Assert.Equal(DefaultReadings, readings.Select(r => r.Type).ToArray());
+                    Assert.Equal(group.Velocity.TotalVelocity.Value, readings[1].Value, 3);
                 });
             }
         }
@@ -181,6 +195,35 @@ namespace Minoza.Tests
                     gateB.IsEnabled.Value = false;
                     Assert.DoesNotContain(group.ThicknessSource.AvailableValues, source => source.Measure2 != null);
                     Assert.DoesNotContain(group.CScanDataSources, source => !source.Value.IsThickness && source.Value.Gate.Value == GateID.GateB);
+                });
+            }
+        }
+
+        [Fact]
+        public void M18_TrackingOnGateAFollowsTheStrongestBeamInAcquisitionAndRefusesAnotherMeanwhile()
+        {
+            using (var start = Start())
+            {
+                start.Run(() =>
+                {
+                    IGroup group = start.Controller.Groups[0];
+                    IContextSelector selector = group.FormationSettings.Contexts.Value.ContextSelector;
+                    selector.CurrentContextAngle.Value = 50;
+                    Assert.Equal(15, selector.SelectedContextID.Value);
+                    group.DataSource.Value = Minoza.Model.Data.DataSourceType.Gate;
+                    start.StateMachine.StartAcquisition();
+                    var pipeline = (Minoza.BusinessCore.Pipeline.DataPipeline)start.Engine.BusinessCore.DataPipeline;
+                    uint strongest = 0;
+                    pipeline.TrackedContextChanged += id => strongest = id;
+                    pipeline.PublishCycle();
+
+                    Assert.NotEqual(15u, strongest);
+                    Assert.Equal((int)strongest, selector.SelectedContextID.Value);
+                    selector.CurrentContextAngle.Value = 40;
+                    Assert.Equal((int)strongest, selector.SelectedContextID.Value);
+                    start.StateMachine.GoToAnalysis();
+                    selector.CurrentContextAngle.Value = 40;
+                    Assert.Equal(5, selector.SelectedContextID.Value);
                 });
             }
         }

@@ -2788,24 +2788,9 @@ namespace Minoza.Model.Reading
         YieldTensileWelds,
 
         /// <summary>
-        /// Amplitude (a reading of the setup's reading lists).
-        /// </summary>
-        Amplitude,
-
-        /// <summary>
         /// Best Depth Value (a reading of the setup's reading lists).
         /// </summary>
         BestDepthValue,
-
-        /// <summary>
-        /// Best Velocity Value (a reading of the setup's reading lists).
-        /// </summary>
-        BestVelocityValue,
-
-        /// <summary>
-        /// Corrected Amplitude (a reading of the setup's reading lists).
-        /// </summary>
-        CorrectedAmplitude,
 
         /// <summary>
         /// Defect Length (a reading of the setup's reading lists).
@@ -2980,6 +2965,21 @@ namespace Minoza.Model.Reading
         /// <summary>
         /// The distance between the scan cursors, as the reading descriptor factory names it (same as <see cref="ScanMeasurementReferenceDelta"/>).
         /// </summary>
-        Scan_Position_Remote_2 = ScanMeasurementReferenceDelta
+        Scan_Position_Remote_2 = ScanMeasurementReferenceDelta,
+
+        /// <summary>
+        /// The peak amplitude in gate A, as the default reading lists of a group name it (same as <see cref="GateAmplitude"/>, A%).
+        /// </summary>
+        Amplitude = GateAmplitude,
+
+        /// <summary>
+        /// The gate A amplitude corrected by the group's sizing curve, as the default reading lists name it (same as <see cref="SizingDacAmplitudeC"/>).
+        /// </summary>
+        CorrectedAmplitude = SizingDacAmplitudeC,
+
+        /// <summary>
+        /// The velocity, as the default reading lists name it (same as <see cref="Velocity"/>).
+        /// </summary>
+        BestVelocityValue = Velocity
     }
 }

@@ -121,13 +121,10 @@ namespace Minoza.Model.Reading
                 case ReadingType.DefectLength:
                 case ReadingType.MinDefectLength:
                 case ReadingType.BestDepthValue:
-                case ReadingType.BestVelocityValue:
                 case ReadingType.WedgeDelayValue:
                 case ReadingType.PaintDepthValue:
                 case ReadingType.MinAmplitudePosition:
-                case ReadingType.CorrectedAmplitude:
                 case ReadingType.Depth:
-                case ReadingType.Amplitude:
                 case ReadingType.MaxAmplitude:
                     return CreateGate(type, GateID.GateIDA, UltrasoundPositionCorrectionType.Standard);
                 case ReadingType.LEGACY_EVENT_Echo_To_Echo_2:
