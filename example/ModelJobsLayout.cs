@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Minoza.BusinessCore.Engine;
 using Minoza.BusinessCore.Pipeline;
 using Minoza.Model;
 using Minoza.Model.Data;
@@ -9,10 +10,12 @@ using Minoza.Model.Display.Palette;
 using Minoza.Model.Display.RayTracing;
 using Minoza.Model.Layout;
 using Minoza.Model.Layout.Axes;
+using Minoza.Model.Layout.Data;
 using Minoza.Model.Layout.Disposition;
 using Minoza.Model.Layout.Scans;
 using Minoza.Model.Setup;
 using Minoza.Model.UltrasoundTechnology;
+using Minoza.Model.UltrasoundTechnology.Calibration;
 using ScanType = Minoza.Model.Layout.ScanType;
 
 namespace Minoza.Example
@@ -146,7 +149,9 @@ namespace Minoza.Example
         /// M31: the palettes of each kind; the amplitude palette replaced by <paramref name="colours"/> (a second one, which the
         /// palettes do not hold, refused); the plate <paramref name="plateThickness"/> mm thick with a weld; in acquisition on
         /// the ACS layout, the overlays the scans hold and what the display options switch: the gates on the A-scan and the
-        /// S-scan, the weld and the legs over the S-scan, the centre line, the number of echoes, the A-scan grid.
+        /// S-scan, the weld and the legs over the S-scan, the centre line, the number of echoes, the A-scan grid, the envelope (the A-scan's
+        /// curves, cycle by cycle); then the TCG calibration on a reflector at the plate's thickness: its envelope scan (the envelope over the
+        /// beams, before and after a gain change) and the overlays over the beams before the first one calibrated, which follow it.
         /// </summary>
         public static List<string> Display(string rootFolder, double plateThickness, IReadOnlyList<string> colours)
         {
@@ -210,6 +215,37 @@ namespace Minoza.Example
                     display.ShowAscanGrid.Value = true;
                     display.AscanGridUltrasoundCellQuantity.Value = 8;
                     lines.Add($"weld and gates shown again, 3 echoes, A-scan grid of 8 ultrasound cells: echoes {display.EchoQuantity.Value}, A-scan grid shown {ascan.Grid.IsVisible.Value} ({ascan.Grid.HorizontalAxisDefinition?.CellQuantity?.Value} x {ascan.Grid.VerticalAxisDefinition?.CellQuantity?.Value} cells); {overlays()}");
+
+                    // The envelope option: the curves the A-scan hands its view (0 the signal, 1 and 2 the lower and upper envelopes), cycle by cycle.
+                    var pipeline = (DataPipeline)start.Engine.BusinessCore.DataPipeline;
+                    var curves = new List<string>();
+                    ascan.SubscribeCycleHandler(cycle => curves.Add(Describe(cycle, set => Enumerable.Range(0, set.PointCount).Select(set.AmplitudeAt))));
+                    foreach (bool shown in new[] { false, true, true })
+                    {
+                        display.ShowEnvelope.Value = shown;
+                        pipeline.PublishCycle();
+                    }
+                    lines.Add($"envelope hidden, then shown over 2 cycles: A-scan curves {string.Join("; ", curves)}");
+
+                    // The envelope scan of the TCG calibration's layout, on a reflector at the plate's thickness (sound path, 5 % at 0 dB): the
+                    // envelope over the beams (0, 1 uncorrected, 2 the cycle's gate A), the overlays over the beams before the first one calibrated.
+                    IGroup group = controller.Groups.CurrentSelection.Value;
+                    ((BusinessCoreEngine)start.Engine.BusinessCore).Block = new CalibrationBlock(group.Velocity.TotalVelocity.Value, 0.0,
+                        new[] { new Reflector(plateThickness * 1e-3, false, 5) });
+                    start.StateMachine.GoToCalibration();
+                    ISignalCorrectionByPositionCurveEditor tcg = controller.CalibrationModel.StartTimeCorrectedGainCalibration();
+                    tcg.GateAStart.Value = plateThickness - 5;
+                    tcg.GateAWidth.Value = 10;
+                    IEnvelopeScan envelope = tcg.LayoutDisplayed.GetScansOfType<IEnvelopeScan>().Single();
+                    curves.Clear();
+                    envelope.SubscribeCycleHandler(cycle => curves.Add(Describe(cycle, set => set.AbsoluteYValues)));
+                    pipeline.PublishCycle();
+                    group.AmplitudeSettings.TotalGain.Value -= 6;
+                    pipeline.PublishCycle();
+                    lines.Add($"TCG calibration, layout '{tcg.LayoutDisplayed.Name}', gate A {tcg.GateAStart.Value:0.##} mm + {tcg.GateAWidth.Value:0.##} mm, a cycle, " +
+                              $"then {group.AmplitudeSettings.TotalGain.Value:0.#} dB (the envelope restarts) and a cycle: envelope scan curves {string.Join("; ", curves)}; first beam {tcg.FirstContext.CurrentContextAngle.Value}: overlays {Describe(envelope.EnvelopeOverlays)}");
+                    tcg.FirstContext.SelectedContextID.Value = 5;
+                    lines.Add($"first beam {tcg.FirstContext.CurrentContextAngle.Value}: overlays {Describe(envelope.EnvelopeOverlays)}");
                 });
             }
             return lines;
@@ -285,6 +321,16 @@ namespace Minoza.Example
         private static string Describe(VolumePosition position)
         {
             return $"({position.Index:0.###}, {position.Depth:0.###})";
+        }
+
+        private static string Describe(ITwoDimensionalCycle cycle, Func<ITwoDimensionalDataSet, IEnumerable<float>> amplitudes)
+        {
+            return string.Join(", ", cycle.DataSets.Values.Select(set => $"{set.Id}: {set.PointCount} points, peak {amplitudes(set).DefaultIfEmpty().Max():0.##}"));
+        }
+
+        private static string Describe(IEnumerable<IEnvelopeOverlay> overlays)
+        {
+            return "[" + string.Join(" ", overlays.Select(overlay => $"{overlay.StartAngle:0.#}..{overlay.EndAngle:0.#} shown {overlay.IsVisible.Value}")) + "]";
         }
 
         private static string Describe(IPalette palette)

@@ -66,7 +66,7 @@ namespace Minoza.Example
             "  M33 <root folder> <cycles>       record; in analysis the data cursor plays each cycle, play all, not on layout A (refused), a loaded file\n" +
             "  M34 <root folder> <alarm> And|Or <count>   alarm with no group (refused), on the current group's gate A and thickness, enabled\n" +
             "  M35 <root folder> <input>=<command>...     digital inputs: the host's actions, enabled in setup (refused), in acquisition, triggered\n" +
-            "  M31 <root folder> <plate thickness> <colours...>   palettes (one replaced, one refused); gates, weld, legs, echoes, grid on the ACS layout\n" +
+            "  M31 <root folder> <plate thickness> <colours...>   palettes (one replaced, one refused); gates, weld, legs, echoes, grid, envelope on the ACS layout; the TCG envelope scan's overlays\n" +
             "  M32 <root folder> <first,last,step> <plate thickness>   a sectorial sweep's beams, their ray tracing, the scan plans\n" +
             "  M18 <root folder> <beam index> <angle> <cycles>   current beam by index and angle, tracking of gate A in acquisition";
 

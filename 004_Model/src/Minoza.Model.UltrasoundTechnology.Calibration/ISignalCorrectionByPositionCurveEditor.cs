@@ -1,4 +1,5 @@
 using BaseUtil.Net.Value.Presentation;
+using Minoza.Model.Layout;
 using Minoza.Model.UltrasoundTechnology.Sizing;
 
 namespace Minoza.Model.UltrasoundTechnology.Calibration
@@ -12,6 +13,16 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
         /// Gets the points of the curve of the beam selected.
         /// </summary>
         ISignalCorrectionByPositionCurve CurveData { get; }
+
+        /// <summary>
+        /// Gets the layout the calibration shows.
+        /// </summary>
+        ILayout LayoutDisplayed { get; }
+
+        /// <summary>
+        /// Gets the selector of the first beam the curve is edited on.
+        /// </summary>
+        IContextSelector FirstContext { get; }
 
         /// <summary>
         /// Gets the start of the gate A.
