@@ -157,6 +157,15 @@ namespace Minoza.Tests
                     Assert.False(sscan.IsWeldOverlayVisible.Value);
                     Assert.False(sscan.AreEnabledGatesVisible.Value);
                     Assert.False(layout.GetScansOfType<IAscan>().Single().AreEnabledGatesVisible.Value);
+
+                    // The TCG calibration's envelope scan: an overlay over the beams before the first one calibrated.
+                    start.StateMachine.GoToCalibration();
+                    var tcg = controller.CalibrationModel.StartTimeCorrectedGainCalibration();
+                    var envelope = tcg.LayoutDisplayed.GetScansOfType<IEnvelopeScan>().Single();
+                    Assert.Empty(envelope.EnvelopeOverlays);
+                    tcg.FirstContext.SelectedContextID.Value = 5;
+                    var overlay = Assert.Single(envelope.EnvelopeOverlays);
+                    Assert.Equal(new[] { 35.0, 40.0 }, new[] { overlay.StartAngle, overlay.EndAngle });
                 });
             }
         }
