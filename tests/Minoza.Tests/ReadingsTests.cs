@@ -41,11 +41,12 @@ namespace Minoza.Tests
         }
 
         [Fact]
-        public void M25_DacCurveOfTheBeamIsTheAscansCurveAndSizesTheGateEchoUntilTheEchoIsPastIt()
+        public void M25_DacCurveOfTheBeamIsTheAscansCurveAndSizesTheGateEchoUntilTheEchoIsPastItAndATcgCurveLiesWhereItDid()
         {
             using (var start = ModelStart.Create(NewFolder()))
             {
                 SizingCurve curve = null;
+                double[] dacPlaces = null;
                 start.Run(() =>
                 {
                     var controller = (IUltrasoundController)start.Controller;
@@ -58,6 +59,7 @@ namespace Minoza.Tests
                     Assert.True(shown.IsVisible);
                     Assert.Equal(3, shown.RatioOfXAxisValues.Count);
                     Assert.Equal(2.0, shown.RatioOfYAxisValues[0] / shown.RatioOfYAxisValues[1], 6);
+                    dacPlaces = shown.RatioOfXAxisValues.ToArray();
                     Publish(start, 2);
                 });
 
@@ -73,6 +75,24 @@ namespace Minoza.Tests
                     Publish(start, 1);
                 });
                 Assert.Equal(ReadingStatus.NotComputed, Reading(start, ReadingType.SizingDacAmplitudeC).Status.Value);
+
+                // A TCG curve of the same positions lies on the A-scan's ultrasound axis where the DAC curve did.
+                start.Run(() =>
+                {
+                    var controller = (IUltrasoundController)start.Controller;
+                    start.StateMachine.GoToSetup();
+                    controller.Groups.CurrentSelection.Value.Sizing.SizingType.Value = SizingType.Tcg;
+                    var tcg = (SizingCurve)((IPhasedArrayConventionalContextGroup)start.Engine.BusinessCore.ContextGroups[0]).Contexts[0].TimeCorrectedGainCurve.Value;
+                    tcg.SetPoints(new[] { new TcgPoint(0.01, 0), new TcgPoint(0.02, 6), new TcgPoint(0.04, 12) });
+                    start.StateMachine.StartAcquisition();
+                    ISizingCurve shown = controller.DisplaySettings.Layout.Selected.Value.GetScansOfType<IAscan>().Single().SizingCurve;
+                    Assert.Equal(SizingType.Tcg, shown.SizingType);
+                    Assert.Equal(dacPlaces.Length, shown.RatioOfXAxisValues.Count);
+                    for (int i = 0; i < dacPlaces.Length; i++)
+                    {
+                        Assert.Equal(dacPlaces[i], shown.RatioOfXAxisValues[i], 6);
+                    }
+                });
             }
         }
 
