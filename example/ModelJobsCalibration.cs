@@ -254,14 +254,7 @@ namespace Minoza.Example
                 IGate gateA = null;
                 start.Run(() =>
                 {
-                    IProbeAssembly assembly = start.Controller.ConventionalTechnology.Connector.AddProbeAssembly();
-                    ModelJobsGroups.UseProbe(assembly.Pulser, conventionalProbe);
-                    group = start.Controller.Groups.Last();
-                    start.Controller.Groups.CurrentSelection.Value = group;
-                    group.AmplitudeSettings.TotalGain.Value = 0;
-                    double wedgeDelay = UnitUtils.Convert(group.WedgeDelay.Value, group.WedgeDelay.Unit, UnitType.Second);
-                    Engine(start).Block = new CalibrationBlock(group.Velocity.TotalVelocity.Value, wedgeDelay,
-                        reflectors.Select(reflector => new Reflector(reflector.Item1 * 1e-3, false, reflector.Item2)));
+                    group = AddConventionalGroupOnBlock(start, conventionalProbe, reflectors);
                     lines.Add($"group {group.UserName.Value} ({ModelJobs.Name(group.GroupTechnology.Value)}) on {conventionalProbe}: velocity " +
                               $"{group.Velocity.TotalVelocity.Value:0} m/s, gain {group.AmplitudeSettings.TotalGain.Value:0.#} dB, reference amplitude " +
                               $"{group.AmplitudeSettings.ReferenceAmplitude.Value:0.#} %");
@@ -322,6 +315,21 @@ namespace Minoza.Example
             return lines;
         }
 
+        // A conventional probe assembly added and its group selected, at 0 dB, on the engine's block of the given reflectors
+        // (sound path mm, amplitude % at 0 dB) at the group's velocity and wedge delay.
+        private static IGroup AddConventionalGroupOnBlock(ModelStart start, string conventionalProbe, IEnumerable<Tuple<double, double>> reflectors)
+        {
+            IProbeAssembly assembly = start.Controller.ConventionalTechnology.Connector.AddProbeAssembly();
+            ModelJobsGroups.UseProbe(assembly.Pulser, conventionalProbe);
+            IGroup group = start.Controller.Groups.Last();
+            start.Controller.Groups.CurrentSelection.Value = group;
+            group.AmplitudeSettings.TotalGain.Value = 0;
+            double wedgeDelay = UnitUtils.Convert(group.WedgeDelay.Value, group.WedgeDelay.Unit, UnitType.Second);
+            Engine(start).Block = new CalibrationBlock(group.Velocity.TotalVelocity.Value, wedgeDelay,
+                reflectors.Select(reflector => new Reflector(reflector.Item1 * 1e-3, false, reflector.Item2)));
+            return group;
+        }
+
         // The sizing curve of the A-scan of another layout offered (built for the group's sizing type as it is chosen), its points
         // as ratios of the ultrasound and amplitude axes.
         private static string DescribeSizingCurve(ModelStart start)
@@ -358,14 +366,7 @@ namespace Minoza.Example
                 IGate gateA = null;
                 start.Run(() =>
                 {
-                    IProbeAssembly assembly = start.Controller.ConventionalTechnology.Connector.AddProbeAssembly();
-                    ModelJobsGroups.UseProbe(assembly.Pulser, conventionalProbe);
-                    group = start.Controller.Groups.Last();
-                    start.Controller.Groups.CurrentSelection.Value = group;
-                    group.AmplitudeSettings.TotalGain.Value = 0;
-                    double wedgeDelay = UnitUtils.Convert(group.WedgeDelay.Value, group.WedgeDelay.Unit, UnitType.Second);
-                    Engine(start).Block = new CalibrationBlock(group.Velocity.TotalVelocity.Value, wedgeDelay,
-                        new[] { first, second }.Select(reflector => new Reflector(reflector.Item1 * 1e-3, false, reflector.Item2)));
+                    group = AddConventionalGroupOnBlock(start, conventionalProbe, new[] { first, second });
                     gateA = group.FormationSettings.UltrasoundFormation.Value.CScanGateAccessor.GetCurrentGateSelector().AvailableValues.First(gate => gate.ID == 1);
                     start.StateMachine.StartAcquisition();
                     lines.Add($"group {group.UserName.Value} ({ModelJobs.Name(group.GroupTechnology.Value)}), before: " + DescribeState(group));
