@@ -169,7 +169,7 @@ namespace Minoza.Example
         /// <summary>
         /// M22: on a block of the group's velocity with radius reflectors at the <paramref name="reflectors"/> (sound path mm, amplitude %
         /// at 0 dB): the sensitivity calibration on the first reflector over all the beams (finished, accepted), then the TCG calibration,
-        /// a point on each reflector (one refused out of the gate), accepted.
+        /// a point on each reflector (one refused out of the gate), accepted; with sizing type TCG, in acquisition, the A-scan's TCG curve.
         /// </summary>
         public static List<string> CalibrateSensitivityAndTcg(string rootFolder, IReadOnlyList<Tuple<double, double>> reflectors)
         {
@@ -228,6 +228,11 @@ namespace Minoza.Example
                     tcg.AcceptCalibration();
                     lines.Add($"  accepted: calibrated {tcg.IsCalibrated.Value}");
                     LeaveCalibration(start, lines);
+                    start.StateMachine.GoToSetup();
+                    start.Controller.Groups.CurrentSelection.Value.Sizing.SizingType.Value = SizingType.Tcg;
+                    start.StateMachine.StartAcquisition();
+                    var layout = start.Controller.DisplaySettings.Layout.Selected.Value;
+                    lines.Add($"sizing Tcg, acquisition, layout '{layout.Name}': {ModelJobsReadings.Describe(layout.GetScansOfType<IAscan>().Single().SizingCurve)}");
                 });
             }
             return lines;

@@ -41,9 +41,10 @@ namespace Minoza.Example
                     lines.Add($"sizing types offered: {string.Join(", ", sizing.AvailableValues.Select(Name))}");
                     sizing.Value = sizing.AvailableValues.First(type => string.Equals(Name(type), sizingType, StringComparison.OrdinalIgnoreCase));
 
-                    // The instrument's side: the curve of each beam of the engine, as a calibration leaves it (positions in ms).
+                    // The instrument's side: the curve of each beam of the engine, as a calibration leaves it (positions in ms; TCG in s).
+                    double perUnit = sizing.Value == SizingType.Tcg ? 1e6 : 1000.0;
                     var curvePoints = points.Select(text => text.Split(':').Select(n => double.Parse(n, CultureInfo.InvariantCulture)).ToArray())
-                                            .Select(n => (IReadOnlySizingPoint)new TcgPoint(n[0] / 1000.0, n[1])).ToList();
+                                            .Select(n => (IReadOnlySizingPoint)new TcgPoint(n[0] / perUnit, n[1])).ToList();
                     curves = ((IPhasedArrayConventionalContextGroup)start.Engine.BusinessCore.ContextGroups[0]).Contexts
                                  .Select(context => (SizingCurve)GetCurve(context, sizing.Value)).ToArray();
                     foreach (SizingCurve curve in curves)
@@ -51,7 +52,7 @@ namespace Minoza.Example
                         curve.SetPoints(curvePoints);
                     }
                     lines.Add($"sizing {Name(sizing.Value)}: the engine's curve of each of the {curves.Length} beam(s): " +
-                              string.Join(" ", curvePoints.Select(p => $"{Number(p.Position * 1000.0)} µs:{Number(p.Value)}")));
+                              string.Join(" ", curvePoints.Select(p => $"{Number(p.Position * perUnit)} µs:{Number(p.Value)}")));
 
                     start.StateMachine.StartAcquisition();
                     var layout = controller.DisplaySettings.Layout.Selected.Value;
@@ -360,7 +361,7 @@ namespace Minoza.Example
             }
         }
 
-        private static string Describe(ISizingCurve curve)
+        internal static string Describe(ISizingCurve curve)
         {
             if (curve.RatioOfXAxisValues == null)
             {

@@ -53,6 +53,9 @@ namespace Minoza.Tests
             // No echo in the gate: no point.
             Assert.Contains("  gate A 145 mm + 10 mm: Success, point added False, curve 0:0 25.05:0 49.93:2 74.98:4.3", lines);
             Assert.Contains("  accepted: calibrated True", lines);
+            // The calibrated points fall on the A-scan's ultrasound axis (0 to 98.9 mm of sound path) at the reflectors' places.
+            Assert.Contains("sizing Tcg, acquisition, layout 'ACS': the A-scan's TCG curve, visible True, 4 point(s) at (0, 0) (0.2533, -0.0003) (0.505, 0.0202) (0.7582, 0.0434) " +
+                            "of the ultrasound and amplitude axes, reference line at 1.6", lines);
         }
 
         [Fact]

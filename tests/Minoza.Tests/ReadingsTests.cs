@@ -76,14 +76,14 @@ namespace Minoza.Tests
                 });
                 Assert.Equal(ReadingStatus.NotComputed, Reading(start, ReadingType.SizingDacAmplitudeC).Status.Value);
 
-                // A TCG curve of the same positions lies on the A-scan's ultrasound axis where the DAC curve did.
+                // A TCG curve of the same positions (held in s, not ms, as the TCG editor hands them on) lies on the A-scan's ultrasound axis where the DAC curve did.
                 start.Run(() =>
                 {
                     var controller = (IUltrasoundController)start.Controller;
                     start.StateMachine.GoToSetup();
                     controller.Groups.CurrentSelection.Value.Sizing.SizingType.Value = SizingType.Tcg;
                     var tcg = (SizingCurve)((IPhasedArrayConventionalContextGroup)start.Engine.BusinessCore.ContextGroups[0]).Contexts[0].TimeCorrectedGainCurve.Value;
-                    tcg.SetPoints(new[] { new TcgPoint(0.01, 0), new TcgPoint(0.02, 6), new TcgPoint(0.04, 12) });
+                    tcg.SetPoints(new[] { new TcgPoint(0.00001, 0), new TcgPoint(0.00002, 6), new TcgPoint(0.00004, 12) });
                     start.StateMachine.StartAcquisition();
                     ISizingCurve shown = controller.DisplaySettings.Layout.Selected.Value.GetScansOfType<IAscan>().Single().SizingCurve;
                     Assert.Equal(SizingType.Tcg, shown.SizingType);

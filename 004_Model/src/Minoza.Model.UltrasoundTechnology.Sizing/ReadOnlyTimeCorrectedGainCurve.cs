@@ -25,7 +25,7 @@ namespace Minoza.Model.UltrasoundTechnology.Sizing
         /// <summary>
         /// Initializes a new instance of the <see cref="ReadOnlyTimeCorrectedGainCurve"/> class.
         /// </summary>
-        /// <param name="curve">The curve of the context, as the engine holds it (positions in ms of full path, as the sizing curves).</param>
+        /// <param name="curve">The curve of the context, as the engine holds it (positions in seconds of full path, as the TCG editor hands them on).</param>
         /// <param name="ultrasoundCorrectionType">The correction of the positions shown.</param>
         /// <param name="velocity">The sound velocity.</param>
         /// <param name="angle">The refracted angle of the context.</param>
@@ -35,7 +35,7 @@ namespace Minoza.Model.UltrasoundTechnology.Sizing
                                               IObservableValue<double> angle)
         {
             _curve = curve ?? throw new ArgumentNullException(nameof(curve));
-            _positionConverter = new ModelUltrasoundUnitConverter(ultrasoundCorrectionType, velocity, UnitType.Millisecond, PathCorrectionType.FullPath, AngleCorrectionType.None, angle);
+            _positionConverter = new ModelUltrasoundUnitConverter(ultrasoundCorrectionType, velocity, UnitType.Second, PathCorrectionType.Corrected, AngleCorrectionType.Uncorrected, angle);
 
             _currentSelectionValue = ValueBuilderPool.Instance.GetChoiceValueBuilderInstance<ISizingPointEditor>()
                                                      .SetAvailableItemsExternal(this)
