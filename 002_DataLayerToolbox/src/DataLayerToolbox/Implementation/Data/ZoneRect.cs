@@ -49,10 +49,10 @@ namespace Minoza.DataLayerToolbox.Data
                 return false;
             }
 
-            return (rect.FirstColumn <= LastColumn)
-                   && (rect.LastColumn >= FirstColumn)
-                   && (rect.FirstPoint <= LastPoint)
-                   && (rect.LastPoint >= FirstPoint);
+            return (rect.FirstColumn < LastColumn)
+                   && (rect.LastColumn > FirstColumn)
+                   && (rect.FirstPoint < LastPoint)
+                   && (rect.LastPoint > FirstPoint);
         }
 
         public ZoneRect Intersection(ZoneRect b)
