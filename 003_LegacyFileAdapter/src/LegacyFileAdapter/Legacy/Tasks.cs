@@ -83,7 +83,7 @@ namespace LegacyFileAdapter
         {
             var num = BaseUtil.Net.Math.AngleConversion.ConvertDegreesToRadians(probeSkew);
             var num2 = System.Math.Sin(num) * beamPrimaryOffset;
-            return System.Math.Cos(num) * beamSecondaryOffset + num2;
+            return System.Math.Cos(num) * beamSecondaryOffset - num2;
         }
 
         internal static Minoza.Model.Setup.CScanSourceSetup CreateThicknessCScanSource()
