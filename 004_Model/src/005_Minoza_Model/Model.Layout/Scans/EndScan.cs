@@ -359,7 +359,7 @@ namespace Minoza.Model.Layout.Scans
             double maxBoundingBoxIndexMax = rightSideSegments.Count == 0 ? 0 : BoundingBox.FromSegments(rightSideSegments).BoundingBoxIndexMax;
 
             // Calculate an offset so that the wedge can be scanned before and after the weld
-            double offset = UnitUtils.Convert(20d, UnitType.MillimeterPerMeter, Units.Instance.DistanceUnitType.Value);
+            double offset = UnitUtils.Convert(20d, UnitType.Millimeter, Units.Instance.DistanceUnitType.Value);
 
             double minVolumetric = minBoundingBoxIndexMin - offset;
             double maxVolumetric = maxBoundingBoxIndexMax + offset;
