@@ -456,8 +456,11 @@ internal sealed class Material : IMaterial
         var shearVelocity = material.ShearWaveVelocity.Convert(UnitType.Velocity, _shearWaveVelocity.Unit);
         var density = material.Density.Convert(UnitType.Density, _density.Unit);
 
+        var longitudinalWaveAttenuationCoefficient = material.LongitudinalWaveAttenuationCoefficient.Convert(UnitType.AttenuationCoefficient, _longitudinalWaveAttenuationCoefficient.Unit);
+        var shearWaveAttenuationCoefficient = material.ShearWaveAttenuationCoefficient.Convert(UnitType.AttenuationCoefficient, _shearWaveAttenuationCoefficient.Unit);
+
         SetMaterial(material.Key, name, material.HasShearVelocity, longitudinalVelocity
-            , shearVelocity, density, 0, 0, raiseMaterialChangedEvent);
+            , shearVelocity, density, longitudinalWaveAttenuationCoefficient, shearWaveAttenuationCoefficient, raiseMaterialChangedEvent);
     }
 
     /// <summary>
@@ -479,6 +482,7 @@ internal sealed class Material : IMaterial
 
     private void UpdateShearWaveBoundedValue(bool hasShear)
     {
+        _shearWaveVelocity.BoundedValue.PropertyChanged -= OnParameterPropertyChanged;
         if (hasShear)
         {
             _shearWaveVelocity.BoundedValue = _businessShearVelocity;
@@ -487,6 +491,7 @@ internal sealed class Material : IMaterial
         {
             _shearWaveVelocity.BoundedValue = CreateEmptyShearWaveVelocityBoundedValue();
         }
+        _shearWaveVelocity.BoundedValue.PropertyChanged += OnParameterPropertyChanged;
     }
     #endregion
 
