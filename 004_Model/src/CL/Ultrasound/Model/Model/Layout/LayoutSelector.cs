@@ -379,7 +379,8 @@ namespace Minoza.Model.Layout
         private void ChangeLayout(IInternalLayout layout)
         {
             EnsureSelectionDeactivated();
-            _selectedValue.Value?.Dispose();
+            if (!_layoutList.Contains(layout))
+                _selectedValue.Value?.Dispose();
             _selectedValue.Value = layout;
             if (ActivateOnSelection)
                 EnsureSelectionActivated();
