@@ -133,7 +133,7 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
 
         public IReadingSelection OldReadings => throw new InvalidOperationException("Obsolete, use Readings.");
 
-        public IObservableReadOnlyList<IReading> Readings => !_isInitialized ? null : _readingsConfigurator.SelectedActiveReadings;
+        public IObservableReadOnlyList<IReading> Readings => !_isInitialized ? null : _readingsConfigurator?.SelectedActiveReadings;
 
         public ILayout LayoutDisplayed => !_isInitialized ? null : _layoutDisplayed;
 
@@ -494,6 +494,10 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
 
             _layoutDisplayed?.Dispose();
             _calibrationReadingSetter?.SetCurrentReadings(new List<ReadingType>());
+
+            _targetGroup.AmplitudeSettings.ReferenceAmplitude.PropertyChanged -= OnReferenceAmplitudeChanged;
+            _targetGroup.BusinessPhasedArrayConventionalGroup.AScanWindow.StartInDepth.ValueChanged -= OnUTStartRangeConfigurationChanged;
+            _targetGroup.BusinessPhasedArrayConventionalGroup.AScanWindow.RangeInDepth.ValueChanged -= OnUTStartRangeConfigurationChanged;
 
             _isInitialized = false;
             _calibrationContextSelection.Dispose();
