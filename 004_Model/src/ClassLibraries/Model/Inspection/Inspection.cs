@@ -449,7 +449,16 @@ namespace Minoza.Model.Inspection
             var clickerEncoder = GetClickerEncoder();
             var clickerComplementaryAxis = GetClickerAxis(clickerEncoder) == Mechanical.EncoderAxis.Index ? Mechanical.EncoderAxis.Scan : Mechanical.EncoderAxis.Index;
             var clickerComplementaryIdentifier = _businessEncoding.InspectionEncoders[clickerComplementaryAxis].Value;
-            var rawPosition = _temporaryEncoderData[clickerEncoder.Identifier].RawEncoderPosition + 1;
+            Encoder.EncoderData clickerData;
+            lock (_lock)
+            {
+                if (!_temporaryEncoderData.TryGetValue(clickerEncoder.Identifier, out clickerData))
+                {
+                    return;
+                }
+                clickerData = new Encoder.EncoderData { RawEncoderPosition = clickerData.RawEncoderPosition };
+            }
+            var rawPosition = clickerData.RawEncoderPosition + 1;
             //PWR D043 (Clicker reset Scan Position)(Clicker reset index position)
             if (clickerEncoder.ResetOtherEncoderOnCount.Value)
             {
