@@ -68,6 +68,7 @@ namespace Minoza.Model.Reading
         void RegisterClearMinimumThicknessRequestedDelegate()
         {
             ISingleContextCScanDataConfigurator singleContextCscanConfigurator = GetSingleContextCScanDataConfigurator();
+            PlaybackCommandManager.ClearMinimumThicknessRequested -= singleContextCscanConfigurator.ClearMinimumThickness;
             PlaybackCommandManager.ClearMinimumThicknessRequested += singleContextCscanConfigurator.ClearMinimumThickness;
         }
         #endregion Constructors
@@ -82,7 +83,8 @@ namespace Minoza.Model.Reading
                 ScanIndexZoneUpdater.Dispose();
                 _lockableFinalizeReadingConfiguration.LockableEvent -= FinalizeReadingConfiguration;
                 ISingleContextCScanDataConfigurator singleContextCscanConfigurator = GetSingleContextCScanDataConfigurator();
-                PlaybackCommandManager.ClearMinimumThicknessRequested -= singleContextCscanConfigurator.ClearMinimumThickness;
+                if (singleContextCscanConfigurator != null)
+                    PlaybackCommandManager.ClearMinimumThicknessRequested -= singleContextCscanConfigurator.ClearMinimumThickness;
             }
 
             base.Dispose(disposing);
@@ -134,7 +136,7 @@ namespace Minoza.Model.Reading
 
             if (!IsFmc && Group.FormationSettings.UltrasoundFormation.Value.CScanGateAccessor.GetCurrentGateSelector().AvailableValues is { } availableGates && availableGates.Count > 0)
             {
-                IGate gate1 = availableGates.First(g => g.ID == 1);
+                IGate gate1 = availableGates.FirstOrDefault(g => g.ID == 1);
                 if (gate1 is not null && gate1.IsEnabled.Value)
                 {
                     AddAPercentIfNotPresent(readingDescriptors);
