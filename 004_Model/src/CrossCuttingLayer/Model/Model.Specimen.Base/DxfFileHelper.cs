@@ -58,14 +58,14 @@ namespace Minoza.Model.Specimen
                             var circle = (DxfCircle)entity;
                             if (circle.IsVisible)
                             {
-                                segments.Add(new ArcSegment(ToPoint(circle.Center), circle.Radius, new Vector(1, 0, 0), new Vector(0, 0, 1), Angle.FromDegrees(0), Angle.FromDegrees(360)));
+                                segments.Add(new ArcSegment(ToPoint(circle.Center), circle.Radius * _conversionFactor, new Vector(1, 0, 0), new Vector(0, 0, 1), Angle.FromDegrees(0), Angle.FromDegrees(360)));
                             }
                             break;
                         case DxfEntityType.Arc:
                             var arc = (DxfArc)entity;
                             if (arc.IsVisible)
                             {
-                                segments.Add(new ArcSegment(ToPoint(arc.Center), arc.Radius, new Vector(-1, 0, 0), new Vector(0, 1, 0), Angle.FromDegrees(arc.StartAngle), Angle.FromDegrees(arc.EndAngle)));
+                                segments.Add(new ArcSegment(ToPoint(arc.Center), arc.Radius * _conversionFactor, new Vector(-1, 0, 0), new Vector(0, 1, 0), Angle.FromDegrees(arc.StartAngle), Angle.FromDegrees(arc.EndAngle)));
                             }
                             break;
                         case DxfEntityType.Ellipse:
@@ -126,14 +126,14 @@ namespace Minoza.Model.Specimen
                                         {
                                             var lastControlPoint = spline.ControlPoints[i];
                                             var firstControlPoint = spline.ControlPoints.First();
-                                            segments.Add(new LineSegment(new Point(0, lastControlPoint.Point.X, lastControlPoint.Point.Y), new Point(0, firstControlPoint.Point.X, firstControlPoint.Point.Y)));
+                                            segments.Add(new LineSegment(ToPoint(lastControlPoint.Point), ToPoint(firstControlPoint.Point)));
                                         }
                                         break;
                                     }
 
                                     var p1 = spline.ControlPoints[i];
                                     var p2 = spline.ControlPoints[i + 1];
-                                    segments.Add(new LineSegment(new Point(0, p1.Point.X, p1.Point.Y), new Point(0, p2.Point.X, p2.Point.Y)));
+                                    segments.Add(new LineSegment(ToPoint(p1.Point), ToPoint(p2.Point)));
                                 }
                             }
                             break;
@@ -183,6 +183,10 @@ namespace Minoza.Model.Specimen
             var startPoint = DxfEntityExtensions.GetPointFromAngle(ellipse, ellipse.StartParameter);
             var endPoint = DxfEntityExtensions.GetPointFromAngle(ellipse, ellipse.EndParameter);
             ellipsePathGeometryFigure.StartPoint = new System.Windows.Point(startPoint.X, startPoint.Y);
+            var sweep = ellipse.EndParameter - ellipse.StartParameter;
+            if (sweep <= 0) sweep += 2 * Math.PI;
+            var midPoint = DxfEntityExtensions.GetPointFromAngle(ellipse, ellipse.StartParameter + sweep / 2);
+            ellipsePathGeometryFigure.Segments.Add(new System.Windows.Media.ArcSegment(new System.Windows.Point(midPoint.X, midPoint.Y), new System.Windows.Size(majorAxisLength, minorAxisLength), Math.Abs(ellipseAngle), false, System.Windows.Media.SweepDirection.Clockwise, true));
             ellipsePathGeometryFigure.Segments.Add(new System.Windows.Media.ArcSegment(new System.Windows.Point(endPoint.X, endPoint.Y), new System.Windows.Size(majorAxisLength, minorAxisLength), Math.Abs(ellipseAngle), false, System.Windows.Media.SweepDirection.Clockwise, true));
 
             //Create a rotation transform with the angle of the ellipse and the center of the ellipse
@@ -207,13 +211,13 @@ namespace Minoza.Model.Specimen
                             if (i + 1 == points.Length)
                             {
                                 var lastPoint = points[i];
-                                segments.Add(new LineSegment(new Point(0, lastPoint.X, lastPoint.Y), new Point(0, rotatedStartPoint.X, rotatedStartPoint.Y)));
+                                segments.Add(new LineSegment(new Point(0, lastPoint.X * _conversionFactor, lastPoint.Y * _conversionFactor), new Point(0, rotatedStartPoint.X * _conversionFactor, rotatedStartPoint.Y * _conversionFactor)));
                                 break;
                             }
 
                             var pt1 = points[i];
                             var pt2 = points[i + 1];
-                            segments.Add(new LineSegment(new Point(0, pt1.X, pt1.Y), new Point(0, pt2.X, pt2.Y)));
+                            segments.Add(new LineSegment(new Point(0, pt1.X * _conversionFactor, pt1.Y * _conversionFactor), new Point(0, pt2.X * _conversionFactor, pt2.Y * _conversionFactor)));
                         }
                     }
                 }
