@@ -172,6 +172,11 @@ namespace Minoza.Model.Data
                 CScanData = new CScanData(other);
                 Axis = other.Axis.CloneAxis();
                 Type = other.Type;
+                IsNoData = other.IsNoData;
+                GateStart = other.GateStart;
+                GateRange = other.GateRange;
+                GateThreshold = other.GateThreshold;
+                CorrectionType = other.CorrectionType;
             }
 
             public CScanData ToData()
