@@ -138,7 +138,6 @@ namespace Minoza.Model.Data
         public void TryGetGeoCoordinateAsync()
         {
             Status.Value = GeoPositionStatus.Initializing;
-            _signal = null;
 
             Task.Run(() =>
             {
@@ -149,15 +148,16 @@ namespace Minoza.Model.Data
 
         public GeoCoordinate TryGetGeoCoordinate()
         {
-            _signal = new AutoResetEvent(false);
+            AutoResetEvent signal = new AutoResetEvent(false);
+            _signal = signal;
             Task.Run(() =>
             {
                 StopGeoService();
                 StartGeoService();
-                _signal.WaitOne();
+                signal.WaitOne();
             }).Wait();
 
-            _signal = null;
+            Interlocked.CompareExchange(ref _signal, null, signal);
             return Location.Value;
         }
 
@@ -165,21 +165,22 @@ namespace Minoza.Model.Data
         {
             ConnectionStatus.Value = GeoLocationConnectionStatus.Available;
 
-            _watcher = new GeoCoordinateWatcher();
-            Status.Value = _watcher.Status;
-            while (_watcher.Permission == GeoPositionPermission.Unknown)
+            GeoCoordinateWatcher watcher = new GeoCoordinateWatcher();
+            _watcher = watcher;
+            Status.Value = watcher.Status;
+            while (watcher.Permission == GeoPositionPermission.Unknown)
             {
                 Thread.Sleep(200);
             }
-            Console.WriteLine("GeoLocation Permission : {0}", _watcher.Permission);
-            Status.Value = _watcher.Status;
+            Console.WriteLine("GeoLocation Permission : {0}", watcher.Permission);
+            Status.Value = watcher.Status;
 
-            _watcher.StatusChanged += OnGeoCoordinateWatcherStatusChanged;
-            _watcher.PositionChanged += OnGeoCoordinateWatcherPositionChanged;
-            _watcher.Start(true);
-            Status.Value = _watcher.Status;
+            watcher.StatusChanged += OnGeoCoordinateWatcherStatusChanged;
+            watcher.PositionChanged += OnGeoCoordinateWatcherPositionChanged;
+            watcher.Start(true);
+            Status.Value = watcher.Status;
 
-            if (_watcher.Permission == GeoPositionPermission.Granted || _watcher.Status == GeoPositionStatus.Ready)
+            if (watcher.Permission == GeoPositionPermission.Granted || watcher.Status == GeoPositionStatus.Ready)
             {
                 return;
             }
@@ -192,16 +193,16 @@ namespace Minoza.Model.Data
 
         private void StopGeoService()
         {
-            if (_watcher == null)
+            GeoCoordinateWatcher watcher = Interlocked.Exchange(ref _watcher, null);
+            if (watcher == null)
             {
                 return;
             }
 
-            _watcher.StatusChanged -= OnGeoCoordinateWatcherStatusChanged;
-            _watcher.PositionChanged -= OnGeoCoordinateWatcherPositionChanged;
-            _watcher.Stop();
-            _watcher.Dispose();
-            _watcher = null;
+            watcher.StatusChanged -= OnGeoCoordinateWatcherStatusChanged;
+            watcher.PositionChanged -= OnGeoCoordinateWatcherPositionChanged;
+            watcher.Stop();
+            watcher.Dispose();
         }
 
         private void OnGeoCoordinateWatcherStatusChanged(object sender, GeoPositionStatusChangedEventArgs e)
