@@ -27,7 +27,7 @@ namespace Minoza.Model.Data
                     return UnitType.RadianPerMillimeterRev;
 
                 case AxisType.Time:
-                    return UnitType.Degree;
+                    return UnitType.Second;
 
                 case AxisType.Frame:
                     return UnitType.Count;
