@@ -33,12 +33,14 @@ namespace Minoza.Model.Display.Palette
         public INumericProperty<double> AmplitudePaletteStart => _amplitudePaletteStart;
         private readonly NumericProperty<double> _amplitudePaletteEnd;
         public INumericProperty<double> AmplitudePaletteEnd => _amplitudePaletteEnd;
+        private readonly BoundedValue<double> _boundedAmplitudePaletteEnd;
         private readonly BoundedValue<double> _boundedAmplitudePaletteRange;
         private readonly NumericProperty<double> _amplitudePaletteRange;
         public INumericProperty<double> AmplitudePaletteRange => _amplitudePaletteRange;
         private readonly NumericProperty<double> _distancePaletteStart;
         public INumericProperty<double> DistancePaletteStart => _distancePaletteStart;
         private readonly NumericProperty<double> _distancePaletteEnd;
+        private readonly BoundedValue<double> _boundedDistancePaletteEnd;
         public INumericProperty<double> DistancePaletteEnd => _distancePaletteEnd;
         private readonly BoundedValue<double> _boundedDistancePaletteRange;
         private readonly NumericProperty<double> _distancePaletteRange;
@@ -64,7 +66,7 @@ namespace Minoza.Model.Display.Palette
                     .BuildResult("AmplitudePaletteStart_Property");
 
                 builder.Reset();
-                BoundedValue<double> boundedAmplitudePaletteEnd = builder.SetValue(() => _amplitudePaletteEndValue, SetAmplitudePaletteEnd)
+                BoundedValue<double> boundedAmplitudePaletteEnd = _boundedAmplitudePaletteEnd = builder.SetValue(() => _amplitudePaletteEndValue, SetAmplitudePaletteEnd)
                     .SetDelegatedBoundary(getMinimumPalette, getMaximumPalette)
                     .SetFixedResolution(DistancePaletteResolution)
                     .SetUnitType(UnitType.Percentage)
@@ -113,7 +115,7 @@ namespace Minoza.Model.Display.Palette
                         .BuildResult("DistancePaletteStart_Property");
 
                     builder.Reset();
-                    BoundedValue<double> boundedDistancePaletteEnd = builder.SetValue(() => _distancePaletteEndValue, SetDistancePaletteEnd)
+                    BoundedValue<double> boundedDistancePaletteEnd = _boundedDistancePaletteEnd = builder.SetValue(() => _distancePaletteEndValue, SetDistancePaletteEnd)
                         .SetFullBoundary(distancePaletteBoundaryMin, distancePaletteBoundaryMax)
                         .SetFixedResolution(DistancePaletteResolution)
                         .SetUnitType(UnitType.Millimeter)
@@ -207,6 +209,7 @@ namespace Minoza.Model.Display.Palette
         private void SetAmplitudePaletteRange(double value)
         {
             SetAmplitudePaletteEnd(_amplitudePaletteStartValue + value);
+            _boundedAmplitudePaletteEnd.NotifyValuePropertyChanged();
         }
         
         private double GetDistancePaletteRange()
@@ -217,6 +220,7 @@ namespace Minoza.Model.Display.Palette
         private void SetDistancePaletteRange(double value)
         {
             SetDistancePaletteEnd(_distancePaletteStartValue + value);
+            _boundedDistancePaletteEnd.NotifyValuePropertyChanged();
         }
 
         private void SetDistancePaletteEnd(double value)
