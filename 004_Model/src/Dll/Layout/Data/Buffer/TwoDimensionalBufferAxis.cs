@@ -269,6 +269,14 @@ namespace Minoza.Model.Layout.Data.Buffer {
 
             _windowAlignedOnDataAxisSourceUnit.ChangeStartAndEnd(alignedStart, alignedEnd);
 
+            var modelAlignedAxis = WindowAlignedOnDataAxis as StandaloneAxis;
+            if (modelAlignedAxis != null && !ReferenceEquals(modelAlignedAxis, _windowAlignedOnDataAxisSourceUnit)) {
+                UnitType sourceUnit = _windowAlignedOnDataAxisSourceUnit.Unit;
+                modelAlignedAxis.ChangeStartAndEnd(
+                    UnitUtils.Convert(alignedStart, sourceUnit, modelAlignedAxis.Unit),
+                    UnitUtils.Convert(alignedEnd, sourceUnit, modelAlignedAxis.Unit));
+            }
+
             WindowCount = Math.Min(_alignedWindowDestinationCount, _alignedWindowSourceCount);
         }
 
