@@ -199,8 +199,10 @@ namespace Minoza.Model.Probe
         public void RemoveGeometry()
         {
             DisposeElements(_transducerElementShapes);
+            DisposeElements(_receiverElementShapes);
 
             _transducerShape.Update(null, null, null, null, null);
+            _receiverShape?.Update(null, null, null, null, null);
             _wedgeShape.Update(null, null, null, null, null);
         }
 
