@@ -17,6 +17,7 @@ namespace Minoza.Model.Reading.Accessor.Aws
         {
             _amplitudeSettings = amplitudeSettings;
             _amplitudeSettings.IsReferenceGainActivated.PropertyChanged += ReferenceAmplitudePropertyChanged;
+            _amplitudeSettings.ReferenceAmplitude.PropertyChanged += ReferenceAmplitudePropertyChanged;
         }
         public override ReadingValue GetReadingValue()
         {
@@ -35,6 +36,7 @@ namespace Minoza.Model.Reading.Accessor.Aws
             if (disposing)
             {
                 _amplitudeSettings.IsReferenceGainActivated.PropertyChanged -= ReferenceAmplitudePropertyChanged;
+                _amplitudeSettings.ReferenceAmplitude.PropertyChanged -= ReferenceAmplitudePropertyChanged;
             }
             base.Dispose(disposing);
         }
