@@ -164,13 +164,12 @@ namespace Minoza.Model.Probe
             InitializeName(out _userNameValue, out _userNameProperty, name);
             InitializeHasReceiver(out _hasReceiverProperty, probeAssemblySetup.ProbeAssemblyHasReceiver);
             InitializeReceiver(out _receiverValueProperty);
+            this.UpdateMaxLegCount(specimen);
             InitializeReceiverProperties(probeAssemblySetup.LegCount, probeAssemblySetup.ProbeAssemblyIsCentered);
 
             CreateMechanicalSettings();
 
             this.InternalMechanicalSettings = this.InternalPulser.InternalMechanicalSettings;
-
-            this.UpdateMaxLegCount(specimen);
         }
         #endregion
 
@@ -407,7 +406,7 @@ namespace Minoza.Model.Probe
         private void ResetProbePositioning()
         {
             InternalPulser.InternalMechanicalSettings.SetIndexOffset(0);
-            InternalReceiver.InternalMechanicalSettings.SetIndexOffset(0);
+            InternalReceiver?.InternalMechanicalSettings.SetIndexOffset(0);
         }
 
         private void SetupSetHasReceiver(bool value)
@@ -441,7 +440,7 @@ namespace Minoza.Model.Probe
         private void SetProbeAssemblyStates()
         {
             var isCentered = _isCenteredProperty?.Value ?? false;
-            InternalReceiver.InternalMechanicalSettings.SetProbeAssemblyState(_hasReceiver, isCentered);
+            InternalReceiver?.InternalMechanicalSettings.SetProbeAssemblyState(_hasReceiver, isCentered);
             InternalPulser.InternalMechanicalSettings.SetProbeAssemblyState(_hasReceiver, isCentered);
         }
 
