@@ -78,6 +78,10 @@ namespace Minoza.Model.Tool
             {
                 CurrentContext.Value = null;
                 _contexts.Clear();
+                if (_contextsSource != null)
+                {
+                    _contextsSource.CollectionChanged -= OnContextsSourceCollectionChanged;
+                }
                 _contextsSource = null;
                 return;
             }
