@@ -24,6 +24,7 @@ namespace Minoza.Model.Layout
         private readonly bool _displayCurvedGateInSoundPath;
         private readonly IValueProperty<IContext> _currentContext;
         private readonly DisposableComposite _observers = new DisposableComposite();
+        private PropertyChangeActionTrigger _synchronizationTypeObserver;
 
         public GateOverlay(GateID id,
             IInternalDisplayAxis horizontalDisplayAxis,
@@ -72,7 +73,7 @@ namespace Minoza.Model.Layout
             _observers.Add(PropertyChangeActionTriggerFactory.CreateValueActionTrigger(_horizontalDisplayAxis.InternalReferenceAxis.End, OnHorizontalAxisEndChanged));
             _observers.Add(PropertyChangeActionTriggerFactory.CreateValueActionTrigger(_verticalDisplayAxis.InternalReferenceAxis.Start, OnVerticalAxisStartChanged));
             _observers.Add(PropertyChangeActionTriggerFactory.CreateValueActionTrigger(_verticalDisplayAxis.InternalReferenceAxis.End, OnVerticalAxisEndChanged));
-            _observers.Add(PropertyChangeActionTriggerFactory.CreateValueActionTrigger(CurrentContextGate.SynchronizationType, OnGateSynchronizationTypeChanged));
+            _synchronizationTypeObserver = PropertyChangeActionTriggerFactory.CreateValueActionTrigger(CurrentContextGate.SynchronizationType, OnGateSynchronizationTypeChanged);
             _currentContextObserver.Add(PropertyChangeActionTriggerFactory.CreateValueActionTrigger(_contextAndGatesList.Contexts.ContextSelector.SelectedContextID, HandleCurrentContextChanged));
 
             if (DisplayOnCursor)
@@ -90,6 +91,7 @@ namespace Minoza.Model.Layout
             _currentContextObserver.Clear();
             _isSelected.Dispose();
             _isVisible.Dispose();
+            _synchronizationTypeObserver.Dispose();
             _observers.Clear();
         }
 
@@ -265,7 +267,10 @@ namespace Minoza.Model.Layout
 
         private void HandleCurrentContextChanged(int currentContextId)
         {
-            if (_displayCurvedGateInSoundPath)
+            _synchronizationTypeObserver.Dispose();
+            _synchronizationTypeObserver = PropertyChangeActionTriggerFactory.CreateValueActionTrigger(CurrentContextGate.SynchronizationType, OnGateSynchronizationTypeChanged);
+
+            if (_displayCurvedGateInSoundPath && GateConfigurationType == GateConfigurationType.SoundPath)
             {
                 TwoDimensionalSegment absoluteGatePosition = _positioningProvider.GetContextGatePositions(currentContextId, (int)Id)[0];
                 UpdateIndicators(absoluteGatePosition);
