@@ -233,6 +233,7 @@ namespace Minoza.Model.UltrasoundTechnology.MultiElement
         private void AdjustForDualProbe()
         {
             _firstElement.IsReadOnly = GetReadonlyWhenDualMatrix();
+            _elementAperture.IsReadOnly = GetReadonlyWhenDualMatrix();
 
             _lastElement.IsReadOnly = true;
 
