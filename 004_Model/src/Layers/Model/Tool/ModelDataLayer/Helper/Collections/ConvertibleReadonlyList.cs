@@ -98,8 +98,10 @@ namespace Minoza.Model.Tool
 
         public IEnumerator<TDestination> GetEnumerator()
         {
-            _enumerator.Initialize(_source);
-            return _enumerator;
+            var enumerator = new ConvertibleEnumerator();
+            enumerator.Initialize(_converter);
+            enumerator.Initialize(_source);
+            return enumerator;
         }
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
