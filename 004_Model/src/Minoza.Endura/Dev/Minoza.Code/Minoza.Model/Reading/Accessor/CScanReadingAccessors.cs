@@ -41,6 +41,8 @@ namespace Minoza.Model.Reading.Accessor
             cscanAmplitude = ReadingCalculationsUtils.GetAmplitudeBasedOnPercentageMode(measurement.Value, PercentMode.Value);
             cscanAmplitude = ReadingCalculationsUtils.ApplyGainCorrectionToCScanAmplitude(cscanAmplitude, _gainCorrection);
 
+            UpdateGateLevelPercent();
+
             var value = new ReadingValue
             {
                 Status = CScan.Status == ReadingStatus.NotDetected ? ReadingStatus.OK : CScan.Status,
