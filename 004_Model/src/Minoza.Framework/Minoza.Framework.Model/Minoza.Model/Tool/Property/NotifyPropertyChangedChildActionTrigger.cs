@@ -123,7 +123,7 @@ namespace Minoza.Model.Tool.Property
 
         private void RaisePropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            foreach(var subscriber in _clients)
+            foreach(var subscriber in _clients.ToArray())
             {
                 subscriber(sender, e);
             }
