@@ -93,7 +93,7 @@ namespace Minoza.Model.Display.Palette
         /// <summary>
         /// An uncertainty palette axis (percent).
         /// </summary>
-        PaletteUncertainty,
+        PaletteUncertainty = TopographyPosition + 1,
 
         /// <summary>
         /// A custom palette axis (percent).
