@@ -83,9 +83,9 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
                 }
             }
 
-            if (CurrentSelection.Value == null && Count > 0)
+            if (!Contains(CurrentSelection.Value))
             {
-                _currentSelectionValue.SetValue(this[0]);
+                _currentSelectionValue.SetValue(this.FirstOrDefault());
             }
         }
 
