@@ -322,7 +322,7 @@ namespace Minoza.Model.UltrasoundTechnology.Gate
         {
             UnregisterSpecimen();
 
-            if (_specimen?.Value != null)
+            if (_specimen != null)
             {
                 _specimen.ValueChanged += OnSpecimenValueChanged;
 
@@ -335,7 +335,7 @@ namespace Minoza.Model.UltrasoundTechnology.Gate
 
         private void UnregisterSpecimen()
         {
-            if (_specimen?.Value != null)
+            if (_specimen != null)
             {
                 _specimen.ValueChanged -= OnSpecimenValueChanged;
             }
