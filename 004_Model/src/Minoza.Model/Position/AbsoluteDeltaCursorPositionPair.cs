@@ -231,7 +231,7 @@ namespace Minoza.Model.Position
     private void UpdateDelta()
     {
       double delta = _measureBoundedValue.Value - _referenceBoundedValue.Value;
-      _deltaBoundedValue.Value = delta;
+      _deltaBoundedValue.Value = Math.Abs(delta);
     }
 
     private void MoveMeasureCursor()
