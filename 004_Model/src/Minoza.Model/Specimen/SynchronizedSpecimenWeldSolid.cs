@@ -198,6 +198,9 @@ namespace Minoza.Model.Specimen
             _leftSideSegments.Clear();
             _rightSideSegments.Clear();
             _upperCapSideSegments.Clear();
+            _lowerCapSideSegments.Clear();
+            _leftSideHazSegments.Clear();
+            _rightSideHazSegments.Clear();
         }
 
         private void UpdateWeld(BaseUtil.Net.Value.IObservableValue<bool> hasWeld, BusinessCore.Specimen.IWeld weld, TransformationMatrix businessTo0TranslationMatrix)
