@@ -397,7 +397,7 @@ namespace Minoza.Model.UltrasoundTechnology
             UnregisterBusinessPaUtGroup();
             _businessPaUtGroup = businessGroup;
             _businessTfmGroup = null;
-            _canAutoAdjustGainValue.SetValue(true);
+            _canAutoAdjustGainValue.SetValue(CanApplyAutoAmplitude());
             UpdateLocalReferenceAmplitude(businessGroup.ReferenceAmplitude);
             ReferenceAmplitudeProperty.BoundedValue = _localReferenceAmplitude;
             Update(businessGroup);
@@ -431,6 +431,8 @@ namespace Minoza.Model.UltrasoundTechnology
             _businessTotalGain = businessGroup.GroupGain.TotalGain;
             _totalGain.BoundedValue = _businessTotalGain;
             _softGain.BoundedValue = businessGroup.GroupGain.SoftGain;
+            _rectificationType.IsReadOnly = IsRectificationTypeReadOnly();
+            UpdateHasAReferenceGainReadonly();
         }
 
         private void InitializeReferenceGain(IBoundedValue<double> referenceGain)
