@@ -79,24 +79,29 @@ internal class FormationCycleBusinessPipelineAdapter : IEmptyCyclePublisher
         if (aScanFormation == null)
             return;
 
-        UpdateCycle(aScanFormation);
-
         lock (_dataAccessLock)
         {
+            UpdateCycle(aScanFormation);
             CallHandlers(_cycle);
         }
     }
 
     public void SetPercentageMode(float percentageMode)
     {
-        _percentageMode = percentageMode;
-        ClearCache();
+        lock (_dataAccessLock)
+        {
+            _percentageMode = percentageMode;
+            ClearCache();
+        }
     }
 
     public void ClearCache()
     {
-        _cycle?.Dispose();
-        _cycle = null;
+        lock (_dataAccessLock)
+        {
+            _cycle?.Dispose();
+            _cycle = null;
+        }
     }
 
     public void SetAmplitudePaletteProperties(double start, double end)
