@@ -80,10 +80,9 @@ namespace Minoza.Model.Layout.Data
                     return;
             }
 
-            UpdateCycle(tfmEnd);
-
             lock (_dataAccessLock)
             {
+                UpdateCycle(tfmEnd);
                 CallOldTfmHandlers(_cycle);
             }
         }
@@ -145,6 +144,9 @@ namespace Minoza.Model.Layout.Data
 
         private void CallOldTfmHandlers(ITwoDimensionalCycleWithPalette cycle)
         {
+            if (_paletteHandlersEnumerator == null)
+                return;
+
             _paletteHandlersEnumerator.Reset();
             while (_paletteHandlersEnumerator.MoveNext())
                 _paletteHandlersEnumerator.Current(cycle);
