@@ -405,7 +405,7 @@ namespace Minoza.Model.Layout.Scans
         {
             _contextAscanWindowObservers.Dispose();
             _contextAscanWindowObservers.Add(PropertyChangeActionTriggerFactory.CreateValueActionTrigger(_contextsWrapper.Contexts[0].AscanWindowReader.Start, HandleAScanStartRangeChange));
-            _contextAscanWindowObservers.Add(PropertyChangeActionTriggerFactory.CreateValueActionTrigger(_contextsWrapper.Contexts[0].AscanWindowReader.Start, HandleAScanStartRangeChange));
+            _contextAscanWindowObservers.Add(PropertyChangeActionTriggerFactory.CreateValueActionTrigger(_contextsWrapper.Contexts[0].AscanWindowReader.Range, HandleAScanStartRangeChange));
         }
 
         private void SynchronizeContextCursorPosition()
@@ -494,6 +494,17 @@ namespace Minoza.Model.Layout.Scans
 
             UnLinkAndRemoveAxisThenRemoveCursors(_probeAxisType);
             InitializeProbeAxis();
+
+            var ultrasoundAxis = DisplayAxes.InternalDataAxes[AxisType.ScanIndex].InternalReferenceAxis;
+
+            _legsUpdater.UnbindFromConfiguration();
+            InitializeLegs(ultrasoundAxis);
+            _gatesOverlay.UnbindConfiguration();
+            InitializeGatesOverlay(DisplayAxes.InternalDataAxes[AxisType.ScanIndex]);
+            InitializeContextCursor(ultrasoundAxis);
+            SynchronizeContextCursorPosition();
+            _weldOverlayHelper.UnbindConfiguration();
+            InitializeWeldOverlay(ultrasoundAxis);
         }
 
         private void InitializeProbeAxis()
