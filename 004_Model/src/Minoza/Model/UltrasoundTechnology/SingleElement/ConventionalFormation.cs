@@ -156,7 +156,7 @@ namespace Minoza.Model.UltrasoundTechnology.SingleElement
                 .SetUnit(Tool.Units.Instance.DistanceUnitType.ChoiceValue)
                 .AddUnitParameters(UnitType.Time, new List<double>() { 0.01, 0.1, 1 }, 1.0, 2)
                 .AddUnitParameters(UnitType.Distance, new List<double>() { 0.001, 0.01, 0.1, 1 }, 1.0, 3)
-                .BuildResult(string.Format("{0}_Group{1}", nameof(this.TofdTargetEntryPointDistance), businessGroup.ID));
+                .BuildResult(string.Format("{0}_Group{1}", nameof(this.TofdTargetBackwallDistance), businessGroup.ID));
             this._tofdTargetBackwallDistance.UpdateDebugInformation(GetType().FullName, ".ctor");
 
 
@@ -206,6 +206,7 @@ namespace Minoza.Model.UltrasoundTechnology.SingleElement
         {
             if (disposing)
             {
+                this.UnregisterFromContextsChanged();
                 this._refractedAngle.Dispose();
                 this._indexOffset.Dispose();
                 this._scanOffset.Dispose();
