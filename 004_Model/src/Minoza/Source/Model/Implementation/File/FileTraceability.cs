@@ -105,7 +105,7 @@ namespace Minoza.Model.File
                 {
                     _status.SetValue(TraceabilityStatus.ChecksumFailed);
                 }
-                else if (!parameterFile.Equals(openedFilename))
+                else if (!string.Equals(parameterFile, openedFilename))
                 {
                     _status.SetValue(TraceabilityStatus.ParameterFileFailed);
                 }
