@@ -59,6 +59,11 @@ namespace Minoza.Model.Layout.Scans
 
             _probeIndexOffset.ValueChanged += OnProbeIndexOffset_ValueChanged;
 
+            if (_playbackIndexPosition != null)
+            {
+                _playbackIndexPosition.ValueChanged += OnPlaybackIndexPosition_ValueChanged;
+            }
+
             if (_inspection != null)
             {
                 _inspection.PlaybackIndexPositionPropertyChanged += OnPlaybackIndexPosition_PropertyChanged;
