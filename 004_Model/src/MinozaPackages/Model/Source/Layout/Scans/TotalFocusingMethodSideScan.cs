@@ -39,7 +39,7 @@ namespace Minoza.Model.Layout.Scans
         protected override void BindAxes()
         {
             IInternalDisplayAxis referenceDisplayAxis;
-            DisplayAxes.InternalDataAxes.TryGetValue(AxisType.Depth, out referenceDisplayAxis);
+            DisplayAxes.InternalDataAxes.TryGetValue(VerticalAxisType, out referenceDisplayAxis);
             IInternalAxis referenceAxis = referenceDisplayAxis?.InternalReferenceAxis;
 
             IInternalDisplayAxis depthDisplayAxis;
