@@ -66,6 +66,7 @@ namespace Minoza.Model.Probe.Persistence.PhasedArray
                     {
                         Serie = probe.Wedge.Serie,
                         Model = probe.Wedge.Model,
+                        Angle = probe.Wedge.Angle,
                         PrimaryOffset = UnitUtils.Convert(probe.Wedge.Offset.Primary, UnitType.DistanceM, UnitType.DistanceMm),
                         SecondaryOffset = UnitUtils.Convert(probe.Wedge.Offset.Secondary, UnitType.DistanceM, UnitType.DistanceMm),
                         TertiaryOffset = UnitUtils.Convert(probe.Wedge.Offset.Tertiary, UnitType.DistanceM, UnitType.DistanceMm),
