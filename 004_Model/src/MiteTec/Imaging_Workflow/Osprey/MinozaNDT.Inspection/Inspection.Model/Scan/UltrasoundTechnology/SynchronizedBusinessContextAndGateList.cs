@@ -130,6 +130,11 @@ namespace Minoza.Model.UltrasoundTechnology
             {
                 gate.OnPercentageModeChanged(percentageMode, forceUpdate);
             }
+
+            if (_areGateByContext)
+            {
+                ExecuteActionOnAllGates(gate => gate.OnPercentageModeChanged(percentageMode, forceUpdate));
+            }
         }
         #endregion Misc
 
@@ -283,7 +288,10 @@ namespace Minoza.Model.UltrasoundTechnology
                 gates.Add(gate);
             }
 
-            DisposeGates();
+            foreach (var oldGate in _modelGatesCollection)
+            {
+                oldGate?.Dispose();
+            }
             UnregisterFromIsEnabledChanged();
             _modelGatesCollection.Swap(gates);
             RegisterToIsEnabledChanged();
