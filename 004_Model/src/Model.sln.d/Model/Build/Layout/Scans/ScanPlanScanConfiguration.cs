@@ -158,6 +158,12 @@ namespace Minoza.Model.Layout.Scans
             _groups.CollectionChanged -= OnGroupsCollectionChanged;
             _specimenPartTypeListener.Dispose();
             _probeSolidsSynchronizer.Dispose();
+            _depthStartTrigger?.StopAllListening();
+            _depthRangeTrigger?.StopAllListening();
+            _indexStartTrigger?.StopAllListening();
+            _indexRangeTrigger?.StopAllListening();
+            _scanStartTrigger?.StopAllListening();
+            _scanRangeTrigger?.StopAllListening();
         }
 
         /// <param name="groupIdentifier">Group id.</param>
