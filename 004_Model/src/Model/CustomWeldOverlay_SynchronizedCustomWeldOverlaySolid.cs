@@ -420,6 +420,7 @@ namespace Minoza.Model.Specimen
         /// </summary>
         private void PartType_ValueChanged(object sender, EventArgs e)
         {
+            RegisterPartType();
             UpdateCustomOverlayFromPart();
         }
 
@@ -574,7 +575,9 @@ namespace Minoza.Model.Specimen
 
             _localTranslation = new Vector(setup.LocalTranslation.X, setup.LocalTranslation.Y, setup.LocalTranslation.Z);
             _localScale = new Vector(setup.LocalScale.X, setup.LocalScale.Y, setup.LocalScale.Z);
-            _dimensions = new Size(setup.Width, setup.Thickness);
+            _dimensions = setup.Scale != 0
+                ? new Size(setup.Width * 100 / setup.Scale, setup.Thickness * 100 / setup.Scale)
+                : new Size(setup.Width, setup.Thickness);
 
             _widthValue.SetValue(setup.Width);
             _thicknessValue.SetValue(setup.Thickness);
