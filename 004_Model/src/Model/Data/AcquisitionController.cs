@@ -695,6 +695,10 @@ namespace Minoza.Model
                 }
 
                 ICScanDataCollectionByContext cScans = GetMatchingCScans(cycleData, _readingsGroupDataAccessor.GroupDataID);
+                if (cScans == null)
+                {
+                    return;
+                }
                 foreach (CScanDataIdentifier identifier in cScans.Keys)
                 {
                     ICScanData cScanData = cScans[identifier];
