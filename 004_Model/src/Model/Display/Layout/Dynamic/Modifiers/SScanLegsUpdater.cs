@@ -31,6 +31,7 @@ namespace Minoza.Model.Layout
         private ISpecimen _specimen;
         private IValueProperty<bool> _showLegs;
         private readonly List<PropertyChangeActionTrigger> _observers = new List<PropertyChangeActionTrigger>();
+        private PropertyChangeActionTrigger _thicknessObserver;
         private LastUpdateValues _lastUpdateValues;
 
         #region PartUpdater implementation
@@ -157,12 +158,27 @@ namespace Minoza.Model.Layout
             _observers.Add(PropertyChangeActionTriggerFactory.CreateValueActionTrigger(_yAxis.End, (double _) => UpdateIfChanged()));
             _observers.Add(PropertyChangeActionTriggerFactory.CreateValueActionTrigger(
                 _specimen.PartType,
-                (PartType _) => UpdateIfChanged()));
-            _observers.Add(PropertyChangeActionTriggerFactory.CreateValueActionTrigger(_partThickness, (double _) => UpdateIfChanged()));
+                (PartType partType) => OnPartTypeChanged(partType)));
+            _thicknessObserver = PropertyChangeActionTriggerFactory.CreateValueActionTrigger(_partThickness, (double _) => UpdateIfChanged());
+            _observers.Add(_thicknessObserver);
             _observers.Add(PropertyChangeActionTriggerFactory.CreateValueActionTrigger(_showLegs, (bool _) => UpdateIfChanged()));
             _observers.Add(PropertyChangeActionTriggerFactory.CreateValueActionTrigger(_showMultipleLegs, (bool _) => UpdateIfChanged()));
             _observers.Add(PropertyChangeActionTriggerFactory.CreateValueActionTrigger(_pulser.MechanicalSettings.IndexOffset, (double _) => Update()));
             _observers.Add(PropertyChangeActionTriggerFactory.CreateValueActionTrigger(_pulser.MechanicalSettings.SkewAngle, (double _) => Update()));
+        }
+
+        private void OnPartTypeChanged(PartType partType)
+        {
+            if (partType == PartType.Plate || partType == PartType.Pipe)
+            {
+                _observers.Remove(_thicknessObserver);
+                _thicknessObserver.Dispose();
+                _partThickness = partType == PartType.Plate ? _specimen.Plate.Thickness : _specimen.Pipe.Thickness;
+                _thicknessObserver = PropertyChangeActionTriggerFactory.CreateValueActionTrigger(_partThickness, (double _) => UpdateIfChanged());
+                _observers.Add(_thicknessObserver);
+            }
+
+            UpdateIfChanged();
         }
 
         private void SetLastUpdatedValues()
