@@ -26,6 +26,7 @@ namespace Minoza.Model.Layout
         private LastUpdateValues _lastUpdateValues;
         private IValueProperty<bool> _showMultipleLegs;
         private readonly List<PropertyChangeActionTrigger> _observers = new List<PropertyChangeActionTrigger>();
+        private PropertyChangeActionTrigger _thicknessObserver;
 
         public void BindToConfiguration(IObservableList<Leg> legs, IAxis referenceAxis, Orientation legOrientation, 
             ISpecimen specimen, IValueProperty<bool> showLegs, IValueProperty<bool> showMultipleLegs,
@@ -84,6 +85,14 @@ namespace Minoza.Model.Layout
             _specimen = null;
         }
 
+        private PropertyChangeActionTrigger CreateThicknessObserver()
+        {
+            return PropertyChangeActionTriggerFactory.CreateValueActionTrigger(_partThickness, _ =>
+            {
+                UpdateIfChanged();
+            });
+        }
+
         private void Subscribe()
         {
             _observers.Add(PropertyChangeActionTriggerFactory.CreateValueActionTrigger(_referenceAxis.Start, _ =>
@@ -98,13 +107,22 @@ namespace Minoza.Model.Layout
 
             _observers.Add(PropertyChangeActionTriggerFactory.CreateValueActionTrigger(_specimen.PartType, _ =>
             {
+                if (_specimen.PartType.Value == PartType.Plate || _specimen.PartType.Value == PartType.Pipe)
+                {
+                    _observers.Remove(_thicknessObserver);
+                    _thicknessObserver.Dispose();
+                    _partThickness = _specimen.PartType.Value == PartType.Plate
+                        ? _specimen.Plate.Thickness
+                        : _specimen.Pipe.Thickness;
+                    _thicknessObserver = CreateThicknessObserver();
+                    _observers.Add(_thicknessObserver);
+                }
+
                 UpdateIfChanged();
             }));
 
-            _observers.Add(PropertyChangeActionTriggerFactory.CreateValueActionTrigger(_partThickness, _ =>
-            {
-                UpdateIfChanged();
-            }));
+            _thicknessObserver = CreateThicknessObserver();
+            _observers.Add(_thicknessObserver);
 
             _observers.Add(PropertyChangeActionTriggerFactory.CreateValueActionTrigger(_showLegs, _ =>
             {
