@@ -90,6 +90,8 @@ namespace Minoza.Model.Layout
         {
             _muteDecoratorEventRaising = true;
 
+            RemoveAdjustmentRatio();
+
             LimitsChanged?.Invoke(this, EventArgs.Empty);
 
             _muteDecoratorEventRaising = false;
