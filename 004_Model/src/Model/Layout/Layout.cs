@@ -177,6 +177,7 @@ namespace Minoza.Model.Layout
             BusinessPipelineConfigurator?.ClearConfiguration();
             BusinessPipelineConfigurator?.DeactivatePipeline();
             IsActivated = false;
+            IsVisible = false;
         }
 
         public void Show()
