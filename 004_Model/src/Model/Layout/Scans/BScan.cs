@@ -447,7 +447,11 @@ namespace Minoza.Model.Layout.Scans
             }
 
             UnLinkAndRemoveAxisThenRemoveCursors(_activeHorizontalAxisType);
+            _gatesOverlay.UnbindConfiguration();
             InitializeHorizontalAxis();
+            InitializeDataCursor();
+            InitializeHyperbolicCursors();
+            InitializeGatesOverlay();
         }
 
         private void RegisterToModelEvents()
@@ -500,6 +504,10 @@ namespace Minoza.Model.Layout.Scans
             UnLinkAndRemoveAxisThenRemoveCursors(AxisType.Vertical);
             _gatesOverlay.UnbindConfiguration();
             InitializeVerticalAxis();
+            InitializeDataCursor();
+            InitializeHyperbolicCursors();
+            _legsUpdater.UnbindFromConfiguration();
+            InitializeLegs();
             UpdateCursorsVisibility(_modelConfiguration.ShowCursors.Value);
             InitializeGatesOverlay();
         }
