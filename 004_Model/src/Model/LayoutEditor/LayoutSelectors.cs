@@ -166,7 +166,7 @@ namespace Minoza.Model.Layout
         public void Dispose()
         {
             _groups.CurrentSelection.PropertyChanged -= OnCurrentGroupChanged;
-            if (_currentGroup != null)
+            if (_currentGroup?.FormationSettings != null)
             {
                 _currentGroup.FormationSettings.Type.PropertyChanged -= OnCurrentGroupFormationChanged;
             }
