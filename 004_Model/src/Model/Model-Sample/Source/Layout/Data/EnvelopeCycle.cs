@@ -98,9 +98,15 @@ namespace Minoza.Model.Layout.Data
 
             if (!_usePositionsForYAxis)
             {
+                _uncorrectedEnvelopeDataSet.UpdateXAxisValues((float) _contextAxis.Start, (float) _contextAxis.Range);
+                _uncorrectedEnvelopeDataSet.UpdateXValues(xValues);
+                _uncorrectedEnvelopeDataSet.UpdateYAxisValues((float)start, (float)range);
                 _uncorrectedCScanValues.Update(multiContextCScanEnvelopeData.UncorrectedEnvelopeData.Values.ToList());
                 _uncorrectedEnvelopeDataSet.UpdateYValues(_uncorrectedCScanValues);
 
+                _sourceCScanDataSet.UpdateXAxisValues((float) _contextAxis.Start, (float) _contextAxis.Range);
+                _sourceCScanDataSet.UpdateXValues(xValues);
+                _sourceCScanDataSet.UpdateYAxisValues((float)start, (float)range);
                 _sourceCScanValues.Update(multiContextCScanEnvelopeData.SourceCScanData.Values.ToList());
                 _sourceCScanDataSet.UpdateYValues(_sourceCScanValues);
             }
