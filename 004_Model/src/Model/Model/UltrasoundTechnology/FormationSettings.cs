@@ -85,6 +85,8 @@ namespace Minoza.Model.UltrasoundTechnology
 
         private IContextGroup _businessGroup;
 
+        private Action _isGateEnabledChanged;
+
         private readonly ICalibrationService _calibrationService;
 
         private FormationType _lastFormationType;
@@ -122,6 +124,7 @@ namespace Minoza.Model.UltrasoundTechnology
             add
             {
                 //Here we subscribe to the event for all formations
+                _isGateEnabledChanged += value;
                 if (_phasedArraySettings != null)
                     _phasedArraySettings.IsGateEnabledChanged += value;
 
@@ -130,6 +133,7 @@ namespace Minoza.Model.UltrasoundTechnology
             }
             remove
             {
+                _isGateEnabledChanged -= value;
                 if (_phasedArraySettings != null)
                     _phasedArraySettings.IsGateEnabledChanged -= value;
 
@@ -644,12 +648,14 @@ namespace Minoza.Model.UltrasoundTechnology
                                                                             _playbackCommandManager,
                                                                             _businessPipelineConfigurator);
                     aScanWindow.SetGates(_phasedArraySettings.InternalGates);
+                    _phasedArraySettings.IsGateEnabledChanged += _isGateEnabledChanged;
                     break;
                 case FormationType.Conventional:
                     IPhasedArrayConventionalContextGroup businessGroupC = (IPhasedArrayConventionalContextGroup)_businessGroup;
                     AScanWindow aScanWindowC = new AScanWindow(businessGroupC, _calibrationService, correctionType, unitType, _probe);
                     _conventionalSettings = new ConventionalFormationSettings(businessGroupC, _percentageModeGetter, _velocityGetter, aScanWindowC, _probe, _playbackCommandManager, _businessPipelineConfigurator);
                     aScanWindowC.SetGates(_conventionalSettings.InternalGates);
+                    _conventionalSettings.IsGateEnabledChanged += _isGateEnabledChanged;
                     break;
                 case FormationType.Scan:
                     ITotalFocusingMethodContextGroup tfmGroupBusiness = (ITotalFocusingMethodContextGroup)_businessGroup;
@@ -847,12 +853,15 @@ namespace Minoza.Model.UltrasoundTechnology
             FormationType newFormationType = phasedArrayGroup.BeamFormationType.Value;
             if (newFormationType != _currentFormationType)
             {
-                UpdateFormation(_lastFormationType, newFormationType);
+                UpdateFormation(_currentFormationType, newFormationType);
                 _currentFormationType = newFormationType;
                 if (IsPhasedArrayFormation(_currentFormationType))
                 {
                     _phasedArraySettings.SetFormationType(_currentFormationType);
                 }
+
+                _contexts.ObservableValue.Value = GetCurrentContextsOrNull();
+                _formation.ObservableValue.Value = GetInternalUltrasoundFormation();
             }
         }
 
