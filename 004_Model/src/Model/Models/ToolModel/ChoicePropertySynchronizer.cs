@@ -316,7 +316,7 @@ namespace Minoza.Model.Tool.Property
 
       for (int i = 0; i < count; ++i)
       {
-        var currentIndex = oldIndex + i;
+        var currentIndex = oldIndex;
 
         movedItemList[i] = _items[currentIndex];
 
