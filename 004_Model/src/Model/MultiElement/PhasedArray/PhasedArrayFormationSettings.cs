@@ -285,6 +285,8 @@ namespace Minoza.Model.UltrasoundTechnology.MultiElement
             switch (parameters.BeamFormationType)
             {
                 case FormationType.LinearScan:
+                case FormationType.Helical:
+                case FormationType.Virtual:
                     UnregisterFromLinearEvents();
                     ILinearBeamGenerationParameters linearParams = (ILinearBeamGenerationParameters)parameters;
 
