@@ -92,7 +92,10 @@ namespace Minoza.Model.Probe.Persistence.PhasedArray
             if ((item.Wedge == null ? item.DualWedge.UserDefinedIdentifier : item.Wedge.UserDefinedIdentifier) == null)
             {
                 probeItem = new PhasedArrayProbe(item);
-                probeItem.Wedge.UserDefinedIdentifier = "";
+                if (probeItem.Wedge == null)
+                    probeItem.DualWedge.UserDefinedIdentifier = "";
+                else
+                    probeItem.Wedge.UserDefinedIdentifier = "";
             }
             else
             {
@@ -172,6 +175,7 @@ namespace Minoza.Model.Probe.Persistence.PhasedArray
         public void Add(PhasedArrayProbe item, bool overwrite = false)
         {
             _transducerSource.Add(item, overwrite);
+            _cache.Remove(ProbeIdentifierExtractor.GetTransducerIdentifier(item));
         }
 
         public void Remove(ProbeIdentifier identifier)
