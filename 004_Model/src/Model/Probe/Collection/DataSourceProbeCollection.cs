@@ -203,7 +203,15 @@ namespace Minoza.Model.Probe.Collection
         internal void InternalAdd(IProbeData probeData, bool overwrite = false)
         {
             _probeCache.Add(probeData.ProbeKey, probeData);
-            AddProbeToDataSource(probeData.ProbeKey, probeData, overwrite);
+            try
+            {
+                AddProbeToDataSource(probeData.ProbeKey, probeData, overwrite);
+            }
+            catch
+            {
+                _probeCache.Remove(probeData.ProbeKey);
+                throw;
+            }
             AddKey(probeData.ProbeKey);
         }
 
@@ -637,6 +645,7 @@ namespace Minoza.Model.Probe.Collection
                 keys.Add(probeData.ProbeKey);
                 _probeCache.Add(probeData.ProbeKey, probeData);
                 AddProbeToDataSource(probeData.ProbeKey, probeData);
+                _keys?.Add(probeData.ProbeKey);
             }
 
             CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, keys));
@@ -668,6 +677,7 @@ namespace Minoza.Model.Probe.Collection
                 keys.Add(probeData.ProbeKey);
                 _probeCache[probeData.ProbeKey] = probeData;
                 AddProbeToDataSource(probeData.ProbeKey, probeData);
+                _keys?.Add(probeData.ProbeKey);
             }
 
             CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, keys, existingKeys));
