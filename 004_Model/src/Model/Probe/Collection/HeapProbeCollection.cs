@@ -29,7 +29,7 @@ namespace Minoza.Model.Probe.Collection
         public bool CanExport { get; }
         public bool CanImport { get; }
         public bool CanUpdate { get; }
-        public int Count => _probes.Count;
+        public int Count => GetKeys().Count;
         public bool IsReadOnly { get; }
 
 
