@@ -45,7 +45,7 @@ namespace Minoza.Model.Probe
             else
             {
                 ProbePartIdentifier wedgeIdentifier = (object)probeData.Wedge != null ? new ProbePartIdentifier(probeData.Wedge.Serie, probeData.Wedge.Model, false) : new ProbePartIdentifier(probeData.DualWedge.Serie, probeData.DualWedge.Model, true);
-                return new ProbeIdentifier(new ProbePartIdentifier(probeData.Pulser.Serie, probeData.Pulser.Model, probeData.ProbeType == BusinessCore.PhasedArray.ProbeType.LinearDual), wedgeIdentifier, probeData.ProbeConfigurationType, probeData.Pulser.UserDefinedIdentifier);
+                return new ProbeIdentifier(new ProbePartIdentifier(probeData.Pulser.Serie, probeData.Pulser.Model, probeData.ProbeType == BusinessCore.PhasedArray.ProbeType.LinearDual), wedgeIdentifier, probeData.ProbeConfigurationType, probeData.Pulser.UserDefinedIdentifier ?? "");
             }
         }
 
