@@ -46,7 +46,11 @@ namespace Minoza.Model.UltrasoundTechnology.Gate
       public void Dispose()
       {
          _currentGateAccessor = null;
+         if( GateSelector != null )
+            GateSelector.AvailableValues.CollectionChanged -= OnAvailableGatesChanged;
          GateSelector = null;
+         if( _currentFormationNotifier != null )
+            _currentFormationNotifier.CurrentFormationTypeChanged -= OnCurrentGroupCurrentFormationChanged;
          _currentFormationNotifier = null;
 
          _gateByContextActionTrigger?.Dispose();
