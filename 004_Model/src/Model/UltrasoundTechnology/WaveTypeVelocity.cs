@@ -113,7 +113,7 @@ namespace Minoza.Model.UltrasoundTechnology
             _totalVelocity = numericPropertyBuilder.Reset().SetSourceValue(sourceVelocity).SetUnit(Units.Instance.VelocityUnitType.ChoiceValue).AddUnitParameters(UnitType.Millimeter, totalVelocityResolutionModes, 1.0, 1).AddUnitParameters(UnitType.Inch, offsetResolutionModes, 0.01, 4).SetExternalReadOnly(_totalVelocityReadOnly).BuildResult("TotalVelocity");
             _totalVelocity.UpdateDebugInformation(GetType().FullName, ".ctor");
 
-            var offset = velocity?.Offset ?? CreateOffsetBoundedValue(sourceVelocity, GetSourceMaterialVelocity());
+            var offset = velocity?.Offset ?? CreateOffsetBoundedValue(sourceVelocity, _sourceMaterialVelocity);
             
             _offset = numericPropertyBuilder.Reset().SetSourceValue(offset).SetUnit(UnitType.Millimeter).AddUnitParameters(UnitType.Millimeter, new[] { 1.0 }, 1.0, 0).BuildResult("Offset_Property");
 
@@ -226,11 +226,11 @@ namespace Minoza.Model.UltrasoundTechnology
         }
 
         private static BoundedValue<double> CreateOffsetBoundedValue(IObservableValue<double> totalVelocity,
-            IObservableValue<double> materialVelocity)
+            NumericProperty<double> materialVelocity)
         {
             var offsetBoundedValue = new BoundedValue<double>(new UnlimitedBoundary<double>(), new UnlimitedResolution<double>(), new DelegatedValueAccessor<double>(() => totalVelocity.Value - materialVelocity.Value), new LocalValueAccessor<bool>(true), UnitType.Millimeter, new DebugInformation(0, "Offset") { OwnerName = "WaveTypeVelocity" });
             totalVelocity.ValueChanged += (_, __) => offsetBoundedValue.NotifyValuePropertyChanged();
-            materialVelocity.ValueChanged += (_, __) => offsetBoundedValue.NotifyValuePropertyChanged();
+            materialVelocity.PropertyChanged += (_, __) => offsetBoundedValue.NotifyValuePropertyChanged();
             return offsetBoundedValue;
         }
         #endregion
