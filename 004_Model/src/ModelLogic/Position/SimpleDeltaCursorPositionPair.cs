@@ -46,7 +46,7 @@ namespace Minoza.Model.Position {
             _measureBoundedValue = measureAccessor.PositionValue;
             _referenceBoundedValue = referenceAccessor.PositionValue;
             _isCursorUse        = isCursorUse;
-            _delta              = Math.Abs(_measureBoundedValue.Value - _referenceBoundedValue.Value);
+            _delta              = _measureBoundedValue.Value - _referenceBoundedValue.Value;
 
             var unit            = _measureBoundedValue.Unit;
 
