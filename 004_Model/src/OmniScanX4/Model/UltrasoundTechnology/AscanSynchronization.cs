@@ -175,6 +175,7 @@ namespace Minoza.Model.UltrasoundTechnology
 
         private void OnBusinessAScanSynchronizationValueChanged(object sender, EventArgs e)
         {
+            _sourceSynchronizationTypeValue.NotifyValuePropertyChanged();
             UpdateSourceSynchronizationTypes();
         }
 
@@ -182,6 +183,7 @@ namespace Minoza.Model.UltrasoundTechnology
         {
             if (_sourceSynchronizationTypeValue.Value == AScanSynchronizationType.Gate1 && IsWedgeAngleDifferentFromZero())
                 _sourceSynchronizationTypeValue.SetValue(AScanSynchronizationType.MainBang);
+            _sourceSynchronizationExternalReadOnly.NotifyValuePropertyChanged();
         }
 
         private void OnBusinessGateCollectionChanged(object sender, EventArgs e)
