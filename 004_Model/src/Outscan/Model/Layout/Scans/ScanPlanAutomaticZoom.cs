@@ -359,6 +359,14 @@ namespace Minoza.Model.Layout.Scans
 
 		private void Probes_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
 		{
+			if (e.OldItems != null)
+			{
+				foreach (IProbeSolids probe in e.OldItems)
+				{
+					UnbindFromProbe(probe);
+				}
+			}
+
 			BindToProbes();
 
 			Update();
@@ -416,6 +424,7 @@ namespace Minoza.Model.Layout.Scans
 		{
 			foreach (IProbeSolids probe in _probes)
 			{
+				UnbindFromProbe(probe);
 				probe.PulserWedgeSolid.Top.PropertyChanged += SomeProbe_PropertyChanged;
 				probe.PulserWedgeSolid.Side.PropertyChanged += SomeProbe_PropertyChanged;
 				probe.PulserWedgeSolid.TransformationMatrix.PropertyChanged += SomeProbe_PropertyChanged;
@@ -425,6 +434,19 @@ namespace Minoza.Model.Layout.Scans
 					probe.ReceiverWedgeSolid.Side.PropertyChanged += SomeProbe_PropertyChanged;
 					probe.ReceiverWedgeSolid.TransformationMatrix.PropertyChanged += SomeProbe_PropertyChanged;
 				}
+			}
+		}
+
+		private void UnbindFromProbe(IProbeSolids probe)
+		{
+			probe.PulserWedgeSolid.Top.PropertyChanged -= SomeProbe_PropertyChanged;
+			probe.PulserWedgeSolid.Side.PropertyChanged -= SomeProbe_PropertyChanged;
+			probe.PulserWedgeSolid.TransformationMatrix.PropertyChanged -= SomeProbe_PropertyChanged;
+			if (probe.ReceiverWedgeSolid != null)
+			{
+				probe.ReceiverWedgeSolid.Top.PropertyChanged -= SomeProbe_PropertyChanged;
+				probe.ReceiverWedgeSolid.Side.PropertyChanged -= SomeProbe_PropertyChanged;
+				probe.ReceiverWedgeSolid.TransformationMatrix.PropertyChanged -= SomeProbe_PropertyChanged;
 			}
 		}
 
