@@ -250,8 +250,11 @@ namespace Minoza.Model.Layout.Scans
             _zoomedPerspectiveAxisPair = null;
 
             _configurationScanLimits.Dispose();
+            _configurationScanLimits = null;
             _configurationIndexLimits.Dispose();
+            _configurationIndexLimits = null;
             _configurationDepthLimits.Dispose();
+            _configurationDepthLimits = null;
             if (_automaticZoom != null)
             {
                 _automaticZoom.CanZoomChanged -= AutomaticZoom_CanZoomChanged;
