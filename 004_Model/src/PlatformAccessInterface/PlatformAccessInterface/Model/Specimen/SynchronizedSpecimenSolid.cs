@@ -69,7 +69,7 @@ namespace Minoza.Model.Specimen
             }
             else
             {
-                Update(Specimen.Value.Pipe);
+                Update();
             }
             UpdatePartRegistration();
         }
