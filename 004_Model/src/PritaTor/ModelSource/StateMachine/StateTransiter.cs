@@ -90,7 +90,10 @@ namespace Minoza.Model.StateMachine
             _groups = groups;
             _modelStateBackuper = new CalibrationStateBackupAndRestore(ultrasoundController.Groups);
             SyncOnDefaultState(defaultState);
-            InitializeManualCalibrationModel();
+            if (defaultState != State.Calibration)
+            {
+                InitializeManualCalibrationModel();
+            }
 
             _groupChangedActionTrigger
                 = PropertyChangeActionTriggerFactory.CreateValueActionTrigger<IGroup>(_groups.CurrentSelection, OnGroupSelectionChanged);
