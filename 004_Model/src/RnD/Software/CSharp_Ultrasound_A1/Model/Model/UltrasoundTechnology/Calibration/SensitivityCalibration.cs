@@ -384,7 +384,7 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
             if ( _finalCalibrationResult == null && AllSectionsAreCalibrated() ) {
                 FinishCalibration();
             }
-            if ( _finalCalibrationResult == null ) {
+            if ( _finalCalibrationResult == null || !_finalCalibrationResult.IsValid ) {
                 return;
             }
             _finalCalibrationResult.Apply(null, true);
@@ -494,7 +494,7 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
                 }
                 ClearEnvelope();
             };
-            var section = new SensitivityCalibrationSection(ReferenceAmplitude, () => _targetGroup.BusinessPhasedArrayConventionalGroup.ReferenceAmplitude.Value, _targetGroup.AmplitudeSettings.TotalGain, _gateA, _businessCalibration, sensitivityCalibrationInputs, contexts, _calibrationAcquisitionController,
+            var section = new SensitivityCalibrationSection(_referenceAmplitude, () => _targetGroup.BusinessPhasedArrayConventionalGroup.ReferenceAmplitude.Value, _targetGroup.AmplitudeSettings.TotalGain, _gateA, _businessCalibration, sensitivityCalibrationInputs, contexts, _calibrationAcquisitionController,
 
                                                             compensationGainInputs, _targetGroup.AScanStart, _targetGroup.AScanRange, _referenceAmplitudeGateSourceDataId, clearEnvelope, UpdateAvailabilityAndReadOnly, sectionIndex, _businessPipelineConfigurator,  _targetGroup.ID);
 
@@ -601,6 +601,7 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
                 section.Leave();
             }
             _calibrationSections.Clear();
+            _finalCalibrationResult = null;
             UpdateAvailabilityAndReadOnly();
         }
 
