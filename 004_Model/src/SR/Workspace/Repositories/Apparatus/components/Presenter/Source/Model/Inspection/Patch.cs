@@ -162,6 +162,7 @@ namespace Minoza.Model.Inspection
             _indexStart.BoundedValue = BusinessDataArea.IndexStart;
             _indexEnd.BoundedValue = BusinessDataArea.IndexEnd;
             _indexResolution.BoundedValue = BusinessDataArea.IndexResolution;
+            _indexStep.BoundedValue = BusinessDataArea.IndexResolution;
             AttachRangeProperties();
         }
 
