@@ -536,16 +536,16 @@ namespace Minoza.Model.Layout
             tfmEndScan2Node.TotalFocusingMethodEndScanDescriptor.DataDescriptor.IsMultiGroup = true;
 
             // Upper row (single Node).
-            var upperRowNode = CreateSplitNode(OrientationType.Vertical);
+            var upperRowNode = CreateSplitNode(OrientationType.Horizontal);
             upperRowNode.ScanChildNodes.Add(tfmEndScan0Node);
 
             // Bottom row (two Nodes).
-            var bottomRowNode = CreateSplitNode(OrientationType.Vertical);
+            var bottomRowNode = CreateSplitNode(OrientationType.Horizontal);
             bottomRowNode.ScanChildNodes.Add(tfmEndScan1Node);
             bottomRowNode.ScanChildNodes.Add(tfmEndScan2Node);
 
 
-            var rootNode = CreateSplitNode(OrientationType.Horizontal);
+            var rootNode = CreateSplitNode(OrientationType.Vertical);
             rootNode.SplitterChildNodes.Add(upperRowNode);
             rootNode.SplitterChildNodes.Add(bottomRowNode);
 
