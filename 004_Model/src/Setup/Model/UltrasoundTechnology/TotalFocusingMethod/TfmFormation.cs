@@ -505,6 +505,7 @@ namespace Minoza.Model.UltrasoundTechnology.TotalFocusingMethod
             _pulseWidth.Swap(_businessGroup.FullMatrixCaptureSettings.Value.PulseWidth, _pulseWidth.UnitConverter);
             _envelopeEnabled.ObservableValue = _businessGroup.FullMatrixCaptureSettings.Value.TFMEnvelopeEnabled;
             _txMatrixSparsity.ChoiceValue = _businessGroup.FullMatrixCaptureSettings.Value.TxMatrixSparsity;
+            _filterProperty.ChoiceValue = _businessGroup.FullMatrixCaptureSettings.Value.Filter;
         }
         #endregion Private Methods
     }
