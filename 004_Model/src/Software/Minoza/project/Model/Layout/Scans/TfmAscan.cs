@@ -151,6 +151,7 @@ namespace Minoza.Model.Layout.Scans
 				return;
 			}
 			UnbindConfiguration();
+			base.Dispose(disposing);
 		}
 
 		#endregion
@@ -159,7 +160,7 @@ namespace Minoza.Model.Layout.Scans
 
 		private void InitializeAxisAndCursors()
 		{
-			IPositionPairWithDelta depthPositionAccessors = _modelConfiguration.CreateCursorPositionPair(AxisType.Angle);
+			IPositionPairWithDelta depthPositionAccessors = _modelConfiguration.CreateCursorPositionPair(AxisType.Depth);
 			_configurationBoundDisposables.Add(depthPositionAccessors);
 			CreateAxisAndCursors(AxisType.Thickness, depthPositionAccessors.Measure, depthPositionAccessors.Reference);
 			DisplayAxes.DataAxes.TryGetValue(AxisType.Thickness, out _depthAxis);
