@@ -18,7 +18,7 @@ namespace Minoza.Model.Layout.Data
         private readonly BusinessVolumetricPolylineDataToIReadonlyListOfAmplitudeAdapter _businessAmplitudeList;
         private readonly PaletteAccessor _paletteAccess;
         private readonly uint _id;
-        private readonly IVolumetricPolylineData _polylineData;
+        private IVolumetricPolylineData _polylineData;
         private int _pointCount;
         private VolumePosition _absoluteStart;
         private VolumePosition _absoluteEnd;
@@ -100,6 +100,7 @@ namespace Minoza.Model.Layout.Data
         public void UpdateSource(IVolumetricPolylineDataCollection volumetricPolylineDataCollection)
         {
             var columnPolylineData = volumetricPolylineDataCollection[_id];
+            _polylineData = columnPolylineData;
             _pointCount = columnPolylineData.PointCount;
             _businessAmplitudeList.UpdateSource(columnPolylineData);
 
