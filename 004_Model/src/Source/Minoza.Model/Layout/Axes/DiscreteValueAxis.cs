@@ -110,22 +110,22 @@ namespace Minoza.Model.Layout.Axes
 
         public bool IsValueInAxis(double value)
         {
-            return value.IsSmallerThanOrEqual(_readOnlyDiscreteAxis.End) && value.IsGreaterThanOrEqual(_readOnlyDiscreteAxis.Start);
+            return value.IsSmallerThanOrEqual(_readOnlyDiscreteAxis?.End ?? _discreteAxis.End) && value.IsGreaterThanOrEqual(_readOnlyDiscreteAxis?.Start ?? _discreteAxis.Start);
         }
 
         public bool IsValueMatchResolution(double value)
         {
-            return _readOnlyDiscreteAxis.IsValueMatchResolution(value);
+            return (_readOnlyDiscreteAxis ?? _discreteAxis).IsValueMatchResolution(value);
         }
 
         public int ToInt(double value)
         {
-            return _readOnlyDiscreteAxis.ToInt(value);
+            return (_readOnlyDiscreteAxis ?? _discreteAxis).ToInt(value);
         }
 
         public double ToDouble(int value)
         {
-            return _readOnlyDiscreteAxis.ToDouble(value);
+            return (_readOnlyDiscreteAxis ?? _discreteAxis).ToDouble(value);
         }
 
         private BoundedValue<T> CreateReadOnlyBoundedValue<T>(T initialValue, UnitType unitType, string ownerName, string fieldName) where T : IComparable
