@@ -529,11 +529,12 @@ namespace Minoza.Model.Alarm
 
             uint gate = (uint)thicknessSource.Measure1.Gate;
             limitType = ModelEnumsConverter.Convert(condition.ThicknessCondition.Value);
+            IThicknessSettings thicknessSettings = _internalGroups.First(g => g.ThicknessSource?.Value == thicknessSource).ThicknessSettings;
             double limitValue = limitType == LimitType.Lower
-                ? _internalGroups[0].ThicknessSettings.ThicknessMinimum.Value
-                    .Convert(_internalGroups[0].ThicknessSettings.ThicknessMinimum.Unit, UnitType.Dimensionless)
-                : _internalGroups[0].ThicknessSettings.ThicknessMaximum.Value
-                    .Convert(_internalGroups[0].ThicknessSettings.ThicknessMaximum.Unit, UnitType.Dimensionless);
+                ? thicknessSettings.ThicknessMinimum.Value
+                    .Convert(thicknessSettings.ThicknessMinimum.Unit, UnitType.Dimensionless)
+                : thicknessSettings.ThicknessMaximum.Value
+                    .Convert(thicknessSettings.ThicknessMaximum.Unit, UnitType.Dimensionless);
 
             BusinessCore.GateEventType thicknessAtGateEvent = ModelEnumsConverter.Convert(thicknessSource.Measure1.Event);
             if (thicknessSource.Measure2 == null)
