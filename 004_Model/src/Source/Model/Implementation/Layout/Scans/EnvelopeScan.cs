@@ -205,7 +205,8 @@ namespace Minoza.Model.Layout.Scans
 		private void UpdateContextAxis()
 		{
 			IInternalDisplayAxis axis;
-			if (!DisplayAxes.InternalDataAxes.TryGetValue(AxisType.ProbeContextAngle, out axis))
+			var contextAxisType = _group.FormationSettings.Type.Value.IsLinear() ? AxisType.Contexts : AxisType.ProbeContextAngle;
+			if (!DisplayAxes.InternalDataAxes.TryGetValue(contextAxisType, out axis))
 			{
 				Debug.Assert(false, "Missing AxisType for using.Please validate");
 				return;
