@@ -109,12 +109,12 @@ namespace Minoza.Model.Layout.Data
             if (_paletteMode.Value == CScanPaletteMode.ZoomedRelative)
             {
                 _absoluteToRelativeOffset = (float)_zoomedStart;
-                _relativeToIndexRatio = (float)(_zoomedRange / _paletteEntryCountForValues);
+                _relativeToIndexRatio = (float)(_paletteEntryCountForValues / _zoomedRange);
             }
             else
             {
                 _absoluteToRelativeOffset = (float)_paletteStart.Value;
-                _relativeToIndexRatio = (float)(_paletteRange / _paletteEntryCountForValues);
+                _relativeToIndexRatio = (float)(_paletteEntryCountForValues / _paletteRange);
             }
         }
 
