@@ -521,10 +521,7 @@ namespace Minoza.Model.UltrasoundTechnology
                 return;
             }
 
-            if (InternalFormationSettings.IsFormationTofd())
-            {
-                UpdateGateAConfigurationTypeReadOnly();
-            }
+            UpdateGateAConfigurationTypeReadOnly();
             if(e.PropertyName != "Value")
             {
                 return;
@@ -909,7 +906,7 @@ namespace Minoza.Model.UltrasoundTechnology
 
             bool isTofd = (InternalProbeAssembly.Pulser.ProbeConfiguration.Value == Minoza.Model.Probe.ProbeConfigurationType.Tofd) || (InternalProbeAssembly.Pulser.ProbeConfiguration.Value == Minoza.Model.Probe.ProbeConfigurationType.Creep);
 
-            if (Velocity.WaveType is ConvertibleChoiceProperty<Minoza.BusinessCore.WaveType, WaveType> waveType && !waveType.IsReadOnly)
+            if (Velocity.WaveType is ConvertibleChoiceProperty<Minoza.BusinessCore.WaveType, WaveType> waveType)
             {
                 waveType.IsReadOnly = false;
                 if (isTofd)
@@ -1241,11 +1238,6 @@ namespace Minoza.Model.UltrasoundTechnology
                 return;
             }
 
-            if(!InternalFormationSettings.IsFormationTofd())
-            {
-                return;
-            }
-
             if (!(InternalGates.FirstOrDefault(x => x.ID == (uint) GateID.GateA) is IInternalGate gate))
             {
                 return;
@@ -1327,7 +1319,7 @@ namespace Minoza.Model.UltrasoundTechnology
 
         private void OnProbeAssemblyLegCountChanged()
         {
-            if (InternalProbeAssembly.HasReceiver.Value && !InternalProbeAssembly.IsCentered.Value && TransceiverMode.Value == Minoza.Model.UltrasoundTechnology.TransceiverMode.TOFD &&
+            if (InternalProbeAssembly.HasReceiver.Value && !InternalProbeAssembly.IsCentered.Value && TransceiverMode?.Value == Minoza.Model.UltrasoundTechnology.TransceiverMode.TOFD &&
                 InternalFormationSettings.Type.Value == FormationType.Conventional)
             {
                 var conventional = (IUltrasoundFormation)InternalFormationSettings.Conventional.Value;
