@@ -52,6 +52,7 @@ namespace Minoza.Model.Layout.Scans
         private readonly AScanCycleBusinessPipelineAdapter _aScanCycleBusinessPipelineAdapter;
         private readonly SizingCurveDecorator _sizingCurveDecorator = new SizingCurveDecorator();
         private readonly List<PropertyChangeActionTrigger> _configurationBoundObservers = new List<PropertyChangeActionTrigger>();
+        private readonly List<PropertyChangeActionTrigger> _currentGroupBoundObservers = new List<PropertyChangeActionTrigger>();
         private readonly List<PositionIndicator> _echoPositionIndicators = new List<PositionIndicator>();
 
         private SwappableValueProperty<ISignalCorrectionByPositionCurve> _timeCorrectedGainCurveModel;
@@ -250,6 +251,8 @@ namespace Minoza.Model.Layout.Scans
             PalettePan.PropertyChanged -= OnPaletteEndValueChanged;
             _configurationBoundObservers.ForEach(observer => observer.Dispose());
             _configurationBoundObservers.Clear();
+            _currentGroupBoundObservers.ForEach(observer => observer.Dispose());
+            _currentGroupBoundObservers.Clear();
             _tcgCurve?.Dispose();
             _dacCurve?.Dispose();
             _dgsCurve?.Dispose();
@@ -612,14 +615,21 @@ namespace Minoza.Model.Layout.Scans
             _configurationBoundObservers.Add(PropertyChangeActionTriggerFactory.CreateValueActionTrigger(_modelConfiguration.GroupUltrasoundCorrectionType, OnGroupUltrasoundCorrectionTypeChanged));
             _configurationBoundObservers.Add(PropertyChangeActionTriggerFactory.CreateValueActionTrigger(_modelConfiguration.PercentageMode, OnPercentageModeChanged));
             _configurationBoundObservers.Add(PropertyChangeActionTriggerFactory.CreateValueActionTrigger(_modelConfiguration.ZoomingModeStatus, OnZoomingModeStatusChanged));
-            _configurationBoundObservers.Add(PropertyChangeActionTriggerFactory.CreateValueActionTrigger(_modelConfiguration.CurrentGroup.Value.AmplitudeSettings.RectificationType, OnRectificationTypeChanged));
+            BindToCurrentGroupEvents(_modelConfiguration.CurrentGroup.Value);
             PaletteZoom.PropertyChanged += OnPaletteEndValueChanged;
             PalettePan.PropertyChanged += OnPaletteEndValueChanged;
             _configurationBoundObservers.Add(PropertyChangeActionTriggerFactory.CreateValueActionTrigger(_modelConfiguration.ShowLegs, OnShowLegsChanged));
             _configurationBoundObservers.Add(PropertyChangeActionTriggerFactory.CreateValueActionTrigger(_modelConfiguration.ShowGates, OnShowGatesChanged));
-            _configurationBoundObservers.Add(PropertyChangeActionTriggerFactory.CreateValueActionTrigger(_modelConfiguration.CurrentGroup.Value.AmplitudeSettings.IsReferenceGainActivated, OnIsReferenceGainActivatedChanged));
-            _configurationBoundObservers.Add(PropertyChangeActionTriggerFactory.CreateValueActionTrigger(_modelConfiguration.CurrentGroup.Value.CurveCompliance.CurveFamily, OnComplianceCurveFamilyChanged));
-            _configurationBoundObservers.Add(PropertyChangeActionTriggerFactory.CreateValueActionTrigger(_modelConfiguration.CurrentGroup.Value.FormationSettings.UltrasoundFormation.Value.AScanWindow.SourceSynchronization, OnAScanSourceSynchronizationChanged));
+        }
+
+        private void BindToCurrentGroupEvents(IGroup group)
+        {
+            _currentGroupBoundObservers.ForEach(observer => observer.Dispose());
+            _currentGroupBoundObservers.Clear();
+            _currentGroupBoundObservers.Add(PropertyChangeActionTriggerFactory.CreateValueActionTrigger(group.AmplitudeSettings.RectificationType, OnRectificationTypeChanged));
+            _currentGroupBoundObservers.Add(PropertyChangeActionTriggerFactory.CreateValueActionTrigger(group.AmplitudeSettings.IsReferenceGainActivated, OnIsReferenceGainActivatedChanged));
+            _currentGroupBoundObservers.Add(PropertyChangeActionTriggerFactory.CreateValueActionTrigger(group.CurveCompliance.CurveFamily, OnComplianceCurveFamilyChanged));
+            _currentGroupBoundObservers.Add(PropertyChangeActionTriggerFactory.CreateValueActionTrigger(group.FormationSettings.UltrasoundFormation.Value.AScanWindow.SourceSynchronization, OnAScanSourceSynchronizationChanged));
         }
 
         private void OnComplianceCurveFamilyChanged(CurveFamilyType curveFamily)
@@ -629,6 +639,7 @@ namespace Minoza.Model.Layout.Scans
 
         private void OnCurrentGroupChanged(IGroup currentGroup)
         {
+            BindToCurrentGroupEvents(currentGroup);
             if (_tcgCurve == null)
             {
                 return;
