@@ -121,12 +121,26 @@ namespace Minoza.Model.Layout.Configuration.Configurators
             }
 
             BusinessConfiguration = CreateNewConfiguration();
+
+            SetGroupDataId(BusinessConfiguration.GroupDataID);
+
+            if (IsConfigurationApplied)
+            {
+                _reconfigurePipeline();
+            }
         }
 
         public void SetAScanSynchronization(AScanSynchronizationType aScanSynchronization)
         {
             _aScanSynchronization = aScanSynchronization;
             BusinessConfiguration = CreateNewConfiguration();
+
+            SetGroupDataId(BusinessConfiguration.GroupDataID);
+
+            if (IsConfigurationApplied)
+            {
+                _reconfigurePipeline();
+            }
         }
 
         public void ClearEnvelope()
@@ -212,7 +226,7 @@ namespace Minoza.Model.Layout.Configuration.Configurators
         {
             int dataTypeOffset = _dataType == DataType.Amplitude ? 1000 : 2000;
 
-            return (int)_configurationKey.GroupId | dataTypeOffset;
+            return (int)_configurationKey.GroupId + dataTypeOffset;
         }
     }
 }
