@@ -871,6 +871,10 @@ namespace Minoza.Model
             }
             StateMachineAccessor.Dispose();
             Groups.CurrentSelection.PropertyChanged -= OnGroupPropertiesChanged;
+            _businessCore.ParameterAdjusted -= OnBusinessParameterAdjusted;
+            _businessCore.InvalidTfmDelays -= OnBusinessInvalidTfmDelays;
+            _businessCore.DataPipeline.TrackedContextChanged -= OnTrackedContextChanged;
+            Units.Instance.DistanceUnitType.ChoiceValue.ValueChanged -= OnDistanceUnitChanged;
             if(_specimen != null)
             {
                 _specimen.ConfigurationChanged -= OnSpecimenConfigurationChanged;
