@@ -49,7 +49,7 @@ public class OrderedDictionary<Key,Value>
 
     public IList<Key> Keys => _keys.AsReadOnly();
 
-    public ICollection<Value> Values => _dicco.Values;
+    public ICollection<Value> Values => _keys.ConvertAll(k => _dicco[k]).AsReadOnly();
 
     public int Count => _dicco.Count;
 
