@@ -564,7 +564,9 @@ namespace Minoza.DataAbstraction.RAWCycleDataFile.Format.V1
             var customHeader = InterDataCustomHeader.Default;
             BinarySerializer.DeserializeRawCycleData(_dataReaderOrWriter.Header, _dataReaderOrWriter.Reader, _rawCycleData, ref customHeader);
 
-            var descriptor = _descriptors[0];
+            CachedValues.DataStreamSizeInfo descriptor = null;
+            if (_descriptors.TryGetValue(customHeader.StoppingId, out descriptor) == false)
+                descriptor = _descriptors[0];
             _rawCycleData.Descriptor = descriptor.Descriptor;
 
             _validator?.Validate(_rawCycleData);
@@ -750,6 +752,9 @@ namespace Minoza.DataAbstraction.RAWCycleDataFile.Format.V1
 
             if (!dataInfoFlags.IsSet(DataSectionCustomHeader.DataInfoEnum.HistoricalFile))
             {
+                foreach (var position in _positioning.GetPositions())
+                    _positionExtrema.UpdateExtrema(position);
+
                 if (_dataReaderOrWriter.CustomHeader.Axis0WrittenCountInFile != _positionExtrema.Axis0SizeAsUint32())
                 {
                     throw new InvalidProgramException($"Invalid file: {_dataReaderOrWriter.CustomHeader.Axis0WrittenCountInFile} position written in axis 0, but {_positionExtrema.Axis0SizeAsUint32()} position read");
