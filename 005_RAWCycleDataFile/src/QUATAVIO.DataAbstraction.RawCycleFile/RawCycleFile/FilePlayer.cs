@@ -71,7 +71,7 @@ namespace Minoza.DataAbstraction.RawCycleFile
                 {
                     long count = DoPlaySync(new[] { position }, progress, cancel);
                     return count;
-                }, cancel);
+                });
             }
         }
 
@@ -90,7 +90,7 @@ namespace Minoza.DataAbstraction.RawCycleFile
                         long count = DoPlaySync(positions, progress, cancel);
                         return count;
                     },
-                    cancel,
+                    CancellationToken.None,
                     TaskCreationOptions.LongRunning | TaskCreationOptions.DenyChildAttach,
                     TaskScheduler.Default);
             }
