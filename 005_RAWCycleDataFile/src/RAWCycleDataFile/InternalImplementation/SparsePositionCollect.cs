@@ -80,7 +80,7 @@ namespace Minoza.DataAbstraction.RAWCycleDataFile
             _subsetExtrema = new PositionExtrema(from, to);
             int countOfInterestAsManaged = _subsetExtrema.PositionsCount();
 
-            if (patchFileNumberOfGood == countOfInterestAsManaged)
+            if (patchFileNumberOfGood == countOfInterestAsManaged && allPositionsInPatchInOrder.All(x => _subsetExtrema.IsPositionInside(x)))
             {
                 _count = patchFileNumberOfGood;
                 _positions.AddRange(allPositionsInPatchInOrder);
