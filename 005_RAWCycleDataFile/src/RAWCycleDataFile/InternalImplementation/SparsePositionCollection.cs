@@ -133,7 +133,7 @@ namespace Minoza.DataAbstraction.RAWCycleDataFile
                 long countOfInterestAsManaged = _allPositionsCollection.LongCount();
                 if (patchFileNumberOfGood == countOfInterestAsManaged)
                 {
-                    _count = patchFileNumberOfGood;
+                    _count = CalculateCountInSubset(_stream, _allPositionsCollection);
                 }
                 else
                 {
