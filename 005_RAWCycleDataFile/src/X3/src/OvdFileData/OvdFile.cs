@@ -434,7 +434,8 @@ namespace Minoza.DataAbstraction.RawCycleFile
                     position.Index[0] + scanOffset < 0)
                 {
                     // file is fixed size, nothing can be written, discard data
-                    return;
+                    cnt++;
+                    continue;
                 }
 
                 // write ASCAN, AscanMetadatas and CScans  at given position if bounds allow
