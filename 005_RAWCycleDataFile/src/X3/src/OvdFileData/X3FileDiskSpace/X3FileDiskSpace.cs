@@ -194,7 +194,7 @@ namespace Minoza.DataAbstraction.RawCycleFile
                 return 0;
             }
 
-            return System.Math.Max(scanCount / _contextCountForOneCycle, 1) * cycleCount;
+            return System.Math.Max((scanCount + _contextCountForOneCycle - 1) / _contextCountForOneCycle, 1) * cycleCount;
         }
 
         public interface IHardDiskSpaceReporter
