@@ -13,7 +13,7 @@ namespace Minoza.DataLayerToolbox.RawCycleData
                                          int  pointsQty)
             {
                 var result = new float[pointsQty];
-                for (Int16 i = 0; i < pointsQty; i++)
+                for (int i = 0; i < pointsQty; i++)
                 {
                     result[i] = (i + contextId); // No clear rule. This rule was choosen to satisfy Unit tests
                 }
