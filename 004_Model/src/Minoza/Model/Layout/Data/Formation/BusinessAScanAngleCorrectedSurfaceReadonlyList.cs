@@ -6,7 +6,6 @@ namespace Minoza.Model.Layout.Data;
 
 internal class BusinessAScanAngleCorrectedSurfaceReadonlyList : IReadOnlyList<float>
 {
-    private readonly GenericListEnumerator<float> _enumerator;
     private readonly int _id;
 
     private IAScan _businessAScan;
@@ -14,7 +13,6 @@ internal class BusinessAScanAngleCorrectedSurfaceReadonlyList : IReadOnlyList<fl
     public BusinessAScanAngleCorrectedSurfaceReadonlyList(int id, IAScanFormation aScanFormation)
     {
         _id = id;
-        _enumerator = new GenericListEnumerator<float>();
         UpdateSource(aScanFormation);
     }
 
@@ -27,8 +25,9 @@ internal class BusinessAScanAngleCorrectedSurfaceReadonlyList : IReadOnlyList<fl
 
     public IEnumerator<float> GetEnumerator()
     {
-        _enumerator.Initialize(this);
-        return _enumerator;
+        var enumerator = new GenericListEnumerator<float>();
+        enumerator.Initialize(this);
+        return enumerator;
     }
 
     System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()

@@ -12,7 +12,6 @@ namespace Minoza.Model.Layout.Data;
 /// </summary>
 internal class BusinessAScanFormationPositionReadonlyList : IReadOnlyList<float>
 {
-    private readonly GenericListEnumerator<float> _enumerator;
     private readonly int _id;
 
     private IAScan _businessAScan;
@@ -22,7 +21,6 @@ internal class BusinessAScanFormationPositionReadonlyList : IReadOnlyList<float>
     public BusinessAScanFormationPositionReadonlyList(int id, IAScanFormation aScanFormation)
     {
         _id = id;
-        _enumerator = new GenericListEnumerator<float>();
         UpdateSource(aScanFormation);
     }
 
@@ -60,8 +58,9 @@ internal class BusinessAScanFormationPositionReadonlyList : IReadOnlyList<float>
 
     public IEnumerator<float> GetEnumerator()
     {
-        _enumerator.Initialize(this);
-        return _enumerator;
+        var enumerator = new GenericListEnumerator<float>();
+        enumerator.Initialize(this);
+        return enumerator;
     }
 
     System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()

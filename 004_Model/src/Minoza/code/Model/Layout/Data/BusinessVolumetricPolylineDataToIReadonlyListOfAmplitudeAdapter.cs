@@ -12,7 +12,6 @@ namespace Minoza.Model.Layout.Data
             businessData.ThrowIfNull(nameof(businessData));
             _businessData = businessData;
             _count = _businessData.PointCount;
-            _enumerator = new Enumerator();
         }
 
         public float this[int index] => _businessData.AmplitudeAt(index);
@@ -21,8 +20,9 @@ namespace Minoza.Model.Layout.Data
 
         public IEnumerator<float> GetEnumerator()
         {
-            _enumerator.Initialize(_businessData);
-            return _enumerator;
+            var enumerator = new Enumerator();
+            enumerator.Initialize(_businessData);
+            return enumerator;
         }
 
         public void UpdateSource(IVolumetricPolylineData businessData)
@@ -72,7 +72,6 @@ namespace Minoza.Model.Layout.Data
             }
         }
 
-        private readonly Enumerator _enumerator;
 
         private IVolumetricPolylineData _businessData;
 

@@ -10,7 +10,6 @@ namespace Minoza.Model.Layout.Data
         : IReadOnlyList<float>
     {
         private readonly float _conversionRatio;
-        private readonly GenericListEnumerator<float> _enumerator;
 
         private IAScan _businessAScan;
 
@@ -26,7 +25,6 @@ namespace Minoza.Model.Layout.Data
 
             _conversionRatio = percentageMode / 100.0f;
             UpdateSource(businessAScan);
-            _enumerator = new GenericListEnumerator<float>();
         }
 
         public void UpdateSource(IAScan businessAScan)
@@ -36,8 +34,9 @@ namespace Minoza.Model.Layout.Data
 
         public IEnumerator<float> GetEnumerator()
         {
-            _enumerator.Initialize(this);
-            return _enumerator;
+            var enumerator = new GenericListEnumerator<float>();
+            enumerator.Initialize(this);
+            return enumerator;
         }
 
         IEnumerator IEnumerable.GetEnumerator()

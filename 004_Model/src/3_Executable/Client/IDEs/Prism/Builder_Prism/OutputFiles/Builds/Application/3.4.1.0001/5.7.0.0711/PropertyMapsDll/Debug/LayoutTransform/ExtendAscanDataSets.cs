@@ -35,7 +35,6 @@ namespace Minoza.Model.Layout.Data
 	internal class BusinessAScanPositionReadonlyList : IReadOnlyList<float>
 	{
 		private readonly Func<IAScan, int, float> _correctionLevelAccessor;
-		private readonly GenericListEnumerator<float> _enumerator;
 
 		private IAScan _businessAScan;
 
@@ -61,7 +60,6 @@ namespace Minoza.Model.Layout.Data
 			}
 			UpdateSource(businessAScan);
 
-			_enumerator = new GenericListEnumerator<float>();
 		}
 
 		public void UpdateSource(IAScan businessAScan)
@@ -71,8 +69,9 @@ namespace Minoza.Model.Layout.Data
 
 		public IEnumerator<float> GetEnumerator()
 		{
-			_enumerator.Initialize(this);
-			return _enumerator;
+			var enumerator = new GenericListEnumerator<float>();
+			enumerator.Initialize(this);
+			return enumerator;
 		}
 
 		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
