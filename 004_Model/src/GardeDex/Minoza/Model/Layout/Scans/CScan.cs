@@ -657,6 +657,7 @@ namespace Minoza.Model.Layout.Scans
 
             UnLinkAndRemoveAxisThenRemoveCursors(_verticalAxisType);
             InitializeVerticalAxis();
+            InitializeDataCursors();
         }
 
         private void InitializeVerticalAxis()
@@ -780,6 +781,7 @@ namespace Minoza.Model.Layout.Scans
 
             UnLinkAndRemoveAxisThenRemoveCursors(_horizontalAxisType);
             InitializeHorizontalAxis();
+            InitializeDataCursors();
         }
 
         private void OnRectificationTypeChanged(RectificationType rectificationType)
