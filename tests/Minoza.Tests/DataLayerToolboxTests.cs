@@ -27,6 +27,8 @@ namespace Minoza.Tests
             Assert.Equal(new[] { 64, 64, 32 }, cycle.AscanAmplitude16.DiscreteMemoryZones.Select(z => z.Count));
             Assert.Equal(new short[] { 0, 1, 2 }, cycle.AscanAmplitude16.DiscreteMemoryZones.Select(z => z[5]));
             Assert.Equal(4 * 16, cycle.TfmAmplitudeNormalized.TotalCount);
+            // More TFM points than a 16-bit index can count.
+            Assert.Equal(40000, new RawCycleDataBuilder(Program.ParseLayout(new[] { "1,32,3,1,40000" })).CreateRawCycle(1).TfmAmplitudeNormalized.TotalCount);
             Assert.Equal(3, cycle.RawCscanPerContext().DiscreteMemoryZones.Count);
 
             var clone = RawCycleDescriptorImpl.Factory.CloneFrom(cycle.Descriptor);
@@ -95,6 +97,8 @@ namespace Minoza.Tests
             Assert.Equal(new ZoneRect(5, 10, 2, 10), zone.Intersection(new ZoneRect(5, 20, 2, 30)));
             Assert.Equal(ZoneRect.Empty, zone.Intersection(new ZoneRect(11, 20, 0, 10)));
             Assert.False(zone.IntersectsWith(new ZoneRect(3, 3, 0, 10)));
+            // Bounds are exclusive: a rectangle that only shares an edge does not intersect.
+            Assert.False(zone.IntersectsWith(new ZoneRect(10, 20, 0, 10)));
         }
 
         [Fact]

@@ -122,6 +122,9 @@ namespace Minoza.Tests
             space.Compute("/data/file.odat", Layout, request);
             Assert.Null(space.AdjustedPatchSize);
             Assert.Equal(OdatFile.DataSectionSizeInBytesFor(100000, Layout), space.DataSectionSizeInBytes);
+            // An index count that is not a whole number of cycles is rounded up, as the recommended patch is.
+            space.Compute("/data/file.odat", Layout, new Size(1000, 5));
+            Assert.Equal(OdatFile.DataSectionSizeInBytesFor(2000, Layout), space.DataSectionSizeInBytes);
 
             disk.Free = X3FileDiskSpace.FreeDiskSpaceToKeep + 2 * 40L * 1024 * 1024;
             space.Compute("/data/file.odat", Layout, request);
