@@ -87,6 +87,13 @@ namespace Minoza.Tests
                     Assert.Equal(4, overlay.Segments.Count);
                     Assert.Equal(DxfResult.ResultType.ErrorInvalidDxf, overlay.TryBuildFromDxfFile(profiles[3]).Result);
                     Assert.False(overlay.HaveValidOverlay.Value);
+
+                    // A profile drawn in inches: the arc's radius is converted with its centre.
+                    string inches = Path.Combine(start.RootFolder, "inches.dxf");
+                    File.WriteAllText(inches, "0\nSECTION\n2\nHEADER\n9\n$INSUNITS\n70\n1\n0\nENDSEC\n0\nSECTION\n2\nENTITIES\n" +
+                                          "0\nARC\n8\nROOT\n10\n1\n20\n0\n30\n0\n40\n1\n50\n180\n51\n360\n0\nENDSEC\n0\nEOF\n");
+                    Assert.Equal(DxfResult.ResultType.Success, overlay.TryBuildFromDxfFile(inches).Result);
+                    Assert.Equal(-2.54, overlay.Segments[0].FirstPoint.Y, 5);
                 });
             }
         }
