@@ -66,13 +66,13 @@ namespace Minoza.Model.Display.Palette
                     .BuildResult("AmplitudePaletteStart_Property");
 
                 builder.Reset();
-                BoundedValue<double> boundedAmplitudePaletteEnd = _boundedAmplitudePaletteEnd = builder.SetValue(() => _amplitudePaletteEndValue, SetAmplitudePaletteEnd)
+                _boundedAmplitudePaletteEnd = builder.SetValue(() => _amplitudePaletteEndValue, SetAmplitudePaletteEnd)
                     .SetDelegatedBoundary(getMinimumPalette, getMaximumPalette)
                     .SetFixedResolution(DistancePaletteResolution)
                     .SetUnitType(UnitType.Percentage)
                     .BuildResult("AmplitudePaletteEnd_Value");
                 propertyBuilder.Reset();
-                _amplitudePaletteEnd = propertyBuilder.SetSourceValue(boundedAmplitudePaletteEnd)
+                _amplitudePaletteEnd = propertyBuilder.SetSourceValue(_boundedAmplitudePaletteEnd)
                     .SetUnit(UnitType.Percentage)
                     .AddDefaultUnitParameters(UnitType.Percentage)
                     .BuildResult("AmplitudePaletteEnd_Property");
@@ -115,13 +115,13 @@ namespace Minoza.Model.Display.Palette
                         .BuildResult("DistancePaletteStart_Property");
 
                     builder.Reset();
-                    BoundedValue<double> boundedDistancePaletteEnd = _boundedDistancePaletteEnd = builder.SetValue(() => _distancePaletteEndValue, SetDistancePaletteEnd)
+                    _boundedDistancePaletteEnd = builder.SetValue(() => _distancePaletteEndValue, SetDistancePaletteEnd)
                         .SetFullBoundary(distancePaletteBoundaryMin, distancePaletteBoundaryMax)
                         .SetFixedResolution(DistancePaletteResolution)
                         .SetUnitType(UnitType.Millimeter)
                         .BuildResult("DistancePaletteEnd_Value");
                     propertyBuilder.Reset();
-                    _distancePaletteEnd = propertyBuilder.SetSourceValue(boundedDistancePaletteEnd)
+                    _distancePaletteEnd = propertyBuilder.SetSourceValue(_boundedDistancePaletteEnd)
                         .SetUnit(Units.Instance.DistanceUnitType.ChoiceValue)
                         .AddDefaultUnitParameters(UnitType.Millimeter)
                         .AddDefaultUnitParameters(UnitType.Inch)
