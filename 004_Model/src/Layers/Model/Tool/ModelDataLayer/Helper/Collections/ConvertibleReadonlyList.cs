@@ -50,8 +50,6 @@ namespace Minoza.Model.Tool
             #endregion
         }
 
-        private readonly ConvertibleEnumerator _enumerator;
-
         private IReadOnlyList<TSource> _source;
         private Func<TSource, TDestination> _converter;
 
@@ -59,9 +57,6 @@ namespace Minoza.Model.Tool
         {
             converter.ThrowIfNull(nameof(converter));
             _converter = converter;
-
-            _enumerator = new ConvertibleEnumerator();
-            _enumerator.Initialize(_converter);
         }
 
         public ConvertibleReadonlyList(IReadOnlyList<TSource> source, Func<TSource, TDestination> converter)
@@ -75,7 +70,6 @@ namespace Minoza.Model.Tool
         public void UpdateConverter(Func<TSource, TDestination> converter)
         {
             _converter = converter;
-            _enumerator.Initialize(_converter);
         }
 
         public void UpdateSource(IReadOnlyList<TSource> source)
