@@ -130,15 +130,7 @@ namespace Minoza.DataAbstraction.RAWCycleDataFile
                 }
                 _allPositionsCollection = new SimplePositionCollection(from, to, axisEnumerationOrder);
 
-                long countOfInterestAsManaged = _allPositionsCollection.LongCount();
-                if (patchFileNumberOfGood == countOfInterestAsManaged)
-                {
-                    _count = CalculateCountInSubset(_stream, _allPositionsCollection);
-                }
-                else
-                {
-                    _count = CalculateCountInSubset(_stream, _allPositionsCollection);
-                }
+                _count = CalculateCountInSubset(_stream, _allPositionsCollection);
             }
             _collectionIsSubset = true;
 
