@@ -73,17 +73,15 @@ namespace LegacyFileAdapter
         internal static double GetPrimaryOffset
             (double probeSkew, double beamPrimaryOffset, double beamSecondaryOffset)
         {
-            var num = BaseUtil.Net.Math.AngleConversion.ConvertDegreesToRadians(probeSkew);
-            var num2 = System.Math.Cos(num) * beamPrimaryOffset;
-            return System.Math.Sin(num) * beamSecondaryOffset + num2;
+            var skew = BaseUtil.Net.Math.AngleConversion.ConvertDegreesToRadians(probeSkew);
+            return System.Math.Sin(skew) * beamSecondaryOffset + System.Math.Cos(skew) * beamPrimaryOffset;
         }
 
         internal static double GetSecondaryOffset
             (double probeSkew, double beamPrimaryOffset, double beamSecondaryOffset)
         {
-            var num = BaseUtil.Net.Math.AngleConversion.ConvertDegreesToRadians(probeSkew);
-            var num2 = System.Math.Sin(num) * beamPrimaryOffset;
-            return System.Math.Cos(num) * beamSecondaryOffset - num2;
+            var skew = BaseUtil.Net.Math.AngleConversion.ConvertDegreesToRadians(probeSkew);
+            return System.Math.Cos(skew) * beamSecondaryOffset - System.Math.Sin(skew) * beamPrimaryOffset;
         }
 
         internal static Minoza.Model.Setup.CScanSourceSetup CreateThicknessCScanSource()
@@ -424,8 +422,7 @@ namespace LegacyFileAdapter
         internal static BusinessSetupHistory.V1_0R37.Setup.Enums.RectificationType ConvertRectification
             (byte rdtiffValue)
         {
-            var num = (int)rdtiffValue;
-            switch (num)
+            switch (rdtiffValue)
             {
                 case 0:
                     return BusinessSetupHistory.V1_0R37.Setup.Enums.RectificationType.FullSine;
@@ -520,9 +517,7 @@ namespace LegacyFileAdapter
         internal static double ComputeBeamExitPoint
             (double inset, double wedgeTravel, double primaryWedgeOffset, double wedgeAngleInRadians)
         {
-            var num =
-                System.Math.Abs(primaryWedgeOffset) * System.Math.Sin(wedgeAngleInRadians) + (inset + wedgeTravel);
-            return num;
+            return System.Math.Abs(primaryWedgeOffset) * System.Math.Sin(wedgeAngleInRadians) + (inset + wedgeTravel);
         }
 
         internal static void RoundWedgeDimensions
@@ -781,13 +776,13 @@ namespace LegacyFileAdapter
 
         internal static double ComputePan(double start, double end, double zoomedStart, double zoomedEnd)
         {
-            var num = end - start - (zoomedEnd - zoomedStart);
-            if (BaseUtil.Net.Math.Comparison.AreApproximatelyEqual(num, 0.0))
+            var panTravel = end - start - (zoomedEnd - zoomedStart);
+            if (BaseUtil.Net.Math.Comparison.AreApproximatelyEqual(panTravel, 0.0))
             {
                 return 0.5;
             }
 
-            return BaseUtil.Net.Math.Clipping.Clip((zoomedStart - start) / num, 0.0, 1.0);
+            return BaseUtil.Net.Math.Clipping.Clip((zoomedStart - start) / panTravel, 0.0, 1.0);
         }
 
         internal static Rdtiff.tagE_UTAXIS_TYPE ConvertPaletteAxisType

@@ -80,8 +80,7 @@ namespace Minoza.Model.UltrasoundTechnology
         /// <nodoc />
         public int GetGroupIndex(IGroup group)
         {
-            var num = this.Count;
-            for (var i = 0; i < num; i++)
+            for (var i = 0; i < Count; i++)
             {
                 if (ReferenceEquals(this[i], group))
                 {
