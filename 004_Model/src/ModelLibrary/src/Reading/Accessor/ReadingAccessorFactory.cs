@@ -326,15 +326,15 @@ namespace Minoza.Model.Reading.Accessor
 
         private Position.TofdDeltaCursorPositionPair GetTofdDelta()
         {
-            var positionAccessor0 = this.GetUltrasoundPositionAccessor(Position.PositionType.Measurement, UltrasoundCorrectionType.Ultrasound);
-            var positionAccessor1 = this.GetUltrasoundPositionAccessor(Position.PositionType.Reference, UltrasoundCorrectionType.Ultrasound);
+            var measureAccessor = this.GetUltrasoundPositionAccessor(Position.PositionType.Measurement, UltrasoundCorrectionType.Ultrasound);
+            var referenceAccessor = this.GetUltrasoundPositionAccessor(Position.PositionType.Reference, UltrasoundCorrectionType.Ultrasound);
 
-            var positionAccessor0Tofd = new TofdCursorPositionAccessor(positionAccessor0, _group);
-            var positionAccessor1Tofd = new TofdCursorPositionAccessor(positionAccessor1, _group);
+            var measureTofdAccessor = new TofdCursorPositionAccessor(measureAccessor, _group);
+            var referenceTofdAccessor = new TofdCursorPositionAccessor(referenceAccessor, _group);
 
             return new Position.TofdDeltaCursorPositionPair(
-                measureAccessor: positionAccessor0Tofd,
-                referenceAccessor: positionAccessor1Tofd,
+                measureAccessor: measureTofdAccessor,
+                referenceAccessor: referenceTofdAccessor,
                 movingMode: this._oldCursorPositions.MovingMode,
                 increments: new System.Collections.Generic.List<double> { 1 },
                 defaultIncrement: 1,
@@ -355,12 +355,12 @@ namespace Minoza.Model.Reading.Accessor
 
         private Position.SimpleDeltaCursorPositionPair GetDistanceDeltaNumericProperty(AxisType axisType)
         {
-            var positionAccessor0 = this.GetDistancePositionAccessor(axisType, Position.PositionType.Measurement);
-            var positionAccessor1 = this.GetDistancePositionAccessor(axisType, Position.PositionType.Reference);
+            var measureAccessor = this.GetDistancePositionAccessor(axisType, Position.PositionType.Measurement);
+            var referenceAccessor = this.GetDistancePositionAccessor(axisType, Position.PositionType.Reference);
 
             return new Position.SimpleDeltaCursorPositionPair(
-                measureAccessor: positionAccessor0,
-                referenceAccessor: positionAccessor1,
+                measureAccessor: measureAccessor,
+                referenceAccessor: referenceAccessor,
                 movingMode: this._oldCursorPositions.MovingMode,
                 increments: new System.Collections.Generic.List<double> { 1 },
                 defaultIncrement: 1,
@@ -391,12 +391,12 @@ namespace Minoza.Model.Reading.Accessor
 
         private Position.SimpleDeltaCursorPositionPair GetDelta(AxisType axisType)
         {
-            var positionAccessor0 = this.GetPositionAccessor(axisType, Position.PositionType.Measurement);
-            var positionAccessor1 = this.GetPositionAccessor(axisType, Position.PositionType.Reference);
+            var measureAccessor = this.GetPositionAccessor(axisType, Position.PositionType.Measurement);
+            var referenceAccessor = this.GetPositionAccessor(axisType, Position.PositionType.Reference);
 
             return new Position.SimpleDeltaCursorPositionPair(
-                measureAccessor: positionAccessor0,
-                referenceAccessor: positionAccessor1,
+                measureAccessor: measureAccessor,
+                referenceAccessor: referenceAccessor,
                 movingMode: this._oldCursorPositions.MovingMode,
                 increments: new System.Collections.Generic.List<double> { 1 },
                 defaultIncrement: 1,
@@ -431,12 +431,12 @@ namespace Minoza.Model.Reading.Accessor
 
         private Position.SimpleDeltaCursorPositionPair GetUltrasoundDelta()
         {
-            var positionAccessor0 = this.GetUltrasoundPositionAccessor(Position.PositionType.Measurement, UltrasoundCorrectionType.Ultrasound);
-            var positionAccessor1 = this.GetUltrasoundPositionAccessor(Position.PositionType.Reference, UltrasoundCorrectionType.Ultrasound);
+            var measureAccessor = this.GetUltrasoundPositionAccessor(Position.PositionType.Measurement, UltrasoundCorrectionType.Ultrasound);
+            var referenceAccessor = this.GetUltrasoundPositionAccessor(Position.PositionType.Reference, UltrasoundCorrectionType.Ultrasound);
 
             return new Position.SimpleDeltaCursorPositionPair(
-                measureAccessor: positionAccessor0,
-                referenceAccessor: positionAccessor1,
+                measureAccessor: measureAccessor,
+                referenceAccessor: referenceAccessor,
                 movingMode: this._oldCursorPositions.MovingMode,
                 increments: new System.Collections.Generic.List<double> { 1 },
                 defaultIncrement: 1,

@@ -767,9 +767,7 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
 
 			  var attenuationConfigKey = PipelineConfigurationKey.Create(scanId, groupId, 1);
 
-			var dacConfigurator = _calibrationBusinessPipelineConfigurator.MultiContextEnvelopeCScanData[attenuationConfigKey];
-
-			var dacEnvelopeCurveConfigurator = dacConfigurator;
+			var dacEnvelopeCurveConfigurator = _calibrationBusinessPipelineConfigurator.MultiContextEnvelopeCScanData[attenuationConfigKey];
 			dacEnvelopeCurveConfigurator.SetDataType(DataType.AttenuationCorrection);
 			dacEnvelopeCurveConfigurator.SetSourceGate(GateID.I);
 			dacEnvelopeCurveConfigurator.SetGateEventType(GateEventType.PeakEcho);
@@ -780,9 +778,7 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
 
 			var dacDistanceConfigKey = PipelineConfigurationKey.Create(scanId, groupId, 2);
 
-			var dacConfigurator2 = _calibrationBusinessPipelineConfigurator.MultiContextEnvelopeCScanData[dacDistanceConfigKey];
-
-			var dacDistanceEnvelopeCurveConfigurator = dacConfigurator2;
+			var dacDistanceEnvelopeCurveConfigurator = _calibrationBusinessPipelineConfigurator.MultiContextEnvelopeCScanData[dacDistanceConfigKey];
 			dacDistanceEnvelopeCurveConfigurator.SetDataType(DataType.AmplitudeVsDistance, EchoType.Full);
 			dacDistanceEnvelopeCurveConfigurator.SetSourceGate(GateID.I);
 			dacDistanceEnvelopeCurveConfigurator.SetGateEventType(GateEventType.PeakEcho);

@@ -97,11 +97,11 @@ namespace Minoza.Model.Layout.Scans
 
 			_businessPipelineConfigurator = pipelineConfigurator;
 
-			ITotalFocusingMethodEndScanDataConfigurator pipelineConfigurator2 = _businessPipelineConfigurator.TotalFocusingMethodEndScanData[20u, _modelConfiguration.TargetGroup.ID];
+			ITotalFocusingMethodEndScanDataConfigurator endScanDataConfigurator = _businessPipelineConfigurator.TotalFocusingMethodEndScanData[20u, _modelConfiguration.TargetGroup.ID];
 			IPositionAccessor depthPositionAccessor = _modelConfiguration.CreateDataCursorPosition(AxisType.Depth);
 			_configurationBoundDisposables.Add(depthPositionAccessor);
 
-			IGroupDataAccessor tfmDataAccessor = pipelineConfigurator2.RegisterCycleDataHandler(_tfmAscanPipelineAdapter.Push);
+			IGroupDataAccessor tfmDataAccessor = endScanDataConfigurator.RegisterCycleDataHandler(_tfmAscanPipelineAdapter.Push);
 			_tfmAscanPipelineAdapter.SetConfig(tfmDataAccessor, depthPositionAccessor.Position, _modelConfiguration.InternalSpecimen, GetComputationZone());
 			_tfmAscanPipelineAdapter.SetGroupDataAccessor(tfmDataAccessor);
 		}
