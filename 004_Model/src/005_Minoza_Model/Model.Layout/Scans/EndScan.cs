@@ -254,7 +254,7 @@ namespace Minoza.Model.Layout.Scans
 				throw new InvalidOperationException("A valid scan configuration must be bound before attempting to configure the pipeline. Did you call BindToConfiguration()?");
 			}
 
-			var groupPipelineConfigurator = pipelineConfigurator.AScanFormations[20u, _group.ID];
+			var groupPipelineConfigurator = pipelineConfigurator.AScanFormations[PipelineFrequency.EndScan, _group.ID];
 
 			// Configure the position precision since the provider is able to provide real-volume data
 			groupPipelineConfigurator.SetPositionCorrectionLevel(UltrasoundPositionCorrectionLevel.Volumetric);

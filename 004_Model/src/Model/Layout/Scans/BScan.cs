@@ -339,7 +339,7 @@ namespace Minoza.Model.Layout.Scans
 
         private void ConfigurePipelineDirectToGpu()
         {
-            var bscanConfigurator = _businessPipelineConfigurator.BScanDatas[20u, _group.ID];
+            var bscanConfigurator = _businessPipelineConfigurator.BScanDatas[PipelineFrequency.BScan, _group.ID];
             bscanConfigurator.SetPositionCorrectionLevel(BusinessCore.UltrasoundPositionCorrectionLevel.Corrected);
             bscanConfigurator.SetGpuDestination(_modelConfiguration.GpuDestination);
 

@@ -119,7 +119,7 @@ namespace Minoza.Model.Reading
 		public void ConfigureReadings()
 		{
             var groupId = _groups.CurrentSelection.Value.ID;
-            IGroupDataAccessor groupDataAccessor = _businessPipelineConfigurator.SingleContextCScanData[5u, groupId]
+            IGroupDataAccessor groupDataAccessor = _businessPipelineConfigurator.SingleContextCScanData[PipelineFrequency.Readings, groupId]
                 .RegisterCycleDataHandler(_acquisitionController.WriteData);
             _acquisitionController.SetReadingsGroupDataAccessor(groupDataAccessor);
             _readingConfigurator.SetGroup(_groups.GetCurrentGroup());

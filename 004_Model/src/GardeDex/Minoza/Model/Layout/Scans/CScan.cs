@@ -366,7 +366,7 @@ namespace Minoza.Model.Layout.Scans
 
             _businessPipelineConfigurator = pipelineConfigurator;
 
-            IMultiContextCScanDataConfigurator scanPipelineConfigurator = pipelineConfigurator.MultiContextCScanData[20u, TargetGroup.ID];
+            IMultiContextCScanDataConfigurator scanPipelineConfigurator = pipelineConfigurator.MultiContextCScanData[PipelineFrequency.CScan, TargetGroup.ID];
 
             ConfigureDataSource(scanPipelineConfigurator);
 
@@ -569,7 +569,7 @@ namespace Minoza.Model.Layout.Scans
                 return;
             }
 
-            IMultiContextCScanDataConfigurator pipelineConfigurator = _businessPipelineConfigurator.MultiContextCScanData[20u, TargetGroup.ID];
+            IMultiContextCScanDataConfigurator pipelineConfigurator = _businessPipelineConfigurator.MultiContextCScanData[PipelineFrequency.CScan, TargetGroup.ID];
             ConfigureDataSourceAndPlaybackData(pipelineConfigurator);
         }
 
@@ -798,7 +798,7 @@ namespace Minoza.Model.Layout.Scans
         {
             if (_paletteType.Value == Display.Palette.PaletteType.Position)
             {
-                IMultiContextCScanDataConfigurator scanPipelineConfigurator = _businessPipelineConfigurator.MultiContextCScanData[20u, TargetGroup.ID];
+                IMultiContextCScanDataConfigurator scanPipelineConfigurator = _businessPipelineConfigurator.MultiContextCScanData[PipelineFrequency.CScan, TargetGroup.ID];
                 ConfigureDataSourceAndPlaybackData(scanPipelineConfigurator);
             }
             else
@@ -814,7 +814,7 @@ namespace Minoza.Model.Layout.Scans
                 return;
             }
 
-            IMultiContextCScanDataConfigurator scanPipelineConfigurator = _businessPipelineConfigurator.MultiContextCScanData[20u, TargetGroup.ID];
+            IMultiContextCScanDataConfigurator scanPipelineConfigurator = _businessPipelineConfigurator.MultiContextCScanData[PipelineFrequency.CScan, TargetGroup.ID];
             ConfigureDataSourceAndPlaybackData(scanPipelineConfigurator);
             UpdatePaletteAndAxis(_paletteType.Value);
         }

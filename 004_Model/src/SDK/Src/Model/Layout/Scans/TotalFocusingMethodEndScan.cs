@@ -156,7 +156,7 @@ namespace Minoza.Model.Layout.Scans
         private void ConfigurePipelineToGpu()
         {
             var scanPipelineConfigurator =
-                _businessPipelineConfigurator.TotalFocusingMethodEndScanData[20u, _group.ID];
+                _businessPipelineConfigurator.TotalFocusingMethodEndScanData[PipelineFrequency.TotalFocusingMethodEndScan, _group.ID];
             var groupDataAccessor = scanPipelineConfigurator.RegisterCycleDataHandler(_pipelineAdapter.WriteData);
 
             if (UseLegacyPipeline)

@@ -952,7 +952,7 @@ namespace Minoza.Model
             {
                 return;
             }
-            singleContextAScanConfigurators[60u, currentGroupId].ClearEnvelope();
+            singleContextAScanConfigurators[PipelineFrequency.AScan, currentGroupId].ClearEnvelope();
         }
 
         private void OnGroupPropertiesChanged(object sender, PropertyChangedEventArgs e)

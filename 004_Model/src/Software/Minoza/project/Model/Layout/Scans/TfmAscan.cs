@@ -97,7 +97,7 @@ namespace Minoza.Model.Layout.Scans
 
 			_businessPipelineConfigurator = pipelineConfigurator;
 
-			ITotalFocusingMethodEndScanDataConfigurator endScanDataConfigurator = _businessPipelineConfigurator.TotalFocusingMethodEndScanData[20u, _modelConfiguration.TargetGroup.ID];
+			ITotalFocusingMethodEndScanDataConfigurator endScanDataConfigurator = _businessPipelineConfigurator.TotalFocusingMethodEndScanData[PipelineFrequency.TotalFocusingMethodEndScan, _modelConfiguration.TargetGroup.ID];
 			IPositionAccessor depthPositionAccessor = _modelConfiguration.CreateDataCursorPosition(AxisType.Depth);
 			_configurationBoundDisposables.Add(depthPositionAccessor);
 

@@ -278,7 +278,7 @@ namespace Minoza.Model.Layout.Scans
             IInternalGroup group = _modelConfiguration.TargetGroup;
 
             ISingleContextAScanConfigurator aScanConfigurator =
-                _businessPipelineConfigurator.SingleContextAScan[60u, group.ID];
+                _businessPipelineConfigurator.SingleContextAScan[PipelineFrequency.AScan, group.ID];
             aScanConfigurator.SetPositionCorrectionLevel(UltrasoundPositionCorrectionLevel.MATERIAL);
 
             ConfigurePipelineGateSynchronization(group);
@@ -321,7 +321,7 @@ namespace Minoza.Model.Layout.Scans
 
         private void ConfigurePipelineGateSynchronization(IInternalGroup group)
         {
-            IGateWindowConfigurator gatesConfigurator = _businessPipelineConfigurator?.GateWindows[60u, group.ID];
+            IGateWindowConfigurator gatesConfigurator = _businessPipelineConfigurator?.GateWindows[PipelineFrequency.AScan, group.ID];
             if (gatesConfigurator == null)
             {
                 return;
@@ -787,7 +787,7 @@ namespace Minoza.Model.Layout.Scans
 
         private void OnShowEnvelopeChanged(bool showEnvelope)
         {
-            _businessPipelineConfigurator?.SingleContextAScan[60u, _modelConfiguration.TargetGroup.ID]?.SetEnvelopeEnabled(showEnvelope);
+            _businessPipelineConfigurator?.SingleContextAScan[PipelineFrequency.AScan, _modelConfiguration.TargetGroup.ID]?.SetEnvelopeEnabled(showEnvelope);
         }
 
         private void OnZoomingModeStatusChanged(bool zoomingModeStatus)

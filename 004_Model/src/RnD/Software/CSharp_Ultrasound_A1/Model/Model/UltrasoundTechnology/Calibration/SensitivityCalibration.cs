@@ -423,10 +423,10 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
         {
             EnsureInitialized();
             if ( ManuallyCalibratedContexts.Value == Calibration.ManuallyCalibratedContexts.All ) {
-                _businessPipelineConfigurator.MultiContextEnvelopeCScanData[20, _groupSelector.Value.ID].ClearEnvelope();
+                _businessPipelineConfigurator.MultiContextEnvelopeCScanData[PipelineFrequency.CalibrationEnvelope, _groupSelector.Value.ID].ClearEnvelope();
             }
             else {
-                _businessPipelineConfigurator.SingleContextAScan[60, _targetGroup.ID].ClearEnvelope();
+                _businessPipelineConfigurator.SingleContextAScan[PipelineFrequency.AScan, _targetGroup.ID].ClearEnvelope();
             }
         }
 
@@ -687,10 +687,10 @@ namespace Minoza.Model.UltrasoundTechnology.Calibration
             _readingsConfigurator.ConfigureCurrentReadings();
             if ( ManuallyCalibratedContexts.Value == Calibration.ManuallyCalibratedContexts.All ) {
                 ISingleContextAScanConfigurator singleContextAScanConfigurator = _businessPipelineConfigurator.SingleContextAScan[5, _targetGroup.ID];
-                _businessPipelineConfigurator.SingleContextAScan[60, _targetGroup.ID]?.SetAmplitudeContextTracking(GateID.One, SourceCondition.NEVER);
+                _businessPipelineConfigurator.SingleContextAScan[PipelineFrequency.AScan, _targetGroup.ID]?.SetAmplitudeContextTracking(GateID.One, SourceCondition.NEVER);
                 singleContextAScanConfigurator?.SetAmplitudeContextTracking(GateID.One, SourceCondition.NEVER);
                 cScanDataConfigurator.SetAmplitudeContextTracking(GateID.One, SourceCondition.NEVER);
-                IMultiContextCScanEnvelopeConfigurator multiContextEnvelopeCScanDataConfigurator = _businessPipelineConfigurator.MultiContextEnvelopeCScanData[20, _targetGroup.ID];
+                IMultiContextCScanEnvelopeConfigurator multiContextEnvelopeCScanDataConfigurator = _businessPipelineConfigurator.MultiContextEnvelopeCScanData[PipelineFrequency.CalibrationEnvelope, _targetGroup.ID];
                 multiContextEnvelopeCScanDataConfigurator.SetDataType(DataType.Peak);
                 multiContextEnvelopeCScanDataConfigurator.SetAScanSynchronization(_targetGroup.AScanSynchronization.Value);
                 IGroupDataAccessor groupDataAccessor = multiContextEnvelopeCScanDataConfigurator.RegisterCycleDataHandler(_calibrationAcquisitionController.WriteData);
