@@ -196,15 +196,7 @@ namespace Minoza.Model.Layout.Scans
 
 			foreach (IProbeSolids probe in _probes)
 			{
-				probe.PulserWedgeSolid.Top.PropertyChanged -= SomeProbe_PropertyChanged;
-				probe.PulserWedgeSolid.Side.PropertyChanged -= SomeProbe_PropertyChanged;
-				probe.PulserWedgeSolid.TransformationMatrix.PropertyChanged -= SomeProbe_PropertyChanged;
-				if (probe.ReceiverWedgeSolid != null)
-				{
-					probe.ReceiverWedgeSolid.Top.PropertyChanged -= SomeProbe_PropertyChanged;
-					probe.ReceiverWedgeSolid.Side.PropertyChanged -= SomeProbe_PropertyChanged;
-					probe.ReceiverWedgeSolid.TransformationMatrix.PropertyChanged -= SomeProbe_PropertyChanged;
-				}
+				UnbindFromProbe(probe);
 			}
 
 			UnbindFromComputationZones();
