@@ -75,8 +75,8 @@ namespace Minoza.DataLayerToolbox.GpuBufferAllocator
                 }
             }
 
-            _available.Enqueue(data);
             data?.Acquire("GpuBufferAllocator");
+            _available.Enqueue(data);
         }
 
         private static TfmBuffer AllocateOneTfmBuffer(int size)
