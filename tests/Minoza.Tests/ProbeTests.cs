@@ -4,6 +4,7 @@ using System.Linq;
 using Minoza.Example;
 using Minoza.Model;
 using Minoza.Model.Probe;
+using Minoza.Model.Probe.Persistence;
 using Minoza.Model.UltrasoundTechnology;
 using Xunit;
 
@@ -54,8 +55,45 @@ namespace Minoza.Tests
                     start.StateMachine.StartAcquisition();
                     start.StateMachine.GoToSetup();
                     Assert.False(sources.UserSource.IsReadOnly);
+
+                    // A contact wedge copied for editing keeps what was set on it.
+                    IProbeData contact = sources.ProbeFactory.CreateEditable(sources.ProbeFactory.CreateContactWedge(ProbeElementType.MultiElement));
+                    contact.MultiElementWedge.Velocity.Value = 2330;
+                    Assert.Equal(2330, sources.ProbeFactory.CreateEditable(contact).MultiElementWedge.Velocity.Value);
+                    IProbeData singleContact = sources.ProbeFactory.CreateEditable(sources.ProbeFactory.CreateContactWedge(ProbeElementType.SingleElement));
+                    singleContact.SingleElementWedge.Velocity.Value = 2330;
+                    Assert.Equal(2330, sources.ProbeFactory.CreateEditable(singleContact).SingleElementWedge.Velocity.Value);
                 });
             }
+        }
+
+        [Fact]
+        public void M9_DatabaseFolderSkipsUnreadableAndRepeatedFilesKeepsItsFilesWhenReadOnlyAndReadsIntegratedWedges()
+        {
+            string root = Directory.CreateDirectory(NewFolder()).FullName;
+            string serie = Directory.CreateDirectory(Path.Combine(root, "S")).FullName;
+            string probeFile = Path.Combine(serie, "S;UT;;;" + ProbeWedge.IO.ConventionalProbe.Extension);
+            JunkyParser.Xml.Parser.Save(probeFile, new ProbeWedge.IO.ConventionalProbe
+            {
+                Serie = "S", Model = "UT", SerialNumber = string.Empty, ElementGeometry = ProbeWedge.IO.ElementGeometry.Round, ElementDiameter = 10,
+                IntegratedWedge = new ProbeWedge.IO.ConventionalIntegratedWedge { Model = "W", Angle = 45, Velocity = 2330, WaveType = ProbeWedge.IO.WaveType.Shear }
+            });
+            File.WriteAllText(Path.Combine(serie, "S;BAD;;;" + ProbeWedge.IO.ConventionalProbe.Extension), "not a probe");
+
+            var probes = ProbeSourceFactory.CreateConventionalTransducerSource(root, true);
+            ProbeIdentifier id = Assert.Single(probes.GetIdentifiers());
+            Assert.True(probes.TryGet(id, out var probe, out _));
+            Assert.Equal(30.6, probe.Wedge.WedgeAngle, 6);
+            Assert.Equal(0.03, probe.Wedge.Width, 6);
+            Assert.Throws<NotSupportedException>(() => probes.Remove(id));
+            Assert.True(File.Exists(probeFile));
+
+            // Two copies of a dual wedge file name the same wedge: it is listed once, and an unreadable one not at all.
+            File.WriteAllText(Path.Combine(serie, ";;S;BAD;" + ProbeWedge.IO.PhasedArrayDualWedge.Extension), "not a wedge");
+            var dualWedge = new ProbeWedge.IO.PhasedArrayDualWedge { Serie = "S", Model = "DW", SerialNumber = string.Empty };
+            JunkyParser.Xml.Parser.Save(Path.Combine(serie, ";;S;DW;A" + ProbeWedge.IO.PhasedArrayDualWedge.Extension), dualWedge);
+            JunkyParser.Xml.Parser.Save(Path.Combine(serie, ";;S;DW;B" + ProbeWedge.IO.PhasedArrayDualWedge.Extension), dualWedge);
+            Assert.Single(ProbeSourceFactory.CreatePhasedArrayWedgeSource(root, true).GetIdentifiers());
         }
 
         [Fact]

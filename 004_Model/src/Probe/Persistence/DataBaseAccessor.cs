@@ -188,6 +188,11 @@ namespace Minoza.Model.Probe.Persistence
         /// <param name="identifier"></param>
         public void Remove(ProbeIdentifier identifier)
         {
+            if (IsReadOnly)
+            {
+                throw new NotSupportedException("Cannot remove items from read-only data base.");
+            }
+
             DeleteFile(identifier);
 
             Dictionary<string, List<ProbeIdentifier>> models;
@@ -416,7 +421,7 @@ namespace Minoza.Model.Probe.Persistence
         private void InitializeProbeFile(string file, Dictionary<string, List<ProbeIdentifier>> models)
         {
             ProbeIdentifier id;
-            if (!TryGetIdentifierFromFile(file, out id))
+            if (!TryGetIdentifierFromFile(file, out id) || _allIds.ContainsKey(id))
             {
                 return;
             }
@@ -461,13 +466,28 @@ namespace Minoza.Model.Probe.Persistence
 
             if (isFileProbeDualMatrix || isFileWedgeDualMatrix)
             {
-                probeId = GetIdentifierFromDualFile_Deserialize(filePath);
+                try
+                {
+                    probeId = GetIdentifierFromDualFile_Deserialize(filePath);
+                }
+                catch (Exception)
+                {
+                    return false;
+                }
                 return true;
             }
             else
             {
                 var isFileUTParameter = extension == ConventionalProbe.Extension || extension == ConventionalWedge.Extension;
-                var isFileUTProbeDual = IsUTProbeDual_Deserialize(filePath);
+                bool isFileUTProbeDual;
+                try
+                {
+                    isFileUTProbeDual = IsUTProbeDual_Deserialize(filePath);
+                }
+                catch (Exception)
+                {
+                    return false;
+                }
 
                 var configType = isFileUTParameter ? (isFileUTProbeDual ? ProbeConfigurationType.Linear : ProbeConfigurationType.Single) : ProbeConfigurationType.Unknown;
 

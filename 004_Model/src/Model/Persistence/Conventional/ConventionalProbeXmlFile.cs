@@ -252,7 +252,7 @@ namespace Minoza.Model.Probe.Persistence.Conventional
 
         private static double GetWidth(ProbeWedge.IO.ConventionalProbe conventionalProbe)
         {
-            return System.Math.Round((0.02 + System.Math.Max(conventionalProbe.ElementDiameter,
+            return System.Math.Round((20 + System.Math.Max(conventionalProbe.ElementDiameter,
                 conventionalProbe.ElementSide2Length)).Convert(UnitType.Millimetre, UnitType.Metre),4);
         }
 
@@ -263,11 +263,11 @@ namespace Minoza.Model.Probe.Persistence.Conventional
             if (waveType == WaveType.Shear)
             {
                 return System.Math.Round(
-                    (System.Math.Asin((wedge.Velocity * System.Math.Sin(wedgeAngle)) / 5890d) *
+                    (System.Math.Asin((wedge.Velocity * System.Math.Sin(wedgeAngle)) / 3240d) *
                         180) / System.Math.PI, 1);
             }
             return System.Math.Round(
-                (System.Math.Asin((wedge.Velocity * System.Math.Sin(wedgeAngle)) / 3240d) *
+                (System.Math.Asin((wedge.Velocity * System.Math.Sin(wedgeAngle)) / 5890d) *
                     180) / System.Math.PI, 1);
         }
 

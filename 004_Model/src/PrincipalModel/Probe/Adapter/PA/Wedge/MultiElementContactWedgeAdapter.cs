@@ -37,7 +37,9 @@ namespace Minoza.Model.Probe.PhasedArray.Wedge
 
         internal override ProbeAdapter Clone( Predicate<ProbeKey> validateProbeKey, bool isReadOnly )
         {
-            return new MultiElementContactWedgeAdapter( _phasedArrayEquipmentBuilderFactory, ProbeKey, isReadOnly, validateProbeKey );
+            var clone = new MultiElementContactWedgeAdapter( _phasedArrayEquipmentBuilderFactory, ProbeKey, isReadOnly, validateProbeKey );
+            clone._phasedArrayContactProbeBuilder.Value.WedgeBuilder.Initialize( BuildPhasedArrayProbe().Wedge );
+            return clone;
         }
 
         internal override ProbeAdapter Clone( Predicate<ProbeKey> validateProbeKey, Minoza.BusinessCore.Conventional.IConventionalEquipmentBuilderFactory equipmentBuilderFactory, bool isReadOnly )

@@ -37,7 +37,9 @@ namespace Minoza.Model.Probe.PhasedArray.Wedge
 
         internal override ProbeAdapter Clone( Predicate<ProbeKey> validateProbeKey, bool isReadOnly )
         {
-            return new MultiElementWaterWedgeAdapter( _phasedArrayEquipmentBuilderFactory, ProbeKey, isReadOnly, validateProbeKey );
+            var clone = new MultiElementWaterWedgeAdapter( _phasedArrayEquipmentBuilderFactory, ProbeKey, isReadOnly, validateProbeKey );
+            clone._phasedArrayProbeBuilder.Value.WedgeBuilder.Initialize( BuildPhasedArrayProbe().Wedge );
+            return clone;
         }
 
         internal override ProbeAdapter Clone( Predicate<ProbeKey> validateProbeKey, Minoza.BusinessCore.Conventional.IConventionalEquipmentBuilderFactory equipmentBuilderFactory, bool isReadOnly )

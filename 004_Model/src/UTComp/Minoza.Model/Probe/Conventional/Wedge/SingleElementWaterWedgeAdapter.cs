@@ -37,7 +37,9 @@ namespace Minoza.Model.Probe.Conventional.Wedge
 
         internal override ProbeAdapter Clone(Predicate<ProbeKey> validateProbeKey, IConventionalEquipmentBuilderFactory equipmentBuilderFactory, bool isReadOnly)
         {
-            return new SingleElementWaterWedgeAdapter(equipmentBuilderFactory, ProbeKey, isReadOnly, validateProbeKey);
+            var clone = new SingleElementWaterWedgeAdapter(equipmentBuilderFactory, ProbeKey, isReadOnly, validateProbeKey);
+            clone._conventionalWaterProbeBuilder.Value.WedgeBuilder.Initialize(BuildConventionalProbe().Wedge);
+            return clone;
         }
 
         public override bool Equals(object obj)
