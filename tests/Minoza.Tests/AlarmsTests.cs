@@ -159,6 +159,13 @@ namespace Minoza.Tests
                 start.Run(() =>
                 {
                     IUltrasoundController controller = start.Controller;
+                    start.StateMachine.StartAcquisition();
+                    IDigitalInput beforeTheHost = controller.DigitalInputs.AvailableValues.First(i => i.ID.ToUint() == 3);
+                    beforeTheHost.InputCommand.Value = DigitalInputCommand.SynchroBeamform;
+                    beforeTheHost.IsEnabled.Value = true;
+                    Assert.NotNull(EngineInput(start, 3).Command.Value);
+                    beforeTheHost.IsEnabled.Value = false;
+                    start.StateMachine.GoToSetup();
                     int runs = 0;
                     controller.UpdateDigitalInputActions(new Dictionary<DigitalInputCommand, Action> { { DigitalInputCommand.SynchroBeamform, () => runs++ } });
                     IDigitalInput synchro = controller.DigitalInputs.AvailableValues.First(i => i.ID.ToUint() == 3);
@@ -181,6 +188,11 @@ namespace Minoza.Tests
 
                     synchro.IsEnabled.Value = false;
                     Assert.Null(EngineInput(start, 3).Command.Value);
+
+                    // Without an action from the host, the input still takes its command.
+                    controller.UpdateDigitalInputActions(null);
+                    synchro.IsEnabled.Value = true;
+                    Assert.NotNull(EngineInput(start, 3).Command.Value);
                 });
             }
         }

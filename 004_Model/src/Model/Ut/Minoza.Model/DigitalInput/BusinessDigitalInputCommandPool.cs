@@ -14,7 +14,8 @@ namespace Minoza.Model.DigitalInput
         {
             { DigitalInputCommand.Custom09, DefaultAction },
             { DigitalInputCommand.Custom10, DefaultAction },
-            { DigitalInputCommand.Custom08, DefaultAction }
+            { DigitalInputCommand.Custom08, DefaultAction },
+            { DigitalInputCommand.SynchroBeamform, DefaultAction }
         };
 
         internal BusinessDigitalInputCommandPool(IDigitalInputCommandFactory digitalInputCommandFactory, IDictionary<DigitalInputCommand, Action> customActions = null)

@@ -424,7 +424,8 @@ namespace Minoza.Model
             {
                 { DigitalInputCommand.Freeze, () => { } },
                 { DigitalInputCommand.RangeRight, () => { } },
-                { DigitalInputCommand.RangeLeft, () => { } }
+                { DigitalInputCommand.RangeLeft, () => { } },
+                { DigitalInputCommand.SynchroBeamform, () => { } }
             };
             return digitalInputActions;
         }
