@@ -191,6 +191,9 @@ namespace Minoza.Tests
                     controller.ApplySetup(controller.ExtractSetup());
                     Assert.Empty(table.Indications);
                     Assert.True(table.CanAddIndication.Value);
+                    table.SetMaximumIdSupported(0);
+                    controller.ApplySetup(controller.ExtractSetup());
+                    Assert.False(table.CanAddIndication.Value);
                 });
             }
         }

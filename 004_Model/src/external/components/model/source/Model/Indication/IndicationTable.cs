@@ -155,7 +155,7 @@ namespace Minoza.Model.Indication
                 this._indications.Clear();
                 this._idGenerator.Reset();
                 this._lastGeneratedIndicationIdentifier = FirstIndicationIdentifier;
-                this._canAddIndication.ObservableValue.Value = true;
+                this.UpdateCanAddIndication();
             }
         }
 
