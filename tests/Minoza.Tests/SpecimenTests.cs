@@ -88,12 +88,17 @@ namespace Minoza.Tests
                     Assert.Equal(DxfResult.ResultType.ErrorInvalidDxf, overlay.TryBuildFromDxfFile(profiles[3]).Result);
                     Assert.False(overlay.HaveValidOverlay.Value);
 
-                    // A profile drawn in inches: the arc's radius is converted with its centre.
+                    // A profile drawn in inches: the arc's radius is converted with its centre, into the overlay's unit (mm).
                     string inches = Path.Combine(start.RootFolder, "inches.dxf");
                     File.WriteAllText(inches, "0\nSECTION\n2\nHEADER\n9\n$INSUNITS\n70\n1\n0\nENDSEC\n0\nSECTION\n2\nENTITIES\n" +
                                           "0\nARC\n8\nROOT\n10\n1\n20\n0\n30\n0\n40\n1\n50\n180\n51\n360\n0\nENDSEC\n0\nEOF\n");
                     Assert.Equal(DxfResult.ResultType.Success, overlay.TryBuildFromDxfFile(inches).Result);
-                    Assert.Equal(-2.54, overlay.Segments[0].FirstPoint.Y, 5);
+                    Assert.Equal(-25.4, overlay.Segments[0].FirstPoint.Y, 5);
+                    // The same in centimetres.
+                    string centimetres = Path.Combine(start.RootFolder, "centimetres.dxf");
+                    File.WriteAllText(centimetres, File.ReadAllText(inches).Replace("$INSUNITS\n70\n1\n", "$INSUNITS\n70\n5\n"));
+                    Assert.Equal(DxfResult.ResultType.Success, overlay.TryBuildFromDxfFile(centimetres).Result);
+                    Assert.Equal(-10, overlay.Segments[0].FirstPoint.Y, 5);
                 });
             }
         }

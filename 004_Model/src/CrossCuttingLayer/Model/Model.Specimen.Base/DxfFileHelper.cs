@@ -38,7 +38,15 @@ namespace Minoza.Model.Specimen
             try
             {
                 var boundingBox = dxfFile.GetBoundingBox();
-                _conversionFactor = (float)UnitUtils.GetConversionFactor(dxfFile.Header.DefaultDrawingUnits == DxfUnits.Inches ? UnitType.Inch : UnitType.Centimeter, UnitType.Centimeter);
+                var drawingUnit = dxfFile.Header.DefaultDrawingUnits switch
+                {
+                    DxfUnits.Inches => UnitType.Inch,
+                    DxfUnits.Millimeters => UnitType.Millimeter,
+                    DxfUnits.Centimeters => UnitType.Centimeter,
+                    DxfUnits.Meters => UnitType.Meter,
+                    _ => UnitType.Distance
+                };
+                _conversionFactor = (float)UnitUtils.GetConversionFactor(drawingUnit, UnitType.Distance);
 
                 foreach (var entity in dxfFile.Entities)
                 {
