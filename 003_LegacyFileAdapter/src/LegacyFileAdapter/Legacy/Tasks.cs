@@ -1012,8 +1012,7 @@ namespace LegacyFileAdapter
         {
             switch (weldType)
             {
-                case Rdtiff.tageWeldType.eWeldCoverPass:
-                case Rdtiff.tageWeldType.eWeldLOF:
+                case Rdtiff.tageWeldType.eWeldCircumferential:
                     return BusinessSetupHistory.V1_0R37.Setup.Enums.WeldType.Circumferential;
             }
 

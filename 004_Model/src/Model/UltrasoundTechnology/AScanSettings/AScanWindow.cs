@@ -364,13 +364,13 @@ namespace Minoza.Model.UltrasoundTechnology
         public Model.Tool.Limits GetCompatibleRange(AscanExtraRangeType type)
         {
             var businessType = Model.Tool.Converter.ModelEnumsConverter.AscanExtraRangeConverter.Convert(type);
-            return ConvertBusinessLimitsToModel(_businessContextGroup.GetCompatibleStart(businessType));
+            return ConvertBusinessLimitsToModel(_businessContextGroup.GetCompatibleRange(businessType));
         }
 
         public Model.Tool.Limits GetCompatibleStart(AscanExtraRangeType type)
         {
             var businessType = Model.Tool.Converter.ModelEnumsConverter.AscanExtraRangeConverter.Convert(type);
-            return ConvertBusinessLimitsToModel(_businessContextGroup.GetCompatibleRange(businessType));
+            return ConvertBusinessLimitsToModel(_businessContextGroup.GetCompatibleStart(businessType));
         }
 
         public void UpdateCurrentContext(int currentContextId)

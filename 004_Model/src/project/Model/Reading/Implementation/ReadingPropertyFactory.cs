@@ -40,10 +40,7 @@ namespace Minoza.Model.Reading
                 case ReadingType.Amplitude1:
                 case ReadingType.Amplitude2:
                 case ReadingType.Amplitude3:
-                case ReadingType.GateAThickness:
                 case ReadingType.PorosityPeak:
-                case ReadingType.GateBThickness:
-                case ReadingType.Gate0Thickness:
                 case ReadingType.PorosityAge:
                 case ReadingType.DrPeakPosition:
                 case ReadingType.DrPeakAmp:
@@ -65,6 +62,9 @@ namespace Minoza.Model.Reading
                 case ReadingType.Gate3AbsolutePosition:
                 case ReadingType.Gate5AbsolutePosition:
                 case ReadingType.Gate6AbsolutePosition:
+                case ReadingType.GateAThickness:
+                case ReadingType.GateBThickness:
+                case ReadingType.Gate0Thickness:
                 case ReadingType.Gate1Thickness:
                 case ReadingType.Gate2Thickness:
                 case ReadingType.Gate3Thickness:

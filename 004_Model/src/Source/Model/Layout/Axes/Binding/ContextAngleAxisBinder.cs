@@ -29,7 +29,7 @@ namespace Minoza.Model.Layout.Axes.Binding
         {
             return builder.Reset()
                 .SetReadOnly(true)
-                .SetUnitType(UnitType.TimeInMicroseconds)
+                .SetUnitType(UnitType.Degree)
                 .SetValue(() => _firstAngle)
                 .SetUnlimitedResolution()
                 .SetFullBoundary(-9.9999999999999e+13, 9.9999999999999e+13)
@@ -40,7 +40,7 @@ namespace Minoza.Model.Layout.Axes.Binding
         {
             return builder.Reset()
                 .SetReadOnly(true)
-                .SetUnitType(UnitType.TimeInMicroseconds)
+                .SetUnitType(UnitType.Degree)
                 .SetValue(() => _angleRange)
                 .SetUnlimitedResolution()
                 .SetFullBoundary(-9.9999999999999e+13, 9.9999999999999e+13)
